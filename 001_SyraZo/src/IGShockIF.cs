@@ -1,0 +1,7 @@
+namespace SyraZo {
+	/// <summary>
+	/// An empty marker type with no members.
+	/// </summary>
+	public class IGShockIF {
+	}
+}

@@ -1,0 +1,32 @@
+namespace SyraZo.Native
+{
+    #region WatchData
+
+    /// <summary>
+    /// Completed and Canceled are terminal.
+    /// </summary>
+    public enum WatchDataTransmitProgressState
+    {
+        Transmitting,
+        Completed,
+        Canceled
+    }
+
+    public enum WatchDataCannotTransmitReason
+    {
+        Unknown,
+        LowBattery,
+        LowTemperature,
+        CancelRequest
+    }
+
+    /// <summary>
+    /// Value is null in a default instance.
+    /// </summary>
+    public struct WatchDataInfo
+    {
+        public byte[] Value;
+    }
+
+    #endregion
+}

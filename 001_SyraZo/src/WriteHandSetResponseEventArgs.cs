@@ -1,0 +1,11 @@
+using System;
+namespace SyraZo
+{
+	/// <summary>
+	/// Result of a hand setting write.
+	/// </summary>
+	public class WriteHandSetResponseEventArgs : EventArgs
+	{
+		public WatchConstants.GattResult Result;
+	}
+}

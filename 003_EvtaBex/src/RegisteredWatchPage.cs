@@ -1,0 +1,34 @@
+using CASIO_UI_Kit;
+using Xamarin.Forms;
+
+namespace EvtaBex
+{
+    class RegisteredWatchPage : GarrezoAppPage
+    {
+        public readonly string WatchName;
+
+        public RegisteredWatchPage(string watchName)
+        {
+            // Must be set before InitContent runs, because the label reads WatchName when the
+            // content is built.
+            this.WatchName = watchName;
+            this.Title = "(35)登録済みの時計";
+            this.Content = InitContent();
+        }
+
+        private Layout InitContent()
+        {
+            // CenterAndExpand centres the stack vertically within the page.
+            var layout = new StackLayout { VerticalOptions = LayoutOptions.CenterAndExpand };
+
+            layout.Children.Add(new CasioLabel { Text = WatchName });
+
+            var registerButton = new CasioButton { Text = "登録を解除する" };
+            registerButton.Clicked += (sender, e) => {
+            };
+            layout.Children.Add(registerButton);
+
+            return layout;
+        }
+    }
+}
