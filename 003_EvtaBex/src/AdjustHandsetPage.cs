@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using SyraZo;
 using SyraZo.Native;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 using static SyraZo.WatchConstants;
-using static CASIO_UI_Kit.CasioViewConstants;
+using static DORDARIO_UI_Kit.DordarioViewConstants;
 
 
 namespace EvtaBex
@@ -117,15 +117,15 @@ namespace EvtaBex
         private Layout mDefaultLayout;
 
         protected WatchView                mWatchView;
-        protected CasioLabel               mMessageLabel;
-        protected CasioImage               mGuideImage;
+        protected DordarioLabel               mMessageLabel;
+        protected DordarioImage               mGuideImage;
         protected StackLayout              mTouchUpper;
         protected StackLayout              mTouchLower;
-        protected CasioImageButton         mBackButton;
-        protected CasioImageButton         mForeButton;
+        protected DordarioImageButton         mBackButton;
+        protected DordarioImageButton         mForeButton;
         protected RelativeLayout           mBackFore;
-        protected CasioLabel               mDescriptionLabel;
-        protected CasioButton              mSendButton;
+        protected DordarioLabel               mDescriptionLabel;
+        protected DordarioButton              mSendButton;
         protected SelectMeridiemOverlay    mSelectionPopup;
 
         private readonly BLEManager mBLEManager = BLEManager.Instance;
@@ -757,7 +757,7 @@ namespace EvtaBex
                     // Default
                     case DisplayMode.Default:
                     {
-                        this.NavigationBar.LeftImage  = (string)lTheme.GetImageString( CasioNavigationBar.ThemeLeftImageKey );
+                        this.NavigationBar.LeftImage  = (string)lTheme.GetImageString( DordarioNavigationBar.ThemeLeftImageKey );
                         this.NavigationBar.LeftText   = null;
                         this.NavigationBar.IsWaiting  = false;
                         this.Navigation.IsUserInteractionEnable = true;

@@ -1,5 +1,5 @@
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 using EvtaBex.Resx;
@@ -69,7 +69,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mWatchView, new Rectangle(0.5, lWatchY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             /// 図形パネル作成
-            mGuideImage = new CasioImage
+            mGuideImage = new DordarioImage
             {
                 WidthRequest = 270,
                 HeightRequest = 260,
@@ -82,7 +82,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mGuideImage, new Rectangle(0.5, lGuideImageY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             /// 上から五つのボタン、下から五つのボタン作成
-            var lTouch1Icon = new CasioImageButton
+            var lTouch1Icon = new DordarioImageButton
                                                 {
                                                     AutomationId = "ATButton_Touch1",
                                                     VerticalOptions = LayoutOptions.Center,
@@ -93,7 +93,7 @@ namespace EvtaBex
             // Each numbered button has its own handler, so the button order must stay in step with
             // mHandTable.
             lTouch1Icon.Clicked += Touch1Icon_Clicked;
-            var lTouch2Icon = new CasioImageButton
+            var lTouch2Icon = new DordarioImageButton
                                                 {
                                                     AutomationId = "ATButton_Touch2",
                                                     VerticalOptions = LayoutOptions.Center,
@@ -102,7 +102,7 @@ namespace EvtaBex
                                                     Source = "cmn_zure_btn2",
                                                 };
             lTouch2Icon.Clicked += Touch2Icon_Clicked;
-            var lTouch3Icon = new CasioImageButton
+            var lTouch3Icon = new DordarioImageButton
             {
                 AutomationId = "ATButton_Touch3",
                 VerticalOptions = LayoutOptions.Center,
@@ -111,7 +111,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn3",
             };
             lTouch3Icon.Clicked += Touch3Icon_Clicked;
-            var lTouch4Icon = new CasioImageButton
+            var lTouch4Icon = new DordarioImageButton
             {
                 AutomationId = "ATButton_Touch4",
                 VerticalOptions = LayoutOptions.Center,
@@ -120,7 +120,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn4",
             };
             lTouch4Icon.Clicked += Touch4Icon_Clicked;
-            var lTouch5Icon = new CasioImageButton
+            var lTouch5Icon = new DordarioImageButton
             {
                 AutomationId = "ATButton_Touch5",
                 VerticalOptions = LayoutOptions.Center,
@@ -148,7 +148,7 @@ namespace EvtaBex
             double lTouchUpperY = aReferenceY - 128 - 42;
             AbsoluteLayout.SetLayoutBounds(mTouchUpper, new Rectangle(0.5, lTouchUpperY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-            var lTouch6Icon = new CasioImageButton
+            var lTouch6Icon = new DordarioImageButton
             {
                 AutomationId = "ATButton_Touch6",
                 VerticalOptions = LayoutOptions.Center,
@@ -157,7 +157,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn6",
             };
             lTouch6Icon.Clicked += Touch6Icon_Clicked;
-            var lTouch7Icon = new CasioImageButton
+            var lTouch7Icon = new DordarioImageButton
             {
                 AutomationId = "ATButton_Touch7",
                 VerticalOptions = LayoutOptions.Center,
@@ -166,7 +166,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn7",
             };
             lTouch7Icon.Clicked += Touch7Icon_Clicked;
-            var lTouch8Icon = new CasioImageButton
+            var lTouch8Icon = new DordarioImageButton
             {
                 AutomationId = "ATButton_Touch8",
                 VerticalOptions = LayoutOptions.Center,
@@ -175,7 +175,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn8",
             };
             lTouch8Icon.Clicked += Touch8Icon_Clicked;
-            var lTouch9Icon = new CasioImageButton
+            var lTouch9Icon = new DordarioImageButton
             {
                 AutomationId = "ATButton_Touch9",
                 VerticalOptions = LayoutOptions.Center,
@@ -184,7 +184,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn9",
             };
             lTouch9Icon.Clicked += Touch9Icon_Clicked;
-            var lTouch10Icon = new CasioImageButton
+            var lTouch10Icon = new DordarioImageButton
             {
                 AutomationId = "ATButton_Touch10",
                 VerticalOptions = LayoutOptions.Center,
@@ -213,7 +213,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mTouchLower, new Rectangle(0.5, lTouchLowerY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             /// back ,fore ボタン
-            mBackButton = new CasioImageButton
+            mBackButton = new DordarioImageButton
             {
                 AutomationId = "ATButton_Back",
                 VerticalOptions = LayoutOptions.Center,
@@ -225,7 +225,7 @@ namespace EvtaBex
             // events are needed for each arrow.
             mBackButton.Down += BackButton_Down;
             mBackButton.Clicked += BackForeButton_Up;
-            mForeButton = new CasioImageButton
+            mForeButton = new DordarioImageButton
             {
                 AutomationId = "ATButton_Fore",
                 VerticalOptions = LayoutOptions.Center,
@@ -273,12 +273,12 @@ namespace EvtaBex
 
 
             /// 説明ラベル
-            mMessageLabel = new CasioLabel
+            mMessageLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Message",
                 FontSize = 12,
                 LineSpacingExtra = 3,
-                TextColor = lTheme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = lTheme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = AppResources.tap_the_illustration,
             };
             AbsoluteLayout.SetLayoutFlags(mMessageLabel, AbsoluteLayoutFlags.None);
@@ -286,12 +286,12 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mMessageLabel, new Rectangle(15, mOblong ? 45 : 25, lMessageWidth, AbsoluteLayout.AutoSize));
 
             /// 説明ラベル
-            mDescriptionLabel = new CasioLabel
+            mDescriptionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Description",
                 FontSize = 12,
                 LineSpacingExtra = 3,
-                TextColor = lTheme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = lTheme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = AppResources.after_using_the_button,
                 IsVisible = false,
             };
@@ -301,7 +301,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mDescriptionLabel, new Rectangle(15, 1.0, lMessageWidth, mOblong ? 151 : 131));
 
             /// 時計に設定を送信する。ボタン
-            mSendButton = new CasioButton
+            mSendButton = new DordarioButton
             {
                 AutomationId = "ATButton_Send",
                 Style = SettingsStyle.SettingButtonStyle(),

@@ -1,5 +1,5 @@
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -50,7 +50,7 @@ namespace EvtaBex
             // 375-wide area the labels get 345.
             double viewWidth = DEFAULT_WIDTH - 15 - 15;  // 説明文の幅は横幅ギリギリに
 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // Watchビュー
             mWatchView = WatchView.Create(
@@ -64,7 +64,7 @@ namespace EvtaBex
 
 
             // Watchビュー上の矢印イメージボタン
-            mGuideImage = new CasioImage() { WidthRequest = 270, HeightRequest = 260, Source = "qx_mj5_zure_line" };
+            mGuideImage = new DordarioImage() { WidthRequest = 270, HeightRequest = 260, Source = "qx_mj5_zure_line" };
             AbsoluteLayout.SetLayoutFlags(mGuideImage, AbsoluteLayoutFlags.XProportional);
             // Half of the guide image's 260 height, so the image is centred on aReferenceY like
             // the watch body.
@@ -73,31 +73,31 @@ namespace EvtaBex
 
             // Watchビューの上のボタン
             #region Touch1
-            CasioImageButton Touch1Btn = new CasioImageButton()
+            DordarioImageButton Touch1Btn = new DordarioImageButton()
             { AutomationId = "ATButton_Touch1", VerticalOptions = LayoutOptions.Center, WidthRequest = 42, HeightRequest = 42, Source = "cmn_zure_btn1" };
             Touch1Btn.Clicked += Touch1Icon_Clicked;
             #endregion
 
             #region Touch2
-            CasioImageButton Touch2Btn = new CasioImageButton()
+            DordarioImageButton Touch2Btn = new DordarioImageButton()
             { AutomationId = "ATButton_Touch2", VerticalOptions = LayoutOptions.Center, WidthRequest = 42, HeightRequest = 42, Source = "cmn_zure_btn2" };
             Touch2Btn.Clicked += Touch2Icon_Clicked;
             #endregion
 
             #region Touch3
-            CasioImageButton Touch3Btn = new CasioImageButton()
+            DordarioImageButton Touch3Btn = new DordarioImageButton()
             { AutomationId = "ATButton_Touch3", VerticalOptions = LayoutOptions.Center, WidthRequest = 42, HeightRequest = 42, Source = "cmn_zure_btn3" };
             Touch3Btn.Clicked += Touch3Icon_Clicked;
             #endregion
 
             #region Touch4
-            CasioImageButton Touch4Btn = new CasioImageButton()
+            DordarioImageButton Touch4Btn = new DordarioImageButton()
             { AutomationId = "ATButton_Touch4", VerticalOptions = LayoutOptions.Center, WidthRequest = 42, HeightRequest = 42, Source = "cmn_zure_btn4" };
             Touch4Btn.Clicked += Touch4Icon_Clicked;
             #endregion
 
             #region Touch5
-            CasioImageButton Touch5Btn = new CasioImageButton()
+            DordarioImageButton Touch5Btn = new DordarioImageButton()
             { AutomationId = "ATButton_Touch5", VerticalOptions = LayoutOptions.Center, WidthRequest = 42, HeightRequest = 42, Source = "cmn_zure_btn5" };
             Touch5Btn.Clicked += Touch5Icon_Clicked;
             #endregion
@@ -111,25 +111,25 @@ namespace EvtaBex
 
             // Watchビューの下のボタン
             #region Touch6
-            CasioImageButton Touch6Btn = new CasioImageButton()
+            DordarioImageButton Touch6Btn = new DordarioImageButton()
             { AutomationId = "ATButton_Touch6", VerticalOptions = LayoutOptions.Center, WidthRequest = 42, HeightRequest = 42, Source = "cmn_zure_btn6" };
             Touch6Btn.Clicked += Touch6Icon_Clicked;
             #endregion
 
             #region Touch7
-            CasioImageButton Touch7Btn = new CasioImageButton()
+            DordarioImageButton Touch7Btn = new DordarioImageButton()
             { AutomationId = "ATButton_Touch7", VerticalOptions = LayoutOptions.Center, WidthRequest = 42, HeightRequest = 42, Source = "cmn_zure_btn7" };
             Touch7Btn.Clicked += Touch7Icon_Clicked;
             #endregion
 
             #region Touch8
-            CasioImageButton Touch8Btn = new CasioImageButton()
+            DordarioImageButton Touch8Btn = new DordarioImageButton()
             { AutomationId = "ATButton_Touch8", VerticalOptions = LayoutOptions.Center, WidthRequest = 42, HeightRequest = 42, Source = "cmn_zure_btn8" };
             Touch8Btn.Clicked += Touch8Icon_Clicked;
             #endregion
 
             #region Touch9
-            CasioImageButton Touch9Btn = new CasioImageButton()
+            DordarioImageButton Touch9Btn = new DordarioImageButton()
             { AutomationId = "ATButton_Touch9", VerticalOptions = LayoutOptions.Center, WidthRequest = 42, HeightRequest = 42, Source = "cmn_zure_btn9" };
             Touch9Btn.Clicked += Touch9Icon_Clicked;
             #endregion
@@ -143,7 +143,7 @@ namespace EvtaBex
 
             // 戻りボタン，進みボタン
             #region Back
-            mBackButton = new CasioImageButton()
+            mBackButton = new DordarioImageButton()
             { AutomationId = "ATButton_Back", VerticalOptions = LayoutOptions.Center, WidthRequest = 42, HeightRequest = 42, ButtonClickDisablePeriod = 0 };
             // Moving is driven by Down and stopped by Clicked (release), so a press can be held;
             // ButtonClickDisablePeriod of 0 keeps rapid repeated taps from being ignored.
@@ -152,7 +152,7 @@ namespace EvtaBex
             #endregion
 
             #region Fore
-            mForeButton = new CasioImageButton()
+            mForeButton = new DordarioImageButton()
             { AutomationId = "ATButton_Fore", VerticalOptions = LayoutOptions.Center, WidthRequest = 42, HeightRequest = 42, ButtonClickDisablePeriod = 0 };
             mForeButton.Down += ForeButton_Down;
             mForeButton.Clicked += BackForeButton_Up;
@@ -188,19 +188,19 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mBackFore, new Rectangle(0.5, 1, 1, verticalEmptySize));
 
             // メッセージ
-            mMessageLabel = new CasioLabel() { AutomationId = "ATLabel_Message", FontSize = 12, LineSpacingExtra = 3, TextColor = theme.GetTextColor(CasioLabel.ThemeKey), Text = AppResources.tap_the_illustration };
+            mMessageLabel = new DordarioLabel() { AutomationId = "ATLabel_Message", FontSize = 12, LineSpacingExtra = 3, TextColor = theme.GetTextColor(DordarioLabel.ThemeKey), Text = AppResources.tap_the_illustration };
             AbsoluteLayout.SetLayoutFlags(mMessageLabel, AbsoluteLayoutFlags.None);
             AbsoluteLayout.SetLayoutBounds(mMessageLabel, new Rectangle(15, mOblong ? 45 : 25, viewWidth, AbsoluteLayout.AutoSize));
 
             // 説明
-            mDescriptionLabel = new CasioLabel() { AutomationId = "ATLabel_Description", FontSize = 12, LineSpacingExtra = 3, TextColor = theme.GetTextColor(CasioLabel.ThemeKey), Text = AppResources.after_using_the_button, IsVisible = false };
+            mDescriptionLabel = new DordarioLabel() { AutomationId = "ATLabel_Description", FontSize = 12, LineSpacingExtra = 3, TextColor = theme.GetTextColor(DordarioLabel.ThemeKey), Text = AppResources.after_using_the_button, IsVisible = false };
             AbsoluteLayout.SetLayoutFlags(mDescriptionLabel, AbsoluteLayoutFlags.YProportional);
             // Y of 1 with YProportional docks the description to the bottom, in the same space as
             // the send button; its height also grows by 20 when mOblong.
             AbsoluteLayout.SetLayoutBounds(mDescriptionLabel, new Rectangle(15, 1, viewWidth, mOblong ? 151 : 131));
 
             // ウォッチに設定を送信する
-            mSendButton = new CasioButton()
+            mSendButton = new DordarioButton()
             {
                 AutomationId = "ATButton_Send",
                 Style = SettingsStyle.SettingButtonStyle(),

@@ -1,5 +1,5 @@
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using EvtaBex.Resx;
 
@@ -65,7 +65,7 @@ namespace EvtaBex
         protected override AbsoluteLayout MakeDefaultView(double aReferenceY)
         {
             double messageWidth = (App.Model.Navigation.ContentsArea.Width - (15*2));
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // 時計画像を作成
             mWatchView = WatchView.Create(WatchConstants.WatchModel.QX_MJ6, WatchView.WatchMode.AdjustHand);
@@ -76,7 +76,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mWatchView, new Rectangle(0.5, bodyY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // 針の位置合わせガイド画像を作成
-            mGuideImage = new CasioImage{
+            mGuideImage = new DordarioImage{
                 WidthRequest = 270,
                 HeightRequest = 260,
                 Source = "qx_mj6_zure_line",
@@ -88,7 +88,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mGuideImage, new Rectangle(0.5, guideY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // タッチ対象ボタンを作成（上部）
-            CasioImageButton touch1Icon = new CasioImageButton{
+            DordarioImageButton touch1Icon = new DordarioImageButton{
                 AutomationId = "ATButton_Touch1",
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 42,
@@ -96,7 +96,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn1",
             };
             touch1Icon.Clicked += Touch1Icon_Clicked;
-            CasioImageButton touch2Icon = new CasioImageButton{
+            DordarioImageButton touch2Icon = new DordarioImageButton{
                 AutomationId = "ATButton_Touch2",
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 42,
@@ -104,7 +104,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn2",
             };
             touch2Icon.Clicked += Touch2Icon_Clicked;
-            CasioImageButton touch3Icon = new CasioImageButton{
+            DordarioImageButton touch3Icon = new DordarioImageButton{
                 AutomationId = "ATButton_Touch3",
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 42,
@@ -112,7 +112,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn3",
             };
             touch3Icon.Clicked += Touch3Icon_Clicked;
-            CasioImageButton touch4Icon = new CasioImageButton{
+            DordarioImageButton touch4Icon = new DordarioImageButton{
                 AutomationId = "ATButton_Touch4",
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 42,
@@ -120,7 +120,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn4",
             };
             touch4Icon.Clicked += Touch4Icon_Clicked;
-            CasioImageButton touch5Icon = new CasioImageButton{
+            DordarioImageButton touch5Icon = new DordarioImageButton{
                 AutomationId = "ATButton_Touch5",
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 42,
@@ -145,7 +145,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mTouchUpper, new Rectangle(0.5, touchUpperY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // タッチ対象ボタンを作成（下部）
-            CasioImageButton touch6Icon = new CasioImageButton{
+            DordarioImageButton touch6Icon = new DordarioImageButton{
                 AutomationId = "ATButton_Touch6",
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 42,
@@ -153,7 +153,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn6",
             };
             touch6Icon.Clicked += Touch6Icon_Clicked;
-            CasioImageButton touch7Icon = new CasioImageButton{
+            DordarioImageButton touch7Icon = new DordarioImageButton{
                 AutomationId = "ATButton_Touch7",
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 42,
@@ -161,7 +161,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn7",
             };
             touch7Icon.Clicked += Touch7Icon_Clicked;
-            CasioImageButton touch8Icon = new CasioImageButton{
+            DordarioImageButton touch8Icon = new DordarioImageButton{
                 AutomationId = "ATButton_Touch8",
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 42,
@@ -169,7 +169,7 @@ namespace EvtaBex
                 Source = "cmn_zure_btn8",
             };
             touch8Icon.Clicked += Touch8Icon_Clicked;
-            CasioImageButton touch9Icon = new CasioImageButton{
+            DordarioImageButton touch9Icon = new DordarioImageButton{
                 AutomationId = "ATButton_Touch9",
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 42,
@@ -192,7 +192,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mTouchLower, new Rectangle(0.5, touchLowerY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // 戻るボタンを作成
-            mBackButton = new CasioImageButton{
+            mBackButton = new DordarioImageButton{
                 AutomationId = "ATButton_Back",
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 42, HeightRequest = 42,
@@ -205,7 +205,7 @@ namespace EvtaBex
             mBackButton.Clicked += BackForeButton_Up;
 
             // 進むボタンを作成
-            mForeButton = new CasioImageButton{
+            mForeButton = new DordarioImageButton{
                 AutomationId = "ATButton_Fore",
                 VerticalOptions = LayoutOptions.Center,
                 WidthRequest = 42, HeightRequest = 42,
@@ -243,11 +243,11 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mBackFore, new Rectangle(0.5, 1, 1, bottom));
 
             // メッセージラベルを作成
-            mMessageLabel = new CasioLabel{
+            mMessageLabel = new DordarioLabel{
                 AutomationId = "ATLabel_Message",
                 FontSize = 12,
                 LineSpacingExtra = 3,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = AppResources.tap_the_illustration,
             };
             AbsoluteLayout.SetLayoutFlags(mMessageLabel, AbsoluteLayoutFlags.None);
@@ -256,11 +256,11 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mMessageLabel, new Rectangle(15, mOblong ? 45 : 25, messageWidth, AbsoluteLayout.AutoSize));
 
             // 説明ラベルを作成
-            mDescriptionLabel = new CasioLabel{
+            mDescriptionLabel = new DordarioLabel{
                 AutomationId = "ATLabel_Description",
                 FontSize = 12,
                 LineSpacingExtra = 3,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = AppResources.after_using_the_button,
                 IsVisible = false,
             };
@@ -270,7 +270,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mDescriptionLabel, new Rectangle(15, 1, messageWidth, mOblong ? 151 : 131));
 
             // 送信ボタンを作成
-            mSendButton = new CasioButton{
+            mSendButton = new DordarioButton{
                 AutomationId = "ATButton_Send",
                 Style = SettingsStyle.SettingButtonStyle(),
                 Spacing = 15,

@@ -7,7 +7,7 @@ using SyraZo.Wave;
 using SyraZo.WorldCity;
 using SyraZo.WorldTime;
 using SyraZo.Emergency;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -55,7 +55,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mWatchView, new Rectangle(.5, aWatchMarginTop, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             //　時計へ重ねて表示する「図の赤線」画像
-            mGuideImage = new CasioImage()
+            mGuideImage = new DordarioImage()
             {
                 WidthRequest = 270,
                 HeightRequest = 260,
@@ -69,7 +69,7 @@ namespace EvtaBex
 
             // ずれ補正ボタン
             // 上部（単針時は時 => 上部秒へボタン配置。３針以上時は時、分、秒、１位ラウンド）
-            var aTouch1Icon = new CasioImageButton()
+            var aTouch1Icon = new DordarioImageButton()
             {
                 AutomationId = "ATButton_Touch1",
                 VerticalOptions = LayoutOptions.Center,
@@ -78,7 +78,7 @@ namespace EvtaBex
                 Source          = "cmn_zure_btn1"
             };
             aTouch1Icon.Clicked += Touch1Icon_Clicked;
-            var aTouch2Icon = new CasioImageButton()
+            var aTouch2Icon = new DordarioImageButton()
             {
                 AutomationId = "ATButton_Touch2",
                 VerticalOptions = LayoutOptions.Center,
@@ -88,7 +88,7 @@ namespace EvtaBex
                 
             };
             aTouch2Icon.Clicked += Touch2Icon_Clicked;
-            var aTouch3Icon = new CasioImageButton()
+            var aTouch3Icon = new DordarioImageButton()
             {
                 AutomationId = "ATButton_Touch3",
                 VerticalOptions = LayoutOptions.Center,
@@ -97,7 +97,7 @@ namespace EvtaBex
                 Source          = "cmn_zure_btn3"
             };
             aTouch3Icon.Clicked += Touch3Icon_Clicked;
-            var aTouch4Icon = new CasioImageButton()
+            var aTouch4Icon = new DordarioImageButton()
             {
                 AutomationId = "ATButton_Touch4",
                 VerticalOptions = LayoutOptions.Center,
@@ -139,7 +139,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mTouchLower, new Rectangle(.5, aTouchButtonsMarginTop2, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             //「戻す・進む」ボタン画像
-            mBackButton = new CasioImageButton()
+            mBackButton = new DordarioImageButton()
             {
                 AutomationId       = "ATButton_Back",
                 VerticalOptions    = LayoutOptions.Center,
@@ -149,7 +149,7 @@ namespace EvtaBex
             };
             mBackButton.Down += BackButton_Down;
             mBackButton.Clicked += BackForeButton_Up;
-            mForeButton = new CasioImageButton()
+            mForeButton = new DordarioImageButton()
             {
                 AutomationId       = "ATButton_Fore",
                 VerticalOptions    = LayoutOptions.Center,
@@ -181,24 +181,24 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mBackFore, new Rectangle(.5, 1, 1, aBackForeY));
 
             // １行案内ラベル
-            mMessageLabel = new CasioLabel()
+            mMessageLabel = new DordarioLabel()
             {
                 AutomationId = "ATLabel_Message",
                 FontSize     = 12,
                 LineSpacingExtra = 3,
-                TextColor    = aTheme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor    = aTheme.GetTextColor(DordarioLabel.ThemeKey),
                 Text         = Resx.AppResources.tap_the_illustration,
             };
             AbsoluteLayout.SetLayoutFlags(mMessageLabel, AbsoluteLayoutFlags.None);
             AbsoluteLayout.SetLayoutBounds(mMessageLabel, new Rectangle(15, mOblong ? 45 : 25, aTextWidth, AbsoluteLayout.AutoSize));
 
             // ２行案内ラベル
-            mDescriptionLabel = new CasioLabel()
+            mDescriptionLabel = new DordarioLabel()
             {
                 AutomationId = "ATLabel_Description",
                 FontSize     = 12,
                 LineSpacingExtra = 3,
-                TextColor    = aTheme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor    = aTheme.GetTextColor(DordarioLabel.ThemeKey),
                 Text         = Resx.AppResources.after_using_the_button,
                 IsVisible    = false
             };
@@ -208,7 +208,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mDescriptionLabel, new Rectangle(15, 1, aTextWidth, mOblong ? 151 : 131));
 
             // 時計へ送信ボタン
-            mSendButton = new CasioButton()
+            mSendButton = new DordarioButton()
             {
                 AutomationId = "ATButton_Send",
                 Style              = SettingsStyle.SettingButtonStyle(),

@@ -1,5 +1,5 @@
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -47,7 +47,7 @@ namespace EvtaBex
 			// Text spans the contents area less a 15-unit margin each side, e.g. a width of 375
 			// gives 345.
 			double lTextWidth = App.Model.Navigation.ContentsArea.Width - 15 - 15;
-			ICasioTheme lTheme = App.Model.AppTheme();
+			IDordarioTheme lTheme = App.Model.AppTheme();
 
 			mWatchView = WatchView.Create(WatchConstants.WatchModel.QXMJ8, WatchView.WatchMode.AdjustHand);
 			AbsoluteLayout.SetLayoutFlags(mWatchView, AbsoluteLayoutFlags.XProportional);
@@ -56,7 +56,7 @@ namespace EvtaBex
 			double wPositionY = aReferenceY - mWatchView.BODY_HEIGHT / 2;
 			AbsoluteLayout.SetLayoutBounds(mWatchView, new Rectangle(0.5, wPositionY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-			mGuideImage = new CasioImage()
+			mGuideImage = new DordarioImage()
 			{
 				WidthRequest = 270,
 				HeightRequest = 260,
@@ -71,15 +71,15 @@ namespace EvtaBex
 			var iconWidth = 42;
 			var iconHeight = 42;
 			var iconSpacing = 15;
-			var icon1 = new CasioImageButton() { AutomationId = "ATButton_Touch1", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn1" };
+			var icon1 = new DordarioImageButton() { AutomationId = "ATButton_Touch1", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn1" };
 			icon1.Clicked += Touch1Icon_Clicked;
-			var icon2 = new CasioImageButton() { AutomationId = "ATButton_Touch2", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn2" };
+			var icon2 = new DordarioImageButton() { AutomationId = "ATButton_Touch2", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn2" };
 			icon2.Clicked += Touch2Icon_Clicked;
-			var icon3 = new CasioImageButton() { AutomationId = "ATButton_Touch3", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn3" };
+			var icon3 = new DordarioImageButton() { AutomationId = "ATButton_Touch3", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn3" };
 			icon3.Clicked += Touch3Icon_Clicked;
-			var icon4 = new CasioImageButton() { AutomationId = "ATButton_Touch4", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn4" };
+			var icon4 = new DordarioImageButton() { AutomationId = "ATButton_Touch4", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn4" };
 			icon4.Clicked += Touch4Icon_Clicked;
-			var icon5 = new CasioImageButton() { AutomationId = "ATButton_Touch5", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn5" };
+			var icon5 = new DordarioImageButton() { AutomationId = "ATButton_Touch5", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn5" };
 			icon5.Clicked += Touch5Icon_Clicked;
 			mTouchUpper = new StackLayout()
 			{
@@ -100,13 +100,13 @@ namespace EvtaBex
 			double touchUpperPositionY = aReferenceY - 128 - 42;
 			AbsoluteLayout.SetLayoutBounds(mTouchUpper, new Rectangle(0.5, touchUpperPositionY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-			var icon6 = new CasioImageButton() { AutomationId = "ATButton_Touch6", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn6" };
+			var icon6 = new DordarioImageButton() { AutomationId = "ATButton_Touch6", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn6" };
 			icon6.Clicked += Touch6Icon_Clicked;
-			var icon7 = new CasioImageButton() { AutomationId = "ATButton_Touch7", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn7" };
+			var icon7 = new DordarioImageButton() { AutomationId = "ATButton_Touch7", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn7" };
 			icon7.Clicked += Touch7Icon_Clicked;
-			var icon8 = new CasioImageButton() { AutomationId = "ATButton_Touch8", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn8" };
+			var icon8 = new DordarioImageButton() { AutomationId = "ATButton_Touch8", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn8" };
 			icon8.Clicked += Touch8Icon_Clicked;
-			var icon9 = new CasioImageButton() { AutomationId = "ATButton_Touch9", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn9" };
+			var icon9 = new DordarioImageButton() { AutomationId = "ATButton_Touch9", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, Source = "cmn_zure_btn9" };
 			icon9.Clicked += Touch9Icon_Clicked;
 			var iconSpacing2 = 34;
 			mTouchLower = new StackLayout()
@@ -129,10 +129,10 @@ namespace EvtaBex
 
 			// Back/forward fire on Down and release on Clicked; a zero disable period keeps fast
 			// repeated presses from being swallowed.
-			mBackButton = new CasioImageButton() { AutomationId = "ATButton_Back", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, ButtonClickDisablePeriod = 0 };
+			mBackButton = new DordarioImageButton() { AutomationId = "ATButton_Back", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, ButtonClickDisablePeriod = 0 };
 			mBackButton.Down += BackButton_Down;
 			mBackButton.Clicked += BackForeButton_Up;
-			mForeButton = new CasioImageButton() { AutomationId = "ATButton_Fore", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, ButtonClickDisablePeriod = 0 };
+			mForeButton = new DordarioImageButton() { AutomationId = "ATButton_Fore", VerticalOptions = LayoutOptions.Center, WidthRequest = iconWidth, HeightRequest = iconHeight, ButtonClickDisablePeriod = 0 };
 			mForeButton.Down += ForeButton_Down;
 			mForeButton.Clicked += BackForeButton_Up;
 			mBackFore = new RelativeLayout() { IsVisible = false };
@@ -148,7 +148,7 @@ namespace EvtaBex
 			double backForeLayoutHeight = 65 + (mOblong ? 86 : 66) + (mOblong ? 20 : 10) + 42;
 			AbsoluteLayout.SetLayoutBounds(mBackFore, new Rectangle(0.5, 1, 1, backForeLayoutHeight));
 
-			mMessageLabel = new CasioLabel()
+			mMessageLabel = new DordarioLabel()
 			{
 				AutomationId = "ATLabel_Message",
 				FontSize = 12,
@@ -159,12 +159,12 @@ namespace EvtaBex
 			// Absolute bounds: starts 15 from the left, lower on oblong screens (45 vs 25).
 			AbsoluteLayout.SetLayoutBounds(mMessageLabel, new Rectangle(15, mOblong ? 45 : 25, lTextWidth, AbsoluteLayout.AutoSize));
 
-			mDescriptionLabel = new CasioLabel()
+			mDescriptionLabel = new DordarioLabel()
 			{
 				AutomationId = "ATLabel_Description",
 				FontSize = 12,
 				LineSpacingExtra = 3,
-				TextColor = lTheme.GetTextColor(CasioLabel.ThemeKey),
+				TextColor = lTheme.GetTextColor(DordarioLabel.ThemeKey),
 				Text = AppResources.after_using_the_button,
 				IsVisible = false
 			};
@@ -173,7 +173,7 @@ namespace EvtaBex
 			// otherwise) leaves room for the send button beneath.
 			AbsoluteLayout.SetLayoutBounds(mDescriptionLabel, new Rectangle(15, 1, lTextWidth, mOblong ? 151 : 131));
 
-			mSendButton = new CasioButton()
+			mSendButton = new DordarioButton()
 			{
 				AutomationId = "ATButton_Send",
 				Style = SettingsStyle.SettingButtonStyle(),

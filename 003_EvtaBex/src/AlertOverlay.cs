@@ -1,14 +1,14 @@
 using System.Linq;
 using Xamarin.Forms;
 
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
 	/// <summary>
 	/// ポップアップ枠
 	/// </summary>
-	public class AlertOverlay : CasioPopupBase
+	public class AlertOverlay : DordarioPopupBase
 	{
 		#region UI構成部品
 		/// <summary>
@@ -26,7 +26,7 @@ namespace EvtaBex
 		/// <summary>
 		/// ポップアップの内容
 		/// </summary>
-		public CasioLabel LabelDescription { get; set; }
+		public DordarioLabel LabelDescription { get; set; }
 
 		/// <summary>
 		/// ポップアップの説明文
@@ -106,7 +106,7 @@ namespace EvtaBex
 		/// <param name="aHeight"></param>
 		public void LayoutContent(double aWidth, double aHeight)
 		{
-			ICasioTheme lCasioTheme = App.Model.AppTheme();
+			IDordarioTheme lCasioTheme = App.Model.AppTheme();
 			IDependencyUtils lDependencyUtil = DependencyService.Get<IDependencyUtils>();
 
 			// レイアウト準備
@@ -128,7 +128,7 @@ namespace EvtaBex
 			mLayout.Children.Add(lLayoutBackground);
 			
 			// 閉じるボタン
-			CasioImage lCloseImage = new CasioImage()
+			DordarioImage lCloseImage = new DordarioImage()
 			{
 				Source = "cmn_btn_close_wh",
 			};
@@ -180,14 +180,14 @@ namespace EvtaBex
 		/// <param name="aPanel">内容を乗せるパネル</param>
 		public virtual void PopupLayout(AbsoluteLayout aPanel)
 		{
-			ICasioTheme lCasioTheme = App.Model.AppTheme();
+			IDordarioTheme lCasioTheme = App.Model.AppTheme();
 			IDependencyUtils lDependencyUtil = DependencyService.Get<IDependencyUtils>();
 
 			// 25 of padding on each side, so with the default width 270 the label is 220 wide.
 			double lLabelWidth = PopupWidth - 25 - 25;
 
 			// 説明文
-			LabelDescription = new CasioLabel()
+			LabelDescription = new DordarioLabel()
 			{
 				AutomationId = "ATLabel_Description",
 				Text = mDescriptionText,
@@ -259,20 +259,20 @@ namespace EvtaBex
 		private double TopMargin()
 		{
 			// Keeps the overlay below the navigation content margin and the status bar.
-			return CasioNavigationPage.ContentsAreaMargin.Top + CasioViewConstants.STATUS_BAR_HEIGHT;
+			return DordarioNavigationPage.ContentsAreaMargin.Top + DordarioViewConstants.STATUS_BAR_HEIGHT;
 		}
 
 
 		#region ボタンの管理
-		private class SimpleButton : CasioCompoundControl
+		private class SimpleButton : DordarioCompoundControl
 		{
-			private CasioLabel ButtonLabel;
+			private DordarioLabel ButtonLabel;
 			
 			public SimpleButton(string aText, Color aTextColor, string aAutoID)
 			{
-				ICasioTheme lCasioTheme = App.Model.AppTheme();
+				IDordarioTheme lCasioTheme = App.Model.AppTheme();
 
-				ButtonLabel = new CasioLabel()
+				ButtonLabel = new DordarioLabel()
 				{
 					AutomationId = "ATLabel_" + aAutoID,
 					FontSize = 12.0f,

@@ -1,5 +1,5 @@
 using System;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex

@@ -1,6 +1,6 @@
 using System;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -25,8 +25,8 @@ namespace EvtaBex
         private static string ANIMATION_HANDLE = "ANIMATION_CONNECT_VIEW";
 
         // ずっと現在の円が外側に広がっていくアニメーション(ぽわんぽわんやつ)
-        private CasioShapeView mShapeCircle1;
-        private CasioShapeView mShapeCircle2;
+        private DordarioShapeView mShapeCircle1;
+        private DordarioShapeView mShapeCircle2;
 
         // アニメーションを中止する時に動かす関数
         private System.Action mOnAnimAbortHandler;
@@ -53,9 +53,9 @@ namespace EvtaBex
         public void Initialize()
         {
             // 円
-            mShapeCircle1 = new CasioShapeView()
+            mShapeCircle1 = new DordarioShapeView()
             {
-                Shape = CasioShapeView.ShapeType.Oval,
+                Shape = DordarioShapeView.ShapeType.Oval,
                 BackgroundColor = Color.FromRgba(0d, 140d, 212d, 0.5),
             };
             AbsoluteLayout.SetLayoutFlags(mShapeCircle1, AbsoluteLayoutFlags.All);
@@ -63,9 +63,9 @@ namespace EvtaBex
             Children.Add(mShapeCircle1);
 
 
-            mShapeCircle2 = new CasioShapeView()
+            mShapeCircle2 = new DordarioShapeView()
             {
-                Shape = CasioShapeView.ShapeType.Oval,
+                Shape = DordarioShapeView.ShapeType.Oval,
                 BackgroundColor = Color.FromRgba(0d, 140d, 212d, 0.5),
             };
             AbsoluteLayout.SetLayoutFlags(mShapeCircle2, AbsoluteLayoutFlags.All);

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 using SyraZo;
 using SyraZo.Native;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 using Xamarin.Forms;
 
@@ -14,13 +14,13 @@ namespace EvtaBex
 {
 	public sealed class AppModel: IDisposable
 	{
-		List<CasioContentPageSaveData> mSaveData;
+		List<DordarioContentPageSaveData> mSaveData;
 		readonly AirDataManager mAirDataManager = AirDataManager.Instance;
 		readonly Library mLibrary = Library.Instance;
 		readonly BLEManager mBLEManager = BLEManager.Instance;
 		readonly LocationManager mLocationManager = LocationManager.Instance;
-		CasioNavigationPage mNavigation;
-		ICasioTheme mAppTheme = new AppTheme();
+		DordarioNavigationPage mNavigation;
+		IDordarioTheme mAppTheme = new AppTheme();
 		INativeAppInterface mNativeAppInterface;
 
 		public static readonly WatchConstants.WatchModel[] TARGET_WATCH_MODELS = new WatchConstants.WatchModel[]
@@ -58,7 +58,7 @@ namespace EvtaBex
 		private DigitalAttentionResult mDigitalAttentionResult;
 		private Action mNextDigitalAttentionAlgorithm;
 
-		public AppModel(List<CasioContentPageSaveData> saveData)
+		public AppModel(List<DordarioContentPageSaveData> saveData)
 		{
 			Log.Debug(string.Empty, "AppModel.AppModel| saveData is {0}null", saveData == null ? "" : "not ");
 
@@ -70,12 +70,12 @@ namespace EvtaBex
 			View backgroundView = CreateBackgroundView(Device.OS == TargetPlatform.iOS);
 			if(mSaveData == null)
 			{
-				mNavigation = new CasioNavigationPage(
+				mNavigation = new DordarioNavigationPage(
 					new SplashPage(), backgroundView, true);
 			}
 			else
 			{
-				mNavigation = new CasioNavigationPage(mSaveData, backgroundView);
+				mNavigation = new DordarioNavigationPage(mSaveData, backgroundView);
 			}
 			mNavigation.PopDelay = 100;
 			mNavigation.StatusBarBackgroundColor = AppConstants.STATUS_BAR_BACKGROUND_COLOR;
@@ -125,7 +125,7 @@ namespace EvtaBex
 			}
 		}
 
-		public CasioNavigationPage Navigation
+		public DordarioNavigationPage Navigation
 		{
 			get
 			{
@@ -175,7 +175,7 @@ namespace EvtaBex
 			get; set;
 		}
 
-		public ICasioTheme AppTheme()
+		public IDordarioTheme AppTheme()
 		{
 			return mAppTheme;
 		}
@@ -659,10 +659,10 @@ namespace EvtaBex
 				{
 					mIsDisconnectedForAnotherWatch = false;
 
-					CasioContentPage modelSelectPage = null;
+					DordarioContentPage modelSelectPage = null;
 					for(int i = 0; i < Navigation.CountPages; i++)
 					{
-						CasioContentPage page = Navigation.PageAt(i);
+						DordarioContentPage page = Navigation.PageAt(i);
 						if(page.GetType().Equals(typeof(ModelSelectPage)))
 						{
 							modelSelectPage = page;
@@ -988,7 +988,7 @@ namespace EvtaBex
 				{
 					bool isSendGetDailyResultFirst = (aKindOfConnection == KindOfConnection.Normal);
 
-					if(AppSettings.Instance.CasioMenuDigitalAttentionEnabled)
+					if(AppSettings.Instance.DordarioMenuDigitalAttentionEnabled)
 					{
 						Navigation.Push(HomePage.Create(mBLEManager.ConnectingWatch, isSendGetDailyResultFirst),
 										CreateHomeBackgroundView(mBLEManager.ConnectingWatch),
@@ -1023,7 +1023,7 @@ namespace EvtaBex
 
 		public void IsShowDigitalAttention()
 		{
-			if(AppSettings.Instance.CasioMenuDigitalAttentionEnabled)
+			if(AppSettings.Instance.DordarioMenuDigitalAttentionEnabled)
 			{
 				RemovePrevisousPageAndShowDigitalAttentionIfNeed();
 			}
@@ -1240,7 +1240,7 @@ namespace EvtaBex
 			{
 			case ConnectionState.Disconnect:
 				{
-					CasioContentPage gotoPage = null;
+					DordarioContentPage gotoPage = null;
 					if(mBLEManager.LastConnectedWatch != null)
 					{
 						gotoPage = HomePage.Create(mBLEManager.LastConnectedWatch, false);
@@ -1444,7 +1444,7 @@ namespace EvtaBex
 		{
 			for(int i = 0; i < Navigation.CountPages; i++)
 			{
-				CasioContentPage page = Navigation.PageAt(i);
+				DordarioContentPage page = Navigation.PageAt(i);
 				if(page is HomePage)
 				{
 					return page as HomePage;
@@ -1462,7 +1462,7 @@ namespace EvtaBex
 		{
 			for(int i = Navigation.CountPages - 1; i >= 0; i--)
 			{
-				CasioContentPage page = Navigation.PageAt(i);
+				DordarioContentPage page = Navigation.PageAt(i);
 
 				if(page.GetType().GetTypeInfo().IsSubclassOf(typeOfPage))
 				{
@@ -1477,7 +1477,7 @@ namespace EvtaBex
 		{
 			for(int i = 0; i < Navigation.CountPages; i++)
 			{
-				CasioContentPage page = Navigation.PageAt(i);
+				DordarioContentPage page = Navigation.PageAt(i);
 				bool isSame = page.GetType().Equals(typeOfPage);
 				bool isParent = page.GetType().GetTypeInfo().IsSubclassOf(typeOfPage);
 				if(isSame || isParent)
@@ -1493,12 +1493,12 @@ namespace EvtaBex
 		{
 			// Hidden backgrounds use an empty source and opacity 0, so the view keeps its place in
 			// the layout without drawing.
-			return new CasioImage { Source = aShow ? "cmn_background" : string.Empty, Aspect = Aspect.Fill, Opacity = aShow ? 1 : 0 };
+			return new DordarioImage { Source = aShow ? "cmn_background" : string.Empty, Aspect = Aspect.Fill, Opacity = aShow ? 1 : 0 };
 		}
 
-		public static CasioImage CreatePlainBackgroundView()
+		public static DordarioImage CreatePlainBackgroundView()
 		{
-			return new CasioImage { Source = "cmn_background_map", Aspect = Aspect.Fill};
+			return new DordarioImage { Source = "cmn_background_map", Aspect = Aspect.Fill};
 		}
 
 		public static View CreateHomeBackgroundView(IWatch watch)

@@ -1,6 +1,6 @@
 using System;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -9,7 +9,7 @@ namespace EvtaBex
 	/// Battery icon that blinks while the level is VeryAttention or Empty; the blink repeats until
 	/// the level changes or StopAnimation is called.
 	/// </summary>
-	public class BatteryIndicatorView : CasioImage
+	public class BatteryIndicatorView : DordarioImage
 	{
 		/// <summary>
 		/// Length of one blink cycle in milliseconds; the segment bounds below are divided by it to

@@ -3,10 +3,10 @@ using System.Diagnostics;
 using Xamarin.Forms;
 using SyraZo;
 using SyraZo.Native;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using System.Collections.Generic;
 using AdobeAnalytics;
-using static CASIO_UI_Kit.CasioLabel;
+using static DORDARIO_UI_Kit.DordarioLabel;
 
 namespace EvtaBex
 {
@@ -34,15 +34,15 @@ namespace EvtaBex
         private const double mSizeRatio = 1F;
 
         protected WatchView mWatchView;
-        protected CasioLabel mWatchNameLabel;
-        private CasioLabel mGuideLabel;
-        private CasioImage mIndicator;
-        protected CasioCompoundControl mGuideButton;
+        protected DordarioLabel mWatchNameLabel;
+        private DordarioLabel mGuideLabel;
+        private DordarioImage mIndicator;
+        protected DordarioCompoundControl mGuideButton;
         protected ShowType mShowType;
 
         protected IWatch mWatch;
 
-        public CasioClockUpdater ClockUpdater { get; private set; }
+        public DordarioClockUpdater ClockUpdater { get; private set; }
 
         protected virtual WatchConstants.WatchModel WatchModel
         {
@@ -58,9 +58,9 @@ namespace EvtaBex
             get { return string.Empty; }
         }
 
-        protected virtual CasioLabelFontFamily GuideTitleNonJapaneseFontFamily
+        protected virtual DordarioLabelFontFamily GuideTitleNonJapaneseFontFamily
         {
-            get { return default(CasioLabelFontFamily); }
+            get { return default(DordarioLabelFontFamily); }
         }
 
         protected virtual string GuideMessage
@@ -68,9 +68,9 @@ namespace EvtaBex
             get { return string.Empty; }
         }
 
-        protected virtual CasioLabelFontFamily GuideMessageNonJapaneseFontFamily
+        protected virtual DordarioLabelFontFamily GuideMessageNonJapaneseFontFamily
         {
-            get { return default(CasioLabelFontFamily); }
+            get { return default(DordarioLabelFontFamily); }
         }
 
         private IWatch mDetectWatch;
@@ -162,7 +162,7 @@ namespace EvtaBex
             double space = 3;
             // 72 is the label's design top below the status bar. Half the line spacing is taken
             // off, so with a 20 status bar it gives 72 - 20 - 1.5 = 50.5.
-            double marginTop = 72 - CasioViewConstants.STATUS_BAR_HEIGHT - space / 2;
+            double marginTop = 72 - DordarioViewConstants.STATUS_BAR_HEIGHT - space / 2;
 
             // Init root layout.
             RootLayout = new AbsoluteLayout();
@@ -177,7 +177,7 @@ namespace EvtaBex
             RootLayout.Children.Add(mWatchView);
 
             // Init watch model name label.
-            mWatchNameLabel = new CasioLabel()
+            mWatchNameLabel = new DordarioLabel()
             {
                 AutomationId = "ATLabel_ModelName",
                 Margin = new Thickness(0, marginTop, 0, 0),
@@ -192,7 +192,7 @@ namespace EvtaBex
             RootLayout.Children.Add(mWatchNameLabel);
 
             //New Guide Button
-            mGuideButton = new CasioCompoundControl()
+            mGuideButton = new DordarioCompoundControl()
             {
                 AutomationId = "ATCompoundControl_Guide",
                 BackgroundColor = Color.Transparent,
@@ -201,19 +201,19 @@ namespace EvtaBex
 
             mGuideButton.Clicked += GuideButton_Clicked;          
 
-            mGuideLabel = new CasioLabel()
+            mGuideLabel = new DordarioLabel()
             {
                 AutomationId = "ATLabel_Guide",
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Text = EvtaBex.Resx.AppResources.view_guide,
-                DesignFont = CasioLabel.ROBOTO_REGULAR,
+                DesignFont = DordarioLabel.ROBOTO_REGULAR,
                 FontSize = 13,
                 TextColor = Color.White,
             };
 
             mGuideButton.Children.Add(mGuideLabel);
 
-            mIndicator = new CasioImage()
+            mIndicator = new DordarioImage()
             {
                 Source = "cmn_cell_disclosure_indicator",
             };
@@ -283,7 +283,7 @@ namespace EvtaBex
 
             var htProvider = new HTProvider();
             var wtProvider = new WTProvider();
-            ClockUpdater = new CasioClockUpdater(htProvider, wtProvider);
+            ClockUpdater = new DordarioClockUpdater(htProvider, wtProvider);
             // The watch must be registered after InitContentLayout, since mWatchView only exists
             // once the layout is built.
             ClockUpdater.RegisterWatch(mWatchView);
@@ -317,7 +317,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(AnimConnectGuideView, new Rectangle(animview_xpos, animview_ypos, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
             RootLayout.Children.Add(AnimConnectGuideView);
 
-            var ballon = new CasioBalloonView(traditionalLargeMode: false)
+            var ballon = new DordarioBalloonView(traditionalLargeMode: false)
             {
                 AutomationId = "ATBalloonView_Guide",
                 Title = GuideTitle,
@@ -575,7 +575,7 @@ namespace EvtaBex
             return watch;
         }
 
-        private sealed class HTProvider : ICasioTimeProvider
+        private sealed class HTProvider : IDordarioTimeProvider
         {
             public DateTime GetTime()
             {
@@ -586,7 +586,7 @@ namespace EvtaBex
             }
         }
 
-        private sealed class WTProvider : ICasioTimeProvider
+        private sealed class WTProvider : IDordarioTimeProvider
         {
             public DateTime GetTime()
             {

@@ -2,7 +2,7 @@ using System;
 
 using SyraZo;
 using SyraZo.Native;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -71,8 +71,8 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(AnimConnectGuideView, new Rectangle(animeGuideViewX, animeGuideViewY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
             RootLayout.Children.Add(AnimConnectGuideView);
 
-            //ubuntuの場合、改行が入るので探索部分のCasioBalloonViewはレイアウトを変えるtrue false：探索中文言の位置
-            var balloonView = new CasioBalloonView(true)
+            //ubuntuの場合、改行が入るので探索部分のDordarioBalloonViewはレイアウトを変えるtrue false：探索中文言の位置
+            var balloonView = new DordarioBalloonView(true)
             {
                 AutomationId = "ATBalloonView_Guide",
                 Title = GuideTitle,

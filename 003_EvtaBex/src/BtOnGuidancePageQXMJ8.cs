@@ -1,7 +1,7 @@
 using System;
 using SyraZo;
 using SyraZo.Native;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -59,7 +59,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds(AnimConnectGuideView, new Rectangle(animConnectGuideViewPositionX, animConnectGuideViewPositionY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			RootLayout.Children.Add(AnimConnectGuideView);
 
-			var balloonView = new CasioBalloonView(useLocalize: true)
+			var balloonView = new DordarioBalloonView(useLocalize: true)
 			{
 				AutomationId = "ATBalloonView_Guide",
 				Title = GuideTitle,

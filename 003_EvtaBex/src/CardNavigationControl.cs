@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -41,7 +41,7 @@ namespace EvtaBex
             private set;
         }
 
-        public CasioClockUpdater ClockUpdater
+        public DordarioClockUpdater ClockUpdater
         {
             get;
             set;
@@ -60,7 +60,7 @@ namespace EvtaBex
         public static readonly float TAB_TEXT_SIZE = 13f;
         public static readonly double TAB_HEIGHT = 50;
 
-        private CasioViewAnimator mAnimator;
+        private DordarioViewAnimator mAnimator;
 
         private double mScreenWidth;
         private double mPosX;
@@ -140,7 +140,7 @@ namespace EvtaBex
 
         public CardNavigationControl(GarrezoAppPage owner, IWatchProvider watchProvider, string backgroundImage,
                IList<CardItem> cardItems, uint defaultItemIndex = 0u)
-         : this(owner, watchProvider, new CasioImage { Source = backgroundImage }, cardItems, defaultItemIndex) { }
+         : this(owner, watchProvider, new DordarioImage { Source = backgroundImage }, cardItems, defaultItemIndex) { }
 
         public CardNavigationControl(GarrezoAppPage owner, IWatchProvider watchProvider, View backgroundView,
                IList<CardItem> cardItems, uint defaultItemIndex = 0u)
@@ -160,7 +160,7 @@ namespace EvtaBex
             DefaultCardIndex = Math.Max(0, Math.Min(defaultItemIndex, (uint)CardItems.Count - 1));
             var homeTp = new HometimeProvider(watchProvider);
             var worldTp = new WorldtimeProvider(watchProvider);
-            ClockUpdater = new CasioClockUpdater(homeTp, worldTp);
+            ClockUpdater = new DordarioClockUpdater(homeTp, worldTp);
 
             BackgroundView = backgroundView;
             // The background is added first, so it stays lowest in the z-order; the watch and tabs
@@ -176,7 +176,7 @@ namespace EvtaBex
             WATCH_HEIGHT = WatchView.BODY_HEIGHT;
             this.Children.Add(mWatchView);
             CreateTabs();
-            mAnimator = new CasioViewAnimator(Owner);
+            mAnimator = new DordarioViewAnimator(Owner);
             // CardIndex and PrevCardIndex start equal, which marks that no swipe is in progress.
             CardIndex = DefaultCardIndex;
             PrevCardIndex = CardIndex;
@@ -307,13 +307,13 @@ namespace EvtaBex
         /// <summary>
         /// Unregistering first keeps a clock from being registered twice when its city changes.
         /// </summary>
-        public void RegisterClock(ICasioClockView clock, City city)
+        public void RegisterClock(IDordarioClockView clock, City city)
         {
             var ret = ClockUpdater.IsRunning;
             ClockUpdater.UnregisterClock(clock);
             ClockUpdater.RegisterClock(clock, new TimeProvoder(city));
         }
-        public void UnregisterClock(ICasioClockView clock)
+        public void UnregisterClock(IDordarioClockView clock)
         {
             var ret = ClockUpdater.IsRunning;
             ClockUpdater.UnregisterClock(clock);
@@ -335,8 +335,8 @@ namespace EvtaBex
             var ret = mAnimator.IsRunning;
             // The clocks start only while the page is appearing or visible, so a call made
             // off-screen has no effect.
-            if (Owner.State == CasioContentPage.PageState.Appearing
-                || Owner.State == CasioContentPage.PageState.Appeared)
+            if (Owner.State == DordarioContentPage.PageState.Appearing
+                || Owner.State == DordarioContentPage.PageState.Appeared)
             {
                 ClockUpdater.Start();
             }
@@ -1021,7 +1021,7 @@ namespace EvtaBex
             Right
         };
 
-        public float MeasureLabelWidth(CasioLabel label)
+        public float MeasureLabelWidth(DordarioLabel label)
         {
             return (float)DependencyService.Get<IDependencyUtils>().GetMeasureText(label);
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -22,7 +22,7 @@ namespace EvtaBex
 		private IWatchProvider mWatchProvider;
 		private double mWidth;
 		private double mHeight;
-		internal readonly IList<CasioLabel> Tabs = new List<CasioLabel>();
+		internal readonly IList<DordarioLabel> Tabs = new List<DordarioLabel>();
 
 		internal View Border { get; private set; }
 
@@ -89,12 +89,12 @@ namespace EvtaBex
 				{
 					throw new ArgumentException("Tab title must not be empty");
 				}
-				CasioLabel label = new CasioLabel
+				DordarioLabel label = new DordarioLabel
 				{
 					AutomationId = String.Format("ATLabel_Tab{0}", index),
 					BackgroundColor = Color.Transparent,
 					Text = item.TabTitle,
-					DesignFont = CasioLabel.ROBOTO_REGULAR,
+					DesignFont = DordarioLabel.ROBOTO_REGULAR,
 				};
 				++index;
 				Children.Add(label);
@@ -122,8 +122,8 @@ namespace EvtaBex
 			nextCard.SetElementEnabled(false);
 			prevCard.SetElementEnabled(false);
 
-			CasioLabel prevLabel = Tabs[(int)aPrevCardIndex];
-			CasioLabel nextLabel = Tabs[(int)aCardIndex];
+			DordarioLabel prevLabel = Tabs[(int)aPrevCardIndex];
+			DordarioLabel nextLabel = Tabs[(int)aCardIndex];
 			Rectangle prevRect = prevLabel.Bounds;
 			Rectangle nextRect = nextLabel.Bounds;
 			// Negated so that shifting every tab by mTabDx brings the new tab's centre to where
@@ -232,14 +232,14 @@ namespace EvtaBex
 
 			// Tabs are reset to the unfocused colour first; the colour animation then blends the
 			// current and other tabs.
-			foreach (CasioLabel label in Tabs)
+			foreach (DordarioLabel label in Tabs)
 			{
 				label.TextColor = UNFOCUS_COLOR;
 			}
 			CardAnimation tabTranslate = new CardAnimation(0.0, 400.0 / CardNavigationControl.SwipeAnimDuration,
 				(x) =>
 				{
-					foreach (CasioLabel label in Tabs)
+					foreach (DordarioLabel label in Tabs)
 					{
 						label.TranslationX = x;
 					}
@@ -247,7 +247,7 @@ namespace EvtaBex
 				0.0, mTabDx, Easing.CubicOut, null,
 				() =>
 				{
-					foreach (CasioLabel label in Tabs)
+					foreach (DordarioLabel label in Tabs)
 					{
 						// Once the slide ends, the offset is moved into the layout bounds and the
 						// translation cleared, so the next swipe measures from the real positions.
@@ -279,7 +279,7 @@ namespace EvtaBex
 
 					for (int i = 0; i < Tabs.Count; ++i)
 					{
-						CasioLabel label = Tabs[i];
+						DordarioLabel label = Tabs[i];
 						// CardIndex is read on each frame, so whichever card is current at that
 						// moment gets the colour moving toward focus.
 						label.TextColor = (i == CardIndex) ? colorB : colorA;
@@ -562,7 +562,7 @@ namespace EvtaBex
 		{
 			for (int i = 0; i < Tabs.Count; ++i)
 			{
-				CasioLabel label = Tabs[i];
+				DordarioLabel label = Tabs[i];
 
 				if (i == (int)CardIndex)
 				{
@@ -618,7 +618,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds(BorderMarker, new Rectangle(0, y, width, 5));
 
 			CardItem curCard = CardItems[(int)CardIndex];
-			CasioLabel curLabel = Tabs[(int)CardIndex];
+			DordarioLabel curLabel = Tabs[(int)CardIndex];
 			double markerWidth = MeasureLabelWidth(curLabel) + TAB_TAP_MARGIN * 2;
 			var line = BorderMarker as ClippingLine;
 			line.TranslationX = (width - markerWidth) / 2;
@@ -632,7 +632,7 @@ namespace EvtaBex
 
 
 
-			CasioLabel curCardLabel = Tabs[(int)CardIndex];
+			DordarioLabel curCardLabel = Tabs[(int)CardIndex];
 			curCardLabel.TextColor = FOCUS_COLOR;
 			curCardLabel.VerticalTextAlignment = TextAlignment.Center;
 			curCardLabel.HorizontalTextAlignment = TextAlignment.Center;
@@ -652,7 +652,7 @@ namespace EvtaBex
 
 			for (int i = (int)CardIndex - 1; i >= 0; --i)
 			{
-				CasioLabel label = Tabs[i];
+				DordarioLabel label = Tabs[i];
 				label.TextColor = UNFOCUS_COLOR;
 				label.VerticalTextAlignment = TextAlignment.Center;
 				label.HorizontalTextAlignment = TextAlignment.Center;
@@ -669,7 +669,7 @@ namespace EvtaBex
 
 			for (int i = (int)CardIndex + 1; i < CardItems.Count; ++i)
 			{
-				CasioLabel label = Tabs[i];
+				DordarioLabel label = Tabs[i];
 				label.TextColor = UNFOCUS_COLOR;
 				label.VerticalTextAlignment = TextAlignment.Center;
 				label.HorizontalTextAlignment = TextAlignment.Center;
@@ -705,24 +705,24 @@ namespace EvtaBex
 
 		private sealed class BackgroundViewQXMJ5 : AbsoluteLayout
 		{
-			private CasioImage mBgTopView;
+			private DordarioImage mBgTopView;
 			private AbsoluteLayout mBgEnvViewContainer;
-			private CasioImage mBgEnvView;
+			private DordarioImage mBgEnvView;
 			private BackgroundWaveView mBgWaveView;
 			internal String mBgEnvFilename;
-			private CasioImage mBgEnvViewForSwitching;
+			private DordarioImage mBgEnvViewForSwitching;
 			private String mBgEnvFilenameForSwitching;
 			public BackgroundWaveView WaveView
 			{
 				get { return mBgWaveView; }
 			}
-			public BackgroundViewQXMJ5(CasioContentPage aOwner)
+			public BackgroundViewQXMJ5(DordarioContentPage aOwner)
 			{
 				mBgEnvViewContainer = new AbsoluteLayout();
 				AbsoluteLayout.SetLayoutFlags(mBgEnvViewContainer, AbsoluteLayoutFlags.SizeProportional);
 				AbsoluteLayout.SetLayoutBounds(mBgEnvViewContainer, new Rectangle(0, 0, 1, 1));
 				Children.Add(mBgEnvViewContainer);
-				mBgEnvView = new CasioImage { Aspect = Aspect.AspectFill };
+				mBgEnvView = new DordarioImage { Aspect = Aspect.AspectFill };
 				AbsoluteLayout.SetLayoutFlags(mBgEnvView, AbsoluteLayoutFlags.SizeProportional);
 				AbsoluteLayout.SetLayoutBounds(mBgEnvView, new Rectangle(0, 0, 1, 1));
 				mBgEnvViewContainer.Children.Add(mBgEnvView);
@@ -730,7 +730,7 @@ namespace EvtaBex
 				AbsoluteLayout.SetLayoutFlags(mBgWaveView, AbsoluteLayoutFlags.SizeProportional);
 				AbsoluteLayout.SetLayoutBounds(mBgWaveView, new Rectangle(0, 0, 1, 1));
 				Children.Add(mBgWaveView);
-				mBgTopView = new CasioImage
+				mBgTopView = new DordarioImage
 				{
 					Aspect = Aspect.AspectFill,
 					Source = "cmn_background_top",
@@ -751,7 +751,7 @@ namespace EvtaBex
 			{
 				// A switch is queued only while the page has finished appearing and there is a
 				// current environment image.
-				if (anim != null && mBgEnvView != null && aOwner.State == CasioContentPage.PageState.ON_APPEARING_FINISHED)
+				if (anim != null && mBgEnvView != null && aOwner.State == DordarioContentPage.PageState.ON_APPEARING_FINISHED)
 				{
 					int i = mBgEnvViewContainer.Children.IndexOf(mBgEnvView);
 					if (i != -1)
@@ -764,7 +764,7 @@ namespace EvtaBex
 							// Finishes any earlier switch first, so only one incoming image exists
 							// at a time.
 							ReplaceBgEnvView();
-							mBgEnvViewForSwitching = new CasioImage { Aspect = Aspect.AspectFill, Opacity = 0, Source = mBgEnvFilenameForSwitching };
+							mBgEnvViewForSwitching = new DordarioImage { Aspect = Aspect.AspectFill, Opacity = 0, Source = mBgEnvFilenameForSwitching };
 							AbsoluteLayout.SetLayoutBounds(mBgEnvViewForSwitching, mBgEnvView.Bounds);
 							// The new image goes at index 0, under the current one, and fades in
 							// while the old fades out over the first 100 ms.
@@ -795,7 +795,7 @@ namespace EvtaBex
 			{
 				if (mBgEnvViewForSwitching != null)
 				{
-					CasioImage cimg = mBgEnvViewForSwitching;
+					DordarioImage cimg = mBgEnvViewForSwitching;
 					mBgEnvViewForSwitching = null;
 					cimg.Opacity = 1;
 					// The faded-in image takes the place of the old one, which is removed and
@@ -840,41 +840,41 @@ namespace EvtaBex
 			private static readonly double UNDER_WAVE_WIDTH = 1167.0;
 			private static readonly double UNDER_WAVE_HEIGHT = 235.0;
 
-			private CasioContentPage mAnimator;
-			private CasioImage mUnderImage0;
-			private CasioImage mUnderImage1;
-			private CasioImage mTopImage0;
-			private CasioImage mTopImage1;
+			private DordarioContentPage mAnimator;
+			private DordarioImage mUnderImage0;
+			private DordarioImage mUnderImage1;
+			private DordarioImage mTopImage0;
+			private DordarioImage mTopImage1;
 			private Animation mAnimation;
 			private double mTopInitialTransX;
 			private double mUnderInitialTransX;
 			private volatile bool mIsAborted;
 
-			public BackgroundWaveView(CasioContentPage animator)
+			public BackgroundWaveView(DordarioContentPage animator)
 			{
 				mAnimator = animator;
 
 				// UnderWave
-				mUnderImage0 = new CasioImage {
+				mUnderImage0 = new DordarioImage {
 					Aspect = Aspect.AspectFill,
 					Source = "cmn_background_wave_under"
 				};
 				Children.Add(mUnderImage0);
 
-				mUnderImage1 = new CasioImage {
+				mUnderImage1 = new DordarioImage {
 					Aspect = Aspect.AspectFill,
 					Source = "cmn_background_wave_under"
 				};
 				Children.Add(mUnderImage1);
 
 				// TopWave
-				mTopImage0 = new CasioImage {
+				mTopImage0 = new DordarioImage {
 					Aspect = Aspect.AspectFill,
 					Source = "cmn_background_wave_top"
 				};
 				Children.Add(mTopImage0);
 
-				mTopImage1 = new CasioImage {
+				mTopImage1 = new DordarioImage {
 					Aspect = Aspect.AspectFill,
 					Source = "cmn_background_wave_top"
 				};

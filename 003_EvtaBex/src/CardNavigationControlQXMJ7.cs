@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
@@ -21,20 +21,20 @@ namespace EvtaBex
         /// </summary>
         private sealed class BackgroundViewQXMJ7 : AbsoluteLayout
         {
-            private CasioImage mBgTopView;
+            private DordarioImage mBgTopView;
             private AbsoluteLayout mBgEnvViewContainer;
-            private CasioImage mBgEnvView;
+            private DordarioImage mBgEnvView;
             private BackgroundWaveView mBgWaveView;
 
             internal string mBgEnvFilename;
 
             // 切り替えアニメ用
-            private CasioImage mBgEnvViewForSwitching;
+            private DordarioImage mBgEnvViewForSwitching;
             private string     mBgEnvFilenameForSwitching;
 
             public BackgroundWaveView WaveView => mBgWaveView;
 
-            public BackgroundViewQXMJ7(CasioContentPage aOwner)
+            public BackgroundViewQXMJ7(DordarioContentPage aOwner)
             {
                 mBgEnvViewContainer = new AbsoluteLayout();
                 AbsoluteLayout.SetLayoutFlags(mBgEnvViewContainer, AbsoluteLayoutFlags.All);
@@ -42,7 +42,7 @@ namespace EvtaBex
                 Children.Add(mBgEnvViewContainer);
 
                 // mBgEnvViewContainerの子
-                mBgEnvView = new CasioImage() { Aspect = Aspect.AspectFill };
+                mBgEnvView = new DordarioImage() { Aspect = Aspect.AspectFill };
                 AbsoluteLayout.SetLayoutFlags(mBgEnvView, AbsoluteLayoutFlags.All);
                 AbsoluteLayout.SetLayoutBounds(mBgEnvView, new Rectangle(0, 0, 1, 1));
                 mBgEnvViewContainer.Children.Add(mBgEnvView);
@@ -52,7 +52,7 @@ namespace EvtaBex
                 AbsoluteLayout.SetLayoutBounds(mBgWaveView, new Rectangle(0, 0, 1, 1));
                 Children.Add(mBgWaveView);
 
-                mBgTopView = new CasioImage() { Aspect = Aspect.AspectFill, Source = "cmn_background_top" };
+                mBgTopView = new DordarioImage() { Aspect = Aspect.AspectFill, Source = "cmn_background_top" };
                 AbsoluteLayout.SetLayoutFlags(mBgTopView, AbsoluteLayoutFlags.All);
                 AbsoluteLayout.SetLayoutBounds(mBgTopView, new Rectangle(0, 0, 1, 1));
                 Children.Add(mBgTopView);
@@ -89,7 +89,7 @@ namespace EvtaBex
             {
                 if (null != anim && null != mBgEnvView)
                 {
-                    if (aOwner.State == CasioContentPage.PageState.Actived)
+                    if (aOwner.State == DordarioContentPage.PageState.Actived)
                     {
                         int index = mBgEnvViewContainer.Children.IndexOf(mBgEnvView);
                         if (-1 != index)
@@ -104,7 +104,7 @@ namespace EvtaBex
                                 ReplaceBgEnvView();
 
                                 // ビューを作る
-                                mBgEnvViewForSwitching = new CasioImage() { Aspect = Aspect.AspectFill };
+                                mBgEnvViewForSwitching = new DordarioImage() { Aspect = Aspect.AspectFill };
                                 mBgEnvViewForSwitching.Opacity = 0;
                                 mBgEnvViewForSwitching.Source = mBgEnvFilenameForSwitching;
                                 AbsoluteLayout.SetLayoutBounds(mBgEnvViewForSwitching, mBgEnvView.Bounds);
@@ -188,11 +188,11 @@ namespace EvtaBex
             private static readonly double UNDER_WAVE_WIDTH = 1167;
             private static readonly double UNDER_WAVE_HEIGHT = 235;
 
-            private CasioContentPage mAnimator;
-            private CasioImage       mUnderImage0;
-            private CasioImage       mUnderImage1;
-            private CasioImage       mTopImage0;
-            private CasioImage       mTopImage1;
+            private DordarioContentPage mAnimator;
+            private DordarioImage       mUnderImage0;
+            private DordarioImage       mUnderImage1;
+            private DordarioImage       mTopImage0;
+            private DordarioImage       mTopImage1;
 
             private Animation mAnimation;
 
@@ -205,21 +205,21 @@ namespace EvtaBex
             /// コンストラクタ
             /// </summary>
             /// <param name="animator">アニメーションを行うページ</param>
-            public BackgroundWaveView(CasioContentPage animator)
+            public BackgroundWaveView(DordarioContentPage animator)
             {
                 // 変数初期化
                 mAnimator = animator;
 
-                mUnderImage0 = new CasioImage() { Aspect = Aspect.AspectFill, Source = "cmn_background_wave_under" };
+                mUnderImage0 = new DordarioImage() { Aspect = Aspect.AspectFill, Source = "cmn_background_wave_under" };
                 Children.Add(mUnderImage0);
 
-                mUnderImage1 = new CasioImage() { Aspect = Aspect.AspectFill, Source = "cmn_background_wave_under" };
+                mUnderImage1 = new DordarioImage() { Aspect = Aspect.AspectFill, Source = "cmn_background_wave_under" };
                 Children.Add(mUnderImage1);
 
-                mTopImage0 = new CasioImage() { Aspect = Aspect.AspectFill, Source = "cmn_background_wave_top" };
+                mTopImage0 = new DordarioImage() { Aspect = Aspect.AspectFill, Source = "cmn_background_wave_top" };
                 Children.Add(mTopImage0);
 
-                mTopImage1 = new CasioImage() { Aspect = Aspect.AspectFill, Source = "cmn_background_wave_top" };
+                mTopImage1 = new DordarioImage() { Aspect = Aspect.AspectFill, Source = "cmn_background_wave_top" };
                 Children.Add(mTopImage1);
             }
 
@@ -508,7 +508,7 @@ namespace EvtaBex
         {
         }
 
-        internal readonly IList<CasioLabel> Tabs = new List<CasioLabel>();
+        internal readonly IList<DordarioLabel> Tabs = new List<DordarioLabel>();
 
         public CardNavigationControlQXMJ7(
             GarrezoAppPage owner,
@@ -538,7 +538,7 @@ namespace EvtaBex
                     // text.
                     throw new ArgumentException("Tab title must not be empty");
                 }
-                var tab = new CasioLabel { AutomationId = string.Format("ATLabel_Tab{0}", n), BackgroundColor = Color.Transparent, Text = c.TabTitle, DesignFont = CasioLabel.ROBOTO_REGULAR };
+                var tab = new DordarioLabel { AutomationId = string.Format("ATLabel_Tab{0}", n), BackgroundColor = Color.Transparent, Text = c.TabTitle, DesignFont = DordarioLabel.ROBOTO_REGULAR };
                 n++;
                 Children.Add(tab);
                 Tabs.Add(tab);

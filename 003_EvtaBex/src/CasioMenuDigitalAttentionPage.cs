@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -38,7 +38,7 @@ namespace EvtaBex
                 Children =
                 {
                     new BoxView { Style = SettingsStyle.SettingGroupNoTitleStyle() },
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     CreateDigitalAttentionSwitchLine(),
                 },
             };
@@ -54,13 +54,13 @@ namespace EvtaBex
                     resultStackLayout.Children.Add(CreateLineLayout(aRegisteredWatch));
                 }
 
-                resultStackLayout.Children.Add(new CasioSeparator());
+                resultStackLayout.Children.Add(new DordarioSeparator());
             }
             else
             {
-                resultStackLayout.Children.Add(new CasioSeparator());
+                resultStackLayout.Children.Add(new DordarioSeparator());
 
-                var noWatchLabel = new CasioLabel
+                var noWatchLabel = new DordarioLabel
                 {
                     BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_CELL),
                     HeightRequest = 100.0f,
@@ -73,7 +73,7 @@ namespace EvtaBex
                     Text = AppResources.no_watch_is_currently_registered,
                 };
                 resultStackLayout.Children.Add(noWatchLabel);
-                resultStackLayout.Children.Add(new CasioSeparator());
+                resultStackLayout.Children.Add(new DordarioSeparator());
             }
 
             //ScrollView
@@ -85,14 +85,14 @@ namespace EvtaBex
         {
             var theme = App.Model.AppTheme();
 
-            var switchLine = new CasioSwitch()
+            var switchLine = new DordarioSwitch()
             {
                 AutomationId = "ATSwitch_DigitalAttention",
                 VerticalOptions = LayoutOptions.Center,
                 Margin = new Thickness(0, 0, 15, 0),
-                IsToggled= AppSettings.Instance.CasioMenuDigitalAttentionEnabled,
-                TrackOnColor = theme.GetBackgroundColor(CasioSwitch.ThemeKeyTrackOnKey),
-                TrackOffColor = theme.GetBackgroundColor(CasioSwitch.ThemeKeyTrackOffKey),
+                IsToggled= AppSettings.Instance.DordarioMenuDigitalAttentionEnabled,
+                TrackOnColor = theme.GetBackgroundColor(DordarioSwitch.ThemeKeyTrackOnKey),
+                TrackOffColor = theme.GetBackgroundColor(DordarioSwitch.ThemeKeyTrackOffKey),
 
             };
 
@@ -100,10 +100,10 @@ namespace EvtaBex
             // from the same setting, so the page and the stored value stay in step.
             switchLine.Toggled += (object sender, ToggledEventArgs e) => 
             {
-                AppSettings.Instance.CasioMenuDigitalAttentionEnabled = e.Value;
+                AppSettings.Instance.DordarioMenuDigitalAttentionEnabled = e.Value;
             };
 
-            var labelName = new CasioLabel
+            var labelName = new DordarioLabel
             {
                 AutomationId = "ATLabel_DigitalAttention",
                 Margin = new Thickness(15, 0, 0, 0),
@@ -141,14 +141,14 @@ namespace EvtaBex
                 Orientation = StackOrientation.Vertical,
                 Children =
                 {
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     CreateLineButton(aRegisteredWatch),
                 }
             };
             return resultLayout;
         }
 
-        public CasioSettingLineButton CreateLineButton(RegisteredWatch aRegisteredWatch)
+        public DordarioSettingLineButton CreateLineButton(RegisteredWatch aRegisteredWatch)
         {
             var stackLayout = new StackLayout()
             {
@@ -156,8 +156,8 @@ namespace EvtaBex
                 VerticalOptions = LayoutOptions.Center,
                 Children =
                 {
-                    new CasioLabel() { Style = SettingsStyle.SettingCellNameStyle(), Text = aRegisteredWatch.NickName },
-                    new CasioImage() { Style = SettingsStyle.SettingCellIndicatorStyle() },
+                    new DordarioLabel() { Style = SettingsStyle.SettingCellNameStyle(), Text = aRegisteredWatch.NickName },
+                    new DordarioImage() { Style = SettingsStyle.SettingCellIndicatorStyle() },
                 },
             };
             // Same proportional fill as the switch row, so the name and indicator span the whole
@@ -165,7 +165,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(stackLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(stackLayout, new Rectangle(0, 0, 1, 1));
 
-            var lineButton = new CasioSettingLineButton { Style = SettingsStyle.SettingCellSingleStyle(), Children = { stackLayout } };
+            var lineButton = new DordarioSettingLineButton { Style = SettingsStyle.SettingCellSingleStyle(), Children = { stackLayout } };
             // The lambda captures the watch for this line, so each button opens the settings page
             // for its own watch even though all lines are built in one loop.
             lineButton.Clicked += (sender, e) =>

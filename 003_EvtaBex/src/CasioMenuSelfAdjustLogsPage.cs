@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 using Xamarin.Forms;
@@ -32,7 +32,7 @@ namespace EvtaBex
         protected override void OnAppearingStarted()
         {
             base.OnAppearingStarted();
-            ICasioTheme lTheme = App.Model.AppTheme();
+            IDordarioTheme lTheme = App.Model.AppTheme();
             // Read fresh on every appearance, so rows match the registrations at the time the page
             // is shown.
             mRegisteredWatches = BLEManager.Instance.RegisteredWatches;
@@ -59,15 +59,15 @@ namespace EvtaBex
 
                 // Each row carries only its top separator, so one closing separator is added after
                 // the last row.
-                lLayout.Children.Add(new CasioSeparator());
+                lLayout.Children.Add(new DordarioSeparator());
             }
             else
             {
                 // The notice is framed by separators above and below so it looks like a single
                 // cell of the group.
-                lLayout.Children.Add(new CasioSeparator());
+                lLayout.Children.Add(new DordarioSeparator());
 
-                CasioLabel noWatchLabel = new CasioLabel()
+                DordarioLabel noWatchLabel = new DordarioLabel()
                 {
                     BackgroundColor = lTheme.GetBackgroundColor(AppTheme.COLOR_CELL),
                     HeightRequest = 100,
@@ -81,7 +81,7 @@ namespace EvtaBex
                 };
 
                 lLayout.Children.Add(noWatchLabel);
-                lLayout.Children.Add(new CasioSeparator());
+                lLayout.Children.Add(new DordarioSeparator());
             }
 
             ScrollView lScroll = new ScrollView()
@@ -103,7 +103,7 @@ namespace EvtaBex
                 Orientation = StackOrientation.Vertical,
                 Children =
                 {
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     CreateLineButton(aRegisteredWatch)
                 }
             };
@@ -111,7 +111,7 @@ namespace EvtaBex
             return lLayout;
         }
 
-        public CasioSettingLineButton CreateLineButton(RegisteredWatch aRegisteredWatch)
+        public DordarioSettingLineButton CreateLineButton(RegisteredWatch aRegisteredWatch)
         {
             StackLayout lLabelLayout = new StackLayout()
             {
@@ -119,12 +119,12 @@ namespace EvtaBex
                 VerticalOptions = LayoutOptions.Center,
                 Children =
                 {
-                    new CasioLabel
+                    new DordarioLabel
                     {
                         Style = SettingsStyle.SettingCellNameStyle(),
                         Text = aRegisteredWatch.NickName
                     },
-                    new CasioImage
+                    new DordarioImage
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -135,7 +135,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(lLabelLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(lLabelLayout, new Rectangle(0, 0, 1, 1));
 
-            CasioSettingLineButton lSettingLineButton = new CasioSettingLineButton
+            DordarioSettingLineButton lSettingLineButton = new DordarioSettingLineButton
             {
                 Style = SettingsStyle.SettingCellSingleStyle(),
                 Children = { lLabelLayout }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 using Xamarin.Forms;

@@ -1,7 +1,7 @@
 using SyraZo;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -49,7 +49,7 @@ namespace EvtaBex
         {
             base.OnAppearingStarted();
 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // The rows are rebuilt every time the page appears, so a history read from the watch
             // object is shown as it stands at that moment.
@@ -65,7 +65,7 @@ namespace EvtaBex
             foreach (var item in mTimeAdjustmentHistories)
             {
                 logsLayout.Children.Add(CreateData(theme, item));
-                logsLayout.Children.Add(new CasioSeparator());
+                logsLayout.Children.Add(new DordarioSeparator());
             }
 
             StackLayout layout = new StackLayout
@@ -73,7 +73,7 @@ namespace EvtaBex
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Spacing = 0,
                 Children = {
-					new CasioSeparator(),
+					new DordarioSeparator(),
                     logsLayout,
                 }
             };
@@ -91,9 +91,9 @@ namespace EvtaBex
         /// <summary>
         ///  Labelを作る
         /// </summary>
-        private CasioLabel CreateData(ICasioTheme theme, TimeAdjustmentList aData)
+        private DordarioLabel CreateData(IDordarioTheme theme, TimeAdjustmentList aData)
         {
-            CasioLabel label = new CasioLabel
+            DordarioLabel label = new DordarioLabel
             {
                 HeightRequest = LINEHEIGHT,
                 VerticalOptions = LayoutOptions.Center,

@@ -2,7 +2,7 @@ using SyraZo;
 using System.Globalization;
 using System.Collections.Generic;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 namespace EvtaBex
@@ -34,7 +34,7 @@ namespace EvtaBex
         {
             base.OnAppearingStarted();
 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // The list is read again on each appearance, so watches added or removed while the
             // page was away show up when it returns.
@@ -63,13 +63,13 @@ namespace EvtaBex
                     lWatchListLayout.Children.Add(CreateLineLayout(watch));
                 }
 
-                lWatchListLayout.Children.Add(new CasioSeparator());
+                lWatchListLayout.Children.Add(new DordarioSeparator());
             }
             else
             {
-                lWatchListLayout.Children.Add(new CasioSeparator());
+                lWatchListLayout.Children.Add(new DordarioSeparator());
 
-                CasioLabel noWatch = new CasioLabel
+                DordarioLabel noWatch = new DordarioLabel
                 {
                     BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_CELL),
                     HeightRequest = 100,
@@ -82,7 +82,7 @@ namespace EvtaBex
                     Text = AppResources.no_watch_is_currently_registered,
                 };
                 lWatchListLayout.Children.Add(noWatch);
-                lWatchListLayout.Children.Add(new CasioSeparator());
+                lWatchListLayout.Children.Add(new DordarioSeparator());
             }
             ScrollView scrollview = new ScrollView
             {
@@ -120,7 +120,7 @@ namespace EvtaBex
                 Spacing = 0,
                 Orientation = StackOrientation.Vertical,
                 Children = {
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     CreateLineButton(aRegisteredWatch),
                 }
             };
@@ -129,24 +129,24 @@ namespace EvtaBex
 
 
         /// <summary>
-        /// CasioSettingLineButtonを作る
+        /// DordarioSettingLineButtonを作る
         /// </summary>
-        public CasioSettingLineButton CreateLineButton(RegisteredWatch aRegisteredWatch)
+        public DordarioSettingLineButton CreateLineButton(RegisteredWatch aRegisteredWatch)
         {
             StackLayout layout = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 VerticalOptions = LayoutOptions.Center,
                 Children = {
-                    new CasioLabel {
+                    new DordarioLabel {
                         Style = SettingsStyle.SettingCellNameStyle(),
                         Text = aRegisteredWatch.NickName,
                     },
-                    new CasioLabel {
+                    new DordarioLabel {
                         Style = SettingsStyle.SettingCellStatusStyle(),
                         Text = CreateaAdjustmentTimeString(aRegisteredWatch.TimeAdjustmentTime),
                     },
-                    new CasioImage {
+                    new DordarioImage {
                         Style = SettingsStyle.SettingCellIndicatorStyle(),
                     }
                 }
@@ -157,7 +157,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(layout, new Rectangle(0, 0, 1, 1));
 
             
-            CasioSettingLineButton button = new CasioSettingLineButton
+            DordarioSettingLineButton button = new DordarioSettingLineButton
             {
                 Style = SettingsStyle.SettingCellSingleStyle(),
                 Children = { layout }

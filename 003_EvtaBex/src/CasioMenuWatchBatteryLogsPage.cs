@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using static EvtaBex.Resx.AppResources;
 
@@ -23,7 +23,7 @@ namespace EvtaBex
         {
             base.OnAppearingStarted();
 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // Re-read on each appearance, so a watch added or removed since the last visit shows
             // up here.
@@ -48,13 +48,13 @@ namespace EvtaBex
                     mainStackLayout.Children.Add(CreateLineLayout(registeredWatch));
                 }
 
-                mainStackLayout.Children.Add(new CasioSeparator());
+                mainStackLayout.Children.Add(new DordarioSeparator());
             }
             else
             {
-                mainStackLayout.Children.Add(new CasioSeparator());
+                mainStackLayout.Children.Add(new DordarioSeparator());
 
-                CasioLabel noTextLabel = new CasioLabel
+                DordarioLabel noTextLabel = new DordarioLabel
                 {
                     BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_CELL),
                     HeightRequest = 100,
@@ -68,7 +68,7 @@ namespace EvtaBex
                 };
 
                 mainStackLayout.Children.Add(noTextLabel);
-                mainStackLayout.Children.Add(new CasioSeparator());
+                mainStackLayout.Children.Add(new DordarioSeparator());
             }
 
             ScrollView accountSettingScrollView = new ScrollView
@@ -107,8 +107,8 @@ namespace EvtaBex
                     Spacing = 0,
                     Children =
                     {
-                        new CasioSeparator(),
-                        new CasioLabel
+                        new DordarioSeparator(),
+                        new DordarioLabel
                         {
                             Style = SettingsStyle.SettingCellNameStyle(),
                             Margin = new Thickness(15, 30, 15, 30),

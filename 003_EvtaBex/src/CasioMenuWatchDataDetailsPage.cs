@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using static EvtaBex.Resx.AppResources;
 
@@ -60,7 +60,7 @@ namespace EvtaBex
 
         private ScrollView CreateList(RegisteredWatch aWatch)
         {
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             List<WatchDisplayData> dList = aWatch.DisplayDataList;
 
@@ -75,7 +75,7 @@ namespace EvtaBex
             foreach (var displayData in dList)
             {
                 middleList.Children.Add(CreateData(displayData));
-                middleList.Children.Add(new CasioSeparator());
+                middleList.Children.Add(new DordarioSeparator());
             }
 
             StackLayout c = new StackLayout
@@ -84,7 +84,7 @@ namespace EvtaBex
                 Spacing = 0,
                 Children = {
                     new BoxView(){ HeightRequest = 35},
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     middleList,
                     new BoxView(){ HeightRequest = 30},
                 }
@@ -98,9 +98,9 @@ namespace EvtaBex
             return scroll;
         }
 
-        private CasioLabel CreateData(WatchDisplayData aData)
+        private DordarioLabel CreateData(WatchDisplayData aData)
         {
-            CasioLabel nf = new CasioLabel
+            DordarioLabel nf = new DordarioLabel
             {
                 FontSize = 11,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -118,14 +118,14 @@ namespace EvtaBex
                 Spacing = 0,
                 Children = {
                         new BoxView(){ HeightRequest = 35},
-                        new CasioSeparator(),
-                        new CasioLabel
+                        new DordarioSeparator(),
+                        new DordarioLabel
                         {
                             HeightRequest = 45,
                             VerticalTextAlignment = TextAlignment.Center,
                             Text = "no data.",
                         },
-                        new CasioSeparator(),
+                        new DordarioSeparator(),
                         new BoxView(){ HeightRequest = 30},
                 },
             };

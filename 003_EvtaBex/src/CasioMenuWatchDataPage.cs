@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using static EvtaBex.Resx.AppResources;
 
@@ -23,7 +23,7 @@ namespace EvtaBex
         {
             base.OnAppearingStarted();
 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // Re-read on each appearance, so the rows follow the current registrations.
             mRegisteredWatches = BLEManager.Instance.RegisteredWatches;
@@ -48,13 +48,13 @@ namespace EvtaBex
                 }
 
                 // Closes the list; each row supplies only the separator above itself.
-                mainStackLayout.Children.Add(new CasioSeparator());
+                mainStackLayout.Children.Add(new DordarioSeparator());
             }
             else
             {
-                mainStackLayout.Children.Add(new CasioSeparator());
+                mainStackLayout.Children.Add(new DordarioSeparator());
 
-                CasioLabel noTextLabel = new CasioLabel
+                DordarioLabel noTextLabel = new DordarioLabel
                 {
                     BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_CELL),
                     HeightRequest = 100,
@@ -68,7 +68,7 @@ namespace EvtaBex
                 };
 
                 mainStackLayout.Children.Add(noTextLabel);
-                mainStackLayout.Children.Add(new CasioSeparator());
+                mainStackLayout.Children.Add(new DordarioSeparator());
             }
 
             ScrollView accountSettingScrollView = new ScrollView
@@ -90,7 +90,7 @@ namespace EvtaBex
                     Orientation = StackOrientation.Vertical,
                     Children =
                     {
-                        new CasioSeparator(),
+                        new DordarioSeparator(),
                         CreateLineButton(aRegisteredWatch),
                     }
                 };
@@ -99,7 +99,7 @@ namespace EvtaBex
             return lineLayout;
         }
 
-        public CasioSettingLineButton CreateLineButton(RegisteredWatch aRegisteredWatch)
+        public DordarioSettingLineButton CreateLineButton(RegisteredWatch aRegisteredWatch)
         {
             var contentLayout = new StackLayout
             {
@@ -107,12 +107,12 @@ namespace EvtaBex
                 VerticalOptions = LayoutOptions.Center,
                 Children =
                 {
-                    new CasioLabel
+                    new DordarioLabel
                     {
                         Style = SettingsStyle.SettingCellNameStyle(),
                         Text = aRegisteredWatch.NickName
                     },
-                    new CasioImage
+                    new DordarioImage
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -123,7 +123,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(contentLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(contentLayout, new Rectangle(0, 0, 1, 1));
 
-            var lineButton = new CasioSettingLineButton
+            var lineButton = new DordarioSettingLineButton
             {
                 Style = SettingsStyle.SettingCellSingleStyle(),
                 Children =

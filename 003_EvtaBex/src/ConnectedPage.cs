@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -29,11 +29,11 @@ namespace EvtaBex
 
         private Layout InitContent(bool aConnectedToNewWatch)
         {
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // Reads App.Model.ConnectingWatch, so a watch being connected must be set before this
             // page is built.
-            CasioLabel modelName = new CasioLabel
+            DordarioLabel modelName = new DordarioLabel
             {
                 AutomationId = "ATButton_ModelName",
                 Margin = new Thickness(0, 80, 0, 0),
@@ -46,14 +46,14 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(modelName, new Rectangle(0.5, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
 
-            var ig = new CasioImage
+            var ig = new DordarioImage
             {
                 Source = "cmn_figure_device_connect.png",
             };
             AbsoluteLayout.SetLayoutFlags(ig, AbsoluteLayoutFlags.PositionProportional);
             AbsoluteLayout.SetLayoutBounds(ig, new Rectangle(0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-            CasioLabel connect = new CasioLabel
+            DordarioLabel connect = new DordarioLabel
             {
                 AutomationId = "ATButton_Connected",
                 Margin = new Thickness(0, 0, 0, 146),
@@ -68,7 +68,7 @@ namespace EvtaBex
 
 
 
-            var segmentImage = new CasioImage
+            var segmentImage = new DordarioImage
             {
                 Margin = new Thickness(0, 0, 0, 98),
                 Source = "cmn_figure_check.png"
@@ -76,7 +76,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(segmentImage, AbsoluteLayoutFlags.YProportional | AbsoluteLayoutFlags.XProportional);
             AbsoluteLayout.SetLayoutBounds(segmentImage, new Rectangle(0.5, 1, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-            var button = new CasioButton
+            var button = new DordarioButton
             {
                 Margin = new Thickness(0, 0, 0, 45),
                 WidthRequest = App.Model.Navigation.ContentsArea.Width,

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using SyraZo;
 using SyraZo.WatchConstants;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -21,10 +21,10 @@ namespace EvtaBex
 
 		private AnimWaveView mWaveView;
 		private BoxView mBlackView;
-		private CasioImage mImageLogo;
-		private CasioImage mImageDevice;
-		private CasioLabel mLabelConnect;
-		private CasioLabel mLabelComplete;
+		private DordarioImage mImageLogo;
+		private DordarioImage mImageDevice;
+		private DordarioLabel mLabelConnect;
+		private DordarioLabel mLabelComplete;
 		private AnimCheckView mAnimCheckView;
 		private View mLogo;
         private View mShapeCircle;
@@ -35,9 +35,9 @@ namespace EvtaBex
         private AbsoluteLayout mLayoutAirData;
         private View mProgressForeground;
         private double WIDTH_PROGRESS = 200;
-		private CasioButton mAirDataCancelButton;
+		private DordarioButton mAirDataCancelButton;
 
-		private CasioFlipAnimationImage mFlipAnimationImage;
+		private DordarioFlipAnimationImage mFlipAnimationImage;
 
 		private string mAirDataCancelIdentifier;
 		private SyraZo.Native.AirData mAirDataCancel;
@@ -70,9 +70,9 @@ namespace EvtaBex
 			double center_width = (double)App.Model.Navigation.ContentsArea.Width / 2;
 			double center_height = (double)App.Model.Navigation.ContentsArea.Height / 2;
 
-			ICasioTheme theme = App.Model.AppTheme();
+			IDordarioTheme theme = App.Model.AppTheme();
 
-			mWatchName = new CasioLabel
+			mWatchName = new DordarioLabel
 			{
 				AutomationId = "ATLabel_WatchName",
 				Margin = new Thickness( 0, 80, 0, 0 ),
@@ -82,7 +82,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutFlags( mWatchName, AbsoluteLayoutFlags.XProportional );
 			AbsoluteLayout.SetLayoutBounds( mWatchName, new Rectangle( 0.5, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize ) );
 	
-			mImageLogo = new CasioImage
+			mImageLogo = new DordarioImage
 			{
 				Source = "cmn_figure_logo_connect.png",
 				IsVisible = false,
@@ -90,7 +90,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutFlags( mImageLogo, AbsoluteLayoutFlags.PositionProportional );
 			AbsoluteLayout.SetLayoutBounds( mImageLogo, new Rectangle( 0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize ) );
 
-			mImageDevice = new CasioImage
+			mImageDevice = new DordarioImage
 			{
 				Source = "cmn_figure_device_connect.png",
 				IsVisible = false,
@@ -98,7 +98,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutFlags( mImageDevice, AbsoluteLayoutFlags.PositionProportional );
 			AbsoluteLayout.SetLayoutBounds( mImageDevice, new Rectangle( 0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize ) );
 
-			mLabelConnect = new CasioLabel
+			mLabelConnect = new DordarioLabel
 			{
 				AutomationId = "ATLabel_Connect",
 				Margin = new Thickness( 0, 0, 0, 146 ),
@@ -109,7 +109,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutFlags( mLabelConnect, AbsoluteLayoutFlags.PositionProportional );
 			AbsoluteLayout.SetLayoutBounds( mLabelConnect, new Rectangle( 0.5, 1, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize ) );
 
-			mLabelComplete = new CasioLabel
+			mLabelComplete = new DordarioLabel
 			{
 				AutomationId = "ATLabel_Complete",
 				Margin = new Thickness( 0, 0, 0, 146 ),
@@ -165,7 +165,7 @@ namespace EvtaBex
             // scale against this same value.
             AbsoluteLayout.SetLayoutBounds( mLayoutAirData, new Rectangle( 0.5, 0.5, WIDTH_PROGRESS, 100 ) );
 
-			var updateImage = new CasioImage
+			var updateImage = new DordarioImage
 			{
 				Source = "cmn_figure_progressbar",
 			};
@@ -173,8 +173,8 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds( updateImage, new Rectangle( 0.5, 0, 114, 38 ) );
 			mLayoutAirData.Children.Add( updateImage );
 
-			CasioFlipAnimationImage flipAnimationImage;
-			flipAnimationImage = new CasioFlipAnimationImage();
+			DordarioFlipAnimationImage flipAnimationImage;
+			flipAnimationImage = new DordarioFlipAnimationImage();
 			flipAnimationImage.AutomationId = "ATImage_AirDataProgress";
 			flipAnimationImage.FlipAnimationSource = "cmn_pbar";
 			flipAnimationImage.FlipAnimationImageCount = 6;
@@ -187,7 +187,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds( mFlipAnimationImage, new Rectangle( 0.5, 17, mFlipAnimationImage.WidthRequest, mFlipAnimationImage.HeightRequest ) );
             mLayoutAirData.Children.Add( mFlipAnimationImage );
 
-            CasioLabel updatingLabel = new CasioLabel
+            DordarioLabel updatingLabel = new DordarioLabel
             { AutomationId = "ATLabel_UpdatingAirData", Text = AppResources.data_transfer_in_progress, FontSize = 12, TextColor = Color.White };
 			AbsoluteLayout.SetLayoutFlags( updatingLabel, AbsoluteLayoutFlags.XProportional );
 			AbsoluteLayout.SetLayoutBounds( updatingLabel, new Rectangle( 0.5, 63, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize ) );
@@ -205,7 +205,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds( mProgressForeground, new Rectangle( 0, 1, WIDTH_PROGRESS, 4 ) );
 			mLayoutAirData.Children.Add( mProgressForeground );
 
-            mAirDataCancelButton = new CasioButton()
+            mAirDataCancelButton = new DordarioButton()
             {
                 IsVisible = false,
                 AutomationId = "ATButton_AirDataCancel",
@@ -295,7 +295,7 @@ namespace EvtaBex
 			base.OnAppearingFinished();
 			AdobeAnalytics.AdobeMobileAnalytics analytics = AdobeAnalytics.AdobeMobileAnalytics.Instance;
 			// The watch name label is the only source of the name used for analytics here.
-			analytics.ActionStartBLEConnection(((CasioLabel)mWatchName).Text);
+			analytics.ActionStartBLEConnection(((DordarioLabel)mWatchName).Text);
 			// The navigation bar is hidden so nothing can be reached from it while the page is
 			// connecting.
 			NavigationBar.Content.IsVisible = false;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 using EvtaBex.Resx;
 
@@ -76,7 +76,7 @@ namespace EvtaBex
         {
             // Converts an absolute screen center into a top Y inside the content area. Example:
             // center 316, height 420 gives 316 - 210 - bars = 106 - bars.
-            return aCenterY - (aHeight / 2) - CasioViewConstants.STATUS_BAR_HEIGHT - CasioViewConstants.NAVIGATION_BAR_HEIGHT;
+            return aCenterY - (aHeight / 2) - DordarioViewConstants.STATUS_BAR_HEIGHT - DordarioViewConstants.NAVIGATION_BAR_HEIGHT;
         }
 
         public GuideBLEConnectionPageQXMJ3()
@@ -133,14 +133,14 @@ namespace EvtaBex
             };
             mDetailLayouts[GuideCategoryPage.CateId.Detail].Children.Add(balloonView1);
 
-            CasioCompoundControl view1TapArea = new CasioCompoundControl()
+            DordarioCompoundControl view1TapArea = new DordarioCompoundControl()
             {
                 AutomationId = "ATControl_Detail1",
             };
             view1TapArea.Clicked += View1TapArea_Clicked;
             mDetailLayouts[GuideCategoryPage.CateId.Detail].Children.Add(view1TapArea);
 
-            CasioLabel lblDescription = new CasioLabel()
+            DordarioLabel lblDescription = new DordarioLabel()
             {
                 AutomationId = "ATLabel_DetailLabel1",
                 Text = GarrezoAppPage.ReplaceLineCode(AppResources.guide_connected_pointing_at_position_c),
@@ -150,7 +150,7 @@ namespace EvtaBex
             };
             mDetailLayouts[GuideCategoryPage.CateId.Detail].Children.Add(lblDescription);
 
-            CasioLabel lblConnecting = new CasioLabel()
+            DordarioLabel lblConnecting = new DordarioLabel()
             {
                 AutomationId = "ATLabel_DetailLabel2",
                 Text = AppResources.guide_connected,
@@ -193,14 +193,14 @@ namespace EvtaBex
                 AbsoluteLayout.SetLayoutBounds(tapArea, new Rectangle(pos.X, pos.Y, width, height));
             }
             {
-                CasioLabel lblDescription = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.LblDescription);
+                DordarioLabel lblDescription = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.LblDescription);
                 AbsoluteLayout.SetLayoutFlags(lblDescription, AbsoluteLayoutFlags.WidthProportional);
                 // Width proportion 1 makes the description span the full layout width at a fixed Y
                 // of 45, independent of the watch position.
                 AbsoluteLayout.SetLayoutBounds(lblDescription, new Rectangle(0, 45, 1, AbsoluteLayout.AutoSize));
             }
             {
-                CasioLabel lblConnecting = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.LblConnecting);
+                DordarioLabel lblConnecting = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.LblConnecting);
                 // The label is measured first because its top-right placement needs its own width
                 // and height to find the top-left corner passed to SetLayoutBounds.
                 double textWidth = dependency.GetMeasureText(lblConnecting);
@@ -219,9 +219,9 @@ namespace EvtaBex
 
         private void View1TapArea_Clicked(object aSender, EventArgs aArg)
         {
-            // The sender is cast to CasioCompoundControl, so this handler must only be attached to
+            // The sender is cast to DordarioCompoundControl, so this handler must only be attached to
             // that control type.
-            OnTapAction((CasioCompoundControl)aSender, null);
+            OnTapAction((DordarioCompoundControl)aSender, null);
         }
     }
 

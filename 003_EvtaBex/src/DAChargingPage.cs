@@ -1,6 +1,6 @@
 using SyraZo.TimePiece;
 using SyraZo.UI;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using System;
 using Xamarin.Forms;
 using SyraZo;
@@ -16,7 +16,7 @@ namespace EvtaBex
 
         ScrollView mScrollView;
         RelativeLayout mLayout;
-        CasioSeparator mSeparator;
+        DordarioSeparator mSeparator;
 
         readonly string JUDEN_JA_URI = "http://support.watchmaker-jp.example/information.php?cid=002&pid=1296";
         readonly string JUDEN_EN_URI = "http://support.watchmaker.example/storage/en/support/download_files/en/009/SOLAR02_E_FA_pass.pdf";
@@ -43,13 +43,13 @@ namespace EvtaBex
             // and indicator space.
             double descriptionWidth = WidthRequest - 65;
 
-            var title = new CasioLabel
+            var title = new DordarioLabel
             {
                 AutomationId = "ATLabel_Title",
                 Text = EvtaBex.Resx.AppResources.lack_of_charge,
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
-                DesignFont = CasioLabel.HIRA_KAKU_PRO_N_W6,
+                DesignFont = DordarioLabel.HIRA_KAKU_PRO_N_W6,
                 FontSize = FONTSIZE,
                 Margin = new Thickness(42,0,42,0),
                 MinimumFontSize = MINIMUM_FONTSIZE
@@ -62,9 +62,9 @@ namespace EvtaBex
                 Constraint.RelativeToParent((p) => { return p.Width; }),
                 Constraint.Constant(44));
             
-            mSeparator = new CasioSeparator { IsVisible = false };
+            mSeparator = new DordarioSeparator { IsVisible = false };
 
-            var description = new CasioLabel
+            var description = new DordarioLabel
                 {
                 AutomationId = "ATView_Description",
                 Text = EvtaBex.Resx.AppResources.the_amount_of_charge_is_insufficient_ + "\r\n" + 
@@ -76,14 +76,14 @@ namespace EvtaBex
                 LineSpacingExtra = 3
             };
 
-            var image = new CasioImage
+            var image = new DordarioImage
             {
                 Source = "cmn_figure_guide01"
             };
 
-            var separator = new CasioSeparator();
+            var separator = new DordarioSeparator();
 
-            var text = new CasioLabel
+            var text = new DordarioLabel
             {
                 AutomationId = "ATLabel_Recommended",
                 Text = EvtaBex.Resx.AppResources.daily_charging_recommended,
@@ -97,7 +97,7 @@ namespace EvtaBex
                 Children =
                 {
                     text,
-                    new CasioImage
+                    new DordarioImage
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -108,7 +108,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(recommend, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(recommend, new Rectangle(0, 0, 1, 1));
 
-            var button = new CasioSettingLineButton
+            var button = new DordarioSettingLineButton
             {
                 AutomationId = "ATButton_Recommended",
                 Style = SettingsStyle.SettingHelpButton(text, descriptionWidth),
@@ -126,7 +126,7 @@ namespace EvtaBex
                 Device.OpenUri(new Uri(uri));
             };
 
-            var separator2 = new CasioSeparator();
+            var separator2 = new DordarioSeparator();
 
             var boxView = new BoxView();
 

@@ -1,7 +1,7 @@
 using System;
 using Xamarin.Forms;
 using EvtaBex.Resx;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using SyraZo;
 
 namespace EvtaBex
@@ -10,7 +10,7 @@ namespace EvtaBex
 	/// A popup that slides up and fades in, warning about magnetic influence on the hands. It
 	/// closes, or goes on to the home position adjustment, after the slide-out animation ends.
 	/// </summary>
-	internal class DAMagneticEnvironmentOverlay : CasioPopupBase
+	internal class DAMagneticEnvironmentOverlay : DordarioPopupBase
 	{
 		readonly string SYOSAI_JA_URI = "http://support.example/ja/information.php?cid=002&pid=1295";
 		readonly string SYOSAI_EN_URI = "http://support.example/en/support/answer.php?cid=009001014002&qid=51557&num=4";
@@ -43,17 +43,17 @@ namespace EvtaBex
 
 		IDAMagneticEnvironment mDAMEInterface;
 
-		CasioButton mBtnOK;
-		CasioImage bgImage;
+		DordarioButton mBtnOK;
+		DordarioImage bgImage;
 
 		string mBackgroundSource;
 
-		CasioSeparator mSeparator;
+		DordarioSeparator mSeparator;
 
 		double mELabelHeight;
 		double mExampleHeight;
 
-		CasioSettingLineButton mLine;
+		DordarioSettingLineButton mLine;
 
 		int mClickedNext;
 
@@ -74,7 +74,7 @@ namespace EvtaBex
 				// of making another.
 				if (bgImage == null)
 				{
-					bgImage = new CasioImage
+					bgImage = new DordarioImage
 					{
 						Aspect = Aspect.Fill,
 						Source = mBackgroundSource
@@ -93,14 +93,14 @@ namespace EvtaBex
 		/// </summary>
 		void Update()
 		{
-			ICasioTheme appTheme = App.Model.AppTheme();
+			IDordarioTheme appTheme = App.Model.AppTheme();
 			double itemWidth = WidthRequest - 65;
 
 			IDependencyUtils dependencyUtils = DependencyService.Get<IDependencyUtils>();
 
 			if (bgImage == null)
 			{
-				bgImage = new CasioImage
+				bgImage = new DordarioImage
 				{
 					Aspect = Aspect.Fill,
 					Source = mBackgroundSource
@@ -118,20 +118,20 @@ namespace EvtaBex
 			// larger than the image.
 			BoxView button = new BoxView { AutomationId = "ATView_Close" };
 
-			CasioImage backButtonImageView = new CasioImage { Source = "cmn_btn_close_wh" };
+			DordarioImage backButtonImageView = new DordarioImage { Source = "cmn_btn_close_wh" };
 
-			CasioLabel titleView = new CasioLabel
+			DordarioLabel titleView = new DordarioLabel
 			{
 				AutomationId = "ATLabel_Title",
 				Text = AppResources.possibility_of_magnetic_influence,
-				DesignFont = CasioLabel.HIRA_KAKU_PRO_N_W6,
+				DesignFont = DordarioLabel.HIRA_KAKU_PRO_N_W6,
 				HorizontalTextAlignment = TextAlignment.Center,
 				VerticalTextAlignment = TextAlignment.Center,
 				FontSize = FONTSIZE,
 				Margin = new Thickness(42, 0, 42, 0),
 				MinimumFontSize = MINIMUM_FONTSIZE
 			};
-			mSeparator = new CasioSeparator
+			mSeparator = new DordarioSeparator
 			{
 				IsVisible = false
 			};
@@ -160,7 +160,7 @@ namespace EvtaBex
 									 );
 
 			//Description
-			CasioLabel messageLabel1 = new CasioLabel
+			DordarioLabel messageLabel1 = new DordarioLabel
 			{
 				AutomationId = "ATLabel_Description",
 				Text = AppResources.hand_slippage_is_occurring + "\r\n" + AppResources.if_the_watch_receives_strong_magnetism,
@@ -170,7 +170,7 @@ namespace EvtaBex
 			};
 			RelativeLayout exampleLayout = CreateExampleLayout();
 
-			CasioLabel messageLabel2 = new CasioLabel
+			DordarioLabel messageLabel2 = new DordarioLabel
 			{
 				AutomationId = "ATView_LinkDescription",
 				Text = AppResources.if_the_time_is_still_misaligned,
@@ -179,10 +179,10 @@ namespace EvtaBex
 				LineSpacingExtra = 3
 			};
 
-			CasioSeparator topSeparator = new CasioSeparator();
+			DordarioSeparator topSeparator = new DordarioSeparator();
 
 			//LinkButton
-			CasioLabel linkLabel = new CasioLabel
+			DordarioLabel linkLabel = new DordarioLabel
 			{
 				AutomationId = "ATLabel_Adjust",
 				Text = AppResources.adjusting_the_home_positions,
@@ -195,14 +195,14 @@ namespace EvtaBex
 				VerticalOptions = LayoutOptions.Center,
 				Children = {
 					linkLabel,
-					new CasioImage { Style = SettingsStyle.SettingCellIndicatorStyle() },
+					new DordarioImage { Style = SettingsStyle.SettingCellIndicatorStyle() },
 				}
 			};
 
 			AbsoluteLayout.SetLayoutFlags(adjustContentLayout, AbsoluteLayoutFlags.All);
 			AbsoluteLayout.SetLayoutBounds(adjustContentLayout, new Rectangle(0, 0, 1, 1));
 
-			mLine = new CasioSettingLineButton
+			mLine = new DordarioSettingLineButton
 			{
 				AutomationId = "ATButton_Adjust",
 				Style = SettingsStyle.SettingHelpButton(linkLabel, itemWidth),
@@ -222,10 +222,10 @@ namespace EvtaBex
 			// The adjust row starts in the state given to the constructor.
 			mLine.IsEnabled = mButtonEnable;
 
-			CasioSeparator topSeparator2 = new CasioSeparator();
+			DordarioSeparator topSeparator2 = new DordarioSeparator();
 
 			//OK Button
-			mBtnOK = new CasioButton()
+			mBtnOK = new DordarioButton()
 			{
 				AutomationId = "ATButton_OK",
 				HorizontalTextAlignment = TextAlignment.Center,
@@ -397,20 +397,20 @@ namespace EvtaBex
 		/// </summary>
 		RelativeLayout CreateExampleLayout()
 		{
-			ICasioTheme appTheme = App.Model.AppTheme();
+			IDordarioTheme appTheme = App.Model.AppTheme();
 			IDependencyUtils dependencyUtils = DependencyService.Get<IDependencyUtils>();
 
 			RelativeLayout contentLayout = new RelativeLayout();
 
-			CasioShapeView baseView = new CasioShapeView
+			DordarioShapeView baseView = new DordarioShapeView
 			{
 				BackgroundColor = appTheme.GetBackgroundColor(AppTheme.COLOR_CELL),
 				BorderWidth = 0,
 				Corner = new bool[] { true, true, false, false },
 				CornerRadius = 2,
-				Shape = CasioShapeView.ShapeType.ROUND_RECT,
+				Shape = DordarioShapeView.ShapeType.ROUND_RECT,
 			};
-            CasioLabel baseLabel = new CasioLabel
+            DordarioLabel baseLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_ExapleTitle",
 				Text = AppResources.examples_of_everyday_products,
@@ -420,16 +420,16 @@ namespace EvtaBex
 				LineSpacingExtra = 3
 			};
 
-			CasioImage image1 = new CasioImage
+			DordarioImage image1 = new DordarioImage
 			{
 				Source = "cmn_figure_guide02"
 			};
-			CasioImage image2 = new CasioImage
+			DordarioImage image2 = new DordarioImage
 			{
 				Source = "cmn_figure_guide03"
 			};
 
-			CasioLabel imageLabel1 = new CasioLabel
+			DordarioLabel imageLabel1 = new DordarioLabel
 			{
                 AutomationId = "ATLabel_ExapleText1",
 				Text = AppResources.devices_with_built_in,
@@ -438,7 +438,7 @@ namespace EvtaBex
 				LineSpacingExtra = 3
 			};
 
-			CasioLabel imageLabel2 = new CasioLabel
+			DordarioLabel imageLabel2 = new DordarioLabel
 			{
                 AutomationId = "ATLabel_ExapleText2",
 				Text = AppResources.permanent_magnets_used_for,
@@ -447,10 +447,10 @@ namespace EvtaBex
 				LineSpacingExtra = 3
 			};
 
-			CasioSeparator bottomSeparator = new CasioSeparator();
+			DordarioSeparator bottomSeparator = new DordarioSeparator();
 
 			//Detail Button
-			CasioButton detailButton = new CasioButton()
+			DordarioButton detailButton = new DordarioButton()
 			{
 
 				AutomationId = "ATButton_Detail",
@@ -466,7 +466,7 @@ namespace EvtaBex
 			};
 
 			AbsoluteLayout al = new AbsoluteLayout();
-			CasioLabel detailLabel = new CasioLabel
+			DordarioLabel detailLabel = new DordarioLabel
 			{
 				AutomationId = "ATLabel_Detail",
 				VerticalTextAlignment = TextAlignment.Center,
@@ -476,7 +476,7 @@ namespace EvtaBex
 			};
 			al.Children.Add(detailLabel);
 
-			CasioImage detailImageView = new CasioImage
+			DordarioImage detailImageView = new DordarioImage
 			{
 				Source = "cmn_cell_disclosure_indicator"
 			};

@@ -1,6 +1,6 @@
 using System;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using EvtaBex.Resx;
 
@@ -10,7 +10,7 @@ namespace EvtaBex
     /// Base for the new-watch popup; subclasses supply the logo and model name shown, and the popup
     /// is only built once both overlay handlers are set.
     /// </summary>
-    abstract class DetectWatchPopup : CasioPopupBase
+    abstract class DetectWatchPopup : DordarioPopupBase
     {
         /// <summary>
         /// Image source for the logo; overriding it changes the picture above the model name.
@@ -113,16 +113,16 @@ namespace EvtaBex
         /// </summary>
         private void Update()
         {
-            var mTopBoxFrame = new CasioShapeView
+            var mTopBoxFrame = new DordarioShapeView
             {
                 BackgroundColor = Color.FromRgb(237, 237, 237),
                 BorderWidth = 0,
                 Corner = new[] { true, true, false, false },
                 CornerRadius = 4,
-                Shape = CasioShapeView.ShapeType.ROUND,
+                Shape = DordarioShapeView.ShapeType.ROUND,
             };
 
-            var mCloseButton = new CasioImageButton
+            var mCloseButton = new DordarioImageButton
             {
                 AutomationId = "ATButton_Close",
                 Padding = new Thickness(15, 15, 15, 15),
@@ -130,7 +130,7 @@ namespace EvtaBex
                 VerticalOptions = LayoutOptions.Start,
                 Source = "cmn_btn_close.png",
             };
-            var mMessage = new CasioLabel
+            var mMessage = new DordarioLabel
             {
                 AutomationId = "ATLabel_Text",
                 Margin = new Thickness(15, 0, 15, 0),
@@ -140,13 +140,13 @@ namespace EvtaBex
                 TextColor = Color.FromRgb(51, 51, 51),
                 Text = AppResources.a_new_watch_was_found,
             };
-            var mBrandLog = new CasioImage
+            var mBrandLog = new DordarioImage
             {
                 Source = BrandLogName,
                 Margin = new Thickness(0, 30, 0, 0),
                 HorizontalOptions = LayoutOptions.Center
             };
-            var mModelName = new CasioLabel
+            var mModelName = new DordarioLabel
             {
                 AutomationId = "ATLabel_ModelName",
                 Text = ModelName,
@@ -156,23 +156,23 @@ namespace EvtaBex
                 TextColor = Color.FromRgb(51, 51, 51),
             };
 
-            var mBottomBoxFrame = new CasioShapeView
+            var mBottomBoxFrame = new DordarioShapeView
             {
                 BackgroundColor = Color.FromRgb(255, 255, 255),
                 BorderWidth = 0,
                 Corner = new[] { false, false, true, true },
                 CornerRadius = 4,
-                Shape = CasioShapeView.ShapeType.ROUND,
+                Shape = DordarioShapeView.ShapeType.ROUND,
             };
 
-            var mRegistButton = new CasioImageButton
+            var mRegistButton = new DordarioImageButton
             {
                 AutomationId = "ATButton_RegistWatch",
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Children =
                 {
-                    new CasioLabel
+                    new DordarioLabel
                     {
                         AutomationId = "ATLabel_RegistWatch",
                         HeightRequest = 65,

@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using SyraZo;
 using SyraZo.ResourceRenewal;
 

@@ -1,5 +1,5 @@
 using System;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -8,7 +8,7 @@ namespace EvtaBex
     /// Test page that pushes copies of itself with an ever-increasing level; there is no limit on
     /// depth.
     /// </summary>
-    class DummyTopPage : CasioContentPage
+    class DummyTopPage : DordarioContentPage
     {
         StackLayout mLayout;
         int mLevel;
@@ -24,13 +24,13 @@ namespace EvtaBex
             Content = mLayout;
             Content.BackgroundColor = Color.Transparent;
 
-            CasioLabel mLabel = new CasioLabel {
+            DordarioLabel mLabel = new DordarioLabel {
                 HorizontalTextAlignment = TextAlignment.Center,
                 Text = "This is " + Title + ".",
             };
             mLayout.Children.Add(mLabel);
 
-            CasioButton mButton = new CasioButton
+            DordarioButton mButton = new DordarioButton
             {
                 Text = "Next page",
             };

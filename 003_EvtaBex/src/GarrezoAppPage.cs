@@ -1,5 +1,5 @@
 using System;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using SyraZo;
 using EvtaBex.Resx;
@@ -13,7 +13,7 @@ namespace EvtaBex
     /// <summary>
     /// Garrezo app page.
     /// </summary>
-    public class GarrezoAppPage : CasioContentPage
+    public class GarrezoAppPage : DordarioContentPage
     {
         #region Settings Navigation
 
@@ -317,11 +317,11 @@ namespace EvtaBex
             if (mDAChargingOverlay == null)
             {
                 mDAChargingOverlay = new DAChargingOverlay(null, isSupportCenterButton, isSupportCenterSolarCell);
-                var margin = CasioNavigationPage.ContentsAreaMargin;
+                var margin = DordarioNavigationPage.ContentsAreaMargin;
                 // The overlay fills the content area below the status bar. Its top is shifted down
                 // by STATUS_BAR_HEIGHT and its height is reduced by the same amount. The same
                 // calculation is used for the other warning overlays.
-                Rectangle vBounds = new Rectangle(margin.Left, margin.Top + CasioViewConstants.STATUS_BAR_HEIGHT, Navigation.Width - margin.HorizontalThickness, Navigation.Height - margin.VerticalThickness - CasioViewConstants.STATUS_BAR_HEIGHT);
+                Rectangle vBounds = new Rectangle(margin.Left, margin.Top + DordarioViewConstants.STATUS_BAR_HEIGHT, Navigation.Width - margin.HorizontalThickness, Navigation.Height - margin.VerticalThickness - DordarioViewConstants.STATUS_BAR_HEIGHT);
 
                 //Show the overlay.
                 mDAChargingOverlay.WidthRequest = vBounds.Width;
@@ -432,8 +432,8 @@ namespace EvtaBex
             if (mDAContactSupportOverlay == null)
             {
                 mDAContactSupportOverlay = new DAContactSupportOverlay(null, isBattery);
-                var margin = CasioNavigationPage.ContentsAreaMargin;
-                Rectangle vBounds = new Rectangle(margin.Left, margin.Top + CasioViewConstants.STATUS_BAR_HEIGHT, Navigation.Width - margin.HorizontalThickness, Navigation.Height - margin.VerticalThickness - CasioViewConstants.STATUS_BAR_HEIGHT);
+                var margin = DordarioNavigationPage.ContentsAreaMargin;
+                Rectangle vBounds = new Rectangle(margin.Left, margin.Top + DordarioViewConstants.STATUS_BAR_HEIGHT, Navigation.Width - margin.HorizontalThickness, Navigation.Height - margin.VerticalThickness - DordarioViewConstants.STATUS_BAR_HEIGHT);
 
                 //Show the overlay.
                 mDAContactSupportOverlay.WidthRequest = vBounds.Width;
@@ -524,8 +524,8 @@ namespace EvtaBex
                 // connection drops later, DisconnectDAMagneticEnvironmentOverlay disables the
                 // overlay's buttons.
                 mDAMagneticEnvironmentOverlay = new DAMagneticEnvironmentOverlay(App.Model.IsConnected, null);
-                var margin = CasioNavigationPage.ContentsAreaMargin;
-                Rectangle vBounds = new Rectangle(margin.Left, margin.Top + CasioViewConstants.STATUS_BAR_HEIGHT, Navigation.Width - margin.HorizontalThickness, Navigation.Height - margin.VerticalThickness - CasioViewConstants.STATUS_BAR_HEIGHT);
+                var margin = DordarioNavigationPage.ContentsAreaMargin;
+                Rectangle vBounds = new Rectangle(margin.Left, margin.Top + DordarioViewConstants.STATUS_BAR_HEIGHT, Navigation.Width - margin.HorizontalThickness, Navigation.Height - margin.VerticalThickness - DordarioViewConstants.STATUS_BAR_HEIGHT);
 
                 //Show the overlay.
                 mDAMagneticEnvironmentOverlay.WidthRequest = vBounds.Width;
@@ -977,7 +977,7 @@ namespace EvtaBex
         /// <param name="aBGTo">A BG to.</param>
         /// <param name="aNavigation">A navigation.</param>
         /// <param name="aImmediate">If set to <c>true</c> a immediate.</param>
-        protected Animation PageFadeOutAnimation(CasioContentPage aPageFrom, CasioContentPage aPageTo, View aBGFrom, View aBGTo, CasioNavigationPage aNavigation, bool aImmediate)
+        protected Animation PageFadeOutAnimation(DordarioContentPage aPageFrom, DordarioContentPage aPageTo, View aBGFrom, View aBGTo, DordarioNavigationPage aNavigation, bool aImmediate)
         {
             Animation out_animation = new Animation();
 
@@ -1053,7 +1053,7 @@ namespace EvtaBex
         /// <param name="bg_to">Bg to.</param>
         /// <param name="navigation">Navigation.</param>
         /// <param name="immediate">If set to <c>true</c> immediate.</param>
-        public static Animation SlideUpAnimation(CasioContentPage page_from, CasioContentPage page_to, View bg_from, View bg_to, CasioNavigationPage navigation, bool immediate)
+        public static Animation SlideUpAnimation(DordarioContentPage page_from, DordarioContentPage page_to, View bg_from, View bg_to, DordarioNavigationPage navigation, bool immediate)
         {
             Animation vAnimation = new Animation();
 
@@ -1101,7 +1101,7 @@ namespace EvtaBex
         /// <param name="bg_to">Bg to.</param>
         /// <param name="navigation">Navigation.</param>
         /// <param name="immediate">If set to <c>true</c> immediate.</param>
-        protected Animation PageSlideDownAnimation(CasioContentPage page_from, CasioContentPage page_to, View bg_from, View bg_to, CasioNavigationPage navigation, bool immediate)
+        protected Animation PageSlideDownAnimation(DordarioContentPage page_from, DordarioContentPage page_to, View bg_from, View bg_to, DordarioNavigationPage navigation, bool immediate)
         {
             Animation vAnimation = new Animation();
 
@@ -1276,7 +1276,7 @@ namespace EvtaBex
         /// <param name="aMaxLine">A max line.</param>
         /// <param name="aMinimumFontSize">A minimum font size.</param>
         /// <param name="aEllipsize">If set to <c>true</c> a ellipsize.</param>
-        public static void FitFontSize(CasioLabel aLabel, Double aWidth, Int32 aMaxLine, Double aMinimumFontSize, bool aEllipsize)
+        public static void FitFontSize(DordarioLabel aLabel, Double aWidth, Int32 aMaxLine, Double aMinimumFontSize, bool aEllipsize)
         {
             IDependencyUtils vUtils = DependencyService.Get<IDependencyUtils>();
 
@@ -1315,7 +1315,7 @@ namespace EvtaBex
                 if (vLines > aMaxLine)
                 {
                     aLabel.MaxLines = aMaxLine;
-                    aLabel.Ellipsize = CasioLabel.CasioLabelTruncate.END;
+                    aLabel.Ellipsize = DordarioLabel.DordarioLabelTruncate.END;
                 }
             }
         }

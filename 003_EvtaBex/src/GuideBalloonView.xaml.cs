@@ -1,6 +1,6 @@
 using System;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -28,10 +28,10 @@ namespace EvtaBex
 		// ************************************************************
 		// インスタンス変数の定義
 		// ************************************************************
-		private CasioShapeView mShape;				// 吹き出し背景のシェイプ
-		private CasioLabel mTitle;					// 吹き出しタイトル
-		private CasioLabel mDetail;					// 吹き出し詳細
-		private CasioImage mImage;					// 詳細遷移の為の矢印
+		private DordarioShapeView mShape;				// 吹き出し背景のシェイプ
+		private DordarioLabel mTitle;					// 吹き出しタイトル
+		private DordarioLabel mDetail;					// 吹き出し詳細
+		private DordarioImage mImage;					// 詳細遷移の為の矢印
 		private WinType mWinType;					// 画面モード
 
 		/// <summary>
@@ -129,7 +129,7 @@ namespace EvtaBex
 		private void InitLayoutWithTitle(WinType link_type)
 		{
 			// テーマ
-			ICasioTheme theme = App.Model.AppTheme();
+			IDordarioTheme theme = App.Model.AppTheme();
 
 			// コンテナ用のスタックレイアウト初期化
 			StackLayout container = new StackLayout
@@ -147,7 +147,7 @@ namespace EvtaBex
 			};
 
 			// 背景シェイプ初期化
-			mShape = new CasioShapeView
+			mShape = new DordarioShapeView
 			{
 				BorderWidth = 0
 			};
@@ -169,7 +169,7 @@ namespace EvtaBex
 			);
 
 			// タイトル初期化
-			mTitle = new CasioLabel
+			mTitle = new DordarioLabel
 			{
 				HorizontalOptions		= LayoutOptions.Center,
 				HorizontalTextAlignment = TextAlignment.Center,
@@ -182,7 +182,7 @@ namespace EvtaBex
 			};
 
 			// 詳細初期化
-			mDetail = new CasioLabel
+			mDetail = new DordarioLabel
 			{
 				HorizontalOptions = LayoutOptions.Center,
 				HorizontalTextAlignment = TextAlignment.Center,
@@ -214,7 +214,7 @@ namespace EvtaBex
 				};
 
 				// 遷移矢印
-				CasioImage image = new CasioImage();
+				DordarioImage image = new DordarioImage();
 
 				// 各パーツの詳細設定
 				if (link_type == WinType.TitleAndLinkNext)
@@ -292,7 +292,7 @@ namespace EvtaBex
 		private void InitLayoutNoTitleAndLinkNext()
 		{
 			// テーマ
-			ICasioTheme theme = App.Model.AppTheme();
+			IDordarioTheme theme = App.Model.AppTheme();
 
 			// コンテナ用のスタックレイアウト初期化
 			StackLayout container = new StackLayout
@@ -308,7 +308,7 @@ namespace EvtaBex
 			};
 
 			// 背景シェイプ初期化
-			this.mShape = new CasioShapeView
+			this.mShape = new DordarioShapeView
 			{
 				BackgroundColor = Color.White,
 				BorderWidth = 0,
@@ -330,7 +330,7 @@ namespace EvtaBex
 			);
 
 			// 詳細初期化
-			mDetail = new CasioLabel
+			mDetail = new DordarioLabel
 			{
 				HorizontalTextAlignment = TextAlignment.Center,
 				Margin = new Thickness(
@@ -343,7 +343,7 @@ namespace EvtaBex
 			};
 
 			// 遷移矢印
-			CasioImage image = new CasioImage();
+			DordarioImage image = new DordarioImage();
 			// The arrow takes the outer margins on top, right and bottom, matching the detail's
 			// vertical margins so both rows line up.
 			image.Margin = new Thickness(
@@ -372,7 +372,7 @@ namespace EvtaBex
         private void InitLayoutNoTitleAndLinkNextPadding(Thickness padding)
         {
             // テーマ
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // コンテナ用のスタックレイアウト初期化
             StackLayout container = new StackLayout
@@ -388,7 +388,7 @@ namespace EvtaBex
             };
 
             // 背景シェイプ初期化
-            this.mShape = new CasioShapeView
+            this.mShape = new DordarioShapeView
             {
                 BackgroundColor = Color.White,
                 BorderWidth = 0,
@@ -410,7 +410,7 @@ namespace EvtaBex
             );
 
             // 詳細初期化
-            mDetail = new CasioLabel
+            mDetail = new DordarioLabel
             {
                 HorizontalTextAlignment = TextAlignment.Center,
                 Margin = new Thickness(
@@ -423,7 +423,7 @@ namespace EvtaBex
             };
 
             // 遷移矢印
-            mImage = new CasioImage();
+            mImage = new DordarioImage();
             // Unlike the other kinds the arrow is kept in mImage, because GetWidth and SetWidth
             // read its right margin for this kind.
             mImage.Margin = new Thickness(
@@ -453,7 +453,7 @@ namespace EvtaBex
         private void InitVLayoutNoTitleAndLinkAtBottom()
 		{
 			// テーマ
-			ICasioTheme theme = App.Model.AppTheme();
+			IDordarioTheme theme = App.Model.AppTheme();
 
 			// コンテナ用のスタックレイアウト初期化
 			StackLayout container = new StackLayout
@@ -469,7 +469,7 @@ namespace EvtaBex
 			};
 
 			// 背景シェイプ初期化
-			this.mShape = new CasioShapeView
+			this.mShape = new DordarioShapeView
 			{
 				BackgroundColor = Color.White,
 				BorderWidth = 0,
@@ -491,7 +491,7 @@ namespace EvtaBex
 			);
 
 			// 詳細初期化
-			mDetail = new CasioLabel
+			mDetail = new DordarioLabel
 			{
 				HorizontalTextAlignment = TextAlignment.End,
 				Margin = new Thickness(OUT_MARGIN),
@@ -501,7 +501,7 @@ namespace EvtaBex
 			};
 
 			// 遷移矢印
-			CasioImage image = new CasioImage();
+			DordarioImage image = new DordarioImage();
 			image.Margin = new Thickness(
 				0,
 				OUT_MARGIN,
@@ -890,7 +890,7 @@ namespace EvtaBex
 		/// 本来整数値で来ないといけない幅が小数点付きで来てしまうため、少数部を切り捨てます
 		/// </summary>
 		/// <value>The width of the label.</value>
-		private double GetLabelWidth(CasioLabel aLabel)
+		private double GetLabelWidth(DordarioLabel aLabel)
 		{
 			string font_name = aLabel.DesignFont;
 			double font_size = aLabel.FontSize;
@@ -932,12 +932,12 @@ namespace EvtaBex
 		/// ラベルの余白含んだ横幅設定
 		/// </summary>
 		/// <value>The width of the label.</value>
-		private double GetMarginWidth(CasioLabel aLabel)
+		private double GetMarginWidth(DordarioLabel aLabel)
 		{
 			// Horizontal margins only; padding is added separately by callers.
 			return aLabel.Margin.Left + aLabel.Margin.Right;
 		}
-		private double GetMarginHeight(CasioLabel aLabel)
+		private double GetMarginHeight(DordarioLabel aLabel)
 		{
 			return aLabel.Margin.Top + aLabel.Margin.Bottom;
 		}

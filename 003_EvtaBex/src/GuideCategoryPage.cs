@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex {
     /// <summary>
@@ -39,8 +39,8 @@ namespace EvtaBex {
 		/// start-up and tapping it does nothing.
 		/// </summary>
 		protected int mCateSelectIndex = 0;
-        protected Dictionary<CateId, CasioLabel> mCategoryLabels;
-        protected Dictionary<CateId, CasioCheckboxContainer> mCategoryItems;
+        protected Dictionary<CateId, DordarioLabel> mCategoryLabels;
+        protected Dictionary<CateId, DordarioCheckboxContainer> mCategoryItems;
 	    protected Dictionary<CateId, View> mDetailBackground;
 
         //--------------------------------------------------
@@ -106,12 +106,12 @@ namespace EvtaBex {
         //=========================================================================================
         // Private Method
         private void InitializePage(ShowType show_type) {
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
             mShowType = show_type;
             Title = Resx.AppResources.guide;
 
-            mCategoryLabels = new Dictionary<CateId, CasioLabel>();
-            mCategoryItems = new Dictionary<CateId, CasioCheckboxContainer>();
+            mCategoryLabels = new Dictionary<CateId, DordarioLabel>();
+            mCategoryItems = new Dictionary<CateId, DordarioCheckboxContainer>();
             mDetailLayouts = new Dictionary<CateId, AbsoluteLayout>();
             mDetailBackground = new Dictionary<CateId, View>();
 
@@ -160,7 +160,7 @@ namespace EvtaBex {
                 // GetValueOrDefault gives null for a category with no content, and the next line
                 // would then throw, so every key in Categories() needs an entry.
                 GuideContent vContent = mGuideContent.GetValueOrDefault(key);
-                var vImage = new CasioImage {
+                var vImage = new DordarioImage {
                     Source = vContent.ImageSourceName,
                     IsVisible = false
                 };
@@ -224,7 +224,7 @@ namespace EvtaBex {
             };
             int vCounter = 0;
             foreach (CateId key in Categories()) {
-	            var vLabel = new CasioLabel() {
+	            var vLabel = new DordarioLabel() {
 		            AutomationId = "ATLabel_Cate" + (int) key,
 		            Text = mGuideContent[key].CategoryName,
 		            NonJapaneseFontFamily = mGuideContent[key].NonJapaneseFontFamilyForCategory,
@@ -236,7 +236,7 @@ namespace EvtaBex {
 	            AbsoluteLayout.SetLayoutBounds(vLabel, new Rectangle(0, 0, 1, 1));
 	            mCategoryLabels.Add(key, vLabel);
 
-	            var vItem = new CasioCheckboxContainer() {
+	            var vItem = new DordarioCheckboxContainer() {
 		            AutomationId = "ATCheckbox_Cate" + (int) key,
 		            StateMode = CheckBoxMode.Switch,
 		            RadioGroup = this
@@ -273,7 +273,7 @@ namespace EvtaBex {
             vCounter = 1;
             // Separators between columns only, so columns-1 of them.
             while ( vCounter < vColumn ) {
-            	var vVseparator = new CasioSeparator();
+            	var vVseparator = new DordarioSeparator();
                 double xPos = (double)vCounter / (double)vColumn;
             	AbsoluteLayout.SetLayoutFlags(vVseparator, AbsoluteLayoutFlags.HeightProportional|AbsoluteLayoutFlags.XProportional);
             	AbsoluteLayout.SetLayoutBounds(vVseparator, new Rectangle(xPos, 0, CATEGORY_V_SEPARATOR_WIDTH, 1));
@@ -285,7 +285,7 @@ namespace EvtaBex {
             vCounter = 1;
             // Runs up to and including vRow, so a line also sits under the last row.
             while ( vCounter <= vRow ) {
-            	var vHseparator = new CasioSeparator();
+            	var vHseparator = new DordarioSeparator();
                 double yPos = (double)vCounter / (double)vRow;
             	AbsoluteLayout.SetLayoutFlags(vHseparator, AbsoluteLayoutFlags.WidthProportional|AbsoluteLayoutFlags.YProportional);
             	AbsoluteLayout.SetLayoutBounds(vHseparator, new Rectangle(0, yPos, 1, CATEGORY_H_SEPARATOR_HEIGHT));
@@ -404,7 +404,7 @@ namespace EvtaBex {
             return new Rectangle(aX, aY, aWidth, aHeight);
         }
 
-        protected void OnTapAction(CasioCompoundControl tapped_control, GarrezoAppPage next_page) {
+        protected void OnTapAction(DordarioCompoundControl tapped_control, GarrezoAppPage next_page) {
             if ( next_page == null ) {
                 Navigation.Pop();
                 return;
@@ -433,7 +433,7 @@ namespace EvtaBex {
         }
 
         protected void SwitchCategorySelector(int aCateSelectIndex) {
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
             var vSelectOnColor = Color.White;
             var vSelectOffColor = Color.White;
             var vBgOnColor = theme.GetBackgroundColor(AppTheme.COLOR_GUIDE_CATE_ON);
@@ -535,7 +535,7 @@ namespace EvtaBex {
         /// afterwards; any WidthRequest set on the label wins over the measured width. E.g.
         /// "ab\nabcd" returns the width of "abcd".
         /// </summary>
-        internal static double GetWidth(CasioLabel aLabel) {
+        internal static double GetWidth(DordarioLabel aLabel) {
             String vText = aLabel.Text;
             String NEW_LINE_STRING = "\n";
 
@@ -591,7 +591,7 @@ namespace EvtaBex {
             internal string CategoryName {
                 get; set;
             }
-            internal CasioLabel.CasioLabelFontFamily NonJapaneseFontFamilyForCategory {
+            internal DordarioLabel.DordarioLabelFontFamily NonJapaneseFontFamilyForCategory {
                 get; set;
             }
             internal string ImageSourceName {

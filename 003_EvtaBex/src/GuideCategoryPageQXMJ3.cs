@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 namespace EvtaBex
@@ -117,7 +117,7 @@ namespace EvtaBex
 			// since the layout starts below all three. Passing aHeight 0 yields the center line
 			// itself rather than a top edge. Example: with center 316 and height 420, the top edge
 			// is 316 - 210 = 106, before the bar heights are taken off.
-			return (aCenterY - aHeight / 2.0) - CasioViewConstants.STATUS_BAR_HEIGHT - CasioViewConstants.NAVIGATION_BAR_HEIGHT - CATEGORY_BAR_HEIGHT;
+			return (aCenterY - aHeight / 2.0) - DordarioViewConstants.STATUS_BAR_HEIGHT - DordarioViewConstants.NAVIGATION_BAR_HEIGHT - CATEGORY_BAR_HEIGHT;
 		}
 		/// <summary>
 		/// コンストラクタ
@@ -271,7 +271,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.WorldTime].Children.Add(lView1);
 
 			// View外部領域タップ可能領域
-			var view1TapArea = new CasioCompoundControl {
+			var view1TapArea = new DordarioCompoundControl {
 				AutomationId	= "ATControl_Detail1"
 			};
 			// Both categories attach the same handler, so a tap in either opens the connection
@@ -302,7 +302,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.WorldTime].Children.Add(lView4);
 
 			// View外部領域タップ可能領域
-			var view4TapArea = new CasioCompoundControl {
+			var view4TapArea = new DordarioCompoundControl {
 				AutomationId = "ATControl_Detail2"
 			};
 			// Tapping the area over the receive balloon opens the time reception guide.
@@ -310,7 +310,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.WorldTime].Children.Add(view4TapArea);
 
 			// "ワールドタイム"ラベル
-			var label1 = new CasioLabel {
+			var label1 = new DordarioLabel {
 				Text				= AppResources.guide_world_time,
 				AutomationId		= "ATLabel_WorldTimeLabel1",
 				Style				= GuideStyle.GuideLabelStyle(),
@@ -320,7 +320,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.WorldTime].Children.Add(label1);
 
 			// "曜日"ラベル
-			var label2 = new CasioLabel {
+			var label2 = new DordarioLabel {
 				Text				= AppResources.guide_day,
 				AutomationId		= "ATLabel_WorldTimeLabel2",
 				Style				= GuideStyle.GuideLabelStyle(),
@@ -330,7 +330,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.WorldTime].Children.Add(label2);
 
 			// "24時間針"ラベル
-			var label3 = new CasioLabel {
+			var label3 = new DordarioLabel {
 				Text				= AppResources.guide_24_hour_hand,
 				AutomationId		= "ATLabel_WorldTimeLabel3",
 				Style				= GuideStyle.GuideLabelStyle(),
@@ -366,7 +366,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(lView1);
 
 			// View外部領域タップ可能領域
-			var view1TapArea = new CasioCompoundControl {
+			var view1TapArea = new DordarioCompoundControl {
 				AutomationId	= "ATControl_Detail3"
 			};
 			// Shares the world time handler, so a tap here also opens the connection guide.
@@ -382,7 +382,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(lView2);
 
 			// "5時計回"ラベル
-			var label1 = new CasioLabel
+			var label1 = new DordarioLabel
 			{
 				Text = AppResources.guide_stopwatch_seconds,
 				AutomationId = "ATLabel_StopWatchLabel1",
@@ -393,7 +393,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(label1);
 
 			// "9"ラベル
-			var label2 = new CasioLabel
+			var label2 = new DordarioLabel
 			{
 				Text = AppResources.guide_start_stop,
 				AutomationId = "ATLabel_StopWatchLabel2",
@@ -404,7 +404,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(label2);
 
 			// "10"ラベル
-			var label3 = new CasioLabel
+			var label3 = new DordarioLabel
 			{
 				Text = AppResources.guide_reset,
 				AutomationId = "ATLabel_StopWatchLabel3",
@@ -415,7 +415,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(label3);
 
 			// "モード"ラベル
-			var label4 = new CasioLabel
+			var label4 = new DordarioLabel
 			{
 				Text = GarrezoAppPage.ReplaceLineCode(AppResources.guide_stopwatch_mode),
 				AutomationId = "ATLabel_StopWatchLabel4",
@@ -426,7 +426,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(label4);
 
 			// "3時針/2分針"
-			var label5 = new CasioLabel
+			var label5 = new DordarioLabel
 			{
 				Text = GarrezoAppPage.ReplaceLineCode(AppResources.guide_stopwatch_hours_minutes),
 				AutomationId = "ATLabel_StopWatchLabel5",
@@ -520,7 +520,7 @@ namespace EvtaBex
 			/*
 				ラベル部分を配置
 			*/
-			var lVLabel1 = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWorldTime);
+			var lVLabel1 = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWorldTime);
 			// Adds one unit to the measured width so the label is not pinned exactly to its text
 			// width, which on some devices makes the text wrap.
 			double lLblWidth1 = GetWidth(lVLabel1) + 1.0F;	// 横幅までギリギリで固定すると、端末依存で折り返すのを防ぐ
@@ -529,7 +529,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutFlags(lVLabel1, AbsoluteLayoutFlags.None);
 			AbsoluteLayout.SetLayoutBounds(lVLabel1, new Rectangle(lPos.X, lPos.Y, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-			var lVLabel2 = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWeek);
+			var lVLabel2 = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWeek);
 			double lLblWidth2 = GetWidth(lVLabel2) + 1.0F;
 			double lLblHeight2 = mUtil.GetHeight2(lVLabel2, lLblWidth2);
 			lPos = ToScreenPositonTopLeft(lWatchTopPosY, 136, 36, lLblWidth2, lLblHeight2);
@@ -537,7 +537,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds(lVLabel2, new Rectangle(lPos.X, lPos.Y, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
 			// ラベル左側配置
-			var lVLabel4 = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblHand24hour);
+			var lVLabel4 = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblHand24hour);
 			double lWidth5 = GetWidth(lVLabel4) + 1.0F;
 			double lHeight5 = mUtil.GetHeight2(lVLabel4, lWidth5);
 			// The negative vertical offset puts this label on the other side of the center line
@@ -600,7 +600,7 @@ namespace EvtaBex
 			/*
 				2-1 "5時計回"ラベル
 			*/
-			var lVLabel1 = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandSec);
+			var lVLabel1 = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandSec);
 			double lLblWidth1 = GetWidth(lVLabel1);
 			double lLblHeight1 = mUtil.GetHeight2(lVLabel1, lLblWidth1);
 			lPos = ToScreenPositonTopLeft (lWatchTopPosY, LABEL_OFFSET_LEFT, LABEL_OFFSET_TOP, lLblWidth1, lLblHeight1);
@@ -610,7 +610,7 @@ namespace EvtaBex
 			/*
 				2-2 "9"ラベル
 			*/
-			var lVLabel2 = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblStartStop);
+			var lVLabel2 = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblStartStop);
 			double lLblWidth2 = GetWidth(lVLabel2);
 			double lLblHeight2 = mUtil.GetHeight2(lVLabel2, lLblWidth2);
 			lPos = ToScreenPositonTopRight (lWatchTopPosY, LABEL_OFFSET_RIGHT, LABEL_OFFSET_TOP, lLblWidth2, lLblHeight2);
@@ -620,7 +620,7 @@ namespace EvtaBex
 			/*
 				3-10 "10"ラベル
 			*/
-			var lVLabel3 = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblReset);
+			var lVLabel3 = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblReset);
 			double lLblWidth3 = GetWidth(lVLabel3);
 			double lLblHeight3 =  mUtil.GetHeight2(lVLabel3, lLblWidth3);
 			lPos = ToScreenPositonBottomRight (lWatchTopPosY, LABEL_OFFSET_RIGHT, LABEL_OFFSET_BOTTOM, lLblWidth3, lLblHeight3);
@@ -630,7 +630,7 @@ namespace EvtaBex
 			/*
 				4 "モード"ラベル
 			*/
-			var lVLabel4 = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblMode);
+			var lVLabel4 = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblMode);
 			double lLblWidth4 = GetWidth(lVLabel4);
 			double lLblHeight4 = mUtil.GetHeight2(lVLabel4, lLblWidth4);
 			// Offsets differ from the shared constants so the mode label sits 74 further out than
@@ -642,7 +642,7 @@ namespace EvtaBex
 			/*
 				5 "3時針/2分針"ラベル
 			*/
-			var lVLabel5 = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandHourMin);
+			var lVLabel5 = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandHourMin);
 			double lLblWidth5 = GetWidth(lVLabel5);
 			double lLblHeight5 = mUtil.GetHeight2(lVLabel5, lLblWidth5);
 			lPos = ToScreenPositonBottomCenter (lWatchTopPosY, LABEL_OFFSET_BOTTOM + 33, lLblWidth5, lLblHeight5);
@@ -666,7 +666,7 @@ namespace EvtaBex
 		{
 			// A new guide page is created on every tap; the sender is the tapped control and is
 			// handed to OnTapAction with it.
-			OnTapAction ((CasioCompoundControl)aSender, new GuideBLEConnectionPageQXMJ3());
+			OnTapAction ((DordarioCompoundControl)aSender, new GuideBLEConnectionPageQXMJ3());
 		}
 
 		/// <summary>
@@ -676,7 +676,7 @@ namespace EvtaBex
 		{
 			// A new guide page is created on every tap; the sender is the tapped control and is
 			// handed to OnTapAction with it.
-			OnTapAction ((CasioCompoundControl)aSender, new GuideTimeReceptionPageQXMJ3());
+			OnTapAction ((DordarioCompoundControl)aSender, new GuideTimeReceptionPageQXMJ3());
 		}
 	}
 }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -85,7 +85,7 @@ namespace EvtaBex
         /// </summary>
         private static double CalcWatchTopYpos(double aCenterY, double aHeight)
         {
-            return aCenterY - aHeight / 2 - CasioViewConstants.STATUS_BAR_HEIGHT - CasioViewConstants.NAVIGATION_BAR_HEIGHT - CATEGORY_BAR_HEIGHT;
+            return aCenterY - aHeight / 2 - DordarioViewConstants.STATUS_BAR_HEIGHT - DordarioViewConstants.NAVIGATION_BAR_HEIGHT - CATEGORY_BAR_HEIGHT;
         }
 
         public GuideCategoryPageQXMJ5(GuideCategoryPage.ShowType aShowType) : base(aShowType)
@@ -188,7 +188,7 @@ namespace EvtaBex
             blnConnect.DetailAutomationId = "ATLabel_WorldTimeView1Detail";
             mDetailLayouts[CateId.WorldTime].Children.Add(blnConnect);
 
-            CasioCompoundControl view_Detail1 = new CasioCompoundControl { AutomationId = "ATControl_Detail1" };
+            DordarioCompoundControl view_Detail1 = new DordarioCompoundControl { AutomationId = "ATControl_Detail1" };
             view_Detail1.Clicked += View1TapArea_Clicked;
             mDetailLayouts[CateId.WorldTime].Children.Add(view_Detail1);
 
@@ -216,12 +216,12 @@ namespace EvtaBex
             blnReceive.DetailAutomationId = "ATLabel_WorldTimeView4Detail";
             mDetailLayouts[CateId.WorldTime].Children.Add(blnReceive);
 
-            CasioCompoundControl view_Detail2 = new CasioCompoundControl { AutomationId = "ATControl_Detail2" };
+            DordarioCompoundControl view_Detail2 = new DordarioCompoundControl { AutomationId = "ATControl_Detail2" };
             view_Detail2.Clicked += View4TapArea_Clicked;
             mDetailLayouts[CateId.WorldTime].Children.Add(view_Detail2);
 
             //world time
-            CasioLabel lblWorldTime = new CasioLabel()
+            DordarioLabel lblWorldTime = new DordarioLabel()
             {
                 Text = EvtaBex.Resx.AppResources.guide_world_time,
                 AutomationId = "ATLabel_WorldTimeLabel1",
@@ -232,7 +232,7 @@ namespace EvtaBex
             mDetailLayouts[CateId.WorldTime].Children.Add(lblWorldTime);
 
             //day
-            CasioLabel lblWeek = new CasioLabel()
+            DordarioLabel lblWeek = new DordarioLabel()
             {
                 Text = EvtaBex.Resx.AppResources.guide_day,
                 AutomationId = "ATLabel_WorldTimeLabel2",
@@ -243,7 +243,7 @@ namespace EvtaBex
             mDetailLayouts[CateId.WorldTime].Children.Add(lblWeek);
 
             //24-Hour
-            CasioLabel lblHand24hour = new CasioLabel()
+            DordarioLabel lblHand24hour = new DordarioLabel()
             {
                 Text = EvtaBex.Resx.AppResources.guide_24_hour_hand,
                 AutomationId = "ATLabel_WorldTimeLabel3",
@@ -279,7 +279,7 @@ namespace EvtaBex
             blnConnect.DetailAutomationId = "ATLabel_StopWatchView1Detail";
             mDetailLayouts[CateId.StopWatch].Children.Add(blnConnect);
 
-            CasioCompoundControl view_Detail3 = new CasioCompoundControl { AutomationId = "ATControl_Detail3" };
+            DordarioCompoundControl view_Detail3 = new DordarioCompoundControl { AutomationId = "ATControl_Detail3" };
             view_Detail3.Clicked += View1TapArea_Clicked;
             mDetailLayouts[CateId.StopWatch].Children.Add(view_Detail3);
 
@@ -292,7 +292,7 @@ namespace EvtaBex
             mDetailLayouts[CateId.StopWatch].Children.Add(blnMode);
 
             //秒針
-            CasioLabel lblHandSec = new CasioLabel()
+            DordarioLabel lblHandSec = new DordarioLabel()
             {
                 Text = EvtaBex.Resx.AppResources.guide_stopwatch_seconds,
                 AutomationId = "ATLabel_StopWatchLabel1",
@@ -303,7 +303,7 @@ namespace EvtaBex
             mDetailLayouts[CateId.StopWatch].Children.Add(lblHandSec);
 
             //スタート/ストップ
-            CasioLabel lblStartStop = new CasioLabel()
+            DordarioLabel lblStartStop = new DordarioLabel()
             {
                 Text = EvtaBex.Resx.AppResources.guide_start_stop,
                 AutomationId = "ATLabel_StopWatchLabel2",
@@ -314,7 +314,7 @@ namespace EvtaBex
             mDetailLayouts[CateId.StopWatch].Children.Add(lblStartStop);
 
             //リセット
-            CasioLabel lblReset = new CasioLabel()
+            DordarioLabel lblReset = new DordarioLabel()
             {
                 Text = EvtaBex.Resx.AppResources.guide_reset,
                 AutomationId = "ATLabel_StopWatchLabel3",
@@ -325,7 +325,7 @@ namespace EvtaBex
             mDetailLayouts[CateId.StopWatch].Children.Add(lblReset);
 
             //針（時分）
-            CasioLabel lblHandHourMin = new CasioLabel()
+            DordarioLabel lblHandHourMin = new DordarioLabel()
             {
                 Text = ReplaceLineCode(EvtaBex.Resx.AppResources.guide_stopwatch_hours_minutes),
                 AutomationId = "ATLabel_StopWatchLabel4",
@@ -336,7 +336,7 @@ namespace EvtaBex
             mDetailLayouts[CateId.StopWatch].Children.Add(lblHandHourMin);
 
             //モード
-            CasioLabel lblMode = new CasioLabel()
+            DordarioLabel lblMode = new DordarioLabel()
             {
                 Text = ReplaceLineCode(EvtaBex.Resx.AppResources.guide_stopwatch_mode),
                 AutomationId = "ATLabel_StopWatchLabel5",
@@ -443,7 +443,7 @@ namespace EvtaBex
 
             //Lbl world time
             {
-                CasioLabel view = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWorldTime);
+                DordarioLabel view = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWorldTime);
                 double w = GetWidth(view) + 1;  //fontの問題で折り返してしまうので、ちょっと広げておく。
                 double h = mUtil.GetHeight2(view, w);
 
@@ -457,7 +457,7 @@ namespace EvtaBex
 
             //Lbl week
             {
-                CasioLabel view = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWeek);
+                DordarioLabel view = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWeek);
                 double w = GetWidth(view) + 1;  //centeringの問題で、文字列を短く表示するため、ちょっと長めに幅を取っていおく。
                 double h = mUtil.GetHeight2(view, w);
 
@@ -471,7 +471,7 @@ namespace EvtaBex
 
             //Lbl 24-Hour
             {
-                CasioLabel view = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblHand24hour);
+                DordarioLabel view = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblHand24hour);
                 double w = GetWidth(view) + 1;  //centeringの問題で、文字列を短く表示するため、ちょっと長めに幅を取っていおく。
                 double h = mUtil.GetHeight2(view, w);
 
@@ -544,7 +544,7 @@ namespace EvtaBex
 
             //Lbl 秒針
             {
-                CasioLabel view = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandSec);
+                DordarioLabel view = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandSec);
                 // Unlike the world time labels, no extra pixel is added to the width here.
                 double w = GetWidth(view);
                 double h = mUtil.GetHeight2(view, w);
@@ -557,7 +557,7 @@ namespace EvtaBex
 
             //Lbl スタート/ストップ
             {
-                CasioLabel view = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblStartStop);
+                DordarioLabel view = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblStartStop);
                 double w = GetWidth(view);
                 double h = mUtil.GetHeight2(view, w);
 
@@ -569,7 +569,7 @@ namespace EvtaBex
 
             //Lbl リセット
             {
-                CasioLabel view = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblReset);
+                DordarioLabel view = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblReset);
                 double w = GetWidth(view);
                 double h = mUtil.GetHeight2(view, w);
 
@@ -581,7 +581,7 @@ namespace EvtaBex
 
             //Lbl 針（時分）
             {
-                CasioLabel view = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandHourMin);
+                DordarioLabel view = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandHourMin);
                 double w = GetWidth(view);
                 double h = mUtil.GetHeight2(view, w);
 
@@ -595,7 +595,7 @@ namespace EvtaBex
 
             //Lbl モード
             {
-                CasioLabel view = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblMode);
+                DordarioLabel view = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblMode);
                 double w = GetWidth(view);
                 double h = mUtil.GetHeight2(view, w);
 
@@ -618,11 +618,11 @@ namespace EvtaBex
         #region ボタンクリック
         /// <summary>
         /// This handler is shared by the connect tap controls of both categories. The sender is
-        /// always one of those CasioCompoundControl instances.
+        /// always one of those DordarioCompoundControl instances.
         /// </summary>
         void View1TapArea_Clicked(object aSender, System.EventArgs aArg)
         {
-            OnTapAction((CasioCompoundControl)aSender, new GuideBLEConnectionPageQXMJ5());
+            OnTapAction((DordarioCompoundControl)aSender, new GuideBLEConnectionPageQXMJ5());
         }
 
         /// <summary>
@@ -630,7 +630,7 @@ namespace EvtaBex
         /// </summary>
         void View4TapArea_Clicked(object aSender, System.EventArgs aArg)
         {
-            OnTapAction((CasioCompoundControl)aSender, new GuideTimeReceptionPageQXMJ5());
+            OnTapAction((DordarioCompoundControl)aSender, new GuideTimeReceptionPageQXMJ5());
         }
         #endregion
     }

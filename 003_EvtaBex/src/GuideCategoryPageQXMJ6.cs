@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using AdobeAnalytics;
 using Xamarin.Forms;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 namespace EvtaBex
@@ -30,7 +30,7 @@ namespace EvtaBex
 		/// methods use as their origin.
 		/// </summary>
 		private static double CalcWatchTopYpos(double aCenterY, double aHeight) {
-			return aCenterY - aHeight / 2 - CasioViewConstants.STATUS_BAR_HEIGHT - CasioViewConstants.NAVIGATION_BAR_HEIGHT - CATEGORY_BAR_HEIGHT;
+			return aCenterY - aHeight / 2 - DordarioViewConstants.STATUS_BAR_HEIGHT - DordarioViewConstants.NAVIGATION_BAR_HEIGHT - CATEGORY_BAR_HEIGHT;
 		}
 		private const double WATCH_WIDTH = 270;
 		private const double WATCH_HEIGHT = 420;
@@ -228,7 +228,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.WorldTime].Children.Add(welabel_bln_connection);
 
 			// コントロールエリア（アプリとつなぐ）
-			var welabel_area1 = new CasioCompoundControl() {
+			var welabel_area1 = new DordarioCompoundControl() {
 				AutomationId = "ATControl_Detail1"
 			};
 			// The tap area is a separate control laid over the balloon. It is added after the
@@ -265,7 +265,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.WorldTime].Children.Add(welabel_bln_reception_finder);
 
 			// コントロールエリア（時刻修正情報受信・スマホ探す）
-			var welabel_area4 = new CasioCompoundControl() {
+			var welabel_area4 = new DordarioCompoundControl() {
 				AutomationId = "ATControl_Detail2"
 			};
 			// Same overlay arrangement as the connection balloon. This one opens the reception
@@ -274,7 +274,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.WorldTime].Children.Add(welabel_area4);
 
 			// ラベル（WorldTime）
-			var welabel_world_time = new CasioLabel {
+			var welabel_world_time = new DordarioLabel {
 				Text = AppResources.guide_world_time,
 				AutomationId = "ATLabel_WorldTimeLabel1",
 				Style = GuideStyle.GuideLabelStyle(),
@@ -284,7 +284,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.WorldTime].Children.Add(welabel_world_time);
 
 			// ラベル（曜日）
-			var welabel_week = new CasioLabel {
+			var welabel_week = new DordarioLabel {
 				Text = AppResources.guide_day,
 				AutomationId = "ATLabel_WorldTimeLabel2",
 				Style = GuideStyle.GuideLabelStyle(),
@@ -294,7 +294,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.WorldTime].Children.Add(welabel_week);
 
 			// ラベル（24時針）
-			var welabel_24hour = new CasioLabel {
+			var welabel_24hour = new DordarioLabel {
 				Text = AppResources.guide_24_hour_hand,
 				AutomationId = "ATLabel_WorldTimeLabel3",
 				Style = GuideStyle.GuideLabelStyle(),
@@ -330,7 +330,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(swlabel_bln_connection);
 
 			// コントロールエリア（アプリとつなぐ）
-			var swlabel_area1 = new CasioCompoundControl() {
+			var swlabel_area1 = new DordarioCompoundControl() {
 				AutomationId = "ATControl_Detail3"
 			};
 			// Both chapters share View1TapArea_Clicked, so both connection balloons open the same
@@ -349,7 +349,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(swlabel_bln_mode);
 
 			// ラベル（秒針）
-			var swlabel_hand_sec = new CasioLabel {
+			var swlabel_hand_sec = new DordarioLabel {
 				Text = AppResources.guide_stopwatch_seconds,
 				AutomationId = "ATLabel_StopWatchLabel1",
 				Style = GuideStyle.GuideLabelStyle(),
@@ -359,7 +359,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(swlabel_hand_sec);
 
 			// ラベル（スタート/ストップ）
-			var swlabel_startstop = new CasioLabel {
+			var swlabel_startstop = new DordarioLabel {
 				Text = AppResources.guide_start_stop,
 				AutomationId = "ATLabel_StopWatchLabel2",
 				Style = GuideStyle.GuideLabelStyle(),
@@ -369,7 +369,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(swlabel_startstop);
 
 			// ラベル（ラップ/リセット）
-			var swlabel_reset = new CasioLabel {
+			var swlabel_reset = new DordarioLabel {
 				Text = AppResources.guide_reset,
 				AutomationId = "ATLabel_StopWatchLabel3",
 				Style = GuideStyle.GuideLabelStyle(),
@@ -379,7 +379,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(swlabel_reset);
 
 			// ラベル（時針・分針）
-			var swlabel_hand_hour_min = new CasioLabel {
+			var swlabel_hand_hour_min = new DordarioLabel {
 				Text = ReplaceLineCode(AppResources.guide_stopwatch_hours_minutes),
 				AutomationId = "ATLabel_StopWatchLabel4",
 				Style = GuideStyle.GuideLabelStyle(),
@@ -389,7 +389,7 @@ namespace EvtaBex
 			mDetailLayouts[CateId.StopWatch].Children.Add(swlabel_hand_hour_min);
 
 			// ラベル（モード）
-			var swlabel_mode = new CasioLabel {
+			var swlabel_mode = new DordarioLabel {
 				Text = ReplaceLineCode(AppResources.guide_stopwatch_mode),
 				AutomationId = "ATLabel_StopWatchLabel5",
 				Style = GuideStyle.GuideLabelStyle(),
@@ -503,7 +503,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds(weblnreceptiontap, new Rectangle(pt.X, pt.Y, weblnreception_w, weblnreception_h));
 			
 			// 10）ワールドタイム
-			var lblWorldTime = (CasioLabel) mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWorldTime);
+			var lblWorldTime = (DordarioLabel) mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWorldTime);
 			// The label is measured one unit wider than its text, and its height is measured at
 			// that width. This differs from the stopwatch labels, which use the plain width.
 			double lblWorldTime_w = GetWidth(lblWorldTime) + 1, lblWorldTime_h = mUtil.GetHeight2(lblWorldTime, lblWorldTime_w);
@@ -514,14 +514,14 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds(lblWorldTime, new Rectangle(pt.X, pt.Y, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
 			// 11）曜日
-			var lblWeek = (CasioLabel) mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWeek);
+			var lblWeek = (DordarioLabel) mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWeek);
 			double lblWeek_w = GetWidth(lblWeek) + 1, lblWeek_h = mUtil.GetHeight2(lblWeek, lblWeek_w);
 			pt = ToScreenPositonTopLeft(watchCenterY, 136, 36, lblWeek_w, lblWeek_h);
 			AbsoluteLayout.SetLayoutFlags(lblWeek, AbsoluteLayoutFlags.None);
 			AbsoluteLayout.SetLayoutBounds(lblWeek, new Rectangle(pt.X, pt.Y, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			
 			// 12）24時針
-			var lblHandHour = (CasioLabel) mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblHand24hour);
+			var lblHandHour = (DordarioLabel) mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblHand24hour);
 			double lblHandHour_w = GetWidth(lblHandHour) + 1, lblHandHour_h = mUtil.GetHeight2(lblHandHour, lblHandHour_w);
 			// A negative offset is passed here: -(140 - 14) = -126.
 			pt = ToScreenPositonLeft(watchCenterY, 86, -(140 - 14), lblHandHour_w, lblHandHour_h);
@@ -582,7 +582,7 @@ namespace EvtaBex
 			    new Rectangle(pt.X, pt.Y, welweb_w, welweb_h));
 
 			// ７）
-			var welstsec = (CasioLabel) mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandSec);
+			var welstsec = (DordarioLabel) mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandSec);
 			double welstsec_w = GetWidth(welstsec), welstsec_h = mUtil.GetHeight2(welstsec, welstsec_w);
 			pt = ToScreenPositonTopLeft(watchCenterY, LABEL_OFFSET_LEFT, LABEL_OFFSET_TOP, welstsec_w, welstsec_h);
 			AbsoluteLayout.SetLayoutFlags(welstsec,
@@ -591,7 +591,7 @@ namespace EvtaBex
 			    new Rectangle(pt.X, pt.Y, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
 			// ８）
-			var welss = (CasioLabel) mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblStartStop);
+			var welss = (DordarioLabel) mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblStartStop);
 			double welss_w = GetWidth(welss), welss_h = mUtil.GetHeight2(welss, welss_w);
 			pt = ToScreenPositonTopRight(watchCenterY, LABEL_OFFSET_RIGHT, LABEL_OFFSET_TOP, welss_w, welss_h);
 			AbsoluteLayout.SetLayoutFlags(welss,
@@ -600,7 +600,7 @@ namespace EvtaBex
 			    new Rectangle(pt.X, pt.Y, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
 			// ９）
-			var welreset = (CasioLabel) mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblReset);
+			var welreset = (DordarioLabel) mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblReset);
 			double welreset_w = GetWidth(welreset), welreset_h = mUtil.GetHeight2(welreset, welreset_w);
 			pt = ToScreenPositonBottomRight(watchCenterY, LABEL_OFFSET_RIGHT, LABEL_OFFSET_BOTTOM, welreset_w, welreset_h);
 			AbsoluteLayout.SetLayoutFlags(welreset,
@@ -609,7 +609,7 @@ namespace EvtaBex
 			    new Rectangle(pt.X, pt.Y, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
 			// 10）
-			var welwatch = (CasioLabel) mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandHourMin);
+			var welwatch = (DordarioLabel) mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandHourMin);
 			double welwatch_w = GetWidth(welwatch), welwatch_h = mUtil.GetHeight2(welwatch, welwatch_w);
 			// 70 and 204 are offsets specific to this label, not the shared ones.
 			pt = ToScreenPositonBottomRight(watchCenterY, 70, 204, welwatch_w, welwatch_h);
@@ -619,7 +619,7 @@ namespace EvtaBex
 			    new Rectangle(pt.X, pt.Y, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
 			// 11）
-			var welmode2 = (CasioLabel) mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblMode);
+			var welmode2 = (DordarioLabel) mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblMode);
 			double welmode2_w = GetWidth(welmode2), welmode2_h = mUtil.GetHeight2(welmode2, welmode2_w);
 			// 163 is the bottom offset for this centred label.
 			pt = ToScreenPositonBottomCenter(watchCenterY, 163, welmode2_w, welmode2_h);
@@ -638,14 +638,14 @@ namespace EvtaBex
 		private void View1TapArea_Clicked(object aSender, System.EventArgs aArg)
 		{
 			// 「アプリとつなぐ」解説ページへ
-			OnTapAction((CasioCompoundControl) aSender, new GuideBLEConnectionPageQXMJ6());
+			OnTapAction((DordarioCompoundControl) aSender, new GuideBLEConnectionPageQXMJ6());
 		}
 
 		// 詳細説明ビューをタップした
 		private void View4TapArea_Clicked(object aSender, System.EventArgs aArg)
 		{
 			// 「時刻修正情報受信・スマホ探す」解説ページへ
-			OnTapAction((CasioCompoundControl) aSender, new GuideTimeReceptionPageQXMJ6());
+			OnTapAction((DordarioCompoundControl) aSender, new GuideTimeReceptionPageQXMJ6());
 		}
 		#endregion
 	}

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -36,17 +36,17 @@ namespace EvtaBex
         // class
         //----------------------------------------------------------
 
-        class SwitchingButton : CasioCheckboxContainer
+        class SwitchingButton : DordarioCheckboxContainer
         {
-            private CasioLabel mLabel;
+            private DordarioLabel mLabel;
             internal string Text { get { return mLabel.Text; } set { mLabel.Text = value; } }
             internal string TextAutomationId { get { return mLabel.AutomationId; } set { mLabel.AutomationId = value; } }
 
-            private CasioImage mImage;
+            private DordarioImage mImage;
 
             public SwitchingButton()
             {
-                mLabel = new CasioLabel
+                mLabel = new DordarioLabel
                 {
                     VerticalTextAlignment = TextAlignment.Center,
                     Margin = new Thickness(15),
@@ -56,7 +56,7 @@ namespace EvtaBex
                 };
                 AbsoluteLayout.SetLayoutFlags(mLabel, AbsoluteLayoutFlags.PositionProportional);
                 AbsoluteLayout.SetLayoutBounds(mLabel, new Rectangle(0.0, 0.0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
-                mImage = new CasioImage
+                mImage = new DordarioImage
                 {
                     WidthRequest = 15,
                     HeightRequest = 12,
@@ -92,9 +92,9 @@ namespace EvtaBex
             {
                 // 現在のコンテンツ領域の中央
                 if (App.Model.IsConnected)
-                    return CasioViewConstants.STATUS_BAR_HEIGHT + CONTENTS_AREA_HEIGHT * 0.62;
+                    return DordarioViewConstants.STATUS_BAR_HEIGHT + CONTENTS_AREA_HEIGHT * 0.62;
                 else
-                    return CasioViewConstants.STATUS_BAR_HEIGHT + CONTENTS_AREA_HEIGHT * 0.54;
+                    return DordarioViewConstants.STATUS_BAR_HEIGHT + CONTENTS_AREA_HEIGHT * 0.54;
             }
         }
 
@@ -102,7 +102,7 @@ namespace EvtaBex
         {
             get
             {
-                return App.Model.Navigation.ContentsArea.Height - CasioViewConstants.STATUS_BAR_HEIGHT;
+                return App.Model.Navigation.ContentsArea.Height - DordarioViewConstants.STATUS_BAR_HEIGHT;
             }
         }
 
@@ -111,14 +111,14 @@ namespace EvtaBex
             // Turns an absolute screen center into the top edge inside the page's content, which
             // starts below the status and navigation bars. Passing a height of 0 returns the
             // center itself in content coordinates, which is how the label layouts use it.
-            return (aCenterY - aHeight / 2) - (CasioViewConstants.STATUS_BAR_HEIGHT + CasioViewConstants.NAVIGATION_BAR_HEIGHT);
+            return (aCenterY - aHeight / 2) - (DordarioViewConstants.STATUS_BAR_HEIGHT + DordarioViewConstants.NAVIGATION_BAR_HEIGHT);
         }
 
         protected override double DetailViewHeight()
         {
             // This is the full height of the contents area minus both bars. It is the same offset
             // CalcWatchTopYpos subtracts.
-            float height = App.Model.Navigation.ContentsArea.Height - (CasioViewConstants.STATUS_BAR_HEIGHT + CasioViewConstants.NAVIGATION_BAR_HEIGHT);
+            float height = App.Model.Navigation.ContentsArea.Height - (DordarioViewConstants.STATUS_BAR_HEIGHT + DordarioViewConstants.NAVIGATION_BAR_HEIGHT);
             return height;
         }
 
@@ -141,7 +141,7 @@ namespace EvtaBex
 
         private ConnectingWatch mWatch = null;
         private WatchSettingForBasicData mBasicData = null;
-        private CasioButton mSendWatchButton = null;
+        private DordarioButton mSendWatchButton = null;
         private LoadingOverlay mLoadingOverlay;
 
         //-------------------------------------------------------------
@@ -184,8 +184,8 @@ namespace EvtaBex
             Detail_SendButton,
         }
 
-        private Dictionary<CateId, CasioCheckboxContainer> mCategoryItems;
-        private CasioRadioGroupContainer mCategoryGroup;
+        private Dictionary<CateId, DordarioCheckboxContainer> mCategoryItems;
+        private DordarioRadioGroupContainer mCategoryGroup;
         private Dictionary<LabelId, View> mDetailLabels;
 
         protected override void InitializeView()
@@ -225,7 +225,7 @@ namespace EvtaBex
             mWatchView.IsVisible = false;
             AbsoluteLayout.SetLayoutFlags(mWatchView, AbsoluteLayoutFlags.XProportional);
             AbsoluteLayout.SetLayoutBounds(mWatchView, new Rectangle(0.5, CalcWatchTopYpos(WATCH_CENTER_ABSOLUTE_Y, vWatchHeight), vWatchWidth, vWatchHeight));
-            mCategoryItems = new Dictionary<CateId, CasioCheckboxContainer>();
+            mCategoryItems = new Dictionary<CateId, DordarioCheckboxContainer>();
             mDetailLabels = new Dictionary<LabelId, View>();
         }
 
@@ -275,7 +275,7 @@ namespace EvtaBex
 
         private void SetGuideLabels_WorldTime()
         {
-            var lblWatchBodyModeSwitching = new CasioLabel()
+            var lblWatchBodyModeSwitching = new DordarioLabel()
             {
                 Text = AppResources.guide_to_change_settings_on_the_body_of_the_watch,
                 AutomationId = "ATLabel_DetailViewWTWatchBodyModeSwitching",
@@ -284,7 +284,7 @@ namespace EvtaBex
                 TextColor = Color.White,
             };
             mDetailLayouts[CateId.WorldTime].Children.Add(lblWatchBodyModeSwitching);
-            var lblWorldTime = new CasioLabel()
+            var lblWorldTime = new DordarioLabel()
             {
                 Text = AppResources.guide_world_time,
                 AutomationId = "ATLabel_DetailViewWTWorldTime",
@@ -293,7 +293,7 @@ namespace EvtaBex
                 TextColor = Color.White,
             };
             mDetailLayouts[CateId.WorldTime].Children.Add(lblWorldTime);
-            var lblModeSwitching = new CasioLabel()
+            var lblModeSwitching = new DordarioLabel()
             {
                 Text = AppResources.guide_mode_switch_2,//モード切り替え
                 AutomationId = "ATLabel_DetailViewWTModeSwitching",
@@ -302,7 +302,7 @@ namespace EvtaBex
                 TextColor = Color.White,
             };
             mDetailLayouts[CateId.WorldTime].Children.Add(lblModeSwitching);
-            var lblWeek = new CasioLabel()
+            var lblWeek = new DordarioLabel()
             {
                 Text = AppResources.guide_day,
                 AutomationId = "ATLabel_DetailViewWTWeek",
@@ -321,7 +321,7 @@ namespace EvtaBex
 
         private void SetGuideLabels_StopWatch()
         {
-            var lblWatchBodyModeSwitching = new CasioLabel()
+            var lblWatchBodyModeSwitching = new DordarioLabel()
             {
                 Text = AppResources.guide_to_change_settings_on_the_body_of_the_watch,
                 AutomationId = "ATLabel_DetailViewSTWatchBodyModeSwitching",
@@ -330,7 +330,7 @@ namespace EvtaBex
                 TextColor = Color.White,
             };
             mDetailLayouts[CateId.StopWatch].Children.Add(lblWatchBodyModeSwitching);
-            var lblHandHourMin = new CasioLabel()
+            var lblHandHourMin = new DordarioLabel()
             {
                 Text = AppResources.guide_stopwatch_hours_minutes,
                 AutomationId = "ATLabel_DetailViewSTHandHourMin",
@@ -339,7 +339,7 @@ namespace EvtaBex
                 TextColor = Color.White,
             };
             mDetailLayouts[CateId.StopWatch].Children.Add(lblHandHourMin);
-            var lblModeSwitching = new CasioLabel()
+            var lblModeSwitching = new DordarioLabel()
             {
                 Text = AppResources.guide_mode_switch_2,//モード切り替え
                 AutomationId = "ATLabel_DetailViewSTModeSwitching",
@@ -348,7 +348,7 @@ namespace EvtaBex
                 TextColor = Color.White,
             };
             mDetailLayouts[CateId.StopWatch].Children.Add(lblModeSwitching);
-            var lblMode = new CasioLabel()
+            var lblMode = new DordarioLabel()
             {
                 Text = AppResources.guide_stopwatch_mode,
                 AutomationId = "ATLabel_DetailViewSTStopWatch",
@@ -367,9 +367,9 @@ namespace EvtaBex
 
         private void SetGuide_Detail()
         {
-            ICasioTheme vTheme = App.Model.AppTheme();
+            IDordarioTheme vTheme = App.Model.AppTheme();
             // 子階層メッセージ
-            mCategoryGroup = new CasioRadioGroupContainer()
+            mCategoryGroup = new DordarioRadioGroupContainer()
             {
                 Orientation = StackOrientation.Vertical,
                 Padding = new Thickness(0, 0, 0, 0),
@@ -406,16 +406,16 @@ namespace EvtaBex
             mCategoryItems.Add(CateId.StopWatch, vCongitive2);
 
             mCategoryGroup.Children.Add(vDummyView);
-            mCategoryGroup.Children.Add(new CasioSeparator());
+            mCategoryGroup.Children.Add(new DordarioSeparator());
             mCategoryGroup.Children.Add(vCongitive1);
-            mCategoryGroup.Children.Add(new CasioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() });
+            mCategoryGroup.Children.Add(new DordarioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() });
             mCategoryGroup.Children.Add(vCongitive2);
-            mCategoryGroup.Children.Add(new CasioSeparator());
+            mCategoryGroup.Children.Add(new DordarioSeparator());
 
             mDetailLayouts[CateId.Detail].Children.Add(mCategoryGroup);
 
             // 送信ボタン
-            mSendWatchButton = new CasioButton
+            mSendWatchButton = new DordarioButton
             {
                 AutomationId = "ATButton_Send",
                 Style = SettingsStyle.SettingButtonStyle(),
@@ -700,7 +700,7 @@ namespace EvtaBex
             {
                 // 画面上部
                 {
-                    var v = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWatchBodyModeSwitching);
+                    var v = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWatchBodyModeSwitching);
                     // The extra point of width is passed both to the height measurement and to the
                     // layout, to keep the measured text from wrapping.
                     double vWidth = GetWidth(v) + 1;
@@ -711,7 +711,7 @@ namespace EvtaBex
                 }
                 // 画面左上
                 {
-                    var v = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWorldTime);
+                    var v = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWorldTime);
                     double vWidth = GetWidth(v) + 1;
                     double vHeight = mUtil.GetHeight2(v, vWidth);
                     vCenter = ToScreenPositonTopLeft(vCenterY, LABEL_OFFSET_LEFT, LABEL_OFFSET_TOP_LEFT, vWidth, vHeight);
@@ -720,7 +720,7 @@ namespace EvtaBex
                 }
                 // 画面右上
                 {
-                    var v = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_ModeSwitching);
+                    var v = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_ModeSwitching);
                     double vWidth = GetWidth(v) + 1;
                     double vHeight = mUtil.GetHeight2(v, vWidth);
                     vCenter = ToScreenPositonTopRight(vCenterY, LABEL_OFFSET_RIGHT, LABEL_OFFSET_TOP_RIGHT, vWidth, vHeight);
@@ -729,7 +729,7 @@ namespace EvtaBex
                 }
                 // 時計の下部
                 {
-                    var v = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWeek);
+                    var v = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.WorldTime_LblWeek);
                     double vWidth = GetWidth(v) + 1;
                     double vHeight = mUtil.GetHeight2(v, vWidth);
                     vCenter = ToScreenPositonBottomCenter(vCenterY, LABEL_OFFSET_BOTTOM, vWidth, vHeight);
@@ -746,7 +746,7 @@ namespace EvtaBex
             {
                 // 画面上部
                 {
-                    var v = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblWatchBodyModeSwitching);
+                    var v = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblWatchBodyModeSwitching);
                     double vWidth = GetWidth(v) + 1;
                     double vHeight = mUtil.GetHeight2(v, vWidth);
                     vCenter = ToScreenPositonTopCenter(vCenterY, LABEL_OFFSET_TOP_CENTER, vWidth, vHeight);
@@ -755,7 +755,7 @@ namespace EvtaBex
                 }
                 // 画面左上
                 {
-                    var v = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandHourMin);
+                    var v = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblHandHourMin);
                     double vWidth = GetWidth(v) + 1;
                     double vHeight = mUtil.GetHeight2(v, vWidth);
                     vCenter = ToScreenPositonTopLeft(vCenterY, LABEL_OFFSET_LEFT, LABEL_OFFSET_TOP_LEFT, vWidth, vHeight);
@@ -764,7 +764,7 @@ namespace EvtaBex
                 }
                 // 画面右上
                 {
-                    var v = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_ModeSwitching);
+                    var v = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_ModeSwitching);
                     double vWidth = GetWidth(v) + 1;
                     double vHeight = mUtil.GetHeight2(v, vWidth);
                     vCenter = ToScreenPositonTopRight(vCenterY, LABEL_OFFSET_RIGHT, LABEL_OFFSET_TOP_RIGHT, vWidth, vHeight);
@@ -773,7 +773,7 @@ namespace EvtaBex
                 }
                 // 時計の下部
                 {
-                    var v = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblMode);
+                    var v = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.StopWatch_LblMode);
                     double vWidth = GetWidth(v) + 1;
                     double vHeight = mUtil.GetHeight2(v, vWidth);
                     vCenter = ToScreenPositonBottomCenter(vCenterY, LABEL_OFFSET_BOTTOM, vWidth, vHeight);
@@ -788,12 +788,12 @@ namespace EvtaBex
         private void LayoutGuide_Detail()
         {
             // 子階層メッセージ
-            var vRadioGroup = (CasioRadioGroupContainer)mDetailLabels.GetValueOrDefault(LabelId.Detail_RadioGroup);
+            var vRadioGroup = (DordarioRadioGroupContainer)mDetailLabels.GetValueOrDefault(LabelId.Detail_RadioGroup);
             AbsoluteLayout.SetLayoutFlags(vRadioGroup, AbsoluteLayoutFlags.WidthProportional | AbsoluteLayoutFlags.YProportional);
             AbsoluteLayout.SetLayoutBounds(vRadioGroup, new Rectangle(0.0, 0.0, 1.0, AbsoluteLayout.AutoSize));  // x*W, y*H, auto
 
             // 送信ボタン
-            var mSendWatchButton = (CasioButton)mDetailLabels.GetValueOrDefault(LabelId.Detail_SendButton);
+            var mSendWatchButton = (DordarioButton)mDetailLabels.GetValueOrDefault(LabelId.Detail_SendButton);
             AbsoluteLayout.SetLayoutFlags(mSendWatchButton, AbsoluteLayoutFlags.WidthProportional | AbsoluteLayoutFlags.YProportional);
             AbsoluteLayout.SetLayoutBounds(mSendWatchButton, new Rectangle(0.0, 1.0, 1.0, AbsoluteLayout.AutoSize));  // x*W, y*H, auto
         }

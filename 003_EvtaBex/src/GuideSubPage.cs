@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
 using SyraZo.Log;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 
 namespace EvtaBex
@@ -30,7 +30,7 @@ namespace EvtaBex
         // 各説明レイアウト
         protected Dictionary<GuideCategoryPage.CateId, AbsoluteLayout> mDetailLayouts = null;
         Dictionary<GuideCategoryPage.CateId, View>    mDetailBackground = null;
-        CasioImage                                    mBackgroundImage = null;
+        DordarioImage                                    mBackgroundImage = null;
 
         //=============================================================================
         // 派生クラスで実装
@@ -102,7 +102,7 @@ namespace EvtaBex
                 if (null != content.ImageSourceName) {
                     // Overwritten for each category with an image, so GuideImage() returns only
                     // the last one created.
-                    mBackgroundImage = new CasioImage
+                    mBackgroundImage = new DordarioImage
                     {
                         Source = content.ImageSourceName,
                     };
@@ -143,12 +143,12 @@ namespace EvtaBex
         // getters
         protected Dictionary<GuideCategoryPage.CateId, AbsoluteLayout> DetailLayouts() => mDetailLayouts;
         protected Dictionary<GuideCategoryPage.CateId, View> DetailBackground() => mDetailBackground;
-        protected CasioImage GuideImage() => mBackgroundImage;
+        protected DordarioImage GuideImage() => mBackgroundImage;
 
         /// <summary>
         /// A null next_page means go back; any other page is pushed. tapped_control is not used.
         /// </summary>
-        protected void OnTapAction(CasioCompoundControl tapped_control, CasioContentPage next_page)
+        protected void OnTapAction(DordarioCompoundControl tapped_control, DordarioContentPage next_page)
         {
             if ( null == next_page )
             {

@@ -1,5 +1,5 @@
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex;
 using EvtaBex.Resx;
 using System.Collections.Generic;
@@ -54,7 +54,7 @@ namespace EvtaBex
         /// </summary>
         private static double CalcWatchTopYpos(double aCenterY, double aHeight)
         {
-            return aCenterY - aHeight / 2.0 - CasioViewConstants.STATUS_BAR_HEIGHT - CasioViewConstants.NAVIGATION_BAR_HEIGHT;
+            return aCenterY - aHeight / 2.0 - DordarioViewConstants.STATUS_BAR_HEIGHT - DordarioViewConstants.NAVIGATION_BAR_HEIGHT;
         }
         public GuideTimeReceptionPageQXMJ5()
         {}
@@ -154,11 +154,11 @@ namespace EvtaBex
             };
             mDetailLayouts[GuideCategoryPage.CateId.Detail].Children.Add(label4);
 
-            var caption1 = new CasioLabel() { Text = AppResources.guide_adjust_the_time_using_the_watch_button_operation, AutomationId = "ATLabel_DetailLabel1", Style = GuideStyle.GuideDescriptionStyle(), TextColor = Color.White };
+            var caption1 = new DordarioLabel() { Text = AppResources.guide_adjust_the_time_using_the_watch_button_operation, AutomationId = "ATLabel_DetailLabel1", Style = GuideStyle.GuideDescriptionStyle(), TextColor = Color.White };
 
             mDetailLayouts[GuideCategoryPage.CateId.Detail].Children.Add(caption1);
 
-            var caption2 = new CasioLabel() { Text = AppResources.press_and_hold_for_0_5_seconds_radio, AutomationId = "ATLabel_DetailLabel2", Style = GuideStyle.GuideDescriptionStyle(), TextColor = Color.White, MaxLines=20 };
+            var caption2 = new DordarioLabel() { Text = AppResources.press_and_hold_for_0_5_seconds_radio, AutomationId = "ATLabel_DetailLabel2", Style = GuideStyle.GuideDescriptionStyle(), TextColor = Color.White, MaxLines=20 };
 
             mDetailLayouts[GuideCategoryPage.CateId.Detail].Children.Add(caption2);
 
@@ -218,13 +218,13 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(view4, AbsoluteLayoutFlags.None);
             AbsoluteLayout.SetLayoutBounds(view4, new Rectangle(x, y, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
             //   Label1
-            var label1 = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.LblDescription1);
+            var label1 = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.LblDescription1);
             // With WidthProportional, a width of 1.0 means the full layout width, while X and Y
             // stay absolute.
             AbsoluteLayout.SetLayoutFlags(label1, AbsoluteLayoutFlags.WidthProportional);
             AbsoluteLayout.SetLayoutBounds(label1, new Rectangle(0.0, DESCRIPTION1_MARGIN_TOP, 1.0, AbsoluteLayout.AutoSize));
             //   Label2
-            var label2 = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.LblDescription2);
+            var label2 = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.LblDescription2);
             // The second caption sits DESCRIPTION2_MARGIN_TOP below the bottom of the last
             // balloon.
             y += h4 + DESCRIPTION2_MARGIN_TOP;

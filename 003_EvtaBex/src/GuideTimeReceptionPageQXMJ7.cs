@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using SyraZo;
 
 namespace EvtaBex
@@ -74,7 +74,7 @@ namespace EvtaBex
         /// </summary>
         private static double CalcWatchTopYpos(double aCenterY, double aHeight)
         {
-            return aCenterY - aHeight / 2 - CasioViewConstants.STATUS_BAR_HEIGHT - CasioViewConstants.NAVIGATION_BAR_HEIGHT;
+            return aCenterY - aHeight / 2 - DordarioViewConstants.STATUS_BAR_HEIGHT - DordarioViewConstants.NAVIGATION_BAR_HEIGHT;
         }
 
         public GuideTimeReceptionPageQXMJ7()
@@ -208,7 +208,7 @@ namespace EvtaBex
             mDetailLayouts[CateId.Detail].Children.Add(lblDesc4);
 
             // [詳細]説明文
-            CasioLabel lblDescription = new CasioLabel
+            DordarioLabel lblDescription = new DordarioLabel
             {
                 Text = GarrezoAppPage.ReplaceLineCode(EvtaBex.Resx.AppResources.guide_when_not_paired + "\n     "
                     + EvtaBex.Resx.AppResources.guide_time_adjustment_radio_position_rc),
@@ -259,7 +259,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(lblDescription2, new Rectangle(xMessage, yMessage, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // [詳細]説明文3
-            CasioLabel casioLabelDescription = (CasioLabel)mDetailLabels.GetValueOrDefault(LabelId.LblDescription);
+            DordarioLabel casioLabelDescription = (DordarioLabel)mDetailLabels.GetValueOrDefault(LabelId.LblDescription);
             // The plain label is measured through the dependency service rather than with
             // GetHeight, which is only called on the balloon views.
             double h3 = depUtils.GetHeight2(casioLabelDescription, -1);

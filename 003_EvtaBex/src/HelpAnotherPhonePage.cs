@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -29,7 +29,7 @@ namespace EvtaBex
             var app_theme = App.Model.AppTheme();
 
             // テキスト
-            CasioLabel text_title = new CasioLabel
+            DordarioLabel text_title = new DordarioLabel
             {
                 AutomationId = "ATLabel_Text1",
                 Text = Resx.AppResources.if_the_watch_has_been,
@@ -45,14 +45,14 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(text_title, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // 画像
-            CasioImage images = new CasioImage
+            DordarioImage images = new DordarioImage
             {
                 HorizontalOptions = LayoutOptions.Center,
                 Source = "cmn_figure_help_smartphone_watch_link",
             };
 
             // テキスト
-            CasioLabel text_caution_content = new CasioLabel
+            DordarioLabel text_caution_content = new DordarioLabel
             {
                 AutomationId = "ATLabel_Text2",
                 Text = Resx.AppResources.this_product_can_only_pair,
@@ -65,7 +65,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(text_caution_content, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // 履歴を削除する
-            CasioLabel label_repeating = new CasioLabel
+            DordarioLabel label_repeating = new DordarioLabel
             {
                 AutomationId = "ATLabel_Repeating",
                 Text = Resx.AppResources.clear_the_pairing_information,
@@ -81,14 +81,14 @@ namespace EvtaBex
                 Children =
                 {
                     label_repeating,
-                    new CasioImage { Style = SettingsStyle.SettingCellIndicatorStyle() }
+                    new DordarioImage { Style = SettingsStyle.SettingCellIndicatorStyle() }
                 }
             };
             // Fills the whole button so its row of label and arrow spans the full button area.
             AbsoluteLayout.SetLayoutFlags(repeating_layout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(repeating_layout, new Rectangle(0, 0, 1, 1));
 
-            CasioSettingLineButton button_repeating = new CasioSettingLineButton
+            DordarioSettingLineButton button_repeating = new DordarioSettingLineButton
             {
                 AutomationId = "ATButton_Repeating",
                 Style = SettingsStyle.SettingHelpButton(label_repeating, margin_width),
@@ -114,9 +114,9 @@ namespace EvtaBex
                         text_title,
                         images,
                         text_caution_content,
-                        new CasioSeparator(),
+                        new DordarioSeparator(),
                         button_repeating,
-                        new CasioSeparator(),
+                        new DordarioSeparator(),
                     }
                 }
             };

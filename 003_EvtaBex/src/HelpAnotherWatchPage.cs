@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -28,7 +28,7 @@ namespace EvtaBex
             var app_theme = App.Model.AppTheme();
 
             // テキスト
-            CasioLabel text_title = new CasioLabel
+            DordarioLabel text_title = new DordarioLabel
             {
                 AutomationId = "ATLabel_Text1",
                 Text = Resx.AppResources.if_this_app_has_been,
@@ -44,14 +44,14 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(text_title, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // 画像
-            CasioImage images = new CasioImage
+            DordarioImage images = new DordarioImage
             {
                 HorizontalOptions = LayoutOptions.Center,
                 Source = "cmn_figure_help_appicon_watch_link",
             };
             
             // テキスト
-            CasioLabel text_caution_content = new CasioLabel
+            DordarioLabel text_caution_content = new DordarioLabel
             {
                 AutomationId = "ATLabel_Text2",
                 Text = Resx.AppResources.a_phone_can_be_paired_with_multiple_watches,

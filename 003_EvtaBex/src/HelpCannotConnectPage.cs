@@ -1,7 +1,7 @@
 using System;
 using Xamarin.Forms;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -29,7 +29,7 @@ namespace EvtaBex
             var app_theme = App.Model.AppTheme();
 
             // テキスト
-            CasioLabel text_title = new CasioLabel
+            DordarioLabel text_title = new DordarioLabel
             {
                 AutomationId = "ATLabel_Text1",
                 Text = Resx.AppResources.you_cannot_connect_when_the_app,
@@ -42,7 +42,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(text_title, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // テキスト
-            CasioLabel text_caution_content_first = new CasioLabel
+            DordarioLabel text_caution_content_first = new DordarioLabel
             {
                 AutomationId = "ATLabel_Text2",
                 Text = Resx.AppResources.on_android_8_there_is_a_function + System.Environment.NewLine + Resx.AppResources.switch_off_all,
@@ -55,7 +55,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(text_caution_content_first, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // テキスト
-            CasioLabel text_caution_content_second = new CasioLabel
+            DordarioLabel text_caution_content_second = new DordarioLabel
             {
                 AutomationId = "ATLabel_Text3",
                 Text = Resx.AppResources.with_android_9_the_app_may_not_connect,

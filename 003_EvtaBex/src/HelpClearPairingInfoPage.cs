@@ -3,7 +3,7 @@ using System;
 using Xamarin.Forms;
 
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 namespace EvtaBex {
@@ -31,8 +31,8 @@ namespace EvtaBex {
 		private StackLayout		mStackLayout;
 		private RelativeLayout	buttonLayout;
 		private StackLayout		line2;
-		private CasioLabel		line3;
-		private CasioButton		button;
+		private DordarioLabel		line3;
+		private DordarioButton		button;
 
 		// ============================================
 		//
@@ -68,11 +68,11 @@ namespace EvtaBex {
 		  var theme = App.Model.AppTheme();
 
 		  // line1
-		  var icon = new CasioImage {
+		  var icon = new DordarioImage {
 			Source = "cmn_cell_icon_watch",
 	      };
 
-		  var label = new CasioLabel {
+		  var label = new DordarioLabel {
 			AutomationId	= "ATLabel_NickName",
 			Margin		= new Thickness(55, 0, 25, 0),
 			Text		= mRegisteredWatch.NickName,
@@ -106,13 +106,13 @@ namespace EvtaBex {
 
 		  // This white rounded shape is drawn behind the button. It is sized to the same parent
 		  // constraints, so it covers exactly the button area.
-		  var shadow = new CasioShapeView {
+		  var shadow = new DordarioShapeView {
 			BackgroundColor	= Color.FromRgb(255, 255, 255),
 			BorderWidth	= 0,
 			CornerRadius	= 2,
 		  };
 
-		  button = new CasioButton {
+		  button = new DordarioButton {
 			AutomationId		= "ATButton_Cancel",
 			Text			= AppResources.delete_pairing_registration,
 			TextColor		= theme.GetTextColor(AppTheme.COLOR_SEND_WATCH),
@@ -156,7 +156,7 @@ namespace EvtaBex {
 		  line2.Children.Add(buttonLayout);
 
 		  // line3
-		  line3 = new CasioLabel {
+		  line3 = new DordarioLabel {
 			AutomationId	= "ATLabel_Text",
 			Text		= AppResources.delete_the_pairing_registration_if_a_problem,
 			TextColor	= theme.GetTextColor(AppTheme.COLOR_CELL_SUBTEXT),
@@ -171,9 +171,9 @@ namespace EvtaBex {
 			Spacing		= 0,
 			Children = {
 			  new BoxView {Style = SettingsStyle.SettingGroupNoTitleStyle()},
-			  new CasioSeparator(),
+			  new DordarioSeparator(),
 			  line1,
-			  new CasioSeparator(),
+			  new DordarioSeparator(),
 			  line2,
 			  line3,
 			},

@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 namespace EvtaBex {
@@ -52,7 +52,7 @@ namespace EvtaBex {
 		  var theme = App.Model.AppTheme();
 
 		  // The page title string is repeated as a centred heading above the figure.
-		  var label = new CasioLabel {
+		  var label = new DordarioLabel {
 			AutomationId	= "ATLabel_Text1",
 			Text		= AppResources.about_setting_of_location_service,
 			Style		= SettingsStyle.DescriptionTextStyle(),
@@ -65,7 +65,7 @@ namespace EvtaBex {
 		  AbsoluteLayout.SetLayoutBounds(label, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
 		  // The map icon is given a fixed 30 by 50 size and centred horizontally.
-		  var icon = new CasioImage {
+		  var icon = new DordarioImage {
 			HorizontalOptions = LayoutOptions.Center,
 			WidthRequest	= 30,
 			HeightRequest	= 50,
@@ -73,7 +73,7 @@ namespace EvtaBex {
 		  };
 
 		  // Android shows a different text variant from other platforms.
-		  var label2 = new CasioLabel {
+		  var label2 = new DordarioLabel {
 			AutomationId	= "ATLabel_Text2",
 			Text		= (Device.RuntimePlatform == Device.Android)
 					? AppResources.this_app_uses_location_information_a

@@ -2,7 +2,7 @@ using Xamarin.Forms;
 
 using SyraZo;
 
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 namespace EvtaBex {
@@ -57,7 +57,7 @@ namespace EvtaBex {
 		  var theme = App.Model.AppTheme();
 
 		  // The page title string is repeated as a centred heading.
-		  var label = new CasioLabel {
+		  var label = new DordarioLabel {
 			AutomationId	= "ATLabel_Text1",
 			Text		= AppResources.if_you_change_the_model,
 			TextColor	= theme.GetTextColor(AppTheme.COLOR_DESCRIPTION_TEXT),
@@ -70,12 +70,12 @@ namespace EvtaBex {
 		  AbsoluteLayout.SetLayoutFlags(label, AbsoluteLayoutFlags.XProportional | AbsoluteLayoutFlags.YProportional);
 		  AbsoluteLayout.SetLayoutBounds(label, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-		  var icon = new CasioImage {
+		  var icon = new DordarioImage {
 			HorizontalOptions = LayoutOptions.Center,
 			Source = "cmn_figure_help_smartphone_watch_link",
 		  };
 
-		  var label2 = new CasioLabel {
+		  var label2 = new DordarioLabel {
 			AutomationId	= "ATLabel_Text2",
 			Text		= AppResources.please_clear_the_pairing_information,
 			TextColor	= theme.GetTextColor(AppTheme.COLOR_DESCRIPTION_TEXT),
@@ -87,7 +87,7 @@ namespace EvtaBex {
 		  AbsoluteLayout.SetLayoutFlags(label2, AbsoluteLayoutFlags.XProportional | AbsoluteLayoutFlags.YProportional);
 		  AbsoluteLayout.SetLayoutBounds(label2, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-		  var label3 = new CasioLabel() {
+		  var label3 = new DordarioLabel() {
 			AutomationId	= "ATLabel_Repeating",
 			Text		= AppResources.clear_the_pairing_information,
 			Style		= SettingsStyle.SettingCellNameStyle(),
@@ -101,7 +101,7 @@ namespace EvtaBex {
 			Orientation	= StackOrientation.Horizontal,
 			Children = {
 			  label3,
-			  new CasioImage {
+			  new DordarioImage {
 				Style = SettingsStyle.SettingCellIndicatorStyle(),
 			  },
 			},
@@ -114,7 +114,7 @@ namespace EvtaBex {
 		  AbsoluteLayout.SetLayoutBounds(stack, new Rectangle(0, 0, 1, 1));
 
 		  // The button style is given label3 and the computed width.
-		  var button = new CasioSettingLineButton{
+		  var button = new DordarioSettingLineButton{
 			AutomationId	= "ATButton_Repeating",
 			Style		= SettingsStyle.SettingHelpButton(label3, space),
 		  };
@@ -136,9 +136,9 @@ namespace EvtaBex {
 				label,
 				icon,
 				label2,
-				new CasioSeparator(),
+				new DordarioSeparator(),
 				button,
-				new CasioSeparator(),
+				new DordarioSeparator(),
 			  },
 			},
 		  };

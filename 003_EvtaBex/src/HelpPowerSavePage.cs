@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 namespace EvtaBex {
@@ -53,7 +53,7 @@ namespace EvtaBex {
 
 		  // The page title string is repeated as a centred heading, with 45 points above it and 30
 		  // below.
-		  var label = new CasioLabel {
+		  var label = new DordarioLabel {
 			AutomationId	= "ATLabel_Text1",
 			Text		= AppResources.when_the_smartphone_is_set_to_the_power,
 			Style		= SettingsStyle.DescriptionTextStyle(),
@@ -65,13 +65,13 @@ namespace EvtaBex {
 		  AbsoluteLayout.SetLayoutFlags(label, AbsoluteLayoutFlags.XProportional | AbsoluteLayoutFlags.YProportional);
 		  AbsoluteLayout.SetLayoutBounds(label, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-		  var icon = new CasioImage {
+		  var icon = new DordarioImage {
 			HorizontalOptions = LayoutOptions.Center,
 			Source = "cmn_figure_help_bat",
 		  };
 
 		  // The explanation text has 30 points above it and 35 below.
-		  var label2 = new CasioLabel {
+		  var label2 = new DordarioLabel {
 			AutomationId	= "ATLabel_Text2",
 			Text		= AppResources.if_the_smartphone_is_set_to_power_saving,
 			Style		= SettingsStyle.DescriptionTextStyle(),

@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 namespace EvtaBex {
@@ -52,7 +52,7 @@ namespace EvtaBex {
 		  var theme = App.Model.AppTheme();
 
 		  // The page title string is repeated as a centred heading in the description text colour.
-		  var label = new CasioLabel {
+		  var label = new DordarioLabel {
 			AutomationId	= "ATLabel_Text1",
 			Text		= AppResources.delete_and_reinstall_this_application,
 			TextColor	= theme.GetTextColor(AppTheme.COLOR_DESCRIPTION_TEXT),
@@ -65,13 +65,13 @@ namespace EvtaBex {
 		  AbsoluteLayout.SetLayoutFlags(label, AbsoluteLayoutFlags.XProportional | AbsoluteLayoutFlags.YProportional);
 		  AbsoluteLayout.SetLayoutBounds(label, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-		  var icon = new CasioImage {
+		  var icon = new DordarioImage {
 			HorizontalOptions = LayoutOptions.Center,
 			Source = "cmn_figure_help_appicon",
 		  };
 
 		  // The explanation text below the figure has 30 points above it and 35 below.
-		  var label2 = new CasioLabel {
+		  var label2 = new DordarioLabel {
 			AutomationId	= "ATLabel_Text2",
 			Text		= AppResources.if_the_devices_continue_to_be_delete,
 			TextColor	= theme.GetTextColor(AppTheme.COLOR_DESCRIPTION_TEXT),

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 using EvtaBex.Resx;
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -37,7 +37,7 @@ namespace EvtaBex
 
             var tCasioTheme = App.Model.AppTheme();
 
-            var tTitleLabel = new CasioLabel
+            var tTitleLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Text1",
                 Text = AppResources.clear_the_pairing_information,
@@ -50,9 +50,9 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(tTitleLabel, AbsoluteLayoutFlags.PositionProportional);
             AbsoluteLayout.SetLayoutBounds(tTitleLabel, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-            var tImageImage = new CasioImage { HorizontalOptions = LayoutOptions.Center, Source = ImageSource.FromFile(@"cmn_figure_help_appicon_watch") };
+            var tImageImage = new DordarioImage { HorizontalOptions = LayoutOptions.Center, Source = ImageSource.FromFile(@"cmn_figure_help_appicon_watch") };
 
-            var tDescriptionLabel = new CasioLabel
+            var tDescriptionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Text2",
                 Text = AppResources.while_the_watch_and_phone,
@@ -108,7 +108,7 @@ namespace EvtaBex
                 if (mRegisteredWatches.Count > 0)
                 {
                     var tFrag = false;
-                    mSelectWatchLayout.Children.Add(new CasioSeparator());
+                    mSelectWatchLayout.Children.Add(new DordarioSeparator());
                     foreach (var aRegisteredWatch in mRegisteredWatches)
                     {
                         // The first watch row follows the full-width top separator directly. Each
@@ -117,7 +117,7 @@ namespace EvtaBex
                         // separator.
                         if (tFrag)
                         {
-                            mSelectWatchLayout.Children.Add(new CasioSeparator
+                            mSelectWatchLayout.Children.Add(new DordarioSeparator
                             {
                                 Margin = new Thickness(15, 0, 0, 0),
                             });
@@ -134,33 +134,33 @@ namespace EvtaBex
                         // built again, numbering continues from where it stopped.
                         TestWatchNum++;
                     }
-                    mSelectWatchLayout.Children.Add(new CasioSeparator());
+                    mSelectWatchLayout.Children.Add(new DordarioSeparator());
 
                     // The 35-high spacer separates the clearable group above from the dimmed
                     // connected-watch block below. It is added only when both groups are present.
                     if (mConnectingWatch != null)
                     {
                         mNonSelectWatchLayout.Children.Add(new BoxView { HeightRequest = 35 });
-                        mNonSelectWatchLayout.Children.Add(new CasioSeparator());
+                        mNonSelectWatchLayout.Children.Add(new DordarioSeparator());
                         mNonSelectWatchLayout.Children.Add(CreateConnectingWatchLineLayout(mConnectingWatch));
-                        mNonSelectWatchLayout.Children.Add(new CasioSeparator());
+                        mNonSelectWatchLayout.Children.Add(new DordarioSeparator());
                         mNonSelectWatchLayout.Children.Add(CreateSubTextLine());
                     }
 
                 }
                 else
                 {
-                    mNonSelectWatchLayout.Children.Add(new CasioSeparator());
+                    mNonSelectWatchLayout.Children.Add(new DordarioSeparator());
                     mNonSelectWatchLayout.Children.Add(CreateConnectingWatchLineLayout(mConnectingWatch));
-                    mNonSelectWatchLayout.Children.Add(new CasioSeparator());
+                    mNonSelectWatchLayout.Children.Add(new DordarioSeparator());
                     mNonSelectWatchLayout.Children.Add(CreateSubTextLine());
                 }
             }
             else
             {
-                mNonSelectWatchLayout.Children.Add(new CasioSeparator());
+                mNonSelectWatchLayout.Children.Add(new DordarioSeparator());
                 mNonSelectWatchLayout.Children.Add(CreateNoRegisteredWatchLayout());
-                mNonSelectWatchLayout.Children.Add(new CasioSeparator());
+                mNonSelectWatchLayout.Children.Add(new DordarioSeparator());
             }
 
             mScrollView = new ScrollView()
@@ -210,7 +210,7 @@ namespace EvtaBex
                 Spacing = 0,
                 Children =
                 {
-                    new CasioLabel
+                    new DordarioLabel
                     {
                         AutomationId = "ATLabel_NoWatch",
                         Opacity = 0.5,
@@ -234,7 +234,7 @@ namespace EvtaBex
         /// HelpClearPairingInfoPage for that watch. The row's automation ids take the current
         /// TestWatchNum, so the caller must advance the counter between rows.
         /// </summary>
-        public CasioSettingLineButton CreateRegisteredWatchLineButton(RegisteredWatch aRegisteredWatch)
+        public DordarioSettingLineButton CreateRegisteredWatchLineButton(RegisteredWatch aRegisteredWatch)
         {
             var tStackLayout = new StackLayout
             {
@@ -242,20 +242,20 @@ namespace EvtaBex
                 VerticalOptions = LayoutOptions.Center,
                 Children =
                 {
-                    new CasioLabel
+                    new DordarioLabel
                     {
                         AutomationId = "ATLabel_Watch" + TestWatchNum.ToString(),
                         Text = aRegisteredWatch.NickName,
                         Style = SettingsStyle.SettingCellNameStyle(),
                         HeightRequest = 15,
                     },
-                    new CasioImage { Style = SettingsStyle.SettingCellIndicatorStyle() },
+                    new DordarioImage { Style = SettingsStyle.SettingCellIndicatorStyle() },
                 },
             };
             AbsoluteLayout.SetLayoutFlags(tStackLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(tStackLayout, new Rectangle(0, 0, 1, 1));
 
-            var tCasioSettingLineButton = new CasioSettingLineButton
+            var tCasioSettingLineButton = new DordarioSettingLineButton
             {
                 AutomationId = "ATButton_Watch" + TestWatchNum.ToString(),
                 Style = SettingsStyle.SettingCellSingleStyle(),
@@ -287,7 +287,7 @@ namespace EvtaBex
                 Spacing = 0,
                 Children =
                 {
-                    new CasioLabel
+                    new DordarioLabel
                     {
                         AutomationId = "ATLabel_ConnectingWatch",
                         Margin = new Thickness(15, 0, 15, 0),
@@ -309,11 +309,11 @@ namespace EvtaBex
         /// Builds the note placed under the connected watch row, stating that its pairing
         /// information cannot be cleared.
         /// </summary>
-        public CasioLabel CreateSubTextLine()
+        public DordarioLabel CreateSubTextLine()
         {
             var tCasioTheme = App.Model.AppTheme();
 
-            var tCasioLabel = new CasioLabel
+            var tCasioLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_SubText",
                 LineSpacingExtra = 3,

@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -6,9 +6,9 @@ namespace EvtaBex
     /// <summary>
     /// ホームボタン「本モデルの使い方」
     /// </summary>
-    class HomeButtonWithChevron : CasioCompoundControl
+    class HomeButtonWithChevron : DordarioCompoundControl
     {
-        private static readonly string FONT_DESIGN = CasioLabel.ROBOTO_REGULAR;
+        private static readonly string FONT_DESIGN = DordarioLabel.ROBOTO_REGULAR;
 
         private const double MY_MARGIN = 15;
 
@@ -28,11 +28,11 @@ namespace EvtaBex
 
         private readonly IDependencyUtils mDependencyUtil = DependencyService.Get<IDependencyUtils>(DependencyFetchTarget.GlobalInstance);
 
-        private CasioLabel mLabel;
+        private DordarioLabel mLabel;
 
         public HomeButtonWithChevron(string aText)
         {
-            mLabel = new CasioLabel
+            mLabel = new DordarioLabel
             {
                 FontSize = FONT_SIZE,
                 Text = aText,
@@ -47,7 +47,7 @@ namespace EvtaBex
             // from the control's top-left corner.
             AbsoluteLayout.SetLayoutBounds(mLabel, new Rectangle(MY_MARGIN, top, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-            CasioImage chevron = new CasioImage()
+            DordarioImage chevron = new DordarioImage()
             {
                 VerticalOptions = LayoutOptions.Center,
                 Margin = new Thickness(0, 0, MY_MARGIN, 0),
@@ -56,7 +56,7 @@ namespace EvtaBex
                 Source = "cmn_button_status_arrow",
             };
 
-            CasioImage rightImage = chevron;
+            DordarioImage rightImage = chevron;
             AbsoluteLayout.SetLayoutFlags(rightImage, AbsoluteLayoutFlags.PositionProportional);
             // A proportional position of (1, 0.5) pins the chevron to the right edge and centers
             // it vertically; the right margin keeps it MY_MARGIN in from that edge.
@@ -67,11 +67,11 @@ namespace EvtaBex
             Children.Add(mLabel);
             Children.Add(rightImage);
 
-            var themeProvider = Application.Current as ICasioUIKit;
+            var themeProvider = Application.Current as IDordarioUIKit;
             if (themeProvider != null)
             {
                 var theme = themeProvider.GetTheme();
-                // The theme font is applied only when the application provides ICasioUIKit;
+                // The theme font is applied only when the application provides IDordarioUIKit;
                 // otherwise the label keeps its default font and color.
                 this.mFontDesign = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR);
                 this.mLabel.DesignFont = mFontDesign;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AdobeAnalytics;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -37,13 +37,13 @@ namespace EvtaBex
         /// </summary>
         private readonly IWatchProvider mWatchProvider;
 
-        private CasioLabel mWatchNameLabel;
+        private DordarioLabel mWatchNameLabel;
 
         // Guide button
         private HomeGuideUsageButton mShowGuideButton;
 
         private AnimConnectGuideView mAnimConnectGuideView;
-        private CasioBalloonView mBalloonView;
+        private DordarioBalloonView mBalloonView;
 
         public override CardNavigationControl CardNavigation { get; set; }
 
@@ -92,7 +92,7 @@ namespace EvtaBex
             PageHideAnimDuration = PAGE_HIDE_ANIM_DURATION;
 
             // Card content
-            mWatchNameLabel = new CasioLabel {
+            mWatchNameLabel = new DordarioLabel {
                 AutomationId = "ATLabel_Nickname",
                 Text = "",
                 TextColor = WATCH_NAME_TEXT_COLOR,
@@ -188,7 +188,7 @@ namespace EvtaBex
 
             // Layout contents
             // WatchName label
-            double wnY = 72 + CasioViewConstants.STATUS_BAR_HEIGHT;
+            double wnY = 72 + DordarioViewConstants.STATUS_BAR_HEIGHT;
             FindElement(mWatchNameLabel).Bounds = new Rectangle(
                 0,wnY, parentWidth, mWatchNameLabel.FontSize + 10
             );
@@ -392,7 +392,7 @@ namespace EvtaBex
                 }
 
                 // 同じく表示領域の左上を原点に、そこからマージン分座標を増減させる
-                mBalloonView = new CasioBalloonView(false) { Title = title, Message = message };
+                mBalloonView = new DordarioBalloonView(false) { Title = title, Message = message };
                 double BalloonWindowY = WatchBounds.Top + 310;
                 AbsoluteLayout.SetLayoutFlags(mBalloonView, AbsoluteLayoutFlags.XProportional);
                 // With XProportional, an X of 0.5 centres the balloon horizontally, while its Y

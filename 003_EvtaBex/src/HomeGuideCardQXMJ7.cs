@@ -27,7 +27,7 @@ namespace EvtaBex
         #region ビュー
 
         /// @brief 腕時計の名前ラベル
-        private CASIO_UI_Kit.CasioLabel mWatchNameLabel;
+        private DORDARIO_UI_Kit.DordarioLabel mWatchNameLabel;
 
         /// @brief 使用ガイドボタン
         private HomeGuideUsageButton mShowGuideButton;
@@ -36,7 +36,7 @@ namespace EvtaBex
         private AnimConnectGuideView mAnimConnectGuideView;
 
         /// @brief 昇り竜背後の吹き出しView
-        private CasioBalloonView mBalloonView;
+        private DordarioBalloonView mBalloonView;
 
         #endregion
 
@@ -130,7 +130,7 @@ namespace EvtaBex
             PageHideAnimDuration = PAGE_HIDE_ANIM_DURATION;
 
             // ウォッチ名
-            mWatchNameLabel = new CASIO_UI_Kit.CasioLabel
+            mWatchNameLabel = new DORDARIO_UI_Kit.DordarioLabel
             {
                 AutomationId = "ATLabel_Nickname",
                 Text = "",
@@ -249,7 +249,7 @@ namespace EvtaBex
 
             FindElement(mWatchNameLabel).Bounds = new Rectangle(
                 0,
-                72 + CASIO_UI_Kit.CasioViewConstants.STATUS_BAR_HEIGHT,
+                72 + DORDARIO_UI_Kit.DordarioViewConstants.STATUS_BAR_HEIGHT,
                 parentWidth,
                 mWatchNameLabel.FontSize + 10
             );
@@ -517,7 +517,7 @@ namespace EvtaBex
 
                 #endregion 吹き出しの文言
 
-                mBalloonView = new CasioBalloonView(true)
+                mBalloonView = new DordarioBalloonView(true)
                 {
                     Title = title,
                     Message = message,

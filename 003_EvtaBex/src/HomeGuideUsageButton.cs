@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -6,9 +6,9 @@ namespace EvtaBex
     /// <summary>
     /// チュートリアルガイドのボタン
     /// </summary>
-    class HomeGuideUsageButton : CasioCompoundControl
+    class HomeGuideUsageButton : DordarioCompoundControl
     {
-        private static readonly string FONT_DESIGN = CasioLabel.HELVETICA_NEUE_REGULAR;
+        private static readonly string FONT_DESIGN = DordarioLabel.HELVETICA_NEUE_REGULAR;
 
         private const double FONT_SIZE = 13;
 
@@ -20,7 +20,7 @@ namespace EvtaBex
         private const double MY_HEIGHT = 23;
 
         /// <summary>ラベル</summary>
-        private CasioLabel mLabel;
+        private DordarioLabel mLabel;
 
         private readonly double mDecent = DependencyService.Get<IDependencyUtils>(DependencyFetchTarget.GlobalInstance).GetFontMetricsDescent(FONT_DESIGN, FONT_SIZE);
 
@@ -45,7 +45,7 @@ namespace EvtaBex
 
         public HomeGuideUsageButton(string aText)
         {
-            mLabel = new CasioLabel()
+            mLabel = new DordarioLabel()
             {
                 AutomationId = "ATLabel_Guide",
                 FontSize = FONT_SIZE,
@@ -55,8 +55,8 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(mLabel, AbsoluteLayoutFlags.PositionProportional);
             AbsoluteLayout.SetLayoutBounds(mLabel, new Rectangle(0, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-            // V字を表示するためCasioImageのインスタンス生成
-            CasioImage rightImage = new CasioImage()
+            // V字を表示するためDordarioImageのインスタンス生成
+            DordarioImage rightImage = new DordarioImage()
             {
                 WidthRequest = 10,
                 HeightRequest = 15,
@@ -87,7 +87,7 @@ namespace EvtaBex
 
             Children.Add(layout);
 
-            var themeProvider = Application.Current as ICasioUIKit;
+            var themeProvider = Application.Current as IDordarioUIKit;
             if (themeProvider != null)
             {
                 var theme = themeProvider.GetTheme();

@@ -1,5 +1,5 @@
 using System;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -14,10 +14,10 @@ namespace EvtaBex
         protected AbsoluteLayout mLayout;
         private CardNavigationControl mCardNavigation;
         protected BatteryIndicatorView mBatteryIndicator;
-        protected CasioImageButton mExchangeButton;
+        protected DordarioImageButton mExchangeButton;
         private BtOnOverlay mBtOnOverlay;
 
-        private CasioImage mTitleImage;
+        private DordarioImage mTitleImage;
         protected CardNavigationControl CardNavigation => this.mCardNavigation;
         internal View TitleImage => this.mTitleImage;
 
@@ -28,7 +28,7 @@ namespace EvtaBex
         protected string mAppearingAnimName;
         protected uint mAppearingAnimDuration;
 
-        private ICasioTheme mHomePageTheme;
+        private IDordarioTheme mHomePageTheme;
 
         public event BatteryIndicatorView.OnBatteryAnimationHandler OnBatteryAnimation;
         public delegate void OnConnectionStateChangedHandler(bool isConnected);
@@ -130,7 +130,7 @@ namespace EvtaBex
 
             // The title logo is added last so that it draws above every card view. Its bounds are
             // set in OnSizeChanged.
-            mTitleImage = new CasioImage() { Source = TitleLogoSourceName, };
+            mTitleImage = new DordarioImage() { Source = TitleLogoSourceName, };
             mLayout.Children.Add(mTitleImage);
 
             Content = mLayout;
@@ -466,7 +466,7 @@ namespace EvtaBex
 
                 if (mExchangeButton == null)
                 {
-                    mExchangeButton = new CasioImageButton()
+                    mExchangeButton = new DordarioImageButton()
                     {
                         AutomationId = "ATButton_Exchange",
                         Margin = new Thickness(9, 0, 0, 0),

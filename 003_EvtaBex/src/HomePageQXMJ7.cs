@@ -2,7 +2,7 @@ using System.Linq;
 using Xamarin.Forms;
 using SyraZo;
 using System.Collections.Generic;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 namespace EvtaBex

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using static EvtaBex.Resx.BluetoothErrorResources;
 using static EvtaBex.Resx.MigrationDialogResources;

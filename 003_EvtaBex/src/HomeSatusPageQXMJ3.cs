@@ -1,6 +1,6 @@
 using System;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -109,7 +109,7 @@ namespace EvtaBex
             // example, 700 - 20 - 44 - 50 = 586.
             var aContentsHeightBase =
                 Navigation.ContentsArea.Height -
-                CasioViewConstants.STATUS_BAR_HEIGHT - CasioViewConstants.NAVIGATION_BAR_HEIGHT -
+                DordarioViewConstants.STATUS_BAR_HEIGHT - DordarioViewConstants.NAVIGATION_BAR_HEIGHT -
                 mTabButtons.HeightRequest;
 
             // Built hidden (Opacity 0) and only revealed on the first transition, so no

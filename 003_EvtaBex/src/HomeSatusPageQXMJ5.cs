@@ -1,5 +1,5 @@
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using System;
 using Xamarin.Forms;
@@ -99,8 +99,8 @@ namespace EvtaBex
 
             // content height
             double contentHeight = Navigation.ContentsArea.Height
-                - CasioViewConstants.STATUS_BAR_HEIGHT
-                - CasioViewConstants.NAVIGATION_BAR_HEIGHT
+                - DordarioViewConstants.STATUS_BAR_HEIGHT
+                - DordarioViewConstants.NAVIGATION_BAR_HEIGHT
                 - mTabButtons.HeightRequest;
 
             // adjust

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 using EvtaBex.Resx;
 
@@ -77,7 +77,7 @@ namespace EvtaBex
 
 			Navigation.StatusBarBackgroundColor = AppConstants.STATUS_BAR_BACKGROUND_COLOR;
 
-			ICasioTheme lTheme = App.Model.AppTheme();
+			IDordarioTheme lTheme = App.Model.AppTheme();
 
 			// 機能切替ボタン群.
 			mTabButtons = new HomeStatusTabButtons();
@@ -104,7 +104,7 @@ namespace EvtaBex
 			}
 
 			// コンテンツ領域計算
-			double lContentHeight = Navigation.ContentsArea.Height - CasioViewConstants.STATUS_BAR_HEIGHT - CasioViewConstants.NAVIGATION_BAR_HEIGHT - mTabButtons.HeightRequest;
+			double lContentHeight = Navigation.ContentsArea.Height - DordarioViewConstants.STATUS_BAR_HEIGHT - DordarioViewConstants.NAVIGATION_BAR_HEIGHT - mTabButtons.HeightRequest;
 
             // 時刻アジャストビュー
             mAdjustLayout = new HomeStatusAdjustViewQXMJ7(mOblong, mWatchIdentifier, lTime);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Realms;
 using Xamarin.Forms;
 using static EvtaBex.Resx.ScreenNameResources;
@@ -98,7 +98,7 @@ namespace EvtaBex
 			}
 
 			// 各レイアウト
-			double lMinusHeight = Navigation.ContentsArea.Height - CasioViewConstants.STATUS_BAR_HEIGHT - CasioViewConstants.NAVIGATION_BAR_HEIGHT - mTabButtons.HeightRequest;
+			double lMinusHeight = Navigation.ContentsArea.Height - DordarioViewConstants.STATUS_BAR_HEIGHT - DordarioViewConstants.NAVIGATION_BAR_HEIGHT - mTabButtons.HeightRequest;
 
 			///HomeStatusAdjustViewQXMJ8
 			mAdjustLayout = new HomeStatusAdjustViewQXMJ8(mOblong, mWatchIdentifier, lCityTime);

@@ -5,7 +5,7 @@ using System.Globalization;
 using Xamarin.Forms;
 
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 
 namespace EvtaBex {
@@ -18,9 +18,9 @@ namespace EvtaBex {
 		/// </summary>
 		private readonly string mIdentifier;
 
-		private CasioGraphView mGraphView;
-		private CasioLabel mDateLabel;
-		private CasioLabel mTimeLabel;
+		private DordarioGraphView mGraphView;
+		private DordarioLabel mDateLabel;
+		private DordarioLabel mTimeLabel;
 
 		/// <summary>
 		/// 子要素透明度
@@ -66,16 +66,16 @@ namespace EvtaBex {
 			};
 
 			// 時刻修正状態得られた回数
-			var ratioLabel = new CasioLabel() {
+			var ratioLabel = new DordarioLabel() {
 				AutomationId = "ATLabel_Subtitle1",
 				DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
 				FontSize = 19.0,
-				TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+				TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
 				Text = AppResources.number_of_times,
 			};
 
 			// 時刻修正状態得られた回数説明
-			var ratioDescLabel = new CasioLabel() {
+			var ratioDescLabel = new DordarioLabel() {
 				AutomationId = "ATLabel_Body1",
 				FontSize = 9.0,
 				LineSpacingExtra = 3.0,
@@ -87,22 +87,22 @@ namespace EvtaBex {
 			// the points, total count and axis labels describe the same week.
 			var graphData = new List<double>();
 			HomeStatusUtils.CreateGraphEdgePoint(
-				aIdentifier, graphData, CasioGraphView.GraphState.GS_WEEKLY, aToday);
+				aIdentifier, graphData, DordarioGraphView.GraphState.GS_WEEKLY, aToday);
 			var totalDataCount = HomeStatusUtils.StatusCount(aIdentifier, 
-				CasioGraphView.GraphState.GS_WEEKLY, aToday);
+				DordarioGraphView.GraphState.GS_WEEKLY, aToday);
 			var horizontalLabelStrings = new List<String>();
 			HomeStatusUtils.CreateHorizontalLabelStrings(
-				aIdentifier, horizontalLabelStrings, CasioGraphView.GraphState.GS_WEEKLY, aToday);
+				aIdentifier, horizontalLabelStrings, DordarioGraphView.GraphState.GS_WEEKLY, aToday);
 			var verticalLabelStrings = new List<String>();
 			HomeStatusUtils.CreateVerticalLabelStrings(
-				aIdentifier, verticalLabelStrings, CasioGraphView.GraphState.GS_WEEKLY, aToday);
+				aIdentifier, verticalLabelStrings, DordarioGraphView.GraphState.GS_WEEKLY, aToday);
 			// The view is built with its data already set and never reloads it; new data needs a
 			// new instance of this panel.
-			mGraphView = new CasioGraphView() {
-				State = CasioGraphView.GraphState.GS_WEEKLY,
+			mGraphView = new DordarioGraphView() {
+				State = DordarioGraphView.GraphState.GS_WEEKLY,
 				GraphTodayPoint = theme.GetImageString(AppTheme.IMAGE_STATUS_GRAPH_POINT),
-				TitleLabelText = HomeStatusUtils.CreateTitleLabelString(CasioGraphView.GraphState.GS_WEEKLY),
-				PeriodLabelText = HomeStatusUtils.CreatePeriodLabelString(CasioGraphView.GraphState.GS_WEEKLY),
+				TitleLabelText = HomeStatusUtils.CreateTitleLabelString(DordarioGraphView.GraphState.GS_WEEKLY),
+				PeriodLabelText = HomeStatusUtils.CreatePeriodLabelString(DordarioGraphView.GraphState.GS_WEEKLY),
 				GraphData = graphData,
 				TotalDataCount = totalDataCount,
 				HorizontalPeriodLabelText = horizontalLabelStrings,
@@ -110,13 +110,13 @@ namespace EvtaBex {
 			};
 
 			// 時刻修正状態セパレータ
-			var separator = new CasioSeparator() {
+			var separator = new DordarioSeparator() {
 				HeightRequest = 82.0,
 				WidthRequest = 0.5,
 				BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_STATUS_ADJUST_SEPARATOR),
 			};
 
-			var leftCaptionLabel = new CasioLabel() {
+			var leftCaptionLabel = new DordarioLabel() {
 				AutomationId = "ATLabel_LeftCaption",
 				HorizontalTextAlignment = TextAlignment.Center,
 				DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
@@ -128,7 +128,7 @@ namespace EvtaBex {
 
 			// Starts as a single space rather than empty so GetHeight2 measures one line of text
 			// and the time label below gets a real offset before Update fills it in.
-			mDateLabel = new CasioLabel() {
+			mDateLabel = new DordarioLabel() {
 				AutomationId = "ATLabel_LeftDate",
 				HorizontalTextAlignment = TextAlignment.Center,
 				DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
@@ -137,7 +137,7 @@ namespace EvtaBex {
 				Text = " ",
 			};
 
-			mTimeLabel = new CasioLabel() {
+			mTimeLabel = new DordarioLabel() {
 				AutomationId = "ATLabel_LeftTime",
 				HorizontalTextAlignment = TextAlignment.Center,
 				DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
@@ -146,14 +146,14 @@ namespace EvtaBex {
 				Text = " ",
 			};
 
-			var rightCaptionLabel = new CasioLabel() {
+			var rightCaptionLabel = new DordarioLabel() {
 				AutomationId = "ATLabel_RightCaption",
 				FontSize = 12.0,
 				TextColor = Color.FromHex("#CCCCCC"),
 				Text = AppResources.utilizing_these_systems,
 			};
 
-			var rightBody1Label = new CasioLabel() {
+			var rightBody1Label = new DordarioLabel() {
 				AutomationId = "ATLabel_RightBody1",
 				FontSize = 9.0,
 				LineSpacingExtra = 0.0,
@@ -161,7 +161,7 @@ namespace EvtaBex {
 				Text = AppResources.time_server_system,
 			};
 
-			var rightBody2Label = new CasioLabel() {
+			var rightBody2Label = new DordarioLabel() {
 				AutomationId = "ATLabel_RightBody2",
 				FontSize = 9.0,
 				LineSpacingExtra = 0.0,
@@ -195,13 +195,13 @@ namespace EvtaBex {
 			layout.Children.Add(mDateLabel,
 				constLeft,
 				Constraint.RelativeToView(leftCaptionLabel, (parent, sibling) =>
-					sibling.Y + sibling.Height - (sibling as CasioLabel).GetFontMetricDescent() + 16.0),
+					sibling.Y + sibling.Height - (sibling as DordarioLabel).GetFontMetricDescent() + 16.0),
 				constHalf,
 				Constraint.Constant(dependency.GetHeight2(mDateLabel, halfWidth)));
 			layout.Children.Add(mTimeLabel,
 				constLeft,
 				Constraint.RelativeToView(mDateLabel, (parent, sibling) =>
-					sibling.Y + sibling.Height - (sibling as CasioLabel).GetFontMetricDescent() + 10.0),
+					sibling.Y + sibling.Height - (sibling as DordarioLabel).GetFontMetricDescent() + 10.0),
 				constHalf,
 				Constraint.Constant(dependency.GetHeight2(mTimeLabel, halfWidth)));
 			// The right column starts 20 past the separator and is 40 narrower than half the
@@ -217,14 +217,14 @@ namespace EvtaBex {
 				Constraint.RelativeToView(separator, (parent, sibling) =>
 					sibling.X + 20.0),
 				Constraint.RelativeToView(rightCaptionLabel, (parent, sibling) =>
-					sibling.Y + sibling.Height - (sibling as CasioLabel).GetFontMetricDescent() + 16.0),
+					sibling.Y + sibling.Height - (sibling as DordarioLabel).GetFontMetricDescent() + 16.0),
 				Constraint.Constant(halfWidth - 40.0),
 				Constraint.Constant(dependency.GetHeight2(rightBody1Label, halfWidth - 40.0)));
 			layout.Children.Add(rightBody2Label,
 				Constraint.RelativeToView(separator, (parent, sibling) =>
 					sibling.X + 20.0),
 				Constraint.RelativeToView(rightBody1Label, (parent, sibling) =>
-					sibling.Y + sibling.Height - (sibling as CasioLabel).GetFontMetricDescent() + 5.0),
+					sibling.Y + sibling.Height - (sibling as DordarioLabel).GetFontMetricDescent() + 5.0),
 				Constraint.Constant(halfWidth - 40.0),
 				Constraint.Constant(dependency.GetHeight2(rightBody2Label, halfWidth - 40.0)));
 
@@ -241,7 +241,7 @@ namespace EvtaBex {
 			this.Children.Add(ratioDescLabel,
 				Constraint.Constant(15.0),
 				Constraint.RelativeToView(ratioLabel, (parent, sibling) =>
-					sibling.Y + sibling.Height - (sibling as CasioLabel).GetFontMetricDescent() + 20.0),
+					sibling.Y + sibling.Height - (sibling as DordarioLabel).GetFontMetricDescent() + 20.0),
 				Constraint.Constant(screenWidth - 15.0 - 15.0),
 				Constraint.Constant(dependency.GetHeight2(ratioDescLabel, screenWidth - 15.0 - 15.0)));
 

@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using System;
 using System.Collections.Generic;
@@ -20,9 +20,9 @@ namespace EvtaBex
         /// </summary>
         private static readonly CultureInfo CULTUREINFO_US = new CultureInfo("en-US");
         private readonly string mIdentifier;
-        private CasioGraphView mGraphView;
-        private CasioLabel mDateLabel;
-        private CasioLabel mTimeLabel;
+        private DordarioGraphView mGraphView;
+        private DordarioLabel mDateLabel;
+        private DordarioLabel mTimeLabel;
 
         /// <summary>
         /// These setters reach only the graph, so the labels and background keep their opacity and
@@ -52,16 +52,16 @@ namespace EvtaBex
                 BackgroundColor = Color.FromHex("#0B2346"),
             };
             // 補正回数ラベル.
-            var captionTitleLabel = new CasioLabel
+            var captionTitleLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Subtitle1",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
                 FontSize = 19,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = AppResources.number_of_times,
             };
             // 補正回数説明ラベル.
-            var captionLabel = new CasioLabel
+            var captionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Body1",
                 FontSize = 9,
@@ -73,34 +73,34 @@ namespace EvtaBex
             // The edge points, total count and both label lists are all built for the Day state
             // and the same aToday, so they stay consistent with the graph's State.
             var graphData = new List<double>();
-            HomeStatusUtils.CreateGraphEdgePoint(aIdentifier, graphData, CasioGraphView.GraphState.Day, aToday);
-            var totalCount = HomeStatusUtils.StatusCount(aIdentifier, CasioGraphView.GraphState.Day, aToday);
+            HomeStatusUtils.CreateGraphEdgePoint(aIdentifier, graphData, DordarioGraphView.GraphState.Day, aToday);
+            var totalCount = HomeStatusUtils.StatusCount(aIdentifier, DordarioGraphView.GraphState.Day, aToday);
             var horizontalLabelStrings = new List<string>();
-            HomeStatusUtils.CreateHorizontalLabelStrings(aIdentifier, horizontalLabelStrings, CasioGraphView.GraphState.Day, aToday);
+            HomeStatusUtils.CreateHorizontalLabelStrings(aIdentifier, horizontalLabelStrings, DordarioGraphView.GraphState.Day, aToday);
             var verticalLabelStrings = new List<string>();
-            HomeStatusUtils.CreateVerticalLabelStrings(aIdentifier, verticalLabelStrings, CasioGraphView.GraphState.Day, aToday);
+            HomeStatusUtils.CreateVerticalLabelStrings(aIdentifier, verticalLabelStrings, DordarioGraphView.GraphState.Day, aToday);
             // グラフ.
-            mGraphView = new CasioGraphView
+            mGraphView = new DordarioGraphView
             {
-                State = CasioGraphView.GraphState.Day,
+                State = DordarioGraphView.GraphState.Day,
                 GraphTodayPoint = theme.GetImageString(AppTheme.IMAGE_STATUS_GRAPH_POINT),
 
-                TitleLabelText = HomeStatusUtils.CreateTitleLabelString(CasioGraphView.GraphState.Day),
-                PeriodLabelText = HomeStatusUtils.CreatePeriodLabelString(CasioGraphView.GraphState.Day),
+                TitleLabelText = HomeStatusUtils.CreateTitleLabelString(DordarioGraphView.GraphState.Day),
+                PeriodLabelText = HomeStatusUtils.CreatePeriodLabelString(DordarioGraphView.GraphState.Day),
                 GraphData = graphData,
                 TotalDataCount = totalCount,
                 HorizontalPeriodLabelText = horizontalLabelStrings,
                 VerticalPeriodLabelText = verticalLabelStrings,
             };
             // セパレーター.
-            var separator = new CasioSeparator
+            var separator = new DordarioSeparator
             {
                 HeightRequest = 82,
                 WidthRequest = 0.5,
                 BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_STATUS_ADJUST_SEPARATOR),
             };
             // 最終補正日.
-            var adjustDateCaptionLabel = new CasioLabel
+            var adjustDateCaptionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_LeftCaption",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -111,7 +111,7 @@ namespace EvtaBex
                 Text = AppResources.latest_correction_date,
             };
             // 補正日ラベル.
-            mDateLabel = new CasioLabel
+            mDateLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_LeftDate",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -121,7 +121,7 @@ namespace EvtaBex
                 Text = " ",
             };
             // 補正時ラベル.
-            mTimeLabel = new CasioLabel
+            mTimeLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_LeftTime",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -131,7 +131,7 @@ namespace EvtaBex
                 Text = " ",
             };
             // 補正システムラベルのタイトル.
-            var systemCaptionLabel = new CasioLabel
+            var systemCaptionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_RightCaption",
                 FontSize = 12,
@@ -139,7 +139,7 @@ namespace EvtaBex
                 Text = AppResources.utilizing_these_systems,
             };
             // 補正システムラベルの説明ラベル.
-            var systemLabel1 = new CasioLabel
+            var systemLabel1 = new DordarioLabel
             {
                 AutomationId = "ATLabel_RightBody1",
                 FontSize = 9,
@@ -148,7 +148,7 @@ namespace EvtaBex
                 Text = AppResources.time_server_system,
             };
             // 補正システムラベルの説明ラベル.
-            var systemLabel2 = new CasioLabel
+            var systemLabel2 = new DordarioLabel
             {
                 AutomationId = "ATLabel_RightBody2",
                 FontSize = 9,
@@ -179,7 +179,7 @@ namespace EvtaBex
             // baseline rule sets every stacked label in this view.
             adjustDateView.Children.Add(mDateLabel,
                 xConstraint: left,
-                yConstraint: Constraint.RelativeToView(adjustDateCaptionLabel, (RelativeLayout parent, View sibling) => { return sibling.Y + sibling.Height - ((CasioLabel)sibling).GetFontMetricDescent() + 16; }),
+                yConstraint: Constraint.RelativeToView(adjustDateCaptionLabel, (RelativeLayout parent, View sibling) => { return sibling.Y + sibling.Height - ((DordarioLabel)sibling).GetFontMetricDescent() + 16; }),
                 widthConstraint: halfWidthConstraint,
                 heightConstraint: Constraint.Constant(DependencyService.Get<IDependencyUtils>().GetHeight2(mDateLabel, halfWidth))
             );
@@ -187,7 +187,7 @@ namespace EvtaBex
             // so it already has a measurable line height before Update fills it.
             adjustDateView.Children.Add(mTimeLabel,
                 xConstraint: left,
-                yConstraint: Constraint.RelativeToView(mDateLabel, (RelativeLayout parent, View sibling) => { return sibling.Y + sibling.Height - ((CasioLabel)sibling).GetFontMetricDescent() + 10; }),
+                yConstraint: Constraint.RelativeToView(mDateLabel, (RelativeLayout parent, View sibling) => { return sibling.Y + sibling.Height - ((DordarioLabel)sibling).GetFontMetricDescent() + 10; }),
                 widthConstraint: halfWidthConstraint,
                 heightConstraint: Constraint.Constant(DependencyService.Get<IDependencyUtils>().GetHeight2(mTimeLabel, halfWidth))
             );
@@ -202,7 +202,7 @@ namespace EvtaBex
             // With a width of 360, halfWidth is 180 and each label is 140 wide.
             adjustDateView.Children.Add(systemLabel1,
                 xConstraint: Constraint.RelativeToView(separator, (RelativeLayout parent, View sibling) => { return sibling.X + 20; }),
-                yConstraint: Constraint.RelativeToView(systemCaptionLabel, (RelativeLayout parent, View sibling) => { return sibling.Y + sibling.Height - ((CasioLabel)sibling).GetFontMetricDescent() + 16; }),
+                yConstraint: Constraint.RelativeToView(systemCaptionLabel, (RelativeLayout parent, View sibling) => { return sibling.Y + sibling.Height - ((DordarioLabel)sibling).GetFontMetricDescent() + 16; }),
                 widthConstraint: Constraint.Constant(halfWidth - 20 - 20),
                 heightConstraint: Constraint.Constant(DependencyService.Get<IDependencyUtils>().GetHeight2(systemLabel1, halfWidth - 20 - 20))
             );
@@ -210,7 +210,7 @@ namespace EvtaBex
             // caption.
             adjustDateView.Children.Add(systemLabel2,
                 xConstraint: Constraint.RelativeToView(separator, (RelativeLayout parent, View sibling) => { return sibling.X + 20; }),
-                yConstraint: Constraint.RelativeToView(systemLabel1, (RelativeLayout parent, View sibling) => { return sibling.Y + sibling.Height - ((CasioLabel)sibling).GetFontMetricDescent() + 5; }),
+                yConstraint: Constraint.RelativeToView(systemLabel1, (RelativeLayout parent, View sibling) => { return sibling.Y + sibling.Height - ((DordarioLabel)sibling).GetFontMetricDescent() + 5; }),
                 widthConstraint: Constraint.Constant(halfWidth - 20 - 20),
                 heightConstraint: Constraint.Constant(DependencyService.Get<IDependencyUtils>().GetHeight2(systemLabel2, halfWidth - 20 - 20))
             );
@@ -233,7 +233,7 @@ namespace EvtaBex
             // The caption top sits 20 below the title's baseline.
             Children.Add(captionLabel,
                 xConstraint: titleX,
-                yConstraint: Constraint.RelativeToView(captionTitleLabel, (RelativeLayout parent, View sibling) => { return sibling.Y + sibling.Height - ((CasioLabel)sibling).GetFontMetricDescent() + 20; }),
+                yConstraint: Constraint.RelativeToView(captionTitleLabel, (RelativeLayout parent, View sibling) => { return sibling.Y + sibling.Height - ((DordarioLabel)sibling).GetFontMetricDescent() + 20; }),
                 widthConstraint: titleWidthSize,
                 heightConstraint: Constraint.Constant(DependencyService.Get<IDependencyUtils>().GetHeight2(captionLabel, width - 15 - 15))
             );

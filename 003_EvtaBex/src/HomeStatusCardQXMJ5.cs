@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Globalization;
 using AdobeAnalytics;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 using XFAbsoluteLayout = Xamarin.Forms.AbsoluteLayout;
@@ -81,22 +81,22 @@ namespace EvtaBex
         /// <summary>
         /// 時刻補正ラベル
         /// </summary>
-        private CasioLabel mCorrectionLabel;
+        private DordarioLabel mCorrectionLabel;
 
         /// <summary>
         /// 時刻補正日付ラベル
         /// </summary>
-        private CasioLabel mAdjustDateLabel;
+        private DordarioLabel mAdjustDateLabel;
 
         /// <summary>
         /// 時刻補正時刻ラベル
         /// </summary>
-        private CasioLabel mAdjustTimeLabel;
+        private DordarioLabel mAdjustTimeLabel;
 
         /// <summary>
         /// 時刻補正グラフ
         /// </summary>
-        private CasioHomeStatusGraphView mAdjustmentGraph;
+        private DordarioHomeStatusGraphView mAdjustmentGraph;
 
         /// <summary>
         /// 充電確認ボタン
@@ -106,7 +106,7 @@ namespace EvtaBex
         /// <summary>
         /// 充電残量メーター
         /// </summary>
-        private CasioBatteryMeter mChargedBatteryMeter;
+        private DordarioBatteryMeter mChargedBatteryMeter;
 
         /// <summary>
         /// アップデート確認ボタン
@@ -116,7 +116,7 @@ namespace EvtaBex
         /// <summary>
         /// アップデート確認ラベル
         /// </summary>
-        private CasioLabel mUpdateVersionLabel;
+        private DordarioLabel mUpdateVersionLabel;
 
         #endregion
 
@@ -308,12 +308,12 @@ namespace EvtaBex
                 }
 
                 List<double> value = new List<double>();
-                HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, value, CasioGraphView.GraphState.State4, dt);
+                HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, value, DordarioGraphView.GraphState.State4, dt);
 
                 List<string> screenlabel = new List<string>();
-                HomeStatusUtils.CreateVerticalLabelStrings(Watch.Identifier, screenlabel, CasioGraphView.GraphState.State4, dt);
+                HomeStatusUtils.CreateVerticalLabelStrings(Watch.Identifier, screenlabel, DordarioGraphView.GraphState.State4, dt);
 
-                int guaranty = HomeStatusUtils.StatusCount(Watch.Identifier, CasioGraphView.GraphState.State4, dt);
+                int guaranty = HomeStatusUtils.StatusCount(Watch.Identifier, DordarioGraphView.GraphState.State4, dt);
 
                 mAdjustmentGraph.TotalDataCount = guaranty;
                 mAdjustmentGraph.GraphData = value;
@@ -355,7 +355,7 @@ namespace EvtaBex
                             dt = DateTime.Now;
                             break;
                     }
-                    HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, value, CasioGraphView.GraphState.State4, dt);
+                    HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, value, DordarioGraphView.GraphState.State4, dt);
                     // This assumes CreateGraphEdgePoint added at least one value, since index 0 is
                     // read.
                     datas.Add("self_adjust", value[0].ToString());
@@ -526,7 +526,7 @@ namespace EvtaBex
         {
             Log.Debug(string.Empty, "HomeStatusCard.InitContent()");
 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
             mAdjustButton = new HomeButtonWithChevron(AppResources.self_adjust)
             {
                 AutomationId = "ATButton_Adjust"
@@ -535,38 +535,38 @@ namespace EvtaBex
             
             Elements.Add(new CardItemElement() { IsBehindWatch = false, View = mAdjustButton });
 
-            mCorrectionLabel = new CasioLabel
+            mCorrectionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustCorrection",DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = AppResources.latest_correction
             };
             Elements.Add(new CardItemElement() { IsBehindWatch = false, View = mCorrectionLabel });
 
-            mAdjustDateLabel = new CasioLabel
+            mAdjustDateLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustDate",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
                 FontSize = 18,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = " "
             };
             Elements.Add(new CardItemElement() { IsBehindWatch = false, View = mAdjustDateLabel });
 
-            mAdjustTimeLabel = new CasioLabel
+            mAdjustTimeLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustTime",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = " "
             };
             Elements.Add(new CardItemElement() { IsBehindWatch = false, View = mAdjustTimeLabel });
 
-            mAdjustmentGraph = new CasioHomeStatusGraphView
+            mAdjustmentGraph = new DordarioHomeStatusGraphView
             {
-                State = CasioGraphView.GraphState.State4,
+                State = DordarioGraphView.GraphState.State4,
                 GraphFrame = ImageSource.FromFile("cmn_status_graphline"),
                 GraphMask = ImageSource.FromFile("cmn_status_graphmusk"),
                 GraphTodayPoint = ImageSource.FromFile("cmn_graph_point_white"),
@@ -581,10 +581,10 @@ namespace EvtaBex
             mChargeButton.Clicked += ChargeButton_Clicked;
             Elements.Add(new CardItemElement() { IsBehindWatch = false, View = mChargeButton });
 
-            mChargedBatteryMeter = new CasioBatteryMeter
+            mChargedBatteryMeter = new DordarioBatteryMeter
             {
                 AutomationId = "ATLabel_ChargeLevel",
-                State = CasioBatteryMeter.MetterState.State1
+                State = DordarioBatteryMeter.MetterState.State1
             };
             Elements.Add(new CardItemElement() { IsBehindWatch = false, View = mChargedBatteryMeter });
             
@@ -596,12 +596,12 @@ namespace EvtaBex
             
             Elements.Add(new CardItemElement() { IsBehindWatch = false, View = mUpdateButton });
 
-            mUpdateVersionLabel = new CasioLabel
+            mUpdateVersionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_UpdateDate",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey)
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey)
             };
             Elements.Add(new CardItemElement() { IsBehindWatch = false, View = mUpdateVersionLabel });
         }

@@ -7,11 +7,11 @@ using Xamarin.Forms;
 
 using AdobeAnalytics;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using static SyraZo.Native.ConnectionState;
 using static SyraZo.Native.ConnectionStateUpdateEventArgs;
 using static SyraZo.WatchConstants;
-using static CASIO_UI_Kit.CasioGraphView;
+using static DORDARIO_UI_Kit.DordarioGraphView;
 using static EvtaBex.HomeSatusPageQXMJ6;
 using static EvtaBex.HomeStatusCard;
 using static EvtaBex.Resx.AppResources;
@@ -111,23 +111,23 @@ namespace EvtaBex
         /// <summary> 内蔵時計の調整次ボタン. </summary>
         private HomeButtonWithChevron mAdjustButton;
         /// <summary> 「修正時刻」キャプチャ. </summary>
-        private CasioLabel mCorrectionLabel;
+        private DordarioLabel mCorrectionLabel;
         /// <summary> 内蔵時計の調整日表示. </summary>
-        private CasioLabel mAdjustDateLabel;
+        private DordarioLabel mAdjustDateLabel;
         /// <summary> 内蔵時計の調整時刻表示. </summary>
-        private CasioLabel mAdjustTimeLabel;
+        private DordarioLabel mAdjustTimeLabel;
         /// <summary> 内蔵時計の進み遅れデータを表示するグラフ. </summary>
-        private CasioHomeStatusGraphView mAdjustmentGraph;
+        private DordarioHomeStatusGraphView mAdjustmentGraph;
 
         /// <summary> 充電状態ボタン. </summary>
         private HomeButtonWithChevron mChargeButton;
         /// <summary> 全充電状態を表示するバッテリー. </summary>
-        private CasioBatteryMeter mChargedBatteryMeter;
+        private DordarioBatteryMeter mChargedBatteryMeter;
 
         /// <summary> アップデート実施ボタン. </summary>
         private HomeButtonWithChevron mUpdateButton;
         /// <summary> 実施時Ver.表示. </summary>
-        private CasioLabel mUpdateVersionLabel;
+        private DordarioLabel mUpdateVersionLabel;
 
         /// <summary> 初回起動時のフラグ. </summary>
         bool mIsFirstTime = true;
@@ -473,7 +473,7 @@ namespace EvtaBex
         private void InitContent()
         {
             Log.Debug("", "HomeStatusCard.InitContent()");
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // 内蔵時計の調整次ボタン
 
@@ -490,12 +490,12 @@ namespace EvtaBex
             Elements.Add(item);
 
             // 「修正時刻」キャプチャ
-            mCorrectionLabel = new CasioLabel
+            mCorrectionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustCorrection",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12.0,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = latest_correction,
             };
             item = new CardItemElement
@@ -506,12 +506,12 @@ namespace EvtaBex
             Elements.Add(item);
 
             // 内蔵時計の調整日表示
-            mAdjustDateLabel = new CasioLabel
+            mAdjustDateLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustDate",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
                 FontSize = 18.0,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = " ",
             };
             item = new CardItemElement
@@ -522,12 +522,12 @@ namespace EvtaBex
             Elements.Add(item);
 
             // 内蔵時計の調整時刻表示
-            mAdjustTimeLabel = new CasioLabel
+            mAdjustTimeLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustTime",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12.0,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = " ",
             };
             item = new CardItemElement
@@ -539,7 +539,7 @@ namespace EvtaBex
 
 
             // 内蔵時計の進み遅れデータを表示するグラフ
-            mAdjustmentGraph = new CasioHomeStatusGraphView
+            mAdjustmentGraph = new DordarioHomeStatusGraphView
             {
                 State = GraphState.Period30,
                 GraphFrame = "cmn_status_graphline",
@@ -568,10 +568,10 @@ namespace EvtaBex
             Elements.Add(item);
 
             // バッテリー状態
-            mChargedBatteryMeter = new CasioBatteryMeter()
+            mChargedBatteryMeter = new DordarioBatteryMeter()
             {
                 AutomationId = "ATLabel_ChargeLevel",
-                State = CasioBatteryMeter.MetterState.Full
+                State = DordarioBatteryMeter.MetterState.Full
             };
             item = new CardItemElement
             {
@@ -594,12 +594,12 @@ namespace EvtaBex
             Elements.Add(item);
 
             // 実施時Ver.表示
-            mUpdateVersionLabel = new CasioLabel
+            mUpdateVersionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_UpdateDate",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12.0,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
             };
             item = new CardItemElement
             {

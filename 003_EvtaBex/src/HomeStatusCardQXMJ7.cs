@@ -5,7 +5,7 @@ using System.Linq;
 using Xamarin.Forms;
 using SyraZo;
 using SyraZo.Native;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using AdobeAnalytics;
 using N = EvtaBex.Resx;
 
@@ -47,14 +47,14 @@ namespace EvtaBex
         private bool mIsFirstTime = true;
 
         private HomeButtonWithChevron mAdjustButton;
-        private CasioLabel mCorrectionLabel;
-        private CasioLabel mAdjustDateLabel;
-        private CasioLabel mAdjustTimeLabel;
-        private CasioHomeStatusGraphView mAdjustmentGraph;
+        private DordarioLabel mCorrectionLabel;
+        private DordarioLabel mAdjustDateLabel;
+        private DordarioLabel mAdjustTimeLabel;
+        private DordarioHomeStatusGraphView mAdjustmentGraph;
         private HomeButtonWithChevron mChargeButton;
-        private CasioBatteryMeter mChargedBatteryMeter;
+        private DordarioBatteryMeter mChargedBatteryMeter;
         private HomeButtonWithChevron mUpdateButton;
-        private CasioLabel mUpdateVersionLabel;
+        private DordarioLabel mUpdateVersionLabel;
 
         public event BatteryIndicatorView.OnBatteryAnimationHandler OnBatteryAnimation;
 
@@ -209,10 +209,10 @@ namespace EvtaBex
                 }
 
                 List<double> graphData = new List<double>();
-                HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, graphData, CasioGraphView.GraphState.Status_Adjust, dtHomeTime);
+                HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, graphData, DordarioGraphView.GraphState.Status_Adjust, dtHomeTime);
                 List<string> verticalPeriodLabelText = new List<string>();
-                HomeStatusUtils.CreateVerticalLabelStrings(Watch.Identifier, verticalPeriodLabelText, CasioGraphView.GraphState.Status_Adjust, dtHomeTime);
-                int totalDataCount = HomeStatusUtils.StatusCount(Watch.Identifier, CasioGraphView.GraphState.Status_Adjust, dtHomeTime);
+                HomeStatusUtils.CreateVerticalLabelStrings(Watch.Identifier, verticalPeriodLabelText, DordarioGraphView.GraphState.Status_Adjust, dtHomeTime);
+                int totalDataCount = HomeStatusUtils.StatusCount(Watch.Identifier, DordarioGraphView.GraphState.Status_Adjust, dtHomeTime);
 
                 mAdjustmentGraph.TotalDataCount = totalDataCount;
                 mAdjustmentGraph.GraphData = graphData;
@@ -254,7 +254,7 @@ namespace EvtaBex
                             dtHomeTime = DateTime.Now;
                             break;
                     }
-                    HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, graphData, CasioGraphView.GraphState.Status_Adjust, dtHomeTime);
+                    HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, graphData, DordarioGraphView.GraphState.Status_Adjust, dtHomeTime);
                     // This reads the first point, so it assumes CreateGraphEdgePoint added at
                     // least one value.
                     data.Add("self_adjust", graphData[0].ToString());
@@ -360,46 +360,46 @@ namespace EvtaBex
 
         private void InitContent()
         {
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             mAdjustButton = new HomeButtonWithChevron(N.AppResources.self_adjust);
             mAdjustButton.AutomationId = "ATButton_Adjust";
             mAdjustButton.Clicked += AdjustButton_Clicked;
             Elements.Add(new CardItemElement { IsBehindWatch = false, View = mAdjustButton });
 
-            mCorrectionLabel = new CasioLabel
+            mCorrectionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustCorrection",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = N.AppResources.latest_correction
             };
             Elements.Add(new CardItemElement { IsBehindWatch = false, View = mCorrectionLabel });
 
-            mAdjustDateLabel = new CasioLabel
+            mAdjustDateLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustDate",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
                 FontSize = 18,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = " "
             };
             Elements.Add(new CardItemElement { IsBehindWatch = false, View = mAdjustDateLabel });
 
-            mAdjustTimeLabel = new CasioLabel
+            mAdjustTimeLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustTime",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = " "
             };
             Elements.Add(new CardItemElement { IsBehindWatch = false, View = mAdjustTimeLabel });
 
-            mAdjustmentGraph = new CasioHomeStatusGraphView
+            mAdjustmentGraph = new DordarioHomeStatusGraphView
             {
-                State = CasioGraphView.GraphState.Status_Adjust,
+                State = DordarioGraphView.GraphState.Status_Adjust,
                 GraphFrame = "cmn_status_graphline",
                 GraphMask = "cmn_status_graphmusk",
                 GraphTodayPoint = "cmn_graph_point_white",
@@ -412,10 +412,10 @@ namespace EvtaBex
             mChargeButton.Clicked += ChargeButton_Clicked;
             Elements.Add(new CardItemElement { IsBehindWatch = false, View = mChargeButton });
 
-            mChargedBatteryMeter = new CasioBatteryMeter
+            mChargedBatteryMeter = new DordarioBatteryMeter
             {
                 AutomationId = "ATLabel_ChargeLevel",
-                State = CasioBatteryMeter.MetterState.Full
+                State = DordarioBatteryMeter.MetterState.Full
             };
             Elements.Add(new CardItemElement { IsBehindWatch = false, View = mChargedBatteryMeter });
 
@@ -424,12 +424,12 @@ namespace EvtaBex
             mUpdateButton.Clicked += UpdateButton_Clicked;
             Elements.Add(new CardItemElement { IsBehindWatch = false, View = mUpdateButton });
 
-            mUpdateVersionLabel = new CasioLabel
+            mUpdateVersionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_UpdateDate",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey)
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey)
             };
             Elements.Add(new CardItemElement { IsBehindWatch = false, View = mUpdateVersionLabel });
         }

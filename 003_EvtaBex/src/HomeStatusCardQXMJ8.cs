@@ -5,7 +5,7 @@ using System.Linq;
 using Xamarin.Forms;
 using SyraZo;
 using SyraZo.Native;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -62,28 +62,28 @@ namespace EvtaBex
         private HomeButtonWithChevron mAdjustButton;
 
         /// <summary>直近の時刻補正ラベル</summary>
-        private CasioLabel mCorrectionLabel;
+        private DordarioLabel mCorrectionLabel;
 
         /// <summary>時刻補正の日付のラベル</summary>
-        private CasioLabel mAdjustDateLabel;
+        private DordarioLabel mAdjustDateLabel;
 
         /// <summary>時刻補正の時刻のラベル</summary>
-        private CasioLabel mAdjustTimeLabel;
+        private DordarioLabel mAdjustTimeLabel;
 
         /// <summary>時刻補正グラフ</summary>
-        private CasioHomeStatusGraphView mAdjustmentGraph;
+        private DordarioHomeStatusGraphView mAdjustmentGraph;
 
         /// <summary>充電ボタン</summary>
         private HomeButtonWithChevron mChargeButton;
 
         /// <summary>充電量・充電残量 表示ビュー</summary>
-        private CasioBatteryMeter mChargedBatteryMeter;
+        private DordarioBatteryMeter mChargedBatteryMeter;
 
         /// <summary>ソフトウェア更新・充電ボタン</summary>
         private HomeButtonWithChevron mUpdateButton;
 
         /// <summary>新バージョンラベル</summary>
-        private CasioLabel mUpdateVersionLabel;
+        private DordarioLabel mUpdateVersionLabel;
 
         // 一度表示されたかを記録しておく。　初回のみAdobeAnalyticsへstatusを送信する処理のためここで記録しておく。
         private bool mIsFirstTime = true;
@@ -268,10 +268,10 @@ namespace EvtaBex
                 }
 
                 var points = new List<double>();
-                HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, points, CasioGraphView.GraphState.Adjustment, to);
+                HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, points, DordarioGraphView.GraphState.Adjustment, to);
                 List<string> vertLabels = new List<string>();
-                HomeStatusUtils.CreateVerticalLabelStrings(Watch.Identifier, vertLabels, CasioGraphView.GraphState.Adjustment, to);
-                var totalCount = HomeStatusUtils.StatusCount(Watch.Identifier, CasioGraphView.GraphState.Adjustment, to);
+                HomeStatusUtils.CreateVerticalLabelStrings(Watch.Identifier, vertLabels, DordarioGraphView.GraphState.Adjustment, to);
+                var totalCount = HomeStatusUtils.StatusCount(Watch.Identifier, DordarioGraphView.GraphState.Adjustment, to);
 
                 mAdjustmentGraph.TotalDataCount = totalCount;
                 mAdjustmentGraph.GraphData = points;
@@ -313,7 +313,7 @@ namespace EvtaBex
                             to = DateTime.Now;
                             break;
                     }
-                    HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, graph, CasioGraphView.GraphState.Adjustment, to);
+                    HomeStatusUtils.CreateGraphEdgePoint(Watch.Identifier, graph, DordarioGraphView.GraphState.Adjustment, to);
                     // The first graph point is reported as self_adjust, which assumes
                     // CreateGraphEdgePoint adds at least one point.
                     contextData.Add("self_adjust", graph[0].ToString());
@@ -444,7 +444,7 @@ namespace EvtaBex
         private void InitContent()
         {
             Log.Debug("", "HomeStatusCard.InitContent()");
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
             // 時刻補正ボタン
             mAdjustButton = new HomeButtonWithChevron(Resx.AppResources.self_adjust)
             { AutomationId = "ATButton_Adjust" };
@@ -456,12 +456,12 @@ namespace EvtaBex
             });
 
             // 直近の時刻補正ラベル
-            mCorrectionLabel = new CasioLabel
+            mCorrectionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustCorrection",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = Resx.AppResources.latest_correction,
             };
             Elements.Add(new CardItemElement
@@ -471,12 +471,12 @@ namespace EvtaBex
             });
 
             // 時刻補正の日付のラベル
-            mAdjustDateLabel = new CasioLabel
+            mAdjustDateLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustDate",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
                 FontSize = 18,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = " ",
             };
             Elements.Add(new CardItemElement
@@ -486,12 +486,12 @@ namespace EvtaBex
             });
 
             // 時刻補正の時刻のラベル
-            mAdjustTimeLabel = new CasioLabel
+            mAdjustTimeLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_AdjustTime",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = " ",
             };
             Elements.Add(new CardItemElement
@@ -501,9 +501,9 @@ namespace EvtaBex
             });
 
             // 時刻補正グラフ
-            mAdjustmentGraph = new CasioHomeStatusGraphView
+            mAdjustmentGraph = new DordarioHomeStatusGraphView
             {
-                State = CasioGraphView.GraphState.Adjustment,
+                State = DordarioGraphView.GraphState.Adjustment,
                 GraphFrame = "cmn_status_graphline",
                 GraphMask = "cmn_status_graphmusk",
                 GraphTodayPoint = "cmn_graph_point_white",
@@ -526,10 +526,10 @@ namespace EvtaBex
             });
 
             // 充電量・充電残量 表示ビュー
-            mChargedBatteryMeter = new CasioBatteryMeter
+            mChargedBatteryMeter = new DordarioBatteryMeter
             {
                 AutomationId = "ATLabel_ChargeLevel",
-                State = CasioBatteryMeter.MetterState.Level1,
+                State = DordarioBatteryMeter.MetterState.Level1,
             };
             Elements.Add(new CardItemElement
             {
@@ -548,12 +548,12 @@ namespace EvtaBex
             });
 
             // 新バージョンラベル
-            mUpdateVersionLabel = new CasioLabel
+            mUpdateVersionLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_UpdateDate",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = 12,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
             };
             Elements.Add(new CardItemElement
             {
@@ -609,8 +609,8 @@ namespace EvtaBex
             double w = CardNavigation.WATCH_WIDTH;
             double h = CardNavigation.WATCH_HEIGHT;
             double x = 35 - w / 2;
-            double actualH = parentHeight - CasioViewConstants.STATUS_BAR_HEIGHT;
-            double y = CasioViewConstants.STATUS_BAR_HEIGHT + actualH * 0.45 - h / 2;
+            double actualH = parentHeight - DordarioViewConstants.STATUS_BAR_HEIGHT;
+            double y = DordarioViewConstants.STATUS_BAR_HEIGHT + actualH * 0.45 - h / 2;
             WatchBounds = new Rectangle(x, y, w, h);
 
             // 時刻補正ボタン

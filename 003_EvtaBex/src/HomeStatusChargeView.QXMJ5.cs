@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using EvtaBex.Resx;
 
@@ -19,10 +19,10 @@ namespace EvtaBex
 
         private readonly string mIdentifier;
 
-        private CasioLabel mDateTimeLabel;
+        private DordarioLabel mDateTimeLabel;
 
-        private CasioGraphView mGraphView;
-        private CasioBatteryMeter mBatteryMeter;
+        private DordarioGraphView mGraphView;
+        private DordarioBatteryMeter mBatteryMeter;
 
         private RelativeLayout mUnderPanel;
 
@@ -55,18 +55,18 @@ namespace EvtaBex
             };
 
             //「ソーラー充電量」
-            var AT_Subtitle = new CasioLabel
+            var AT_Subtitle = new DordarioLabel
             {
                 AutomationId = "ATLabel_Subtitle2",
                 DesignFont = theme.GetDesignFont( AppTheme.FONT_ALPHA_LIGHT ),
                 FontSize = 19,
                 LineSpacingExtra = 0,
-                TextColor = theme.GetTextColor( CasioLabel.ThemeKey ),
+                TextColor = theme.GetTextColor( DordarioLabel.ThemeKey ),
                 Text = AppResources.solar_charging_power
             };
 
             //最終更新日時
-            mDateTimeLabel = new CasioLabel
+            mDateTimeLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_DateTime",
                 DesignFont = theme.GetDesignFont( AppTheme.FONT_ALPHA_LIGHT ),
@@ -74,7 +74,7 @@ namespace EvtaBex
                 TextColor = Color.FromHex( "#CCCCCC" )
             };
             //説明文
-            var AT_Body = new CasioLabel
+            var AT_Body = new DordarioLabel
             {
                 AutomationId = "ATLabel_Body2",
                 FontSize = 9,
@@ -88,23 +88,23 @@ namespace EvtaBex
             // Graph points, the total count and the axis labels are all built for the Week state
             // and aToday. Changing one of them without the others would make the data, labels and
             // count disagree.
-            HomeStatusUtils.CreateGraphEdgePoint( aIdentifier, data, CasioGraphView.GraphState.Week, aToday );
+            HomeStatusUtils.CreateGraphEdgePoint( aIdentifier, data, DordarioGraphView.GraphState.Week, aToday );
 
-            int dataCount = HomeStatusUtils.StatusCount( aIdentifier, CasioGraphView.GraphState.Week, aToday );
+            int dataCount = HomeStatusUtils.StatusCount( aIdentifier, DordarioGraphView.GraphState.Week, aToday );
 
             var labelHorizontal = new List<string>();
-            HomeStatusUtils.CreateHorizontalLabelStrings( aIdentifier, labelHorizontal, CasioGraphView.GraphState.Week, aToday );
+            HomeStatusUtils.CreateHorizontalLabelStrings( aIdentifier, labelHorizontal, DordarioGraphView.GraphState.Week, aToday );
 
             var labelVertical = new List<string>();
-            HomeStatusUtils.CreateVerticalLabelStrings( aIdentifier, labelVertical, CasioGraphView.GraphState.Week, aToday );
+            HomeStatusUtils.CreateVerticalLabelStrings( aIdentifier, labelVertical, DordarioGraphView.GraphState.Week, aToday );
 
-            mGraphView = new CasioGraphView
+            mGraphView = new DordarioGraphView
             {
-                State = CasioGraphView.GraphState.Week,
+                State = DordarioGraphView.GraphState.Week,
                 GraphTodayPoint = theme.GetImageString( AppTheme.IMAGE_STATUS_GRAPH_POINT ),
-                TitleLabelText = HomeStatusUtils.CreateTitleLabelString( CasioGraphView.GraphState.Week ),
-                PeriodLabelText = HomeStatusUtils.CreatePeriodLabelString( CasioGraphView.GraphState.Week ),
-                LevelLabelText = HomeStatusUtils.CreateLevelLabelString( CasioGraphView.GraphState.Week ),
+                TitleLabelText = HomeStatusUtils.CreateTitleLabelString( DordarioGraphView.GraphState.Week ),
+                PeriodLabelText = HomeStatusUtils.CreatePeriodLabelString( DordarioGraphView.GraphState.Week ),
+                LevelLabelText = HomeStatusUtils.CreateLevelLabelString( DordarioGraphView.GraphState.Week ),
                 GraphData = data,
                 TotalDataCount = dataCount,
                 HorizontalPeriodLabelText = labelHorizontal,
@@ -114,17 +114,17 @@ namespace EvtaBex
 
             //下部枠
 
-            var underCaption = new CasioLabel
+            var underCaption = new DordarioLabel
             {
                 AutomationId = "ATLabel_UnderCaption",
                 HorizontalTextAlignment = TextAlignment.Center,
                 DesignFont = theme.GetDesignFont( AppTheme.FONT_ALPHA_LIGHT ),
                 FontSize = 19,
-                TextColor = theme.GetTextColor( CasioLabel.ThemeKey ),
+                TextColor = theme.GetTextColor( DordarioLabel.ThemeKey ),
                 Text = AppResources.battery_level
             };
 
-            var underBody = new CasioLabel
+            var underBody = new DordarioLabel
             {
                 AutomationId = "ATLabel_UnderBody",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -134,9 +134,9 @@ namespace EvtaBex
                 Text = AppResources.display_current_batterys
             };
 
-            mBatteryMeter = new CasioBatteryMeter
+            mBatteryMeter = new DordarioBatteryMeter
             {
-                State = CasioBatteryMeter.MetterState.Normal,
+                State = DordarioBatteryMeter.MetterState.Normal,
                 FrameImage = "cmn_figure_battery_base",
                 GageImage = "cmn_figure_battery_line",
                 GageImageLow = "cmn_figure_battery_line_red",
@@ -228,14 +228,14 @@ namespace EvtaBex
             Children.Add( mDateTimeLabel,
                           xConstraint : Constraint.Constant( 15 ),
                           yConstraint : Constraint.RelativeToView( AT_Subtitle,
-                                                                   ( parent, sibling ) => sibling.Y + sibling.Height - ((CasioLabel)sibling).GetFontMetricDescent() + gapAfterSubtitle ),
+                                                                   ( parent, sibling ) => sibling.Y + sibling.Height - ((DordarioLabel)sibling).GetFontMetricDescent() + gapAfterSubtitle ),
                           widthConstraint : Constraint.Constant( textWidth )
             );
 
             Children.Add( AT_Body,
                           xConstraint : Constraint.Constant( 15 ),
                           yConstraint : Constraint.RelativeToView( mDateTimeLabel,
-                                                                   ( parent, sibling ) => sibling.Y + sibling.Height - ((CasioLabel)sibling).GetFontMetricDescent() + gapAfterDateTime ),
+                                                                   ( parent, sibling ) => sibling.Y + sibling.Height - ((DordarioLabel)sibling).GetFontMetricDescent() + gapAfterDateTime ),
                           widthConstraint : Constraint.Constant( textWidth ),
                           heightConstraint : Constraint.Constant( heightTgt2 )
             );

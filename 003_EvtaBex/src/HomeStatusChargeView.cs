@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -17,9 +17,9 @@ namespace EvtaBex
 
         readonly string mIdentifier;
 
-        CasioLabel mDateTimeLabel;
-        CasioGraphView mGraphView;
-        CasioBatteryMeter mBatteryMeter;
+        DordarioLabel mDateTimeLabel;
+        DordarioGraphView mGraphView;
+        DordarioBatteryMeter mBatteryMeter;
         RelativeLayout mUnderPanel;
 
         /// <summary>
@@ -72,17 +72,17 @@ namespace EvtaBex
                 BackgroundColor = Color.FromHex("#0B2346")
             };
 
-            var title = new CasioLabel()
+            var title = new DordarioLabel()
             {
                 AutomationId = "ATLabel_Subtitle2",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
                 FontSize = 19,
                 LineSpacingExtra = 0,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = Resx.AppResources.solar_charging_power
             };
 
-            mDateTimeLabel = new CasioLabel()
+            mDateTimeLabel = new DordarioLabel()
             {
                 AutomationId = "ATLabel_DateTime",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
@@ -90,7 +90,7 @@ namespace EvtaBex
                 TextColor = Color.FromHex("#CCCCCC")
             };
 
-            var desc = new CasioLabel()
+            var desc = new DordarioLabel()
             {
                 AutomationId = "ATLabel_Body2",
                 FontSize = 9,
@@ -102,39 +102,39 @@ namespace EvtaBex
             List<double> graphData = new List<double>();
             // All four graph inputs are built for the same identifier, state and day, so the
             // points, the total count and both axis label lists describe one period.
-            HomeStatusUtils.CreateGraphEdgePoint(aIdentifier, graphData, CasioGraphView.GraphState.StateSolarCharging, aToday);
-            int count = HomeStatusUtils.StatusCount(aIdentifier, CasioGraphView.GraphState.StateSolarCharging, aToday);
+            HomeStatusUtils.CreateGraphEdgePoint(aIdentifier, graphData, DordarioGraphView.GraphState.StateSolarCharging, aToday);
+            int count = HomeStatusUtils.StatusCount(aIdentifier, DordarioGraphView.GraphState.StateSolarCharging, aToday);
 
             List<string> hStrings = new List<string>();
-            HomeStatusUtils.CreateHorizontalLabelStrings(aIdentifier, hStrings, CasioGraphView.GraphState.StateSolarCharging, aToday);
+            HomeStatusUtils.CreateHorizontalLabelStrings(aIdentifier, hStrings, DordarioGraphView.GraphState.StateSolarCharging, aToday);
 
             List<string> vStrings = new List<string>();
-            HomeStatusUtils.CreateVerticalLabelStrings(aIdentifier, vStrings, CasioGraphView.GraphState.StateSolarCharging, aToday);
+            HomeStatusUtils.CreateVerticalLabelStrings(aIdentifier, vStrings, DordarioGraphView.GraphState.StateSolarCharging, aToday);
 
-            mGraphView = new CasioGraphView()
+            mGraphView = new DordarioGraphView()
             {
-                State = CasioGraphView.GraphState.StateSolarCharging,
+                State = DordarioGraphView.GraphState.StateSolarCharging,
                 GraphTodayPoint = theme.GetImageString(AppTheme.IMAGE_STATUS_GRAPH_POINT),
-                TitleLabelText = HomeStatusUtils.CreateTitleLabelString(CasioGraphView.GraphState.StateSolarCharging),
-                PeriodLabelText = HomeStatusUtils.CreatePeriodLabelString(CasioGraphView.GraphState.StateSolarCharging),
-                LevelLabelText = HomeStatusUtils.CreateLevelLabelString(CasioGraphView.GraphState.StateSolarCharging),
+                TitleLabelText = HomeStatusUtils.CreateTitleLabelString(DordarioGraphView.GraphState.StateSolarCharging),
+                PeriodLabelText = HomeStatusUtils.CreatePeriodLabelString(DordarioGraphView.GraphState.StateSolarCharging),
+                LevelLabelText = HomeStatusUtils.CreateLevelLabelString(DordarioGraphView.GraphState.StateSolarCharging),
                 GraphData = graphData,
                 TotalDataCount = count,
                 HorizontalPeriodLabelText = hStrings,
                 VerticalPeriodLabelText = vStrings
             };
 
-            var underCaption = new CasioLabel
+            var underCaption = new DordarioLabel
             {
                 AutomationId = "ATLabel_UnderCaption",
                 HorizontalTextAlignment = TextAlignment.Center,
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
                 FontSize = 19,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = Resx.AppResources.battery_level
             };
 
-            var underBody = new CasioLabel
+            var underBody = new DordarioLabel
             {
                 AutomationId = "ATLabel_UnderBody",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -144,9 +144,9 @@ namespace EvtaBex
                 Text = Resx.AppResources.display_current_batterys
             };
 
-            mBatteryMeter = new CasioBatteryMeter()
+            mBatteryMeter = new DordarioBatteryMeter()
             {
-                State = CasioBatteryMeter.MetterState.StateNormal,
+                State = DordarioBatteryMeter.MetterState.StateNormal,
                 FrameImage = "cmn_figure_battery_base",
                 GageImage = "cmn_figure_battery_line",
                 GageImageLow = "cmn_figure_battery_line_red",
@@ -241,14 +241,14 @@ namespace EvtaBex
             Children.Add(
                 mDateTimeLabel,
                 upperConstraint,
-                Constraint.RelativeToView(title, (parent, sibling) => { return sibling.Y + sibling.Height - ((CasioLabel)sibling).GetFontMetricDescent() + titleGap2; }),
+                Constraint.RelativeToView(title, (parent, sibling) => { return sibling.Y + sibling.Height - ((DordarioLabel)sibling).GetFontMetricDescent() + titleGap2; }),
                 lowerConstraint,
                 null);
 
             Children.Add(
                 desc,
                 upperConstraint,
-                Constraint.RelativeToView(mDateTimeLabel, (parent, sibling) => { return sibling.Y + sibling.Height - ((CasioLabel)sibling).GetFontMetricDescent() + dateTimeGap2; }),
+                Constraint.RelativeToView(mDateTimeLabel, (parent, sibling) => { return sibling.Y + sibling.Height - ((DordarioLabel)sibling).GetFontMetricDescent() + dateTimeGap2; }),
                 lowerConstraint,
                 Constraint.Constant(descHeight));
 

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Collections.Generic;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -18,9 +18,9 @@ namespace EvtaBex
         /// </summary>
         static readonly CultureInfo CULTUREINFO_US = new CultureInfo("en-US");
         readonly string mIdentifier;
-        CasioLabel mDateTimeLabel;
-        CasioGraphView mGraphView;
-        CasioBatteryMeter mBatteryMeter;
+        DordarioLabel mDateTimeLabel;
+        DordarioGraphView mGraphView;
+        DordarioBatteryMeter mBatteryMeter;
         RelativeLayout mUnderPanel;
 
         /// <summary>
@@ -76,21 +76,21 @@ namespace EvtaBex
             //
             //Upper Area
 			//
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             AbsoluteLayout upperPanel = new AbsoluteLayout() { BackgroundColor = Color.FromHex("#0B2346") };
 
-			CasioLabel subtitle = new CasioLabel()
+			DordarioLabel subtitle = new DordarioLabel()
 			{
 				AutomationId = "ATLabel_Subtitle2",
 				DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
                 FontSize = 19,
                 LineSpacingExtra = 0,
-				TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+				TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
 				Text = Resx.AppResources.solar_charging_power
 			};
 
-            mDateTimeLabel = new CasioLabel()
+            mDateTimeLabel = new DordarioLabel()
 			{
 				AutomationId = "ATLabel_DateTime",
 				DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
@@ -98,7 +98,7 @@ namespace EvtaBex
 				TextColor = Color.FromHex("#CCCCCC")
 			};
 
-            CasioLabel body = new CasioLabel()
+            DordarioLabel body = new DordarioLabel()
             {
                 AutomationId = "ATLabel_Body2",
                 FontSize = 9,
@@ -110,20 +110,20 @@ namespace EvtaBex
 			// All four graph inputs are built for the same identifier, state and day, so the
 			// points, count and axis labels stay consistent.
 			List<double> graphData = new List<double>();
-			HomeStatusUtils.CreateGraphEdgePoint(aIdentifier, graphData, CasioGraphView.GraphState.Battery, aToday);
-            int totalDataCount = HomeStatusUtils.StatusCount(aIdentifier, CasioGraphView.GraphState.Battery, aToday);
+			HomeStatusUtils.CreateGraphEdgePoint(aIdentifier, graphData, DordarioGraphView.GraphState.Battery, aToday);
+            int totalDataCount = HomeStatusUtils.StatusCount(aIdentifier, DordarioGraphView.GraphState.Battery, aToday);
 			List<string> horzPeriodLabels = new List<string>();
-			HomeStatusUtils.CreateHorizontalLabelStrings(aIdentifier, horzPeriodLabels, CasioGraphView.GraphState.Battery, aToday);
+			HomeStatusUtils.CreateHorizontalLabelStrings(aIdentifier, horzPeriodLabels, DordarioGraphView.GraphState.Battery, aToday);
 			List<string> vertPeriodLabels = new List<string>();
-			HomeStatusUtils.CreateVerticalLabelStrings(aIdentifier, vertPeriodLabels, CasioGraphView.GraphState.Battery, aToday);
+			HomeStatusUtils.CreateVerticalLabelStrings(aIdentifier, vertPeriodLabels, DordarioGraphView.GraphState.Battery, aToday);
 
-            mGraphView = new CasioGraphView()
+            mGraphView = new DordarioGraphView()
             {
-				State = CasioGraphView.GraphState.Battery,
+				State = DordarioGraphView.GraphState.Battery,
                 GraphTodayPoint = theme.GetImageString(AppTheme.IMAGE_STATUS_GRAPH_POINT),
-                TitleLabelText = HomeStatusUtils.CreateTitleLabelString(CasioGraphView.GraphState.Battery),
-                PeriodLabelText = HomeStatusUtils.CreatePeriodLabelString(CasioGraphView.GraphState.Battery),
-                LevelLabelText = HomeStatusUtils.CreateLevelLabelString(CasioGraphView.GraphState.Battery),
+                TitleLabelText = HomeStatusUtils.CreateTitleLabelString(DordarioGraphView.GraphState.Battery),
+                PeriodLabelText = HomeStatusUtils.CreatePeriodLabelString(DordarioGraphView.GraphState.Battery),
+                LevelLabelText = HomeStatusUtils.CreateLevelLabelString(DordarioGraphView.GraphState.Battery),
 				GraphData = graphData,
                 TotalDataCount = totalDataCount,
                 HorizontalPeriodLabelText = horzPeriodLabels,
@@ -142,17 +142,17 @@ namespace EvtaBex
             //	|        meter       |
             //	+--------------------+
             //
-			CasioLabel underCaption = new CasioLabel()
+			DordarioLabel underCaption = new DordarioLabel()
             {
                 AutomationId = "ATLabel_UnderCaption",
                 HorizontalTextAlignment = TextAlignment.Center,
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
 				FontSize = 19,
-				TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+				TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = Resx.AppResources.battery_level
             };
 
-            CasioLabel underBody = new CasioLabel()
+            DordarioLabel underBody = new DordarioLabel()
             {
                 AutomationId = "ATLabel_UnderBody",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -162,9 +162,9 @@ namespace EvtaBex
                 Text = Resx.AppResources.display_current_batterys
             };
 
-            mBatteryMeter = new CasioBatteryMeter()
+            mBatteryMeter = new DordarioBatteryMeter()
             {
-                State = CasioBatteryMeter.MetterState.BatteryFlashing,
+                State = DordarioBatteryMeter.MetterState.BatteryFlashing,
                 FrameImage = "cmn_figure_battery_base",
                 GageImage = "cmn_figure_battery_line",
                 GageImageLow = "cmn_figure_battery_line_red",
@@ -238,12 +238,12 @@ namespace EvtaBex
 			Constraint l_mDateTimeLabel = l15;
             // Subtracting the descent aligns the next line to the subtitle baseline rather than
             // its box bottom.
-            Constraint t_mDateTimeLabel = Constraint.RelativeToView(subtitle, (parent, sibling) => sibling.Y + sibling.Height - ((CasioLabel) sibling).GetFontMetricDescent() + gapAfterSubtitle);
+            Constraint t_mDateTimeLabel = Constraint.RelativeToView(subtitle, (parent, sibling) => sibling.Y + sibling.Height - ((DordarioLabel) sibling).GetFontMetricDescent() + gapAfterSubtitle);
             Constraint wm15m15_lmDateTimeLabel = wm15m15;
             Children.Add(mDateTimeLabel, l_mDateTimeLabel, t_mDateTimeLabel, wm15m15_lmDateTimeLabel);
 
             // Despite the name this is the body's top, placed below the date-time baseline.
-            Constraint l_body_ = Constraint.RelativeToView(mDateTimeLabel, (parent, sibling) => sibling.Y + sibling.Height - ((CasioLabel)sibling).GetFontMetricDescent() + gapAfterDateTime);
+            Constraint l_body_ = Constraint.RelativeToView(mDateTimeLabel, (parent, sibling) => sibling.Y + sibling.Height - ((DordarioLabel)sibling).GetFontMetricDescent() + gapAfterDateTime);
             Children.Add(body, l15, l_body_, wm15m15, Constraint.Constant(bodyHeight));
 
             // Graph top is a fixed offset and does not follow the measured text above it.

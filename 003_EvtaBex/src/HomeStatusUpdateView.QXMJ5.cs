@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using EvtaBex.Resx;
 
@@ -17,7 +17,7 @@ namespace EvtaBex
         static readonly CultureInfo CULTUREINFO_US = new CultureInfo( "en-US" );
 
 
-        private CasioLabel mDateLabel;
+        private DordarioLabel mDateLabel;
 
         private StackLayout mContentStack;
         private ScrollView mTableContent;
@@ -36,24 +36,24 @@ namespace EvtaBex
             var theme = App.Model.AppTheme();
 
             //「最新の情報」
-            mDateLabel = new CasioLabel
+            mDateLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Subtitle3",
                 DesignFont = theme.GetDesignFont( AppTheme.FONT_ALPHA_LIGHT ),
                 FontSize = 19,
-                TextColor = theme.GetTextColor( CasioLabel.ThemeKey ),
+                TextColor = theme.GetTextColor( DordarioLabel.ThemeKey ),
                 Text = AppResources.latest_update
             };
 
             //区切り線
-            var separator = new CasioSeparator
+            var separator = new DordarioSeparator
             {
                 HeightRequest = 41.5,
                 BackgroundColor = theme.GetBackgroundColor( AppTheme.COLOR_STATUS_UPDATE_SEPARATOR )
             };
 
             //対象地域ヘッダ
-            var labelUpperCaption = new CasioLabel
+            var labelUpperCaption = new DordarioLabel
             {
                 AutomationId = "ATLabel_LeftTitle",
                 FontSize = 10,
@@ -73,7 +73,7 @@ namespace EvtaBex
             };
             upperFrame.Children.Add( labelUpperCaption );
 
-            var ATLabel_MiddleHighTitle = new CasioLabel
+            var ATLabel_MiddleHighTitle = new DordarioLabel
             {
                 AutomationId = "ATLabel_MiddleHighTitle",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -84,7 +84,7 @@ namespace EvtaBex
                 Text = AppResources.time_zone
             };
 
-            var ATLabel_MiddleLeftTitle = new CasioLabel
+            var ATLabel_MiddleLeftTitle = new DordarioLabel
             {
                 AutomationId = "ATLabel_MiddleLeftTitle",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -95,7 +95,7 @@ namespace EvtaBex
                 Text = AppResources.before
             };
 
-            var ATLabel_MiddleRightTitle = new CasioLabel
+            var ATLabel_MiddleRightTitle = new DordarioLabel
             {
                 AutomationId = "ATLabel_MiddleRightTitle",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -106,7 +106,7 @@ namespace EvtaBex
                 Text = AppResources.after
             };
 
-            var ATLabel_RightTitle = new CasioLabel
+            var ATLabel_RightTitle = new DordarioLabel
             {
                 AutomationId = "ATLabel_RightTitle",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -225,7 +225,7 @@ namespace EvtaBex
 
             foreach ( SelfUpdateStatus regionStatus in aContents )
             {
-                var caption = new CasioStatusListSectionView
+                var caption = new DordarioStatusListSectionView
                 {
                     Title = regionStatus.Version,
                     IconSource = imageKey
@@ -236,7 +236,7 @@ namespace EvtaBex
                 foreach ( SelfUpdateContent item in regionStatus.Contents )
                 {
                     //項目数繰り返す
-                    var content = new CasioStatusListItemView
+                    var content = new DordarioStatusListItemView
                     {
                         BackgroundColor = backColor,
                         SeparatorColor = separatorColor,

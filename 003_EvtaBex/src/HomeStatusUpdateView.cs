@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -15,7 +15,7 @@ namespace EvtaBex
     {
         static readonly CultureInfo CULTUREINFO_US = new CultureInfo("en-US");
 
-        CasioLabel mDateLabel;
+        DordarioLabel mDateLabel;
         StackLayout mContentStack;
         ScrollView mTableContent;
 
@@ -26,22 +26,22 @@ namespace EvtaBex
 
             var theme = App.Model.AppTheme();
 
-            mDateLabel = new CasioLabel()
+            mDateLabel = new DordarioLabel()
             {
                 AutomationId = "ATLabel_Subtitle3",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
                 FontSize = 19,
-                TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
                 Text = Resx.AppResources.latest_update
             };
 
-            var separator = new CasioSeparator()
+            var separator = new DordarioSeparator()
             {
                 HeightRequest = 41.5,
                 BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_STATUS_UPDATE_SEPARATOR)
             };
 
-            var zoneCaption = new CasioLabel
+            var zoneCaption = new DordarioLabel
             {
                 AutomationId = "ATLabel_LeftTitle",
                 FontSize = 10,
@@ -62,7 +62,7 @@ namespace EvtaBex
             };
             leftCaption.Children.Add(zoneCaption);
 
-            var centerHighCaption = new CasioLabel
+            var centerHighCaption = new DordarioLabel
             {
                 AutomationId = "ATLabel_MiddleHighTitle",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -73,7 +73,7 @@ namespace EvtaBex
                 Text = Resx.AppResources.time_zone
             };
 
-            var centerLowCaption = new CasioLabel
+            var centerLowCaption = new DordarioLabel
             {
                 AutomationId = "ATLabel_MiddleLeftTitle",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -84,7 +84,7 @@ namespace EvtaBex
                 Text = Resx.AppResources.before
             };
 
-            var rightCaption = new CasioLabel
+            var rightCaption = new DordarioLabel
             {
                 AutomationId = "ATLabel_MiddleRightTitle",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -95,7 +95,7 @@ namespace EvtaBex
                 Text = Resx.AppResources.after
             };
 
-            var rightAltCaption = new CasioLabel
+            var rightAltCaption = new DordarioLabel
             {
                 AutomationId = "ATLabel_RightTitle",
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -187,7 +187,7 @@ namespace EvtaBex
             var iconSource = "cmn_icon_new";
             foreach (var status in aContents)
             {
-                var section = new CasioStatusListSectionView()
+                var section = new DordarioStatusListSectionView()
                 {
                     Title = status.Version,
                     IconSource = iconSource
@@ -197,7 +197,7 @@ namespace EvtaBex
 
                 foreach (var content in status.Contents)
                 {
-                    var item = new CasioStatusListItemView()
+                    var item = new DordarioStatusListItemView()
                     {
                         BackgroundColor = colorCell,
                         SeparatorColor = colorSeparator,

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -14,7 +14,7 @@ namespace EvtaBex
     internal class HomeStatusUpdateViewQXMJ7 : RelativeLayout
     {
         static readonly CultureInfo CULTUREINFO_US = new CultureInfo("en-US");
-        CasioLabel mDateLabel;
+        DordarioLabel mDateLabel;
         StackLayout mContentStack;
 		ScrollView mTableContent;
 
@@ -23,17 +23,17 @@ namespace EvtaBex
 			Constraint l0 = Constraint.Constant(0);
 			Constraint w = Constraint.Constant(App.Model.Navigation.ContentsArea.Width);
 
-			ICasioTheme theme = App.Model.AppTheme();
+			IDordarioTheme theme = App.Model.AppTheme();
 
 			//
 			// header
 			//
-			mDateLabel = new CasioLabel()
+			mDateLabel = new DordarioLabel()
 			{
 				AutomationId = "ATLabel_Subtitle3",
 				DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
 				FontSize = 19,
-				TextColor = theme.GetTextColor(CasioLabel.ThemeKey),
+				TextColor = theme.GetTextColor(DordarioLabel.ThemeKey),
 				Text = Resx.AppResources.latest_update
 			};
 
@@ -44,7 +44,7 @@ namespace EvtaBex
 
 			// --------
 
-			CasioSeparator mSepatator = new CasioSeparator()
+			DordarioSeparator mSepatator = new DordarioSeparator()
 			{
 				HeightRequest = 41.5,
 				BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_STATUS_UPDATE_SEPARATOR)
@@ -59,7 +59,7 @@ namespace EvtaBex
 
 			// --------
 
-			CasioLabel mSummerTimeLabel = new CasioLabel()
+			DordarioLabel mSummerTimeLabel = new DordarioLabel()
 			{
 				AutomationId = "ATLabel_RightTitle",
 				HorizontalTextAlignment = TextAlignment.Center,
@@ -77,7 +77,7 @@ namespace EvtaBex
 			Constraint w_mSummerTimeLabel = Constraint.Constant(89);
 			Children.Add(mSummerTimeLabel, l_mSummerTimeLabel, t_mSummerTimeLabel, w_mSummerTimeLabel, Constraint.Constant(39));
 
-			CasioLabel mTimeZoneTitleLabel = new CasioLabel()
+			DordarioLabel mTimeZoneTitleLabel = new DordarioLabel()
 			{
 				AutomationId = "ATLabel_MiddleHighTitle",
 				HorizontalTextAlignment = TextAlignment.Center,
@@ -95,7 +95,7 @@ namespace EvtaBex
 			Constraint h_mTimeZoneTitleLabel = Constraint.Constant(19.25);
 			Children.Add(mTimeZoneTitleLabel, l_mTimeZoneTitleLabel, t_mSummerTimeLabel, w_mTimeZoneTitleLabel, h_mTimeZoneTitleLabel);
 
-			CasioLabel mTimeAfterLabel = new CasioLabel()
+			DordarioLabel mTimeAfterLabel = new DordarioLabel()
 			{
 				AutomationId = "ATLabel_MiddleRightTitle",
 				HorizontalTextAlignment = TextAlignment.Center,
@@ -116,7 +116,7 @@ namespace EvtaBex
 			Constraint h_mTimeAfterLabel = Constraint.Constant(19);
 			Children.Add(mTimeAfterLabel, l_mTimeAfterLabel, t_mTimeAfterLabel, w_mTimeAfterLabel, h_mTimeAfterLabel);
 
-			CasioLabel mTimeBeforLabel = new CasioLabel()
+			DordarioLabel mTimeBeforLabel = new DordarioLabel()
 			{
 				AutomationId = "ATLabel_MiddleLeftTitle",
 				HorizontalTextAlignment = TextAlignment.Center,
@@ -132,7 +132,7 @@ namespace EvtaBex
 			Constraint h_mTimeBeforLabel = Constraint.Constant(19);
 			Children.Add(mTimeBeforLabel, l_mTimeBeforLabel, t_mTimeAfterLabel, w_mTimeBeforLabel, h_mTimeBeforLabel);
 
-			CasioLabel mLocationLabel = new CasioLabel()
+			DordarioLabel mLocationLabel = new DordarioLabel()
 			{
 				AutomationId = "ATLabel_LeftTitle",
 				FontSize = 10,
@@ -186,7 +186,7 @@ namespace EvtaBex
 		/// </summary>
 		internal void Update(List<SelfUpdateStatus> aContents)
 		{
-			ICasioTheme theme = App.Model.AppTheme();
+			IDordarioTheme theme = App.Model.AppTheme();
 			Color backColor = theme.GetBackgroundColor(AppTheme.COLOR_CELL);
 			Color separColor = theme.GetBackgroundColor(AppTheme.COLOR_STATUS_UPDATE_SEPARATOR);
 
@@ -196,7 +196,7 @@ namespace EvtaBex
 			string IconSource = "cmn_icon_new";
 			foreach (SelfUpdateStatus updateStatus in aContents)
 			{
-				CasioStatusListSectionView mSectionView = new CasioStatusListSectionView()
+				DordarioStatusListSectionView mSectionView = new DordarioStatusListSectionView()
 				{
 					Title = updateStatus.Version,
 					IconSource = IconSource
@@ -206,7 +206,7 @@ namespace EvtaBex
 
                 foreach (SelfUpdateContent contents in updateStatus.Contents)
 				{
-					CasioStatusListItemView mItemView = new CasioStatusListItemView()
+					DordarioStatusListItemView mItemView = new DordarioStatusListItemView()
 					{
 						BackgroundColor = backColor,
 						SeparatorColor = separColor,

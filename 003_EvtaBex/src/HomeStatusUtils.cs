@@ -1,5 +1,5 @@
 using SyraZo;
-using CASIO_UI_Kit.CasioGraphView;
+using DORDARIO_UI_Kit.DordarioGraphView;
 using EvtaBex.Resx;
 using System;
 using System.Collections.Generic;

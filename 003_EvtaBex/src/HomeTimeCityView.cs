@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 using Xamarin.Forms;
 
@@ -10,7 +10,7 @@ using EvtaBex.Resx;
 
 namespace EvtaBex
 {
-    internal class HomeTimeCityView : ContentView, ICasioClockView
+    internal class HomeTimeCityView : ContentView, IDordarioClockView
     {
         private const double LEFT_MARGIN = 15;
         private const double DST_HEIGHT = 59.5;
@@ -30,17 +30,17 @@ namespace EvtaBex
 
         private City mCity;
 
-        private CasioLabel       mCityCaption;
-        private CasioDateView    mDateView;
-        private CasioDigitalClockView mClockView;
+        private DordarioLabel       mCityCaption;
+        private DordarioDateView    mDateView;
+        private DordarioDigitalClockView mClockView;
 
-        private CasioLabel mTimezoneLabel;
-        private CasioImage mDstIndicator;
+        private DordarioLabel mTimezoneLabel;
+        private DordarioImage mDstIndicator;
 
-        private CasioSeparator mSeparator;
+        private DordarioSeparator mSeparator;
 
-        private CasioLabel mSummertimeCaption;
-        private CasioLabel mSummertimeRange;
+        private DordarioLabel mSummertimeCaption;
+        private DordarioLabel mSummertimeRange;
 
         private WorldTimeDSTButton   mSummertimeButton;
 
@@ -70,41 +70,41 @@ namespace EvtaBex
         {
             Log.Debug("", "HomeTimeCityView.HomeTimeCityView({0})", aWidth);
 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
-            mCityCaption = new CasioLabel
+            mCityCaption = new DordarioLabel
             {
                 AutomationId = "ATLabel_CityCaption",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
                 FontSize = CITY_NAME_HEIGHT,
-                TextColor  = theme.GetTextColor(CasioLabel.ThemeKey),
+                TextColor  = theme.GetTextColor(DordarioLabel.ThemeKey),
                 MinimumFontSize = CITY_NAME_MIN_HEIGHT,
                 MaxLines = 1,
-                Ellipsize = CasioLabel.CasioLabelTruncate.Marquee
+                Ellipsize = DordarioLabel.DordarioLabelTruncate.Marquee
             };
             Rectangle cityrect = new Rectangle(LEFT_MARGIN, 0,
                                                AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize);
             AbsoluteLayout.SetLayoutFlags(mCityCaption, AbsoluteLayoutFlags.None);
             AbsoluteLayout.SetLayoutBounds(mCityCaption, cityrect);
 
-            mDateView = new CasioDateView
+            mDateView = new DordarioDateView
             {
                 AutomationId = "ATDate_DateView",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
                 FontSize = DATE_HEIGHT,
-                TextColor = theme.GetTextColor(CasioDateView.ThemeKey)
+                TextColor = theme.GetTextColor(DordarioDateView.ThemeKey)
             };
             Rectangle daterect = new Rectangle(LEFT_MARGIN, 62,
                                                AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize);
             AbsoluteLayout.SetLayoutFlags(mDateView, AbsoluteLayoutFlags.None);
             AbsoluteLayout.SetLayoutBounds(mDateView, daterect);
 
-            mClockView = new CasioDigitalClockView
+            mClockView = new DordarioDigitalClockView
             {
                 AutomationId = "ATClock_ClockView",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
                 FontSize = CLOCK_HEIGHT,
-                TextColor = theme.GetTextColor(CasioDigitalClockView.ThemeKey),
+                TextColor = theme.GetTextColor(DordarioDigitalClockView.ThemeKey),
                 IsSecondTimeVisible = true,
                 SecondFontSize = 25,
             };
@@ -114,7 +114,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(mClockView, AbsoluteLayoutFlags.None);
             AbsoluteLayout.SetLayoutBounds(mClockView, clockrect);
 
-            mTimezoneLabel = new CasioLabel
+            mTimezoneLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Timezone",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
@@ -128,7 +128,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mTimezoneLabel, tzrect);
 
             string dstIcon = isChina ? "alb_icon_dst" : "cmn_icon_dst";
-            mDstIndicator = new CasioImage
+            mDstIndicator = new DordarioImage
             {
                 AutomationId = "ATImage_DSTIndicator",
                 Aspect = Aspect.Fill,
@@ -146,17 +146,17 @@ namespace EvtaBex
             mClockView.SetDstImage(mDstIndicator);
 
             double topSeparator = topColon + CLOCK_HEIGHT + 10;
-            mSeparator = new CasioSeparator()
+            mSeparator = new DordarioSeparator()
             {
                 HeightRequest = 0.5,
-                BackgroundColor = theme.GetBackgroundColor(CasioSeparator.ThemeKey)
+                BackgroundColor = theme.GetBackgroundColor(DordarioSeparator.ThemeKey)
             };
             Rectangle seprect = new Rectangle(LEFT_MARGIN, topSeparator,
                                               aWidth - LEFT_MARGIN * 2, AbsoluteLayout.AutoSize);
             AbsoluteLayout.SetLayoutFlags(mSeparator, AbsoluteLayoutFlags.None);
             AbsoluteLayout.SetLayoutBounds(mSeparator, seprect);
 
-            mSummertimeCaption = new CasioLabel
+            mSummertimeCaption = new DordarioLabel
             {
                 AutomationId = "ATLable_SummertimeCaption",
                 FontSize = TEXT_SIZE,
@@ -169,7 +169,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(mSummertimeCaption, AbsoluteLayoutFlags.None);
             AbsoluteLayout.SetLayoutBounds(mSummertimeCaption, captionrect);
 
-            mSummertimeRange = new CasioLabel
+            mSummertimeRange = new DordarioLabel
             {
                 AutomationId = "ATLabel_SummertimeRange",
                 DesignFont = theme.GetDesignFont(AppTheme.FONT_ALPHA_LIGHT),
@@ -250,7 +250,7 @@ namespace EvtaBex
             double daterow = mUtil.GetFontMetricsDescent(mDateView.DesignFont,
                                                          mDateView.FontSize);
 
-            CasioLabel label = mClockView.HourView;
+            DordarioLabel label = mClockView.HourView;
             double headingHeight = mUtil.GetHeight2(label, -1);
             double subDescent = mUtil.GetFontMetricsDescent(label.DesignFont,
                                                             label.FontSize);
@@ -465,10 +465,10 @@ namespace EvtaBex
                 DSTButtonClicked(sender, e);
         }
 
-        private void LayoutClockView(CasioDigitalClockView aClockView)
+        private void LayoutClockView(DordarioDigitalClockView aClockView)
         {
-            CasioLabel hour = aClockView.HourView;
-            CasioLabel second = aClockView.SecondView;
+            DordarioLabel hour = aClockView.HourView;
+            DordarioLabel second = aClockView.SecondView;
 
             double hourDescent = mUtil.GetFontMetricsDescent(hour.DesignFont, hour.FontSize);
             double secondDescent = mUtil.GetFontMetricsDescent(second.DesignFont, second.FontSize);
@@ -481,33 +481,33 @@ namespace EvtaBex
             aClockView.ForceLayout();
         }
 
-        private double GetMaxWidth(CasioDigitalClockView aClockView)
+        private double GetMaxWidth(DordarioDigitalClockView aClockView)
         {
-            CasioLabel hour = aClockView.HourView;
-            CasioLabel minute = aClockView.MinuteView;
-            CasioLabel second = aClockView.SecondView;
-            CasioLabel colon = aClockView.SeparatorView;
+            DordarioLabel hour = aClockView.HourView;
+            DordarioLabel minute = aClockView.MinuteView;
+            DordarioLabel second = aClockView.SecondView;
+            DordarioLabel colon = aClockView.SeparatorView;
 
             // Measures fixed test strings instead of the live text so the width depends only on
             // the digit count, which is why relayout is needed only when that count changes.
             string testHour = hour.Text.Length > 1 ?
-                CasioDigitalClockView.TEST_HOUR2 : CasioDigitalClockView.TEST_HOUR1;
+                DordarioDigitalClockView.TEST_HOUR2 : DordarioDigitalClockView.TEST_HOUR1;
 
             double widthHour = mUtil.GetMeasureText(testHour, hour.DesignFont,
                                                               hour.FontSize);
-            double widthColon = mUtil.GetMeasureText(CasioDigitalClockView.TEST_SEPARATOR, colon.DesignFont,
+            double widthColon = mUtil.GetMeasureText(DordarioDigitalClockView.TEST_SEPARATOR, colon.DesignFont,
                                                                                            colon.FontSize);
-            double widthMinute = mUtil.GetMeasureText(CasioDigitalClockView.TEST_MINUTE, minute.DesignFont,
+            double widthMinute = mUtil.GetMeasureText(DordarioDigitalClockView.TEST_MINUTE, minute.DesignFont,
                                                                                          minute.FontSize);
-            double widthSecond = mUtil.GetMeasureText(CasioDigitalClockView.TEST_SECOND, second.DesignFont,
+            double widthSecond = mUtil.GetMeasureText(DordarioDigitalClockView.TEST_SECOND, second.DesignFont,
                                                                                          second.FontSize);
 
             return widthHour + widthColon + widthMinute + widthSecond;
         }
 
-        private double GetFontMetricDescent(CasioDigitalClockView aClockView)
+        private double GetFontMetricDescent(DordarioDigitalClockView aClockView)
         {
-            CasioLabel hour = aClockView.HourView;
+            DordarioLabel hour = aClockView.HourView;
 
             return mUtil.GetFontMetricsDescent(hour.DesignFont, hour.FontSize);
         }

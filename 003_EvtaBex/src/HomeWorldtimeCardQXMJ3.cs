@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 using SyraZo;
 using SyraZo.Native;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -31,14 +31,14 @@ namespace EvtaBex
         // Views
         private HomeWorldtimeCityInfoViewQXMJ3 mWtInfoView;
         private HomeWorldtimeCityInfoViewQXMJ3 mHtInfoView;
-        private CasioImageButton mSwapButton;
-        private CasioButton mSendButton, mCancelButton;
-        private CasioLabel mMessageLabel;
+        private DordarioImageButton mSwapButton;
+        private DordarioButton mSendButton, mCancelButton;
+        private DordarioLabel mMessageLabel;
         private BoxView mMaskView;
         private LoadingOverlay mOverlay;
-        private CasioImage mInfoLine, mHorizInfoPoint, mMapBg;
+        private DordarioImage mInfoLine, mHorizInfoPoint, mMapBg;
         private BoxView mHorizInfoLine, mVertInfoLine;
-        private CasioButton mWorldtimeButton;
+        private DordarioButton mWorldtimeButton;
         private Image mCancelView;
 
         // Variables for city info
@@ -99,7 +99,7 @@ namespace EvtaBex
         private void InitContent()
         {
             Log.Debug("", "HomeWorldtimeCardQXMJ3.InitContent()");
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             mMaskView = new BoxView
             {
@@ -108,7 +108,7 @@ namespace EvtaBex
             };
             Elements.Add(new CardItemElement { View = mMaskView});
 
-            mMapBg = new CasioImage { Source = "cmn_map_bg",
+            mMapBg = new DordarioImage { Source = "cmn_map_bg",
                 InputTransparent = true };
             Elements.Add(new CardItemElement { View = mMapBg});
 
@@ -117,7 +117,7 @@ namespace EvtaBex
             mWtInfoView.InputTransparent = true;
             Elements.Add(new CardItemElement { View = mWtInfoView });
 
-            mWorldtimeButton = new CasioButton();
+            mWorldtimeButton = new DordarioButton();
             mWorldtimeButton.AutomationId = "ATImage_Disclosure";
             mWorldtimeButton.BackgroundColor = Color.Transparent;
             mWorldtimeButton.Clicked += MWorldtimeButton_Clicked;
@@ -127,20 +127,20 @@ namespace EvtaBex
             mHtInfoView.InputTransparent = true;
             Elements.Add(new CardItemElement { View = mHtInfoView });
 
-            mInfoLine = new CasioImage { Source = "qx_mj3_infoline", 
+            mInfoLine = new DordarioImage { Source = "qx_mj3_infoline", 
                 InputTransparent = true };
             Elements.Add(new CardItemElement { View = mInfoLine });
             mHorizInfoLine = new BoxView { BackgroundColor = Color.FromHex("008AD7"), 
                 InputTransparent = true };
             Elements.Add(new CardItemElement { View = mHorizInfoLine });
-            mHorizInfoPoint = new CasioImage { Source = "qx_mj3_infoline_side", 
+            mHorizInfoPoint = new DordarioImage { Source = "qx_mj3_infoline_side", 
                 InputTransparent = true};
             Elements.Add(new CardItemElement { View = mHorizInfoPoint });
             mVertInfoLine = new BoxView { BackgroundColor = Color.FromHex("008AD7"), 
                 InputTransparent = true};
             Elements.Add(new CardItemElement { View = mVertInfoLine });
 
-            mSendButton = new CasioButton
+            mSendButton = new DordarioButton
             {
                 AutomationId = "ATButton_Send",
                 Style = SettingsStyle.SettingButtonStyle(),
@@ -153,7 +153,7 @@ namespace EvtaBex
             mSendButton.Clicked += MSendButton_Clicked;
             Elements.Add(new CardItemElement { View = mSendButton });
 
-            mCancelButton = new CasioButton
+            mCancelButton = new DordarioButton
             {
                 AutomationId = "ATButton_Cancel",
                 BackgroundColor = Color.Transparent,
@@ -168,7 +168,7 @@ namespace EvtaBex
             mCancelButton.Clicked += MCancelButton_Clicked;
             Elements.Add(new CardItemElement { View = mCancelButton });
 
-            mMessageLabel = new CasioLabel
+            mMessageLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Guide",
                 Text = AppResources.the_main_hands_lower_dial_small_hands_are_switched,
@@ -180,7 +180,7 @@ namespace EvtaBex
             };
             Elements.Add(new CardItemElement { View = mMessageLabel });
 
-            mSwapButton = new CasioImageButton
+            mSwapButton = new DordarioImageButton
             {
                 AutomationId = "ATButton_Swap",
                 Source = "cmn_button_exchange_time",
@@ -239,10 +239,10 @@ namespace EvtaBex
             // Aligns the cancel text top with the status bar. 39 - (65 - 13)/2 - 13 = 0, so only
             // the status-bar height remains.
             double cancelHeight = 39 - (CANCEL_BUTTON_HEIGHT - CANCEL_BUTTON_TEXT_SIZE) / 2
-                        - CANCEL_BUTTON_TEXT_SIZE + CasioViewConstants.STATUS_BAR_HEIGHT;
+                        - CANCEL_BUTTON_TEXT_SIZE + DordarioViewConstants.STATUS_BAR_HEIGHT;
             FindElement(mCancelButton).Bounds = new Rectangle(15, cancelHeight,
                 AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize);
-            double guideHeight = 80 + CasioViewConstants.STATUS_BAR_HEIGHT;
+            double guideHeight = 80 + DordarioViewConstants.STATUS_BAR_HEIGHT;
             // The guide text is moved up 30 on 4:3 screens.
             if (App.ScreenType == App.AppScreenType.ScreenType4_3)
                 guideHeight -= 30;

@@ -1,6 +1,6 @@
 using AdobeAnalytics;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using System;
 using System.Collections.Generic;
@@ -36,20 +36,20 @@ namespace EvtaBex
 
         private HomeWorldtimeCityInfoViewQXMJ5 mWtInfoView;
         private HomeWorldtimeCityInfoViewQXMJ5 mHtInfoView;
-        private CasioImageButton mSwapButton;
-        private CasioButton mSendButton;
+        private DordarioImageButton mSwapButton;
+        private DordarioButton mSendButton;
 
-        private CasioButton mCancelButton;
-        private CasioLabel mMessageLabel;
+        private DordarioButton mCancelButton;
+        private DordarioLabel mMessageLabel;
         private BoxView mMaskView;
         private LoadingOverlay mOverlay;
 
-        private CasioImage mInfoLine;
+        private DordarioImage mInfoLine;
         private BoxView mHorizInfoLine;
-        private CasioImage mHorizInfoPoint;
+        private DordarioImage mHorizInfoPoint;
         private BoxView mVertInfoLine;
-        private CasioImage mMapBg;
-        private CasioButton mWorldtimeButton;
+        private DordarioImage mMapBg;
+        private DordarioButton mWorldtimeButton;
 
         private Image mCancelView;
 
@@ -126,29 +126,29 @@ namespace EvtaBex
         private void InitContent()
         {
             Log.Debug("", $"{nameof(HomeWorldtimeCardQXMJ5)}.{nameof(InitContent)}()");
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             Elements.Add(new CardItemElement { View = mMaskView = new BoxView { BackgroundColor = Color.FromRgba(0, 0, 0, 76), InputTransparent = true } });
 
-            Elements.Add(new CardItemElement { View = mMapBg = new CasioImage { Source = "cmn_map_bg", InputTransparent = true } });
+            Elements.Add(new CardItemElement { View = mMapBg = new DordarioImage { Source = "cmn_map_bg", InputTransparent = true } });
 
             mWtInfoView = new HomeWorldtimeCityInfoViewQXMJ5(mCardNavigation, false);
             mWtInfoView.InputTransparent = true;
             Elements.Add(new CardItemElement { View = mWtInfoView });
 
-            Elements.Add(new CardItemElement { View = mWorldtimeButton = new CasioButton() { AutomationId = "ATImage_Disclosure", BackgroundColor = Color.Transparent } });
+            Elements.Add(new CardItemElement { View = mWorldtimeButton = new DordarioButton() { AutomationId = "ATImage_Disclosure", BackgroundColor = Color.Transparent } });
             mWorldtimeButton.Clicked += MWorldtimeButton_Clicked;
 
             mHtInfoView = new HomeWorldtimeCityInfoViewQXMJ5(mCardNavigation, true);
             mHtInfoView.InputTransparent = true;
             Elements.Add(new CardItemElement { View = mHtInfoView });
 
-            Elements.Add(new CardItemElement { View = mInfoLine = new CasioImage { Source = "qx_mj5_infoline", InputTransparent = true } });
+            Elements.Add(new CardItemElement { View = mInfoLine = new DordarioImage { Source = "qx_mj5_infoline", InputTransparent = true } });
             Elements.Add(new CardItemElement { View = mHorizInfoLine = new BoxView { BackgroundColor = Color.FromHex("008AD7"), InputTransparent = true } });
-            Elements.Add(new CardItemElement { View = mHorizInfoPoint = new CasioImage { Source = "qx_mj5_infoline_side", InputTransparent = true } });
+            Elements.Add(new CardItemElement { View = mHorizInfoPoint = new DordarioImage { Source = "qx_mj5_infoline_side", InputTransparent = true } });
             Elements.Add(new CardItemElement { View = mVertInfoLine = new BoxView { BackgroundColor = Color.FromHex("008AD7"), InputTransparent = true } });
 
-            Elements.Add(new CardItemElement { View = mSendButton = new CasioButton
+            Elements.Add(new CardItemElement { View = mSendButton = new DordarioButton
             {
                 AutomationId = "ATButton_Send",
                 Style = SettingsStyle.SettingButtonStyle(),
@@ -159,7 +159,7 @@ namespace EvtaBex
                 Text = AppResources.send_setting_to_watch
             } });
             mSendButton.Clicked += MSendButton_Clicked;
-            Elements.Add(new CardItemElement { View = mCancelButton = new CasioButton()
+            Elements.Add(new CardItemElement { View = mCancelButton = new DordarioButton()
             {
                 AutomationId = "ATButton_Cancel",
                 BackgroundColor = Color.Transparent,
@@ -172,7 +172,7 @@ namespace EvtaBex
                 Spacing = 0d,
             } });
             mCancelButton.Clicked += MCancelButton_Clicked;
-            Elements.Add(new CardItemElement { View = mMessageLabel = new CasioLabel() {
+            Elements.Add(new CardItemElement { View = mMessageLabel = new DordarioLabel() {
                 AutomationId = "ATLabel_Guide",
                 Text = AppResources.the_main_hands_lower_dial_small_hands_are_switched,
                 TextColor = theme.GetTextColor(AppTheme.COLOR_DESCRIPTION_TEXT),
@@ -182,7 +182,7 @@ namespace EvtaBex
                 InputTransparent = true
             } });
 
-            Elements.Add(new CardItemElement { View = mSwapButton = new CasioImageButton
+            Elements.Add(new CardItemElement { View = mSwapButton = new DordarioImageButton
             {
                 AutomationId = "ATButton_Swap",
                 Source = "cmn_button_exchange_time",
@@ -234,10 +234,10 @@ namespace EvtaBex
             // move them up with TranslationY.
             FindElement(mSendButton).Bounds = new Rectangle(0, parentHeight, parentWidth, 65);
             // Places the cancel text so its top lines up 39 points below the status bar.
-            double buttonY = 39 - (CANCEL_BUTTON_HEIGHT - CANCEL_BUTTON_TEXT_SIZE) / 2 - CANCEL_BUTTON_TEXT_SIZE + CasioViewConstants.STATUS_BAR_HEIGHT;
+            double buttonY = 39 - (CANCEL_BUTTON_HEIGHT - CANCEL_BUTTON_TEXT_SIZE) / 2 - CANCEL_BUTTON_TEXT_SIZE + DordarioViewConstants.STATUS_BAR_HEIGHT;
             FindElement(mCancelButton).Bounds = new Rectangle(15, buttonY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize);
 
-            double labelY = 80 + CasioViewConstants.STATUS_BAR_HEIGHT;
+            double labelY = 80 + DordarioViewConstants.STATUS_BAR_HEIGHT;
             // On 4:3 screens the guide text is moved up 30 points.
             if (App.ScreenType == App.AppScreenType.ScreenType4_3)
             {
@@ -1071,7 +1071,7 @@ namespace EvtaBex
 
                 mCardNavigation.Border.Opacity = o;                
                 mCardNavigation.BorderMarker.Opacity = o;
-                foreach (CasioLabel tab in mCardNavigation.Tabs)
+                foreach (DordarioLabel tab in mCardNavigation.Tabs)
                 {
                     tab.Opacity = o;
                 }

@@ -6,7 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AppleSpecific;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using AdobeAnalytics;
 using SyraZo.Native;
 
@@ -33,23 +33,23 @@ namespace EvtaBex
 
         private HomeWorldtimeCityInfoViewQXMJ6 mWtInfoView;
         private HomeWorldtimeCityInfoViewQXMJ6 mHtInfoView;
-        private CasioImageButton mSwapButton;
-        private CasioButton mSendButton;
-        private CasioButton mCancelButton;
-        private CasioLabel mMessageLabel;
+        private DordarioImageButton mSwapButton;
+        private DordarioButton mSendButton;
+        private DordarioButton mCancelButton;
+        private DordarioLabel mMessageLabel;
         private BoxView mMaskView;
         private LoadingOverlay mOverlay;
 
         // info lines
-        private CasioImage mInfoLine;
+        private DordarioImage mInfoLine;
         private BoxView mHorizInfoLine;
-        private CasioImage mHorizInfoPoint;
+        private DordarioImage mHorizInfoPoint;
         private BoxView mVertInfoLine;
 
-        private CasioImage mMapBg;
+        private DordarioImage mMapBg;
 
         // Worldtime Button
-        private CasioButton mWorldtimeButton;
+        private DordarioButton mWorldtimeButton;
 
         // Cancel View
         private Image mCancelView;
@@ -107,14 +107,14 @@ namespace EvtaBex
         {
             Log.Debug("", "HomeWorldtimeCardQXMJ6.InitContent()");
 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // mask view
             mMaskView = new BoxView { BackgroundColor = Color.FromRgba(0x00, 0x00, 0x00, 0x4c), InputTransparent = true };
             Elements.Add(new CardItemElement { View = mMaskView });
 
             // Map
-            mMapBg = new CasioImage() { Source = "cmn_map_bg", InputTransparent = true };
+            mMapBg = new DordarioImage() { Source = "cmn_map_bg", InputTransparent = true };
             Elements.Add(new CardItemElement { View = mMapBg });
 
             // WT info
@@ -122,7 +122,7 @@ namespace EvtaBex
             Elements.Add(new CardItemElement { View = mWtInfoView });
 
             // Worldtime Button
-            mWorldtimeButton = new CasioButton()
+            mWorldtimeButton = new DordarioButton()
             {
                 AutomationId = "ATImage_Disclosure",
                 BackgroundColor = Color.Transparent
@@ -135,17 +135,17 @@ namespace EvtaBex
             Elements.Add(new CardItemElement { View = mHtInfoView });
 
             // info lines
-            mInfoLine = new CasioImage() { Source = "qx_mj5_infoline", InputTransparent = true };
+            mInfoLine = new DordarioImage() { Source = "qx_mj5_infoline", InputTransparent = true };
             Elements.Add(new CardItemElement { View = mInfoLine });
             mHorizInfoLine = new BoxView() { BackgroundColor = Color.FromHex("008AD7"), InputTransparent = true };
             Elements.Add(new CardItemElement { View = mHorizInfoLine });
-            mHorizInfoPoint = new CasioImage() { Source = "qx_mj5_infoline_side", InputTransparent = true };
+            mHorizInfoPoint = new DordarioImage() { Source = "qx_mj5_infoline_side", InputTransparent = true };
             Elements.Add(new CardItemElement { View = mHorizInfoPoint });
             mVertInfoLine = new BoxView() { BackgroundColor = Color.FromHex("008AD7"), InputTransparent = true };
             Elements.Add(new CardItemElement { View = mVertInfoLine });
 
             // Send button
-            mSendButton = new CasioButton()
+            mSendButton = new DordarioButton()
             {
                 AutomationId = "ATButton_Send",
                 Style = SettingsStyle.SettingButtonStyle(),
@@ -159,7 +159,7 @@ namespace EvtaBex
             Elements.Add(new CardItemElement { View = mSendButton });
 
             // Cancel button
-            mCancelButton = new CasioButton()
+            mCancelButton = new DordarioButton()
             {
                 AutomationId = "ATButton_Cancel",
                 BackgroundColor = Color.Transparent,
@@ -174,7 +174,7 @@ namespace EvtaBex
             mCancelButton.Clicked += MCancelButton_Clicked;
             Elements.Add(new CardItemElement { View = mCancelButton });
 
-            mMessageLabel = new CasioLabel()
+            mMessageLabel = new DordarioLabel()
             {
                 AutomationId = "ATLabel_Guide",
                 Text = Resx.AppResources.the_main_hands_lower_dial_small_hands_are_switched,
@@ -187,7 +187,7 @@ namespace EvtaBex
             Elements.Add(new CardItemElement { View = mMessageLabel });
 
             // Swap button
-            mSwapButton = new CasioImageButton()
+            mSwapButton = new DordarioImageButton()
             {
                 AutomationId = "ATButton_Swap",
                 Source = "cmn_button_exchange_time",
@@ -241,9 +241,9 @@ namespace EvtaBex
             FindElement(mSendButton).Bounds = new Rectangle(0, parentHeight, parentWidth, 65);
 
             // cancel button
-            double buttonHeight = 39 - (CANCEL_BUTTON_HEIGHT - CANCEL_BUTTON_TEXT_SIZE) / 2 - CANCEL_BUTTON_TEXT_SIZE + CasioViewConstants.STATUS_BAR_HEIGHT;
+            double buttonHeight = 39 - (CANCEL_BUTTON_HEIGHT - CANCEL_BUTTON_TEXT_SIZE) / 2 - CANCEL_BUTTON_TEXT_SIZE + DordarioViewConstants.STATUS_BAR_HEIGHT;
             FindElement(mCancelButton).Bounds = new Rectangle(15, buttonHeight, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize);
-            double labelHeight = 80 + CasioViewConstants.STATUS_BAR_HEIGHT;
+            double labelHeight = 80 + DordarioViewConstants.STATUS_BAR_HEIGHT;
             if (App.ScreenType == App.AppScreenType.ScreenType4_3) 
             {
                 labelHeight -= 30;

@@ -1,11 +1,11 @@
 using System;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using SyraZo;
 
 namespace EvtaBex
 {
-    internal class HomeWorldtimeCityInfoViewQXMJ3 : AbsoluteLayout, ICasioClockView
+    internal class HomeWorldtimeCityInfoViewQXMJ3 : AbsoluteLayout, IDordarioClockView
     {
         /// <summary>
         /// Sum of the row heights and gaps the panel needs, 95 + 25 + 3 + 3 + 3 = 129, for callers
@@ -24,27 +24,27 @@ namespace EvtaBex
         /// <summary>
         /// キャプションイメージを取得
         /// </summary>
-        internal CasioImage Caption { get; private set; }
+        internal DordarioImage Caption { get; private set; }
 
         /// <summary>
         /// 都市名ラベルを取得
         /// </summary>
-        internal CasioLabel CityNameLabel { get; private set; }
+        internal DordarioLabel CityNameLabel { get; private set; }
 
         /// <summary>
         /// ディスクロージャーアイコンを取得
         /// </summary>
-        internal CasioImage DisclosureIcon { get; private set; }
+        internal DordarioImage DisclosureIcon { get; private set; }
 
         /// <summary>
         /// 日付ビュー
         /// </summary>
-        internal CasioDateView DateView { get; private set; }
+        internal DordarioDateView DateView { get; private set; }
 
         /// <summary>
         /// 時計ビューを取得
         /// </summary>
-        internal CasioDigitalClockView ClockView { get; private set; }
+        internal DordarioDigitalClockView ClockView { get; private set; }
 
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace EvtaBex
 
             // キャプション
             var caption = (isHometime) ? "cmn_label_hometime" : "cmn_label_worldtime";
-            Caption = new CasioImage
+            Caption = new DordarioImage
             {
                 Source = caption
             };
@@ -65,15 +65,15 @@ namespace EvtaBex
             Children.Add(Caption);
 
             // 都市名
-            CityNameLabel = new CasioLabel
+            CityNameLabel = new DordarioLabel
             {
                 Text = string.Empty,
-                DesignFont = CasioLabel.ROBOTO_MEDIUM,
+                DesignFont = DordarioLabel.ROBOTO_MEDIUM,
                 FontSize = 15,
                 TextColor = Color.White,
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Start,
-                Ellipsize = CasioLabel.CasioLabelTruncate.MIDDLE,
+                Ellipsize = DordarioLabel.DordarioLabelTruncate.MIDDLE,
                 MaxLines = 1
             };
             CityNameLabel.AutomationId = (isHometime) ? "ATLabel_HTCity" : "ATLabel_WTCity";
@@ -82,7 +82,7 @@ namespace EvtaBex
             // ディスクロージャーアイコン
             if (!mIsHometime)
             {
-                var disclosureIcon = new CasioImage();
+                var disclosureIcon = new DordarioImage();
                 disclosureIcon.AutomationId = "ATImage_Disclosure";
                 disclosureIcon.Source = "cmn_button_worldtime_arrow";
                 DisclosureIcon = disclosureIcon;
@@ -90,10 +90,10 @@ namespace EvtaBex
             }
 
             // 日付ビュー
-            DateView = new CasioDateView
+            DateView = new DordarioDateView
             {
                 TextColor = Color.White,
-                DesignFont = CasioLabel.ROBOTO_LIGHT,
+                DesignFont = DordarioLabel.ROBOTO_LIGHT,
                 FontSize = 18,
                 VerticalTextAlignment = TextAlignment.Start
             };
@@ -101,10 +101,10 @@ namespace EvtaBex
             Children.Add(DateView);
 
             // 時計ビュー
-            ClockView = new CasioDigitalClockView
+            ClockView = new DordarioDigitalClockView
             {
                 TextColor = Color.White,
-                DesignFont = CasioLabel.ROBOTO_LIGHT,
+                DesignFont = DordarioLabel.ROBOTO_LIGHT,
                 FontSize = 40,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 IsSecondTimeVisible = false

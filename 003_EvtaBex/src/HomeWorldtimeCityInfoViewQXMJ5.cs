@@ -1,11 +1,11 @@
 using System;
 using Xamarin.Forms;
 
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
-    internal class HomeWorldtimeCityInfoViewQXMJ5 : AbsoluteLayout, ICasioClockView
+    internal class HomeWorldtimeCityInfoViewQXMJ5 : AbsoluteLayout, IDordarioClockView
     {
         private readonly bool mIsHometime;
         private double mLayoutWidth;
@@ -15,30 +15,30 @@ namespace EvtaBex
 
         public CardNavigationControl CardNavigation { get; set; }
 
-        internal CasioImage Caption { get; private set; }
-        internal CasioLabel CityNameLabel { get; private set; }
-        internal CasioImage DisclosureIcon { get; private set; }
-        internal CasioDateView DateView { get; private set; }
-        internal CasioDigitalClockView ClockView { get; private set; }
+        internal DordarioImage Caption { get; private set; }
+        internal DordarioLabel CityNameLabel { get; private set; }
+        internal DordarioImage DisclosureIcon { get; private set; }
+        internal DordarioDateView DateView { get; private set; }
+        internal DordarioDigitalClockView ClockView { get; private set; }
 
         public HomeWorldtimeCityInfoViewQXMJ5(CardNavigationControl cardNavigation, bool isHometime)
         {
             mIsHometime = isHometime;
 
             string strImage = isHometime ? "cmn_label_hometime" : "cmn_label_worldtime";
-            Caption = new CasioImage { Source = (string)strImage };
+            Caption = new DordarioImage { Source = (string)strImage };
             Caption.AutomationId = isHometime ? "ATImage_HT" : "ATImage_WT";
             this.Children.Add(Caption);
 
-            CityNameLabel = new CasioLabel
+            CityNameLabel = new DordarioLabel
             {
                 Text = string.Empty,
-                DesignFont = CasioLabel.ROBOTO_MEDIUM,
+                DesignFont = DordarioLabel.ROBOTO_MEDIUM,
                 FontSize = 15,
                 TextColor = Color.White,
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Start,
-                Ellipsize = CasioLabel.CasioLabelTruncate.End,
+                Ellipsize = DordarioLabel.DordarioLabelTruncate.End,
                 MaxLines = 1
             };
             CityNameLabel.AutomationId = isHometime ? "ATLabel_HTCity" : "ATLabel_WTCity";
@@ -46,24 +46,24 @@ namespace EvtaBex
 
             if (!mIsHometime)
             {
-                DisclosureIcon = new CasioImage() { AutomationId = "ATImage_Disclosure", Source = "cmn_button_worldtime_arrow" };
+                DisclosureIcon = new DordarioImage() { AutomationId = "ATImage_Disclosure", Source = "cmn_button_worldtime_arrow" };
                 this.Children.Add(DisclosureIcon);
             }
 
-            DateView = new CasioDateView
+            DateView = new DordarioDateView
             {
                 TextColor = Color.White,
-                DesignFont = CasioLabel.ROBOTO_LIGHT,
+                DesignFont = DordarioLabel.ROBOTO_LIGHT,
                 FontSize = 18,
                 VerticalTextAlignment = TextAlignment.Start,
             };
             DateView.AutomationId = isHometime ? "ATLabel_HTDate" : "ATLabel_WTDate";
             this.Children.Add(DateView);
 
-            ClockView = new CasioDigitalClockView
+            ClockView = new DordarioDigitalClockView
             {
                 TextColor = Color.White,
-                DesignFont = CasioLabel.ROBOTO_LIGHT,
+                DesignFont = DordarioLabel.ROBOTO_LIGHT,
                 FontSize = 40,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 IsSecondTimeVisible = false

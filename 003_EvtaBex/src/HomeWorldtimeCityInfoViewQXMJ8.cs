@@ -1,6 +1,6 @@
 using System;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -9,17 +9,17 @@ namespace EvtaBex
     /// Panel for one home-time or world-time city: caption, city name, date and a digital clock
     /// without seconds. LayoutContents must run with a real width before the children are placed.
     /// </summary>
-    internal class HomeWorldtimeCityInfoViewQXMJ8 : AbsoluteLayout, ICasioClockView
+    internal class HomeWorldtimeCityInfoViewQXMJ8 : AbsoluteLayout, IDordarioClockView
     {
-        internal CASIO_UI_Kit.CasioImage Caption { get; private set; }
+        internal DORDARIO_UI_Kit.DordarioImage Caption { get; private set; }
 
-        internal CASIO_UI_Kit.CasioLabel CityNameLabel { get; private set; }
+        internal DORDARIO_UI_Kit.DordarioLabel CityNameLabel { get; private set; }
 
-        internal CASIO_UI_Kit.CasioImage DisclosureIcon { get; private set; }
+        internal DORDARIO_UI_Kit.DordarioImage DisclosureIcon { get; private set; }
 
-        internal CASIO_UI_Kit.CasioDateView DateView { get; private set; }
+        internal DORDARIO_UI_Kit.DordarioDateView DateView { get; private set; }
 
-        internal CASIO_UI_Kit.CasioDigitalClockView ClockView { get; private set; }
+        internal DORDARIO_UI_Kit.DordarioDigitalClockView ClockView { get; private set; }
 
         public CardNavigationControl CardNavigation { get; set; }
 
@@ -37,22 +37,22 @@ namespace EvtaBex
             mIsHometime = isHometime;
 
             var captionImageKey = isHometime ? "cmn_label_hometime" : "cmn_label_worldtime";
-            Caption = new CasioImage
+            Caption = new DordarioImage
             {
                 Source = captionImageKey
             };
             Caption.AutomationId = isHometime ? "ATImage_HT" : "ATImage_WT";
             Children.Add(Caption);
 
-            CityNameLabel = new CasioLabel
+            CityNameLabel = new DordarioLabel
             {
                 Text = string.Empty,
-                DesignFont = CasioLabel.ROBOTO_MEDIUM,
+                DesignFont = DordarioLabel.ROBOTO_MEDIUM,
                 FontSize = 15.0,
                 TextColor = Color.White,
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Start,
-                Ellipsize = CasioLabel.CasioLabelTruncate.TRUNCATE_TAIL,
+                Ellipsize = DordarioLabel.DordarioLabelTruncate.TRUNCATE_TAIL,
                 MaxLines = 1
             };
             CityNameLabel.AutomationId = isHometime ? "ATLabel_HTCity" : "ATLabel_WTCity";
@@ -62,7 +62,7 @@ namespace EvtaBex
             // home time and every later use checks for null.
             if (!mIsHometime)
             {
-                DisclosureIcon = new CasioImage
+                DisclosureIcon = new DordarioImage
                 {
                     AutomationId = "ATImage_Disclosure",
                     Source = "cmn_button_worldtime_arrow"
@@ -70,20 +70,20 @@ namespace EvtaBex
                 Children.Add(DisclosureIcon);
             }
 
-            DateView = new CasioDateView
+            DateView = new DordarioDateView
             {
                 TextColor = Color.White,
-                DesignFont = CasioLabel.ROBOTO_LIGHT,
+                DesignFont = DordarioLabel.ROBOTO_LIGHT,
                 FontSize = 18.0,
                 VerticalTextAlignment = TextAlignment.Start,
             };
             DateView.AutomationId = isHometime ? "ATLabel_HTDate" : "ATLabel_WTDate";
             Children.Add(DateView);
 
-            ClockView = new CasioDigitalClockView
+            ClockView = new DordarioDigitalClockView
             {
                 TextColor = Color.White,
-                DesignFont = CasioLabel.ROBOTO_LIGHT,
+                DesignFont = DordarioLabel.ROBOTO_LIGHT,
                 FontSize = 40.0,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 IsSecondTimeVisible = false

@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using System;
 
 namespace EvtaBex
@@ -7,7 +7,7 @@ namespace EvtaBex
 	/// Supplies the home-city time from the current watch, falling back to phone local time when no
 	/// watch or no home-city info is available.
 	/// </summary>
-	class HometimeProvider : ICasioTimeProvider
+	class HometimeProvider : IDordarioTimeProvider
 	{
 		readonly IWatchProvider mWatchPovider;
 

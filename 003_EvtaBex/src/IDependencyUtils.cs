@@ -1,15 +1,15 @@
 using System.Threading.Tasks;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
     public interface IDependencyUtils
     {
-        double GetMeasureText(CasioLabel aLabel);
+        double GetMeasureText(DordarioLabel aLabel);
         double GetMeasureText(string aText, string aDesignFont, double aFontSize);
         double GetFontMetricsDescent(string aDesignFont, double aFontSize);
-        double GetHeight(CasioLabel aLabel, double aWidth);
-        double GetHeight2(CasioLabel aLabel, double aWidth);
+        double GetHeight(DordarioLabel aLabel, double aWidth);
+        double GetHeight2(DordarioLabel aLabel, double aWidth);
         string GetOSSLicenseSummary();
         int GetOSSLicenseCount();
         /// <summary>

@@ -1,9 +1,9 @@
 using System;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 namespace EvtaBex
 {
-    public class LoadingOverlay : AbsoluteLayout, ICasioOverlay
+    public class LoadingOverlay : AbsoluteLayout, IDordarioOverlay
     {
         /// <summary>
         /// 画面を覆うパネル
@@ -30,7 +30,7 @@ namespace EvtaBex
             {
                 Orientation = StackOrientation.Vertical,
                 Children = {
-                    new CasioLabel(){AutomationId= "ATLabel_Wait",Text = Resx.AppResources.please_wait,FontSize = 13, HorizontalOptions = LayoutOptions.FillAndExpand, HorizontalTextAlignment=TextAlignment.Center},
+                    new DordarioLabel(){AutomationId= "ATLabel_Wait",Text = Resx.AppResources.please_wait,FontSize = 13, HorizontalOptions = LayoutOptions.FillAndExpand, HorizontalTextAlignment=TextAlignment.Center},
                     mWaveView
                 }
             };
@@ -41,7 +41,7 @@ namespace EvtaBex
             mWaveView.StartAnimation();
         } // Ctor
 
-        #region CasioOverlay
+        #region DordarioOverlay
         /// <summary>
         /// The overlay is not removed from its parent here; the callback runs at once and the
         /// animation flag is ignored.
@@ -55,12 +55,12 @@ namespace EvtaBex
         } // RequestHide
 
 
-        bool ICasioOverlay.IsCancelAtPop()
+        bool IDordarioOverlay.IsCancelAtPop()
         {
             return true;
         } // IsCancelAtPop
 
-        void ICasioOverlay.OnCancel()
+        void IDordarioOverlay.OnCancel()
         {
             // Input is re-enabled before the references are cleared, as Show disabled it on the
             // same navigation page.
@@ -76,7 +76,7 @@ namespace EvtaBex
             mNavigation = null;
         } // OnCancel
 
-        void ICasioOverlay.Show(CasioNavigationPage aNavigation, AbsoluteLayout aParent)
+        void IDordarioOverlay.Show(DordarioNavigationPage aNavigation, AbsoluteLayout aParent)
         {
             mNavigation = aNavigation;
             mParent = aParent;
@@ -92,7 +92,7 @@ namespace EvtaBex
         /// <summary>
         /// Returning true consumes the back button while the overlay is shown.
         /// </summary>
-        bool ICasioOverlay.SendBackButtonPressed()
+        bool IDordarioOverlay.SendBackButtonPressed()
         {
             return true;
         } // SendBackButtonPressed
@@ -102,7 +102,7 @@ namespace EvtaBex
         /// <summary>
         /// 有効になっているナビゲーションページ。
         /// </summary>
-        CasioNavigationPage mNavigation;
+        DordarioNavigationPage mNavigation;
 
         AnimWaveView mWaveView;
     }

@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -6,7 +6,7 @@ namespace EvtaBex
 	/// <summary>
 	/// プライバシー通知同意ボタン
 	/// </summary>
-	internal class PrivacyAgreeButton : CasioCompoundControl
+	internal class PrivacyAgreeButton : DordarioCompoundControl
 	{
 		/// <summary>
 		/// ボタンの状態。
@@ -32,7 +32,7 @@ namespace EvtaBex
 		/// <summary>
 		/// ラベル。
 		/// </summary>
-		CasioLabel mLabel;
+		DordarioLabel mLabel;
 
 		/// <summary>
 		/// 有効なボタンの色。
@@ -138,7 +138,7 @@ namespace EvtaBex
 		public PrivacyAgreeButton()
 			: base()
 		{
-			mLabel = new CasioLabel
+			mLabel = new DordarioLabel
 			{
 				HorizontalTextAlignment = TextAlignment.Center,
 				VerticalTextAlignment = TextAlignment.Center,
@@ -150,10 +150,10 @@ namespace EvtaBex
 			};
 			Children.Add(mLabel);
 
-			// If the application does not implement ICasioUIKit, no theme colours or font are
+			// If the application does not implement IDordarioUIKit, no theme colours or font are
 			// applied and the state setter is never called. mState then stays at its default,
 			// Disabled, with the label showing default visuals.
-			var app = Application.Current as ICasioUIKit;
+			var app = Application.Current as IDordarioUIKit;
 			if (app != null)
 			{
 				var theme = app.GetTheme();

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using AdobeAnalytics;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -22,12 +22,12 @@ namespace EvtaBex
 		/// <summary>
 		/// Webビューの背景ビュー。
 		/// </summary>
-		CasioShapeView mWebViewBase;
+		DordarioShapeView mWebViewBase;
 
 		/// <summary>
 		/// Webビュー。
 		/// </summary>
-		CasioWebView mWebView;
+		DordarioWebView mWebView;
 
 		/// <summary>
 		/// Webビューのセパレータ。
@@ -37,7 +37,7 @@ namespace EvtaBex
 		/// <summary>
 		/// 「同意する」チェックボックス。
 		/// </summary>
-		CasioCheckbox mAgreeAllCheckbox;
+		DordarioCheckbox mAgreeAllCheckbox;
 
 		/// <summary>
 		/// 「同意する」のセパレータ。
@@ -47,12 +47,12 @@ namespace EvtaBex
 		/// <summary>
 		/// 必須機能の同意チェックボックス。
 		/// </summary>
-		CasioCheckbox mMandatoryCheckbox;
+		DordarioCheckbox mMandatoryCheckbox;
 
 		/// <summary>
 		/// 任意機能の同意チェックボックスのリスト。
 		/// </summary>
-		List<CasioCheckbox> mOptionalCheckboxes = new List<CasioCheckbox>();
+		List<DordarioCheckbox> mOptionalCheckboxes = new List<DordarioCheckbox>();
 
 		/// <summary>
 		/// 「同意してプライバシー条項を受け入れた」ボタン。
@@ -123,10 +123,10 @@ namespace EvtaBex
 			var layout = new AbsoluteLayout();
 
 			// Webビューの背景ビュー
-			mWebViewBase = new CasioShapeView
+			mWebViewBase = new DordarioShapeView
 			{
 				BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_CELL),
-				Shape = CasioShapeView.ShapeType.Box,
+				Shape = DordarioShapeView.ShapeType.Box,
 				BorderWidth = 0.0,
 				CornerRadius = 0.0f,
 				Color = theme.GetBackgroundColor(AppTheme.COLOR_PRIVACY_NOTICE_BASE_BORDER),
@@ -134,7 +134,7 @@ namespace EvtaBex
 			layout.Children.Add(mWebViewBase);
 
 			// Webビュー
-			mWebView = new CasioWebView
+			mWebView = new DordarioWebView
 			{
 				AutomationId = "ATWebView_Notice",
 				BackgroundColor = Color.Transparent,
@@ -155,7 +155,7 @@ namespace EvtaBex
 			layout.Children.Add(mWebViewSeparator);
 
 			// 「同意する」チェックボックス
-			mAgreeAllCheckbox = new CasioCheckbox
+			mAgreeAllCheckbox = new DordarioCheckbox
 			{
 				CheckedImageSource = "cmn_gdpr_check",
 				UncheckedImageSource = "cmn_gdpr_checkbox",
@@ -180,12 +180,12 @@ namespace EvtaBex
 			// 「同意する」セパレータ
 			mAgreeAllSeparator = new BoxView
 			{
-				BackgroundColor = theme.GetBackgroundColor(CasioSeparator.ThemeKey),
+				BackgroundColor = theme.GetBackgroundColor(DordarioSeparator.ThemeKey),
 			};
 			layout.Children.Add(mAgreeAllSeparator);
 
 			// 必須機能の同意チェックボックス
-			mMandatoryCheckbox = new CasioCheckbox
+			mMandatoryCheckbox = new DordarioCheckbox
 			{
 				CheckedImageSource = "cmn_gdpr_check",
 				UncheckedImageSource = "cmn_gdpr_checkbox",
@@ -214,7 +214,7 @@ namespace EvtaBex
 			};
 			for (int i = 0; i < optionStrings.Length; i++)
 			{
-				var checkbox = new CasioCheckbox
+				var checkbox = new DordarioCheckbox
 				{
 					AutomationId = "ATLabel_Optional" + i,
 					CheckedImageSource = "cmn_gdpr_check",
@@ -254,7 +254,7 @@ namespace EvtaBex
 			layout.Children.Add(mOkButtonCover);
 
 			// 「同意してプライバシー条項を受け入れた」ボタンタップラベル
-			mOkButtonCoverLabel = new CasioLabel();
+			mOkButtonCoverLabel = new DordarioLabel();
 			layout.Children.Add(mOkButtonCoverLabel);
 
 			// 「同意してプライバシー条項を受け入れた」ボタンタップレコグナイザ

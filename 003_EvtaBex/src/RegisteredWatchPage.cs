@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -21,9 +21,9 @@ namespace EvtaBex
             // CenterAndExpand centres the stack vertically within the page.
             var layout = new StackLayout { VerticalOptions = LayoutOptions.CenterAndExpand };
 
-            layout.Children.Add(new CasioLabel { Text = WatchName });
+            layout.Children.Add(new DordarioLabel { Text = WatchName });
 
-            var registerButton = new CasioButton { Text = "登録を解除する" };
+            var registerButton = new DordarioButton { Text = "登録を解除する" };
             registerButton.Clicked += (sender, e) => {
             };
             layout.Children.Add(registerButton);

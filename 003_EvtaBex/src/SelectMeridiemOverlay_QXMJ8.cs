@@ -1,6 +1,6 @@
 using System;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -9,14 +9,14 @@ namespace EvtaBex
     /// Full-screen dimmed overlay asking whether the 24-hour hand points to 2 or 14 o'clock.
     /// OnFinished reports AM, PM or Cancel.
     /// </summary>
-    internal class SelectMeridiemOverlay : AbsoluteLayout, ICasioOverlay
+    internal class SelectMeridiemOverlay : AbsoluteLayout, IDordarioOverlay
     {
         #region コンストラクタ
 
         public SelectMeridiemOverlay()
         {
 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // OKボタンのスタイルを定義する
             TEXT_DISABLED = Color.FromHex("#96A1B3");
@@ -32,7 +32,7 @@ namespace EvtaBex
             SetLayoutFlags(this, AbsoluteLayoutFlags.SizeProportional);
             SetLayoutBounds(this, new Rectangle(0, 0, 1, 1));
 
-            mDescription = new CasioLabel
+            mDescription = new DordarioLabel
             {
                 AutomationId = "ATLabel_Description",
                 HeightRequest = 49.5,
@@ -48,7 +48,7 @@ namespace EvtaBex
             SetLayoutFlags(mDescription, AbsoluteLayoutFlags.WidthProportional);
             SetLayoutBounds(mDescription, new Rectangle(0, 0, 1, 49.5));
 
-            mRadioGroup = new CasioRadioGroupContainer
+            mRadioGroup = new DordarioRadioGroupContainer
             {
                 Orientation = StackOrientation.Vertical,
                 Spacing = 0
@@ -59,7 +59,7 @@ namespace EvtaBex
             SetLayoutFlags(mRadioGroup, AbsoluteLayoutFlags.WidthProportional);
             SetLayoutBounds(mRadioGroup, new Rectangle(0, 72.5, 1, AutoSize));
 
-            CasioSeparator separator1 = new CasioSeparator { HeightRequest = 1 };
+            DordarioSeparator separator1 = new DordarioSeparator { HeightRequest = 1 };
             SwitchingButton nowButton = new SwitchingButton
             {
                 AutomationId = "ATRadio_AM",
@@ -69,7 +69,7 @@ namespace EvtaBex
                 Source = "qx_mj8_zure_am",
                 Text = Resx.AppResources.handset_2_oclock_position
             };
-            CasioSeparator separator2 = new CasioSeparator { HeightRequest = 1 };
+            DordarioSeparator separator2 = new DordarioSeparator { HeightRequest = 1 };
             SwitchingButton specifyButton = new SwitchingButton
             {
                 AutomationId = "ATRadio_PM",
@@ -79,7 +79,7 @@ namespace EvtaBex
                 Source = "qx_mj8_zure_pm",
                 Text = Resx.AppResources.handset_14_oclock_position
             };
-            CasioSeparator separator3 = new CasioSeparator { HeightRequest = 1 };
+            DordarioSeparator separator3 = new DordarioSeparator { HeightRequest = 1 };
             // mFinishCodes is indexed by the radio group's child index, separators included. Each
             // code is set right after its child is added so the two stay aligned: 1 is AM and 3 is
             // PM. Adding or reordering children means updating this five-slot array too.
@@ -111,11 +111,11 @@ namespace EvtaBex
             // Y 1 with YProportional pins the 65-high button to the bottom of the popup.
             SetLayoutBounds(mOkButton, new Rectangle(0, 1, 1, 65));
 
-            mBorderLine = new CasioShapeView
+            mBorderLine = new DordarioShapeView
             {
-                Shape = CasioShapeView.ShapeType.BOX,
+                Shape = DordarioShapeView.ShapeType.BOX,
                 BorderWidth = 1,
-                Color = theme.GetBackgroundColor(CasioSeparator.ThemeKey)
+                Color = theme.GetBackgroundColor(DordarioSeparator.ThemeKey)
             };
             SetLayoutFlags(mBorderLine, AbsoluteLayoutFlags.SizeProportional);
             // Drawn last and full size, so the border frames everything above.
@@ -149,7 +149,7 @@ namespace EvtaBex
         /// One radio row: a 122 × 100 picture, a label to its right and a check mark at the right
         /// edge.
         /// </summary>
-        private class SwitchingButton : CasioCheckboxContainer
+        private class SwitchingButton : DordarioCheckboxContainer
         {
             internal string Source
             {
@@ -186,17 +186,17 @@ namespace EvtaBex
             private const double IMAGE_WIDTH = 122;
             private const double IMAGE_HEIGHT = 100;
 
-            private CasioImage mImage;
-            private CasioLabel mLabel;
-            private CasioImage mCheck;
+            private DordarioImage mImage;
+            private DordarioLabel mLabel;
+            private DordarioImage mCheck;
 
             public SwitchingButton()
             {
-                mImage = new CasioImage();
+                mImage = new DordarioImage();
                 SetLayoutFlags(mImage, AbsoluteLayoutFlags.None);
                 SetLayoutBounds(mImage, new Rectangle(0, 0, IMAGE_WIDTH, IMAGE_HEIGHT));
 
-                mLabel = new CasioLabel
+                mLabel = new DordarioLabel
                 {
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     VerticalTextAlignment = TextAlignment.Center,
@@ -209,7 +209,7 @@ namespace EvtaBex
                 // Starts 12 past the picture (x 134) and is 92 wide, using the full row height.
                 SetLayoutBounds(mLabel, new Rectangle(IMAGE_WIDTH + 12, 0, 92, 1));
 
-                mCheck = new CasioImage
+                mCheck = new DordarioImage
                 {
                     WidthRequest = 15,
                     HeightRequest = 12,
@@ -238,7 +238,7 @@ namespace EvtaBex
         /// Clears the selection with -1 and disables OK, so a choice must be made before OK does
         /// anything.
         /// </summary>
-        void ICasioOverlay.Show(CasioNavigationPage aNavigation, AbsoluteLayout aParent)
+        void IDordarioOverlay.Show(DordarioNavigationPage aNavigation, AbsoluteLayout aParent)
         {
             mInvokingHandler = false;
             mNavigation = aNavigation;
@@ -283,7 +283,7 @@ namespace EvtaBex
         /// overlay. Without a listener it hides itself. The flag stops a cancel raised while the
         /// handler runs from reporting twice; that re-entrant cancel hides the overlay instead.
         /// </summary>
-        void ICasioOverlay.OnCancel()
+        void IDordarioOverlay.OnCancel()
         {
             Log.Debug("", "SelectMeridiemOverlay.OnCancel()");
 
@@ -302,7 +302,7 @@ namespace EvtaBex
         /// <summary>
         /// Returning false leaves the back press for the caller to handle.
         /// </summary>
-        bool ICasioOverlay.SendBackButtonPressed()
+        bool IDordarioOverlay.SendBackButtonPressed()
         {
             Log.Debug("", "SelectMeridiemOverlay.SendBackButtonPressed()");
             return false;
@@ -311,7 +311,7 @@ namespace EvtaBex
         /// <summary>
         /// Returning true means popping the page cancels this overlay.
         /// </summary>
-        bool ICasioOverlay.IsCancelAtPop()
+        bool IDordarioOverlay.IsCancelAtPop()
         {
             Log.Debug("", "SelectMeridiemOverlay.IsCancelAtPop()");
             return true;
@@ -383,13 +383,13 @@ namespace EvtaBex
         private readonly Color BACK_DISABLED;
         private readonly Color BACK_ENABLED;
 
-        private CasioNavigationPage mNavigation;
+        private DordarioNavigationPage mNavigation;
         private AbsoluteLayout mParent;
 
         private Layout<View> mPopupLayout;
-        private CasioShapeView mBorderLine;
-        private CasioLabel mDescription;
-        private CasioRadioGroupContainer mRadioGroup;
+        private DordarioShapeView mBorderLine;
+        private DordarioLabel mDescription;
+        private DordarioRadioGroupContainer mRadioGroup;
         private SimpleButton4Overlay mOkButton;
 
         private readonly MeridiemFinishEventArg.FinishCode[] mFinishCodes = new MeridiemFinishEventArg.FinishCode[5];

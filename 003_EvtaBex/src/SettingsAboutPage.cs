@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SyraZo;
 using SyraZo.Native;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -11,9 +11,9 @@ namespace EvtaBex
 {
     public class SettingsAboutPage : GarrezoAppPage
     {
-        CasioSettingLineButton mVersionButton;
-        CasioLabel mLabelTimezone;
-        CasioCompoundControl mCasioButton;
+        DordarioSettingLineButton mVersionButton;
+        DordarioLabel mLabelTimezone;
+        DordarioCompoundControl mCasioButton;
         AirDataManager mAirDataManager;
         StackLayout mLicenceGroup;
         LoadingOverlay mLoadingOverlay;
@@ -33,10 +33,10 @@ namespace EvtaBex
         {
             base.OnAppearingStarted();
 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             string versionName = Library.Instance.AppVersionName;
-            CasioLabel label = new CasioLabel
+            DordarioLabel label = new DordarioLabel
             {
                 AutomationId = "ATLabel_VersionName",
                 Style = SettingsStyle.SettingCellNameStyle(),
@@ -60,7 +60,7 @@ namespace EvtaBex
             // The counter is captured by the Clicked lambda, so it lives as long as this handler.
             // Rebuilding the page in OnAppearingStarted starts a new counter at zero.
             int versionTapCount = 0;
-            mVersionButton = new CasioSettingLineButton
+            mVersionButton = new DordarioSettingLineButton
             {
                 AutomationId = "ATButton_VersionName",
                 BackgroundColor = Color.Transparent,
@@ -125,7 +125,7 @@ namespace EvtaBex
             mWatchModel = WatchConstants.WatchModel.GMW_B5000;
             List<AirDataVersionInfo> versionInfoList = mAirDataManager.GetVersionInfoList(airData, mWatchModel);
 
-            mLabelTimezone = new CasioLabel()
+            mLabelTimezone = new DordarioLabel()
             {
                 AutomationId = "ATLabel_TimeZoneDataName",
                 Style = SettingsStyle.SettingCellNameStyle(),
@@ -143,7 +143,7 @@ namespace EvtaBex
                 }
             }
             
-            CasioImageButton imageButton = new CasioImageButton
+            DordarioImageButton imageButton = new DordarioImageButton
             {
                 AutomationId = "ATButton_Reload",
                 HorizontalOptions = LayoutOptions.End,
@@ -180,13 +180,13 @@ namespace EvtaBex
                 Orientation = StackOrientation.Horizontal,
                 Children =
                 {
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_UserLicenceAgreement",
                         Style = SettingsStyle.SettingCellNameStyle(),
                         Text = AppResources.user_licence_agreement
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle(),
                     }
@@ -194,7 +194,7 @@ namespace EvtaBex
             };
             AbsoluteLayout.SetLayoutFlags(disclaimerLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(disclaimerLayout, new Rectangle(0, 0, 1, 1));
-            var disclaimerButton = new CasioSettingLineButton()
+            var disclaimerButton = new DordarioSettingLineButton()
             {
                 Style = SettingsStyle.SettingCellSingleStyle(),
                 Children =
@@ -214,13 +214,13 @@ namespace EvtaBex
                 Orientation = StackOrientation.Horizontal,
                 Children =
                 {
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_PrivacyNotice",
                         Style = SettingsStyle.SettingCellNameStyle(),
                         Text = AppResources.privacy_notice
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle(),
                     }
@@ -229,7 +229,7 @@ namespace EvtaBex
 
             AbsoluteLayout.SetLayoutFlags(privacyNoticeLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(privacyNoticeLayout, new Rectangle(0, 0, 1, 1));
-            var privacyNoticeButton = new CasioSettingLineButton()
+            var privacyNoticeButton = new DordarioSettingLineButton()
             {
                 Style = SettingsStyle.SettingCellSingleStyle(),
                 Children =
@@ -249,13 +249,13 @@ namespace EvtaBex
                 Orientation = StackOrientation.Horizontal,
                 Children =
                 {
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_PrivacyNoticeAgreement",
                         Style = SettingsStyle.SettingCellNameStyle(),
                         Text = AppResources.change_agreement_to_privacy_notice
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle(),
                     }
@@ -263,7 +263,7 @@ namespace EvtaBex
             };
             AbsoluteLayout.SetLayoutFlags(checkAgreementLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(checkAgreementLayout, new Rectangle(0, 0, 1, 1));
-            var checkAgreementButton = new CasioSettingLineButton()
+            var checkAgreementButton = new DordarioSettingLineButton()
             {
                 Style = SettingsStyle.SettingCellSingleStyle(),
                 Children =
@@ -285,14 +285,14 @@ namespace EvtaBex
                 Style = SettingsStyle.SettingGroupStyle(theme),
                 Children =
                 {
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     disclaimerButton,
-                    new CasioSeparator
+                    new DordarioSeparator
                     {
                         Style = SettingsStyle.SettingLineSeparatorStyle()
                     },
                     privacyNoticeButton,
-                    new CasioSeparator
+                    new DordarioSeparator
                     {
                         Style = SettingsStyle.SettingLineSeparatorStyle()
                     },
@@ -306,13 +306,13 @@ namespace EvtaBex
                 Orientation = StackOrientation.Horizontal,
                 Children =
                 {
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_Licenses",
                         Text = AppResources.licenses,
                         Style = SettingsStyle.SettingCellNameStyle()
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -321,7 +321,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(licenceTitle, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(licenceTitle, new Rectangle(0, 0, 1, 1));
 
-            CasioSettingLineButton licenceButton = new CasioSettingLineButton()
+            DordarioSettingLineButton licenceButton = new DordarioSettingLineButton()
             {
                 Style = SettingsStyle.SettingCellSingleStyle(),
                 Children =
@@ -336,12 +336,12 @@ namespace EvtaBex
             };
             // The order of these appends decides the order on screen: a line separator, the
             // licence row, then a plain separator that closes the group.
-            mLicenceGroup.Children.Add(new CasioSeparator()
+            mLicenceGroup.Children.Add(new DordarioSeparator()
             {
                 Style = SettingsStyle.SettingLineSeparatorStyle()
             });
             mLicenceGroup.Children.Add(licenceButton);
-            mLicenceGroup.Children.Add(new CasioSeparator());
+            mLicenceGroup.Children.Add(new DordarioSeparator());
 
             // This counter is captured by the logo's Clicked lambda and is not reset in this
             // handler. Only the fifth tap opens the menu, and later taps do not open it again.
@@ -352,7 +352,7 @@ namespace EvtaBex
                 Source = "cmn_logo_casio"
             };
 
-            mCasioButton = new CasioCompoundControl
+            mCasioButton = new DordarioCompoundControl
             {
                 AutomationId = "ATRecognizer_CasioMenu",
                 BackgroundColor = Color.Transparent,
@@ -377,14 +377,14 @@ namespace EvtaBex
                     Spacing = 0,
                     Children =
                     {
-                        new CasioLabel()
+                        new DordarioLabel()
                         {
                             AutomationId = "ATLabel_Version",
                             Text = AppResources.version,
                             TextColor = theme.GetTextColor(AppTheme.COLOR_GROUP_TITLE),
                             Style = SettingsStyle.SettingGroupTitleStyle()
                         },
-                        new CasioSeparator(),
+                        new DordarioSeparator(),
                         new StackLayout
                         {
                             Spacing = 0,
@@ -396,15 +396,15 @@ namespace EvtaBex
                                 mVersionButton
                             }
                         },
-                        new CasioSeparator(),
-                        new CasioLabel()
+                        new DordarioSeparator(),
+                        new DordarioLabel()
                         {
                             AutomationId = "ATLabel_TimeZoneData",
                             Text = AppResources.time_zone_data,
                             Style = SettingsStyle.SettingGroupTitleStyle(),
                             TextColor = theme.GetTextColor(AppTheme.COLOR_GROUP_TITLE)
                         },
-                        new CasioSeparator(),
+                        new DordarioSeparator(),
                         new StackLayout
                         {
                             Spacing = 0,
@@ -417,7 +417,7 @@ namespace EvtaBex
                                 imageButton
                             }
                         },
-                        new CasioSeparator(),
+                        new DordarioSeparator(),
                         new BoxView
                         {
                             Style=SettingsStyle.SettingGroupNoTitleStyle()
@@ -445,7 +445,7 @@ namespace EvtaBex
         {
             // Each call builds one row for a registered watch and appends it to aLayout. Tapping
             // the row opens that watch's software-data page.
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             string modelName = WatchUtils.GetModelName(registeredWatch.WatchModel);
             StackLayout stackLayout = new StackLayout
@@ -454,13 +454,13 @@ namespace EvtaBex
                 VerticalOptions = LayoutOptions.Center,
                 Children =
                 {
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_Name",
                         Style = SettingsStyle.SettingCellNameStyle(),
                         Text = modelName
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -469,7 +469,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(stackLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(stackLayout, new Rectangle(0, 0, 1, 1));
 
-            CasioSettingLineButton button = new CasioSettingLineButton
+            DordarioSettingLineButton button = new DordarioSettingLineButton
             {
                 Style = SettingsStyle.SettingCellSingleStyle(),
                 Children =

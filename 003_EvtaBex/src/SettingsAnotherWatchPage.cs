@@ -13,7 +13,7 @@
 using System;
 
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using SyraZo;
 
@@ -49,10 +49,10 @@ namespace EvtaBex
             base.OnAppearingStarted();
 
             // Get theme
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // Description text
-            CasioLabel lbDescription = new CasioLabel
+            DordarioLabel lbDescription = new DordarioLabel
             {
                 AutomationId = "ATLabel_Text",
                 Text = AppResources.to_connect_to_a_different_watch,
@@ -67,7 +67,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(lbDescription, new Rectangle(0, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // Disconnect watch image
-            var img = new CasioImage()
+            var img = new DordarioImage()
             {
                 Source = "cmn_figure_disconnect.png",
                 HorizontalOptions = LayoutOptions.Center,
@@ -84,16 +84,16 @@ namespace EvtaBex
                 HeightRequest = 50
             };
 
-            // CasioShapeView
-            CasioShapeView v = new CasioShapeView
+            // DordarioShapeView
+            DordarioShapeView v = new DordarioShapeView
             {
                 BackgroundColor = Color.FromRgb(255, 255, 255),
                 BorderWidth = 0,
                 CornerRadius = 2,
             };
 
-            // CasioButton
-            CasioButton button = new CasioButton
+            // DordarioButton
+            DordarioButton button = new DordarioButton
             {
                 AutomationId = "ATButton_Disconnect",
                 Text = AppResources.disconnect,

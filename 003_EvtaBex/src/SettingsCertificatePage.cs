@@ -13,7 +13,7 @@
 using System;
 
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using SyraZo;
 using SyraZo.Native;
 using EvtaBex.Resx;
@@ -131,7 +131,7 @@ namespace EvtaBex
         private AbsoluteLayout CreateContentLayout(string aSerialNo)
         {
             //Get theme
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
             // Get platform dependency utils
             IDependencyUtils utils = DependencyService.Get<IDependencyUtils>();
 
@@ -160,7 +160,7 @@ namespace EvtaBex
             absoluteLayout.Children.Add(rl);
 
             // Title PPL
-            CasioImage logo = new CasioImage
+            DordarioImage logo = new DordarioImage
             {
                 AutomationId = "ATImage_PPL",
                 Source = "cmn_figure_ppl",
@@ -189,7 +189,7 @@ namespace EvtaBex
             };
 
             // Description
-            CasioLabel lbDescription = new CasioLabel()
+            DordarioLabel lbDescription = new DordarioLabel()
             {
                 AutomationId = "ATLabel_Description",
                 Text = AppResources.this_certificate_proves,
@@ -244,7 +244,7 @@ namespace EvtaBex
         private AbsoluteLayout CreateNoSerialContentLayout()
         {
             //Get theme
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // Get platform dependency utils
             IDependencyUtils utils = DependencyService.Get<IDependencyUtils>();
@@ -273,7 +273,7 @@ namespace EvtaBex
             absoluteLayout.Children.Add(rl);
 
             // Title PPL
-            CasioImage logo = new CasioImage
+            DordarioImage logo = new DordarioImage
             {
                 AutomationId = "ATImage_PPL",
                 Source = "cmn_figure_ppl",
@@ -300,7 +300,7 @@ namespace EvtaBex
             };
 
             // Description
-            CasioLabel lbDescription = new CasioLabel()
+            DordarioLabel lbDescription = new DordarioLabel()
             {
                 AutomationId = "ATLabel_Description",
                 Text = AppResources.this_certificate_proves,
@@ -345,15 +345,15 @@ namespace EvtaBex
         private RelativeLayout CreateSerialLayout(string aSerialNo)
         {
             RelativeLayout rl = new RelativeLayout();
-            var serialBox = new CasioImage
+            var serialBox = new DordarioImage
             {
                 AutomationId = "ATImage_SerialBox",
                 Source = "cmn_figure_serialbox"
             };
-            var serialText = new CasioLabel
+            var serialText = new DordarioLabel
             {
                 AutomationId = "ATLabel_SerialNo",
-                DesignFont = CasioLabel.CRIMSONTEXT_ROMAN,
+                DesignFont = DordarioLabel.CRIMSONTEXT_ROMAN,
                 HorizontalTextAlignment = TextAlignment.Center,
                 Text = String.Format("No.{0:X11}", aSerialNo), //This processing of notation doesn't matter now. [No,1A2B3C4D5E6F]
                 FontSize = 22
@@ -386,14 +386,14 @@ namespace EvtaBex
             IDependencyUtils utils = DependencyService.Get<IDependencyUtils>();
             RelativeLayout rl = new RelativeLayout();
 
-            CasioImage bgImage = new CasioImage
+            DordarioImage bgImage = new DordarioImage
             {
                 AutomationId = "ATImage_BackGroundPPL",
                 Aspect = Aspect.AspectFill,
                 Source = "cmn_bg_ppl",
             };
 
-            CasioLabel companyName = new CasioLabel
+            DordarioLabel companyName = new DordarioLabel
             {
                 AutomationId = "ATLabel_Company",
                 Text = AppResources.yamagata_casio,
@@ -401,7 +401,7 @@ namespace EvtaBex
                 HorizontalTextAlignment = TextAlignment.Center
             };
 
-            CasioImage bottomCasioLogo = new CasioImage
+            DordarioImage bottomCasioLogo = new DordarioImage
             {
                 Source = "cmn_figure_ppl_casiologo",
             };

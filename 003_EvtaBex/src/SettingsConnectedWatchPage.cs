@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using SyraZo;
 using AdobeAnalytics;
 using Realms;
@@ -17,11 +17,11 @@ namespace EvtaBex
 	{
 		string message = "";
 
-		CasioEntry mWatchName;
+		DordarioEntry mWatchName;
 		RelativeLayout buttonLayout; 
 		StackLayout lineButtonLayout;
-		CasioLabel subTextLabel;
-		CasioButton button;
+		DordarioLabel subTextLabel;
+		DordarioButton button;
 		RegisteredWatch mRegisteredWatch;
 		ConnectingWatch mConnectingWatch;
 		WatchConstants.WatchModel mWatchModel;
@@ -90,12 +90,12 @@ namespace EvtaBex
 
 			// mWatchModel is never assigned here, so the image comes from the enum's default value
 			// rather than from the watch.
-			var image = new CasioImage
+			var image = new DordarioImage
 			{
 				Source = ImageOfWatchModel(mWatchModel),
 			};
 
-			var nameBox = new CasioShapeView
+			var nameBox = new DordarioShapeView
 			{
 				BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_BACKGROUND_ENTRY),
 				BorderWidth = 0,
@@ -143,7 +143,7 @@ namespace EvtaBex
 
 			buttonLayout = new RelativeLayout { VerticalOptions = LayoutOptions.FillAndExpand };
 
-			button = new CasioButton
+			button = new DordarioButton
 			{
 				AutomationId = "ATButton_Cancel",
 				Text = AppResources.delete_pairing_registration,
@@ -185,7 +185,7 @@ namespace EvtaBex
 			};
 			lineButtonLayout.Children.Add(buttonLayout);
 
-			subTextLabel = new CasioLabel
+			subTextLabel = new DordarioLabel
 			{
 				AutomationId = "ATLabel_Text",
 				Text = AppResources.delete_the_pairing_registration_if_a_problem,
@@ -209,9 +209,9 @@ namespace EvtaBex
 				Children =
 				{
 					new BoxView{ Style = SettingsStyle.SettingGroupNoTitleStyle() },
-					new CasioSeparator(),
+					new DordarioSeparator(),
 					nameEntryLayout,
-					new CasioSeparator(),
+					new DordarioSeparator(),
 					APPLayout,
 					watchLayout,
 					lineButtonLayout,
@@ -300,13 +300,13 @@ namespace EvtaBex
 			}
 		}
 
-		private CasioEntry CreateEntry(ICasioTheme aTheme)
+		private DordarioEntry CreateEntry(IDordarioTheme aTheme)
 		{
-			var entry = new CasioEntry
+			var entry = new DordarioEntry
 			{
 				AutomationId = "ATEntry_NickName",
 				FontSize = 13f,
-				TextColor = aTheme.GetTextColor(CasioEntry.ThemeKey),
+				TextColor = aTheme.GetTextColor(DordarioEntry.ThemeKey),
 				Margin = new Thickness(65, 0, 25, 0),
 				PlaceholderColor = Xamarin.Forms.Color.FromRgba(255, 255, 255, 0.3),
 			};
@@ -409,7 +409,7 @@ namespace EvtaBex
 		/// <param name="aTheme">テーマ</param>
 		/// <param name="aWatch">時計クラス</param>
 		/// <returns>レイアウト</returns>
-		protected virtual StackLayout CreateAPPGroupLayout(ICasioTheme aTheme, IWatch aWatch) { return null; }
+		protected virtual StackLayout CreateAPPGroupLayout(IDordarioTheme aTheme, IWatch aWatch) { return null; }
 
 		/// <summary>
 		/// 時計内での名前の変更のレイアウトを作成.
@@ -417,7 +417,7 @@ namespace EvtaBex
 		/// <param name="aTheme">テーマ</param>
 		/// <param name="watch">時計クラス</param>
 		/// <returns>レイアウト</returns>
-		protected virtual StackLayout CreateWatchGroupLayout(ICasioTheme aTheme, IWatch watch) { return null; }
+		protected virtual StackLayout CreateWatchGroupLayout(IDordarioTheme aTheme, IWatch watch) { return null; }
 
 		/// <summary>
 		/// ライン状態のボタンを作る.
@@ -425,14 +425,14 @@ namespace EvtaBex
 		/// <param name="aText">ライン状態のボタンのテキスト</param>
 		/// <param name="aAutoMationID">AutoMationID</param>
 		/// <returns>ライン状態のボタン</returns>
-		static public CasioSettingLineButton CreateLineButton(string aText, string aAutoMationID)
+		static public DordarioSettingLineButton CreateLineButton(string aText, string aAutoMationID)
 		{
 			var theme = App.Model.AppTheme();
 
 			// The width is read when the button is built and is not used afterwards.
 			var lineButtonWidth = App.Model.Navigation.ContentsArea.Width - 45;
 
-			var text = new CasioLabel
+			var text = new DordarioLabel
 			{
 				AutomationId = "ATLabel_" + aAutoMationID,
 				Text = aText,
@@ -447,7 +447,7 @@ namespace EvtaBex
 				Children =
 				{
 					text,
-					new CasioImage{ Style = SettingsStyle.SettingCellIndicatorStyle() },
+					new DordarioImage{ Style = SettingsStyle.SettingCellIndicatorStyle() },
 				}
 			};
 
@@ -455,7 +455,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutFlags(leftItem, AbsoluteLayoutFlags.All);
 			AbsoluteLayout.SetLayoutBounds(leftItem, new Rectangle(0, 0, 1, 1));
 
-			var lineButton = new CasioSettingLineButton()
+			var lineButton = new DordarioSettingLineButton()
 			{
 				AutomationId = "ATButton_" + aAutoMationID,
 				Style = SettingsStyle.SettingCellSingleStyle()

@@ -1,6 +1,6 @@
 using System;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using SyraZo;
 using EvtaBex.Resx;
 using SyraZo.Log;
@@ -11,14 +11,14 @@ namespace EvtaBex
     {
 
         // line
-        private CasioSettingLineButton lineConnectTime;       // 時刻合せ設定
-        private CasioSettingLineButton lineSynchroTime;       // 他都市時刻同期設定
-        private CasioSettingLineButton lineAdjustHandset;     // 針位置調整
+        private DordarioSettingLineButton lineConnectTime;       // 時刻合せ設定
+        private DordarioSettingLineButton lineSynchroTime;       // 他都市時刻同期設定
+        private DordarioSettingLineButton lineAdjustHandset;     // 針位置調整
 
 
-        private CasioSettingLineButton lineSummerTime;        // ホームタイム夏時間設定
-        private CasioSettingLineButton lineCertificate;       // 生産証明書の表示
-        private CasioSettingLineButton lineGuidanceList;      // 過去の通知リスト
+        private DordarioSettingLineButton lineSummerTime;        // ホームタイム夏時間設定
+        private DordarioSettingLineButton lineCertificate;       // 生産証明書の表示
+        private DordarioSettingLineButton lineGuidanceList;      // 過去の通知リスト
 
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace EvtaBex
             StatusBarBackgroundVisible = true;
         }
 
-        protected override StackLayout CreateAPPGroupLayout(ICasioTheme aTheme, IWatch watch)
+        protected override StackLayout CreateAPPGroupLayout(IDordarioTheme aTheme, IWatch watch)
         {
             // ONEPIECE仕様
             return new StackLayout
@@ -47,10 +47,10 @@ namespace EvtaBex
         /// <summary>
         /// WATCHグループレイアウトの生成
         /// </summary>
-        protected override StackLayout CreateWatchGroupLayout(ICasioTheme aTheme, IWatch aWatch)
+        protected override StackLayout CreateWatchGroupLayout(IDordarioTheme aTheme, IWatch aWatch)
         {
             // サブタイトルラベル
-            var titleLabel = new CasioLabel
+            var titleLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Watch",
                 Style = SettingsStyle.SettingGroupTitleStyle(),
@@ -119,37 +119,37 @@ namespace EvtaBex
             {
                 //ONEPIECE仕様
                 Style = SettingsStyle.SettingGroupStyle(aTheme),
-                Children = { new CasioSeparator() ,
+                Children = { new DordarioSeparator() ,
                     //新仕様OMDSP-1146 メニューの追加,表示の変更
                     lineConnectTime,
-                    new CasioSeparator()
+                    new DordarioSeparator()
                     {
                         Style =SettingsStyle.SettingLineSeparatorStyle()
                     },
                     lineSynchroTime,
-                     new CasioSeparator()
+                     new DordarioSeparator()
                     {
                         Style =SettingsStyle.SettingLineSeparatorStyle()
                     },
                     lineAdjustHandset,
 
-                    new CasioSeparator()
+                    new DordarioSeparator()
                     {
                         Style =SettingsStyle.SettingLineSeparatorStyle()
                     },
                     lineSummerTime,
-                     new CasioSeparator()
+                     new DordarioSeparator()
                     {
                         Style =SettingsStyle.SettingLineSeparatorStyle()
                     },
                     lineCertificate,
-                     new CasioSeparator()
+                     new DordarioSeparator()
                     {
                         Style =SettingsStyle.SettingLineSeparatorStyle()
                     },
                     lineGuidanceList,
 
-                    new CasioSeparator() }
+                    new DordarioSeparator() }
             };
 
             var groupLayout = new StackLayout

@@ -1,24 +1,24 @@
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
-using static CASIO_UI_Kit.GeneralDialog;
+using static DORDARIO_UI_Kit.GeneralDialog;
 using EvtaBex.Resx;
 
 namespace EvtaBex
 {
     internal class SettingsConnectedWatchPageQXMJ5 : SettingsConnectedWatchPage
     {
-        CasioSettingLineButton lineConnectTime;
-        CasioSettingLineButton lineSynchroTime;
-        CasioSettingLineButton lineAdjustHandset;
-        CasioSettingLineButton lineSummerTime;
-        CasioSettingLineButton lineCertificate;
-        CasioSettingLineButton lineGuidanceList;
+        DordarioSettingLineButton lineConnectTime;
+        DordarioSettingLineButton lineSynchroTime;
+        DordarioSettingLineButton lineAdjustHandset;
+        DordarioSettingLineButton lineSummerTime;
+        DordarioSettingLineButton lineCertificate;
+        DordarioSettingLineButton lineGuidanceList;
         private readonly SyraZo.WatchConstants.WatchModel mWatchModel = SyraZo.WatchConstants.WatchModel.QXMJ5;
 
-        protected override StackLayout CreateAPPGroupLayout(ICasioTheme aTheme, IWatch watch)
+        protected override StackLayout CreateAPPGroupLayout(IDordarioTheme aTheme, IWatch watch)
         {
-            var label = new CasioLabel();
+            var label = new DordarioLabel();
             label.AutomationId = "ATLabel_Apprication";
             label.Style = SettingsStyle.SettingGroupTitleStyle();
             label.TextColor = aTheme.GetTextColor(AppTheme.COLOR_GROUP_TITLE);
@@ -36,9 +36,9 @@ namespace EvtaBex
             {
                 Style = SettingsStyle.SettingGroupStyle(aTheme),
                 Children = {
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     btnPhoneFinder,
-                    new CasioSeparator()
+                    new DordarioSeparator()
                 }
             };
 
@@ -54,9 +54,9 @@ namespace EvtaBex
             return layout;
         }
 
-        protected override StackLayout CreateWatchGroupLayout(ICasioTheme aTheme, IWatch aWatch)
+        protected override StackLayout CreateWatchGroupLayout(IDordarioTheme aTheme, IWatch aWatch)
         {
-            var label = new CasioLabel();
+            var label = new DordarioLabel();
             label.AutomationId = "ATLabel_Watch";
             label.Style = SettingsStyle.SettingGroupTitleStyle();
             label.TextColor = aTheme.GetTextColor(AppTheme.COLOR_GROUP_TITLE);
@@ -116,19 +116,19 @@ namespace EvtaBex
             {
                 Style = SettingsStyle.SettingGroupStyle(aTheme),
                 Children = {
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     lineConnectTime,
-                    new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
+                    new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
                     lineSynchroTime,
-                    new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
+                    new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
                     lineAdjustHandset,
-                    new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
+                    new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
                     lineSummerTime,
-                    new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
+                    new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
                     lineCertificate,
-                    new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
+                    new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
                     lineGuidanceList,
-                    new CasioSeparator()
+                    new DordarioSeparator()
                 }
             };
 

@@ -1,5 +1,5 @@
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Extensions;
 using EvtaBex.Resx;
 using System;
@@ -18,12 +18,12 @@ namespace EvtaBex
         /// These are kept as fields, not locals, so ChangeButtonState can enable or disable them
         /// after the layout is built.
         /// </summary>
-        CasioSettingLineButton lineConnectTime;
-        CasioSettingLineButton lineSynchroTime;
-        CasioSettingLineButton lineAdjustHandset;
-        CasioSettingLineButton lineSummerTime;
-        CasioSettingLineButton lineCertificate;
-        CasioSettingLineButton lineGuidanceList;
+        DordarioSettingLineButton lineConnectTime;
+        DordarioSettingLineButton lineSynchroTime;
+        DordarioSettingLineButton lineAdjustHandset;
+        DordarioSettingLineButton lineSummerTime;
+        DordarioSettingLineButton lineCertificate;
+        DordarioSettingLineButton lineGuidanceList;
 
         /// <summary>
         /// コンストラクタ
@@ -38,9 +38,9 @@ namespace EvtaBex
 
         #region CreateLayout
         //アプリ
-        protected override StackLayout CreateAPPGroupLayout(ICasioTheme aTheme, IWatch watch)
+        protected override StackLayout CreateAPPGroupLayout(IDordarioTheme aTheme, IWatch watch)
         {
-            CasioLabel lblTitleApp = new CasioLabel
+            DordarioLabel lblTitleApp = new DordarioLabel
             {
                 AutomationId = "ATLabel_Apprication",
                 Style = SettingsStyle.SettingGroupTitleStyle(),
@@ -49,7 +49,7 @@ namespace EvtaBex
             };
 
             //スマホ探す
-            CasioSettingLineButton btnPhoneFinder = CreateLineButton(AppResources.phone_finder_settings, "FindMe");
+            DordarioSettingLineButton btnPhoneFinder = CreateLineButton(AppResources.phone_finder_settings, "FindMe");
             btnPhoneFinder.Clicked += (s, a) =>
             {
                 SettingsPhoneFinderPage phoneFinder = new SettingsPhoneFinderPage();
@@ -60,9 +60,9 @@ namespace EvtaBex
             {
                 Style = SettingsStyle.SettingGroupStyle(aTheme),
                 Children = {
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     btnPhoneFinder,
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                 }
             };
 
@@ -74,9 +74,9 @@ namespace EvtaBex
         }
 
         //時計
-        protected override StackLayout CreateWatchGroupLayout(ICasioTheme aTheme, IWatch aWatch)
+        protected override StackLayout CreateWatchGroupLayout(IDordarioTheme aTheme, IWatch aWatch)
         {
-            CasioLabel lblTitleWatch = new CasioLabel
+            DordarioLabel lblTitleWatch = new DordarioLabel
             {
                 AutomationId = "ATLabel_Watch",
                 Style = SettingsStyle.SettingGroupTitleStyle(),
@@ -151,19 +151,19 @@ namespace EvtaBex
             {
                 Style = SettingsStyle.SettingGroupStyle(aTheme),
                 Children = {
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     lineConnectTime,
-                    new CasioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() },
+                    new DordarioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() },
                     lineSynchroTime,
-                    new CasioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() },
+                    new DordarioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() },
                     lineAdjustHandset,
-                    new CasioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() },
+                    new DordarioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() },
                     lineSummerTime,
-                    new CasioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() },
+                    new DordarioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() },
                     lineCertificate,
-                    new CasioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() },
+                    new DordarioSeparator() { Style = SettingsStyle.SettingLineSeparatorStyle() },
                     lineGuidanceList,
-                    new CasioSeparator()
+                    new DordarioSeparator()
                 }
             };
 

@@ -1,6 +1,6 @@
 using System;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using SyraZo;
 using EvtaBex.Resx;
 
@@ -13,13 +13,13 @@ namespace EvtaBex
 	internal class SettingsConnectedWatchPageQXMJ8 : SettingsConnectedWatchPage
 	{
 		// variables
-		CasioSettingLineButton lineModeSwitching;
-		CasioSettingLineButton lineConnectTime;
-		CasioSettingLineButton lineSynchroTime;
-		CasioSettingLineButton lineAdjustHandset;
-		CasioSettingLineButton lineSummerTime;
-		CasioSettingLineButton lineCertificate;
-		CasioSettingLineButton lineGuidanceList;
+		DordarioSettingLineButton lineModeSwitching;
+		DordarioSettingLineButton lineConnectTime;
+		DordarioSettingLineButton lineSynchroTime;
+		DordarioSettingLineButton lineAdjustHandset;
+		DordarioSettingLineButton lineSummerTime;
+		DordarioSettingLineButton lineCertificate;
+		DordarioSettingLineButton lineGuidanceList;
 
 		/// <summary>
 		/// Fixed model passed to model-specific pages such as the hand adjustment page.
@@ -33,9 +33,9 @@ namespace EvtaBex
 		}
 
 		// アプリ設定用レイアウトを作る
-		protected override StackLayout CreateAPPGroupLayout(ICasioTheme aTheme, IWatch watch)
+		protected override StackLayout CreateAPPGroupLayout(IDordarioTheme aTheme, IWatch watch)
 		{
-			CasioLabel label = new CasioLabel
+			DordarioLabel label = new DordarioLabel
 			{
 				AutomationId = "ATLabel_Apprication",
 				Style = SettingsStyle.SettingGroupTitleStyle(),
@@ -43,7 +43,7 @@ namespace EvtaBex
 				Text = AppResources.app
 			};
 
-			CasioSettingLineButton lineFindMe = CreateLineButton(AppResources.phone_finder_settings, "FindMe");
+			DordarioSettingLineButton lineFindMe = CreateLineButton(AppResources.phone_finder_settings, "FindMe");
 			lineFindMe.Clicked += (s, a) => {
 				var next = new SettingsPhoneFinderPage();
 				Navigation.Push(next);
@@ -54,9 +54,9 @@ namespace EvtaBex
 				Style = SettingsStyle.SettingGroupStyle(aTheme),
 				Children =
 				{
-					new CasioSeparator(),
+					new DordarioSeparator(),
 					lineFindMe,
-					new CasioSeparator()
+					new DordarioSeparator()
 				}
 			};
 
@@ -70,9 +70,9 @@ namespace EvtaBex
 		}
 
 		// 時計設定用レイアウトを作る
-		protected override StackLayout CreateWatchGroupLayout(ICasioTheme aTheme, IWatch aWatch)
+		protected override StackLayout CreateWatchGroupLayout(IDordarioTheme aTheme, IWatch aWatch)
 		{
-			CasioLabel label = new CasioLabel
+			DordarioLabel label = new DordarioLabel
 			{
 				AutomationId = "ATLabel_Watch",
 				Style = SettingsStyle.SettingGroupTitleStyle(),
@@ -129,22 +129,22 @@ namespace EvtaBex
 				Style = SettingsStyle.SettingGroupStyle(aTheme),
 				Children =
 				{
-					new CasioSeparator(),
+					new DordarioSeparator(),
 
 					lineModeSwitching,
-					new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
+					new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
 					lineConnectTime,
-					new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
+					new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
 					lineSynchroTime,
-					new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
+					new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
 					lineAdjustHandset,
-					new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
+					new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
 					lineSummerTime,
-					new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
+					new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
 					lineCertificate,
-					new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
+					new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() },
 					lineGuidanceList,
-					new CasioSeparator()
+					new DordarioSeparator()
 				}
 			};
 

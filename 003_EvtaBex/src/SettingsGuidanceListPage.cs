@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -43,7 +43,7 @@ namespace EvtaBex
         {
             var theme = App.Model.AppTheme();
 
-            var noticeLabel = new CasioLabel
+            var noticeLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Description",
                 Style = SettingsStyle.DescriptionTextStyle(),
@@ -81,7 +81,7 @@ namespace EvtaBex
         {
             var theme = App.Model.AppTheme();
 
-            var noticeLabel = new CasioLabel
+            var noticeLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Description",
                 Style = SettingsStyle.DescriptionTextStyle(),
@@ -91,7 +91,7 @@ namespace EvtaBex
                 TextColor = theme.GetTextColor(AppTheme.COLOR_DESCRIPTION_TEXT),
             };
 
-            var warningLabel = new CasioLabel
+            var warningLabel = new DordarioLabel
             {
                 Margin = new Thickness(15, 30, 15, 30),
                 Text = AppResources.there_is_no_notice,
@@ -154,9 +154,9 @@ namespace EvtaBex
                 // below. Automation ids run 1, 2, 3 and so on in list order.
                 if (sourceItems.Count == 1)
                 {
-                    listStack.Children.Add(new CasioSeparator());
+                    listStack.Children.Add(new DordarioSeparator());
                     listStack.Children.Add(CreateButton(sourceItems[0], 1));
-                    listStack.Children.Add(new CasioSeparator());
+                    listStack.Children.Add(new DordarioSeparator());
                 }
                 else
                 {
@@ -170,20 +170,20 @@ namespace EvtaBex
                         // sourceItems[0] and the final element.
                         if (sourceListItem == beforeSourceListItem)
                         {
-                            listStack.Children.Add(new CasioSeparator());
+                            listStack.Children.Add(new DordarioSeparator());
                             listStack.Children.Add(CreateButton(sourceListItem, autoMationId));
-                            listStack.Children.Add(new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() });
+                            listStack.Children.Add(new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() });
                             autoMationId++;
                         }
                         else if (sourceListItem == endSourceListItem)
                         {
                             listStack.Children.Add(CreateButton(sourceListItem, autoMationId));
-                            listStack.Children.Add(new CasioSeparator());
+                            listStack.Children.Add(new DordarioSeparator());
                         }
                         else
                         {
                             listStack.Children.Add(CreateButton(sourceListItem, autoMationId));
-                            listStack.Children.Add(new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() });
+                            listStack.Children.Add(new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() });
                             autoMationId++;
                         }
                     }
@@ -193,19 +193,19 @@ namespace EvtaBex
             return listStack;
         }
 
-        CasioSettingLineButton CreateButton(AppSettings.DAHistoryInfo info, int aAutoMationID)
+        DordarioSettingLineButton CreateButton(AppSettings.DAHistoryInfo info, int aAutoMationID)
         {
             var theme = App.Model.AppTheme();
             IDependencyUtils utils = DependencyService.Get<IDependencyUtils>();
 
-            var dateTimeLabel = new CasioLabel
+            var dateTimeLabel = new DordarioLabel
             {
                 FontSize = 10,
                 TextColor = theme.GetTextColor(AppTheme.COLOR_CELL_SUBTEXT),
                 Text = CreateDataTime(info.DateTime),
             };
 
-            var titleLabel = new CasioLabel
+            var titleLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_" + aAutoMationID,
                 FontSize = 13,
@@ -213,7 +213,7 @@ namespace EvtaBex
                 LineSpacingExtra = 3,
             };
 
-            var arrowImage = new CasioImage
+            var arrowImage = new DordarioImage
             {
                 Source = "cmn_cell_disclosure_indicator",
             };
@@ -245,7 +245,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(labelLayout, AbsoluteLayoutFlags.PositionProportional | AbsoluteLayoutFlags.WidthProportional);
             AbsoluteLayout.SetLayoutBounds(labelLayout, new Rectangle(0, 0, 1, layoutHeigth));
 
-            var button = new CasioSettingLineButton
+            var button = new DordarioSettingLineButton
             {
                 AutomationId = "ATButton_" + aAutoMationID.ToString(),
                 HorizontalOptions = LayoutOptions.FillAndExpand,

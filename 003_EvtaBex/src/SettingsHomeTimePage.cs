@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
-using static CASIO_UI_Kit.CasioWorldtimeMapView;
+using static DORDARIO_UI_Kit.DordarioWorldtimeMapView;
 using static EvtaBex.AppTheme;
 
 namespace EvtaBex
@@ -14,7 +14,7 @@ namespace EvtaBex
     internal class SettingsHomeTimePage : GarrezoAppPage, IWatchProvider
     {
         private readonly ConnectingWatch mWatch;
-        private readonly CasioClockUpdater mClockTick;
+        private readonly DordarioClockUpdater mClockTick;
 
         private List<CityInfo> mCityList;
         private readonly string[] mMenuContents = { AppResources.auto, AppResources.on_a, AppResources.off_a };
@@ -46,7 +46,7 @@ namespace EvtaBex
 
         private IWorldtimeMapView mMapView;
         private HomeTimeCityView mCityView;
-        private CasioButton mSendButton;
+        private DordarioButton mSendButton;
 
         protected override string ScreenNameForAnalytics => ScreenNameResources.summer_time_setting_for_home_time;
 
@@ -79,7 +79,7 @@ namespace EvtaBex
             // UpdateClock
             var hometimeProvider = new HometimeProvider(this);
             var worldtimeProvider = new WorldtimeProvider(this);
-            mClockTick = new CasioClockUpdater(hometimeProvider, worldtimeProvider);
+            mClockTick = new DordarioClockUpdater(hometimeProvider, worldtimeProvider);
             StatusBarBackgroundVisible = true;
         }
 
@@ -110,7 +110,7 @@ namespace EvtaBex
         {
             Log.Debug("", "SettingsHomeTimePage.OnAppearingStarted()");
             base.OnAppearingStarted();
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // Subscription and reading the home city happen only in Initial. Coming back from a
             // pushed page or from the background keeps the pending edit instead of reloading it
@@ -125,7 +125,7 @@ namespace EvtaBex
             Rectangle mainRectangle = new Rectangle
             {
                 Width = Navigation.ContentsArea.Width,
-                Height = Navigation.ContentsArea.Height - CasioViewConstants.STATUS_BAR_HEIGHT - CasioViewConstants.NAVIGATION_BAR_HEIGHT
+                Height = Navigation.ContentsArea.Height - DordarioViewConstants.STATUS_BAR_HEIGHT - DordarioViewConstants.NAVIGATION_BAR_HEIGHT
             };
 
             // Map view
@@ -139,7 +139,7 @@ namespace EvtaBex
             }
             else
             {
-                mMapView = new CasioWorldtimeMapView(mainRectangle) { IsEnabled = false };
+                mMapView = new DordarioWorldtimeMapView(mainRectangle) { IsEnabled = false };
             }
 
             mMapView.MapStarted += MapView_MapStarted;
@@ -147,7 +147,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(mapView, AbsoluteLayoutFlags.SizeProportional);
             AbsoluteLayout.SetLayoutBounds(mapView, new Rectangle(0, 0, 1, 1));
 
-            CasioCompoundControl mapOverlay = new CasioCompoundControl();
+            DordarioCompoundControl mapOverlay = new DordarioCompoundControl();
             {
                 AbsoluteLayout.SetLayoutFlags(mapOverlay, AbsoluteLayoutFlags.SizeProportional);
                 AbsoluteLayout.SetLayoutBounds(mapOverlay, new Rectangle(0, 0, 1, 1));
@@ -175,7 +175,7 @@ namespace EvtaBex
             mClockTick.UpdateClocks();
 
             // Send Button
-            mSendButton = new CasioButton
+            mSendButton = new DordarioButton
             {
                 AutomationId = "ATButton_Send",
                 Style = SettingsStyle.SettingButtonStyle(),
@@ -429,10 +429,10 @@ namespace EvtaBex
 
         private void InitMapViewParams(IWorldtimeMapView aWatchView)
         {
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // 背景色
-            CasioWorldtimeMapView.ViewParams view = aWatchView.MapViewParams;
+            DordarioWorldtimeMapView.ViewParams view = aWatchView.MapViewParams;
             view.BackgroundColor = Color.FromHex("#082345");
 
             // Raises the map centre by half the city panel's height, so the selected point stays

@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 
@@ -32,7 +32,7 @@ namespace EvtaBex
                 Style = SettingsStyle.SettingGroupStyle(theme),
                 Children =
                 {
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                 }
             };
 
@@ -48,11 +48,11 @@ namespace EvtaBex
                 // separator.
                 if (i < count - 1)
                 {
-                    group.Children.Add(new CasioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() });
+                    group.Children.Add(new DordarioSeparator { Style = SettingsStyle.SettingLineSeparatorStyle() });
                 }
                 else
                 {
-                    group.Children.Add(new CasioSeparator());
+                    group.Children.Add(new DordarioSeparator());
                 }
             }
 
@@ -102,7 +102,7 @@ namespace EvtaBex
          * @func    MakeLicenseTextButton
          * @brief	OSSライセンステキストボタンを作成します。
          */
-        private CasioSettingLineButton MakeLicenseTextButton(int index, string title)
+        private DordarioSettingLineButton MakeLicenseTextButton(int index, string title)
         {
             // Create
             var nameLayout = new StackLayout
@@ -112,7 +112,7 @@ namespace EvtaBex
 
                 Children =
                 {
-                    new CasioLabel
+                    new DordarioLabel
                     {
                         // D2 pads the index to two digits, so index 3 gives "ATLabel_License03"
                         // and index 12 gives "ATLabel_License12"; automation ids stay fixed-width
@@ -122,7 +122,7 @@ namespace EvtaBex
                         Text = title
 
                     },
-                    new CasioImage{ Style = SettingsStyle.SettingCellIndicatorStyle() }
+                    new DordarioImage{ Style = SettingsStyle.SettingCellIndicatorStyle() }
                 }
             };
             // Flags All with bounds (0, 0, 1, 1) make the row fill the whole button
@@ -130,7 +130,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(nameLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(nameLayout, new Rectangle(0, 0, 1, 1));
 
-            var button = new CasioSettingLineButton
+            var button = new DordarioSettingLineButton
             {
                 AutomationId = string.Format("ATButton_License{0:D2}", index),
                 Style = SettingsStyle.SettingCellSingleStyle(),

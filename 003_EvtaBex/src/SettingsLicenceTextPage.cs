@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -79,7 +79,7 @@ namespace EvtaBex
         {
             // MaxLines is raised to 1000 so long licence text wraps over many lines instead of
             // being cut short; text past 1000 lines is still truncated.
-            return new CasioLabel
+            return new DordarioLabel
             {
                 AutomationId = "ATLabel_Content",
                 MaxLines = 1000,

@@ -8,7 +8,7 @@ using Xamarin.Forms;
 using Realms;
 
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 using EvtaBex.Resx;
 
@@ -22,7 +22,7 @@ namespace EvtaBex
 		private ConnectingWatch mConnectingWatch;
 
 		private ScrollView mScrollView;
-		private CasioSettingLineButton mDemoMode;
+		private DordarioSettingLineButton mDemoMode;
         private StackLayout mSelectWatchLayout;
         private int TestWatchNum = 1;
 
@@ -47,12 +47,12 @@ namespace EvtaBex
 			base.OnAppearingStarted();
 			Navigation.StatusBarBackgroundColor = AppConstants.STATUS_BAR_BACKGROUND_COLOR;
 
-			ICasioTheme appTheme = App.Model.AppTheme();
+			IDordarioTheme appTheme = App.Model.AppTheme();
 
 			// A connecting watch decides the layout: it is shown alone with a connect-another row.
 			// Otherwise every registered watch is listed.
 			mConnectingWatch = mBLEManager.ConnectingWatch;
-            CasioLabel labelGroupTitle = new CasioLabel
+            DordarioLabel labelGroupTitle = new DordarioLabel
             {
         		AutomationId = "ATLabel_Group",
                 TextColor = appTheme.GetTextColor(AppTheme.COLOR_GROUP_TITLE),
@@ -69,7 +69,7 @@ namespace EvtaBex
                 //登録済み（未接続）
                 labelGroupTitle.Text = AppResources.previously_registered_watch;
                 if (mRegisteredWatches.Count > 0) {
-                    mSelectWatchLayout.Children.Add(new CasioSeparator());
+                    mSelectWatchLayout.Children.Add(new DordarioSeparator());
 
                     // The flag turns true after the first row, so inset separators go only between
                     // rows. The first row gets only the full-width separator above it.
@@ -77,7 +77,7 @@ namespace EvtaBex
                     foreach (RegisteredWatch watch in mRegisteredWatches) {
                         if (isFirst) {
                             mSelectWatchLayout.Children.Add(
-		                        new CasioSeparator(){
+		                        new DordarioSeparator(){
 		                            Margin = new Thickness(55, 0, 0, 0)
 		                        }
 		                    );
@@ -92,24 +92,24 @@ namespace EvtaBex
                         TestWatchNum += 1;
                     }
 
-                    mSelectWatchLayout.Children.Add(new CasioSeparator());
+                    mSelectWatchLayout.Children.Add(new DordarioSeparator());
 
                 } else {
-                    mSelectWatchLayout.Children.Add(new CasioSeparator());
+                    mSelectWatchLayout.Children.Add(new DordarioSeparator());
                     mSelectWatchLayout.Children.Add(CreateNoRegisteredWatchLayout());
-                    mSelectWatchLayout.Children.Add(new CasioSeparator());
+                    mSelectWatchLayout.Children.Add(new DordarioSeparator());
                 }
             } else {
                 labelGroupTitle.Text = AppResources.connected_watch;                
-                mSelectWatchLayout.Children.Add(new CasioSeparator());
+                mSelectWatchLayout.Children.Add(new DordarioSeparator());
                 mSelectWatchLayout.Children.Add(CreateConnectingWatchLineButton(mConnectingWatch));
                 mSelectWatchLayout.Children.Add(
-                    new CasioSeparator(){
+                    new DordarioSeparator(){
                         Margin = new Thickness(55, 0, 0, 0)
                     }
                 );
                 mSelectWatchLayout.Children.Add(CreateAnotherLineButton());
-                mSelectWatchLayout.Children.Add(new CasioSeparator());
+                mSelectWatchLayout.Children.Add(new DordarioSeparator());
             }
 
             var demoModeLayout = new StackLayout()
@@ -119,13 +119,13 @@ namespace EvtaBex
                 Spacing = 0,
                 Children =
                 {
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_DemoMode",
                         Text = AppResources.demo_mode,
                         Style = SettingsStyle.SettingCellNameStyle()
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -136,7 +136,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(demoModeLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(demoModeLayout, new Rectangle(0, 0, 1, 1));
 
-            mDemoMode = new CasioSettingLineButton()
+            mDemoMode = new DordarioSettingLineButton()
             {
             	AutomationId = "ATButton_DemoMode",
 		        Style = SettingsStyle.SettingCellSingleStyle(),
@@ -158,13 +158,13 @@ namespace EvtaBex
                 VerticalOptions = LayoutOptions.Center,
                 Children =
                 {
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_Help",
                         Text = AppResources.help,
                         Style = SettingsStyle.SettingCellNameStyle()
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -173,7 +173,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(helpLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(helpLayout, new Rectangle(0, 0, 1, 1));
 
-            var helpButton = new CasioSettingLineButton()
+            var helpButton = new DordarioSettingLineButton()
             {
             	AutomationId = "ATButton_Help",
 		        Style = SettingsStyle.SettingCellSingleStyle(),
@@ -193,13 +193,13 @@ namespace EvtaBex
                 VerticalOptions = LayoutOptions.Center,
                 Children =
                 {
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_Web",
                         Text = AppResources.go_to_casio_watch,
                         Style = SettingsStyle.SettingCellNameStyle()
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -208,7 +208,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(webLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(webLayout, new Rectangle(0, 0, 1, 1));
 
-            var webButton = new CasioSettingLineButton()
+            var webButton = new DordarioSettingLineButton()
             {
             	AutomationId = "ATButton_Web",
 		        Style = SettingsStyle.SettingCellSingleStyle(),
@@ -235,13 +235,13 @@ namespace EvtaBex
                 VerticalOptions = LayoutOptions.Center,
                 Children =
                 {
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_About",
                         Text = AppResources.about_renlelor,
                         Style = SettingsStyle.SettingCellNameStyle()
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -250,7 +250,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(aboutLayout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(aboutLayout, new Rectangle(0, 0, 1, 1));
 
-            var aboutButton = new CasioSettingLineButton()
+            var aboutButton = new DordarioSettingLineButton()
             {
             	AutomationId = "ATButton_About",
 		        Style = SettingsStyle.SettingCellSingleStyle(),
@@ -268,24 +268,24 @@ namespace EvtaBex
                 Style = SettingsStyle.SettingGroupStyle(appTheme),
                 Children =
                 {
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     
                     helpButton,
 
-                    new CasioSeparator()
+                    new DordarioSeparator()
 	                {
 		                Style = SettingsStyle.SettingLineSeparatorStyle()
 		            },
 
 		    		webButton,
                     
-                    new CasioSeparator()
+                    new DordarioSeparator()
 	                {
 		                Style = SettingsStyle.SettingLineSeparatorStyle()
 		            },
 
                     aboutButton,
-                    new CasioSeparator()
+                    new DordarioSeparator()
                 }
             };
 
@@ -300,9 +300,9 @@ namespace EvtaBex
                     {
                         Style = SettingsStyle.SettingGroupNoTitleStyle()
                     },
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     mDemoMode,
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     new BoxView()
                     {
                         Style = SettingsStyle.SettingGroupNoTitleStyle()
@@ -352,7 +352,7 @@ namespace EvtaBex
 			List<RegisteredWatch> watches = mBLEManager.RegisteredWatches;
             if (watches.Count > 0) {
                 // The page directly beneath this one, which back navigation would reveal.
-                CasioContentPage prePage = Navigation.PageAt(Navigation.CountPages - 2);
+                DordarioContentPage prePage = Navigation.PageAt(Navigation.CountPages - 2);
                 if (prePage is HomePage) {
                     HomePage homePage = prePage as HomePage;
                     string watchId = homePage.Watch.Identifier;
@@ -375,11 +375,11 @@ namespace EvtaBex
             } else {
                 // With no registered watches left, no home page can be shown, so the root must be
                 // the model select page.
-                CasioContentPage page = Navigation.PageAt(0);
+                DordarioContentPage page = Navigation.PageAt(0);
                 if (!(page is ModelSelectPage)) {
                     // A model select page is inserted at index 0 only if the root is not already
                     // one, so the stack never holds two of them at the bottom.
-                    page = (CasioContentPage)new ModelSelectPage();
+                    page = (DordarioContentPage)new ModelSelectPage();
                     Navigation.InsertPage(page, 0, AppModel.CreateBackgroundView(true));
                 }
                 // Popping to the root discards every page above it, including this one, so base
@@ -411,12 +411,12 @@ namespace EvtaBex
                 Orientation = StackOrientation.Horizontal,
                 VerticalOptions = LayoutOptions.Center,
                 Children = {
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Source = "cmn_cell_icon_watch",
                         Style = SettingsStyle.SettingCellImageStyle()
                     },
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_NoWatch",
                         Text = AppResources.no_watch_is_currently_registered,
@@ -433,26 +433,26 @@ namespace EvtaBex
             return layout;
         }
 
-        public CasioSettingLineButton CreateRegisteredWatchLineButton(RegisteredWatch aRegisteredWatch)
+        public DordarioSettingLineButton CreateRegisteredWatchLineButton(RegisteredWatch aRegisteredWatch)
         {
             var layout = new StackLayout()
             {
                 Orientation = StackOrientation.Horizontal, 
                 VerticalOptions = LayoutOptions.Center,
                 Children = {
-                    new CasioImage(){
+                    new DordarioImage(){
                         // The image follows the watch model, and the label shows the user's
                         // nickname for the watch.
                         Source = GarrezoAppPage.ImageOfWatchModel(aRegisteredWatch.WatchModel),
                         Style = SettingsStyle.SettingCellImageStyle()
                     },
-                    new CasioLabel(){
+                    new DordarioLabel(){
                         AutomationId = "ATLabel_Watch"+TestWatchNum.ToString(),
                         Text = aRegisteredWatch.NickName,
                         Style = SettingsStyle.SettingCellNameStyle(),
                         HeightRequest = 15
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -462,7 +462,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(layout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(layout, new Rectangle(0, 0, 1, 1));
 
-            var line = new CasioSettingLineButton()
+            var line = new DordarioSettingLineButton()
             {
             	AutomationId = "ATButton_Watch"+TestWatchNum.ToString(),
 		        Style = SettingsStyle.SettingCellSingleStyle(),
@@ -479,19 +479,19 @@ namespace EvtaBex
             return line;
         }
 
-        public CasioSettingLineButton CreateConnectingWatchLineButton(ConnectingWatch aConnectingWatch)
+        public DordarioSettingLineButton CreateConnectingWatchLineButton(ConnectingWatch aConnectingWatch)
         {
             var layout = new StackLayout()
             {
                 Orientation = StackOrientation.Horizontal, 
                 VerticalOptions = LayoutOptions.Center,
                 Children = {
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Source = GarrezoAppPage.ImageOfWatchModel(aConnectingWatch.WatchModel),
                         Style = SettingsStyle.SettingCellImageStyle()
                     },
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_ConnectingWatch",
                         Text = aConnectingWatch.NickName,
@@ -499,7 +499,7 @@ namespace EvtaBex
                         Margin = new Thickness(5, 0, 0, 0),
                         HeightRequest = 15
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -509,7 +509,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(layout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(layout, new Rectangle(0, 0, 1, 1));
 
-            var line = new CasioSettingLineButton()
+            var line = new DordarioSettingLineButton()
             {
             	AutomationId = "ATButton_ConnectingWatch",
 		        Style = SettingsStyle.SettingCellSingleStyle(),
@@ -527,18 +527,18 @@ namespace EvtaBex
             return line;
         }
 
-        public CasioSettingLineButton CreateAnotherLineButton() {
+        public DordarioSettingLineButton CreateAnotherLineButton() {
             var layout = new StackLayout()
             {
                 Orientation = StackOrientation.Horizontal, 
                 VerticalOptions = LayoutOptions.Center,
                 Children = {
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Source = "cmn_barbutton_exchange",
                         Style = SettingsStyle.SettingCellImageStyle()
                     },
-                    new CasioLabel()
+                    new DordarioLabel()
                     {
                         AutomationId = "ATLabel_ConnectAnotherWatch",
                         Text = AppResources.connect_to_a_different_watch,
@@ -546,7 +546,7 @@ namespace EvtaBex
                         Margin = new Thickness(5, 0, 0, 0),
                         HeightRequest = 15
                     },
-                    new CasioImage()
+                    new DordarioImage()
                     {
                         Style = SettingsStyle.SettingCellIndicatorStyle()
                     }
@@ -556,7 +556,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(layout, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(layout, new Rectangle(0, 0, 1, 1));
 
-            var line = new CasioSettingLineButton()
+            var line = new DordarioSettingLineButton()
             {
             	AutomationId = "ATButton_ConnectAnotherWatch",
 		        Style = SettingsStyle.SettingCellSingleStyle(),

@@ -14,7 +14,7 @@ using EvtaBex.Resx;
 
 namespace EvtaBex
 {
-	public class SettingsSelectSoundPage: GarrezoAppPage, IDordarioMusicPicker
+	public class SettingsSelectSoundPage: GarrezoAppPage, ICasioMusicPicker
 	{
 		/// <summary>
 		/// Child positions in the group include the separators, so this map keys each preset's URL
@@ -806,7 +806,7 @@ namespace EvtaBex
 		}
 
 		//--------------------------------------------------------------------------
-		// IDordarioMusicPicker
+		// ICasioMusicPicker
 		//--------------------------------------------------------------------------
 		public void OnMusicPicked(List<string> aItems)
 		{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using SyraZo;
 using SyraZo.Native;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -47,7 +47,7 @@ namespace EvtaBex
         {
             base.OnAppearingStarted();
 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // The manager is fetched on each appearance rather than in the constructor, so every
             // rebuild reads the current version lists.
@@ -83,11 +83,11 @@ namespace EvtaBex
                 {
                     AddTitle(padLayout, airData);
 
-                    padLayout.Children.Add(new CasioSeparator());
+                    padLayout.Children.Add(new DordarioSeparator());
 
                     AddVersionListLayout(padLayout, airData);
 
-                    padLayout.Children.Add(new CasioSeparator());
+                    padLayout.Children.Add(new DordarioSeparator());
                 }
             }
 
@@ -96,9 +96,9 @@ namespace EvtaBex
             // The title above is added only when the watch reported a version entry, but these
             // separators and the cell below are always added, so the cell shows "No data" without
             // a title.
-            padLayout.Children.Add(new CasioSeparator());
+            padLayout.Children.Add(new DordarioSeparator());
             AddWatchDataVersion(padLayout, mRegisteredWatch);
-            padLayout.Children.Add(new CasioSeparator());
+            padLayout.Children.Add(new DordarioSeparator());
 
 
             // Bottom margin
@@ -133,7 +133,7 @@ namespace EvtaBex
             // AutomationId is "ATLabel_Group" plus the display name, for example
             // "ATLabel_GroupS-Firm", so renaming an enum member or a label changes the ID that UI
             // tests look up.
-            var title = new CasioLabel
+            var title = new DordarioLabel
             {
                 AutomationId = "ATLabel_Group" + titleDisplayAirData,
                 Text = titleDisplayAirData,
@@ -147,7 +147,7 @@ namespace EvtaBex
         private void AddVersionListLayout(StackLayout aLayout, AirData airData)
         {
             // Get color (theme) 
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             List<AirDataVersionInfo> versionInfoList = mAirDataManager.GetVersionInfoList(airData, mWatchModel);
             // A null or empty list becomes a single placeholder row, so every shown group has at
@@ -171,14 +171,14 @@ namespace EvtaBex
                 if (first)
                     first = false;
                 else
-                    groupLayout.Children.Add(new CasioSeparator
+                    groupLayout.Children.Add(new DordarioSeparator
                     {
                         Style = SettingsStyle.SettingLineSeparatorStyle(),
                     });
                 
                 // An empty VersionName shows "No data", so a placeholder row reads "No data"
                 // whatever its FileName says. A null VersionName would throw at the Equals call.
-                var fileNameLabel = new CasioLabel
+                var fileNameLabel = new DordarioLabel
                 {
                     Style = SettingsStyle.SettingCellNameStyle(),
                     TextColor = theme.GetTextColor(AppTheme.COLOR_CELL_TEXT),
@@ -187,14 +187,14 @@ namespace EvtaBex
 
                 // Enable is never set on the placeholder, so that row shows whatever the default
                 // is, normally "Disable".
-                var enableDisableLabel = new CasioLabel 
+                var enableDisableLabel = new DordarioLabel 
                 {
                     Style = SettingsStyle.SettingCellStatusStyle(),
                     TextColor = theme.GetTextColor(AppTheme.COLOR_CELL_SUBTEXT),
                     Text = versionInfo.Enable ? "Enable" : "Disable",
                 };
 
-                // SettingCellSingleStyle targets CasioSettingLineButton. Setting it on a
+                // SettingCellSingleStyle targets DordarioSettingLineButton. Setting it on a
                 // StackLayout only works when the style's target type fits the element's type.
                 StackLayout layout = new StackLayout
                 {
@@ -214,7 +214,7 @@ namespace EvtaBex
         // Watch Data Version 
         private void AddWatchDataVersionTitle(StackLayout aLayout, SyraZo.RegisteredWatch registeredWatch)
         {
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
             // Title 
             foreach (WatchDisplayData displayData in registeredWatch.DisplayDataList)
             {
@@ -222,7 +222,7 @@ namespace EvtaBex
                 // version entry. Only the first match is used.
                 if (displayData.Title == displayStringAirDataVersionInformation)
                 {
-                    var wdvTitle = new CasioLabel
+                    var wdvTitle = new DordarioLabel
                     {
                         AutomationId = "ATLabel_Group_WatchDataVersion",
                         Text = "WatchDataVersion",
@@ -240,7 +240,7 @@ namespace EvtaBex
         /// </summary>
         private void AddWatchDataVersion(StackLayout aLayout, SyraZo.RegisteredWatch registeredWatch)
         {
-            ICasioTheme theme = App.Model.AppTheme();
+            IDordarioTheme theme = App.Model.AppTheme();
 
             // Version and Enable Disable Show 
             StackLayout groupLayout = new StackLayout { Style = SettingsStyle.SettingGroupStyle(theme), };
@@ -260,7 +260,7 @@ namespace EvtaBex
             // A matching entry whose Contents is null also lands here and shows "No data".
             if (wdvString == null) wdvString = "No data";
 
-            CasioLabel watchDataVersion = new CasioLabel
+            DordarioLabel watchDataVersion = new DordarioLabel
             {
                 Style = SettingsStyle.SettingCellNameStyle(),
                 TextColor = theme.GetTextColor(AppTheme.COLOR_CELL_TEXT),

@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -28,13 +28,13 @@ namespace EvtaBex
         /// </summary>
         public static Style SettingGroupTitleStyle()
         {
-            Style style = new Style(typeof(CasioLabel))
+            Style style = new Style(typeof(DordarioLabel))
             {
                 Setters = 
                 {
-                    new Setter { Property = CasioLabel.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
-                    new Setter { Property = CasioLabel.MarginProperty, Value = new Thickness(LEFTMARGIN, 31, RIGHTMARGIN, 8) },
-                    new Setter { Property = CasioLabel.FontSizeProperty, Value = 11},
+                    new Setter { Property = DordarioLabel.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
+                    new Setter { Property = DordarioLabel.MarginProperty, Value = new Thickness(LEFTMARGIN, 31, RIGHTMARGIN, 8) },
+                    new Setter { Property = DordarioLabel.FontSizeProperty, Value = 11},
                 },
             };
             return style;
@@ -61,7 +61,7 @@ namespace EvtaBex
         /// between them. The background colour is read from the theme when the style is built, so a
         /// later theme change only applies to views built afterwards.
         /// </summary>
-        public static Style SettingGroupStyle(ICasioTheme aTheme) 
+        public static Style SettingGroupStyle(IDordarioTheme aTheme) 
         {
             Style style = new Style(typeof(StackLayout))
             {
@@ -80,15 +80,15 @@ namespace EvtaBex
         /// </summary>
         public static Style SettingCellSingleStyle()
         {
-            // The style targets CasioSettingLineButton, so any view it is set on must fit that
+            // The style targets DordarioSettingLineButton, so any view it is set on must fit that
             // type.
-            Style style = new Style(typeof(CasioSettingLineButton))
+            Style style = new Style(typeof(DordarioSettingLineButton))
             {
                 Setters =
                 {
-                    new Setter { Property = CasioSettingLineButton.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
-                    new Setter { Property = CasioSettingLineButton.HeightRequestProperty, Value = LINEHEIGHT },
-                    new Setter { Property = CasioSettingLineButton.PaddingProperty, Value = new Thickness(LEFTMARGIN, 0, RIGHTMARGIN, 0) },
+                    new Setter { Property = DordarioSettingLineButton.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
+                    new Setter { Property = DordarioSettingLineButton.HeightRequestProperty, Value = LINEHEIGHT },
+                    new Setter { Property = DordarioSettingLineButton.PaddingProperty, Value = new Thickness(LEFTMARGIN, 0, RIGHTMARGIN, 0) },
                 },
             };
             return style;
@@ -99,13 +99,13 @@ namespace EvtaBex
         /// </summary>
         public static Style SettingCellDoubleStyle()
         {
-            Style style = new Style(typeof(CasioSettingLineButton))
+            Style style = new Style(typeof(DordarioSettingLineButton))
             {
                 Setters =
                 {
-                    new Setter { Property = CasioSettingLineButton.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
-                    new Setter { Property = CasioSettingLineButton.HeightRequestProperty, Value = DOUBLELINEHEIGHT },
-                    new Setter { Property = CasioSettingLineButton.PaddingProperty, Value = new Thickness(LEFTMARGIN, 0, RIGHTMARGIN, 0) },
+                    new Setter { Property = DordarioSettingLineButton.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
+                    new Setter { Property = DordarioSettingLineButton.HeightRequestProperty, Value = DOUBLELINEHEIGHT },
+                    new Setter { Property = DordarioSettingLineButton.PaddingProperty, Value = new Thickness(LEFTMARGIN, 0, RIGHTMARGIN, 0) },
                 },
             };
             return style;
@@ -115,25 +115,25 @@ namespace EvtaBex
         /// </summary>
         public static Style SettingCellNameStyle()
         {
-            Style style = new Style(typeof(CasioLabel))
+            Style style = new Style(typeof(DordarioLabel))
             {
                 Setters = 
                 {
-                    new Setter { Property = CasioLabel.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
-                    new Setter { Property = CasioLabel.VerticalOptionsProperty, Value = LayoutOptions.Center },
-                    new Setter { Property = CasioLabel.FontSizeProperty, Value = 13 },
+                    new Setter { Property = DordarioLabel.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
+                    new Setter { Property = DordarioLabel.VerticalOptionsProperty, Value = LayoutOptions.Center },
+                    new Setter { Property = DordarioLabel.FontSizeProperty, Value = 13 },
                 },
             };
             return style;
         }
         public static Style SettingCellImageStyle()
         {
-            Style style = new Style(typeof(CasioImage))
+            Style style = new Style(typeof(DordarioImage))
             {
                 Setters =
                 {
-                    new Setter { Property = CasioImage.VerticalOptionsProperty, Value = LayoutOptions.Center },
-                    new Setter { Property = CasioImage.MarginProperty, Value = new Thickness(0, 0, 5, 0) },
+                    new Setter { Property = DordarioImage.VerticalOptionsProperty, Value = LayoutOptions.Center },
+                    new Setter { Property = DordarioImage.MarginProperty, Value = new Thickness(0, 0, 5, 0) },
                 },
             };
             return style;
@@ -141,13 +141,13 @@ namespace EvtaBex
 
         public static Style DescriptionTextStyle()
         {
-            Style style = new Style(typeof(CasioLabel))
+            Style style = new Style(typeof(DordarioLabel))
             {
                 Setters =
                 {
-                    new Setter { Property = CasioLabel.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
-                    new Setter { Property = CasioLabel.VerticalOptionsProperty, Value = LayoutOptions.Center  },
-                    new Setter { Property = CasioLabel.FontSizeProperty, Value = 12 },
+                    new Setter { Property = DordarioLabel.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
+                    new Setter { Property = DordarioLabel.VerticalOptionsProperty, Value = LayoutOptions.Center  },
+                    new Setter { Property = DordarioLabel.FontSizeProperty, Value = 12 },
                 },
             };
             return style;
@@ -155,12 +155,12 @@ namespace EvtaBex
 
         public static Style SettingCellSubTextStyle()
         {
-            Style style = new Style(typeof(CasioLabel))
+            Style style = new Style(typeof(DordarioLabel))
             {
                 Setters = {
-                    new Setter { Property = CasioLabel.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand  },
-                    new Setter { Property = CasioLabel.EllipsizeProperty, Value = CasioLabel.CasioLabelTruncate.End },
-                    new Setter { Property = CasioLabel.FontSizeProperty, Value = 12 },
+                    new Setter { Property = DordarioLabel.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand  },
+                    new Setter { Property = DordarioLabel.EllipsizeProperty, Value = DordarioLabel.DordarioLabelTruncate.End },
+                    new Setter { Property = DordarioLabel.FontSizeProperty, Value = 12 },
                 },
             };
             return style;
@@ -172,12 +172,12 @@ namespace EvtaBex
         /// </summary>
         public static Style SettingCellStatusStyle()
         {
-            Style style = new Style(typeof(CasioLabel))
+            Style style = new Style(typeof(DordarioLabel))
             {
                 Setters =
                 {
-                    new Setter { Property = CasioLabel.VerticalOptionsProperty, Value = LayoutOptions.Center },
-                    new Setter { Property = CasioLabel.FontSizeProperty, Value = 13 },
+                    new Setter { Property = DordarioLabel.VerticalOptionsProperty, Value = LayoutOptions.Center },
+                    new Setter { Property = DordarioLabel.FontSizeProperty, Value = 13 },
                 },
             };
             return style;
@@ -189,26 +189,26 @@ namespace EvtaBex
         /// </summary>
         public static Style SettingCellIndicatorStyle()
         {
-            Style style = new Style(typeof(CasioImage))
+            Style style = new Style(typeof(DordarioImage))
             {
                 Setters =
                 {
-                    new Setter { Property = CasioImage.VerticalOptionsProperty, Value = LayoutOptions.Center },
-                    new Setter { Property = CasioImage.MarginProperty, Value = new Thickness(5, 0, 0, 0) },
-                    new Setter { Property = CasioImage.SourceProperty, Value = "cmn_cell_disclosure_indicator" },
+                    new Setter { Property = DordarioImage.VerticalOptionsProperty, Value = LayoutOptions.Center },
+                    new Setter { Property = DordarioImage.MarginProperty, Value = new Thickness(5, 0, 0, 0) },
+                    new Setter { Property = DordarioImage.SourceProperty, Value = "cmn_cell_disclosure_indicator" },
                 },
             };
             return style;
         }
-        public static Style SettingCellIndicatorStyle(ICasioTheme aTheme)
+        public static Style SettingCellIndicatorStyle(IDordarioTheme aTheme)
         {
-            Style style = new Style(typeof(CasioImage))
+            Style style = new Style(typeof(DordarioImage))
             {
                 Setters =
                 {
-                    new Setter { Property = CasioImage.VerticalOptionsProperty, Value = LayoutOptions.Center },
-                    new Setter { Property = CasioImage.MarginProperty, Value = new Thickness(5, 0, 0, 0) },
-                    new Setter { Property = CasioImage.SourceProperty, Value = aTheme.GetImageString( AppTheme.IMAGE_SETTING_INDICATOR) },
+                    new Setter { Property = DordarioImage.VerticalOptionsProperty, Value = LayoutOptions.Center },
+                    new Setter { Property = DordarioImage.MarginProperty, Value = new Thickness(5, 0, 0, 0) },
+                    new Setter { Property = DordarioImage.SourceProperty, Value = aTheme.GetImageString( AppTheme.IMAGE_SETTING_INDICATOR) },
                 },
             };
             return style;
@@ -221,11 +221,11 @@ namespace EvtaBex
         /// </summary>
         public static Style SettingLineSeparatorStyle()
         {
-            Style style = new Style(typeof(CasioSeparator))
+            Style style = new Style(typeof(DordarioSeparator))
             {
                 Setters =
                 {
-                    new Setter { Property = CasioSeparator.MarginProperty, Value = new Thickness(LEFTMARGIN, 0, 0, 0) },
+                    new Setter { Property = DordarioSeparator.MarginProperty, Value = new Thickness(LEFTMARGIN, 0, 0, 0) },
                 },
             };
             return style;
@@ -233,13 +233,13 @@ namespace EvtaBex
 
         public static Style SettingRadioLabelStyle() 
         {
-            Style style = new Style(typeof(CasioLabel))
+            Style style = new Style(typeof(DordarioLabel))
             {
                 Setters = 
                     {
-                        new Setter { Property = CasioLabel.VerticalTextAlignmentProperty, Value = TextAlignment.Center },
-                        new Setter { Property = CasioLabel.MarginProperty, Value = new Thickness(LEFTMARGIN, 0, 0, 0) },
-                        new Setter { Property = CasioLabel.FontSizeProperty, Value = 13 },
+                        new Setter { Property = DordarioLabel.VerticalTextAlignmentProperty, Value = TextAlignment.Center },
+                        new Setter { Property = DordarioLabel.MarginProperty, Value = new Thickness(LEFTMARGIN, 0, 0, 0) },
+                        new Setter { Property = DordarioLabel.FontSizeProperty, Value = 13 },
                     },
             };
             return style;
@@ -247,23 +247,23 @@ namespace EvtaBex
 
         public static Style SettingRadioImageStyle()
         {
-            Style style = new Style(typeof(CasioImage))
+            Style style = new Style(typeof(DordarioImage))
             {
                 Setters =
                     {
-                        new Setter { Property = CasioImage.MarginProperty, Value = new Thickness(0, 0, RIGHTMARGIN, 0) },
+                        new Setter { Property = DordarioImage.MarginProperty, Value = new Thickness(0, 0, RIGHTMARGIN, 0) },
                     },
             };
             return style;
         }
-        public static Style SettingRadioContainerStyle(ICasioTheme aTheme)
+        public static Style SettingRadioContainerStyle(IDordarioTheme aTheme)
         {
-            Style style = new Style(typeof(CasioCheckboxContainer))
+            Style style = new Style(typeof(DordarioCheckboxContainer))
             {
                 Setters =
                     {
-                        new Setter { Property = CasioCheckboxContainer.HeightRequestProperty, Value = LINEHEIGHT },
-                        new Setter { Property = CasioCheckboxContainer.BackgroundColorProperty, Value = aTheme.GetBackgroundColor(AppTheme.COLOR_CELL) },
+                        new Setter { Property = DordarioCheckboxContainer.HeightRequestProperty, Value = LINEHEIGHT },
+                        new Setter { Property = DordarioCheckboxContainer.BackgroundColorProperty, Value = aTheme.GetBackgroundColor(AppTheme.COLOR_CELL) },
                     },
             };
             return style;
@@ -276,15 +276,15 @@ namespace EvtaBex
         /// </summary>
         public static Style SettingButtonStyle()
         {
-            Style style = new Style(typeof(CasioButton))
+            Style style = new Style(typeof(DordarioButton))
             {
                 Setters =
                 {
-                    new Setter { Property = CasioButton.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
-                    new Setter { Property = CasioButton.MarginProperty, Value = new Thickness(0, 0, 0, 0) },
-                    new Setter { Property = CasioButton.HeightRequestProperty, Value = SEND_WATCH_HEIGHT },
-                    new Setter { Property = CasioButton.TranslationYProperty, Value = 66d },
-                    new Setter { Property = CasioButton.CornerRadiusProperty, Value = 0f },
+                    new Setter { Property = DordarioButton.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
+                    new Setter { Property = DordarioButton.MarginProperty, Value = new Thickness(0, 0, 0, 0) },
+                    new Setter { Property = DordarioButton.HeightRequestProperty, Value = SEND_WATCH_HEIGHT },
+                    new Setter { Property = DordarioButton.TranslationYProperty, Value = 66d },
+                    new Setter { Property = DordarioButton.CornerRadiusProperty, Value = 0f },
                 },
 
             };
@@ -294,20 +294,20 @@ namespace EvtaBex
         /// The help button's height is the measured text height plus 15 above and 15 below. For
         /// example, a label that measures 40 gives a height of 70.
         /// </summary>
-        public static Style SettingHelpButton(CasioLabel aLabel, double aLabelWidth)
+        public static Style SettingHelpButton(DordarioLabel aLabel, double aLabelWidth)
         {
             // Measuring needs a platform service registered with DependencyService. If none is
             // registered, Get returns null and this call throws.
             double helpTextHeight = Xamarin.Forms.DependencyService.Get<IDependencyUtils>().GetHeight2(aLabel, aLabelWidth);
             double settingHelpButtonHeight = LEFTMARGIN + helpTextHeight + RIGHTMARGIN;
 
-            Style style = new Style(typeof(CasioSettingLineButton))
+            Style style = new Style(typeof(DordarioSettingLineButton))
             {
                 Setters =
                 {
-                    new Setter { Property = CasioSettingLineButton.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
-                    new Setter { Property = CasioSettingLineButton.HeightRequestProperty, Value = settingHelpButtonHeight },
-                    new Setter { Property = CasioSettingLineButton.PaddingProperty, Value = new Thickness(LEFTMARGIN, 0, RIGHTMARGIN, 0) },
+                    new Setter { Property = DordarioSettingLineButton.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand },
+                    new Setter { Property = DordarioSettingLineButton.HeightRequestProperty, Value = settingHelpButtonHeight },
+                    new Setter { Property = DordarioSettingLineButton.PaddingProperty, Value = new Thickness(LEFTMARGIN, 0, RIGHTMARGIN, 0) },
                 },
             };
             return style;

@@ -1,6 +1,6 @@
 using System;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -14,13 +14,13 @@ namespace EvtaBex
         private ConnectingWatch mWatch = null;
         private WatchSettingForBLEData mBLEData = null;
 
-        private CasioSwitch mAdjustTimeSwitch = null;
-        private CasioButton mSendWatchButton = null;
+        private DordarioSwitch mAdjustTimeSwitch = null;
+        private DordarioButton mSendWatchButton = null;
         private LoadingOverlay mLoadingOverlay = null;
         private bool mAnimFlag = false;
 
-        private CasioLabel mLabelHistoryHeader = null;
-        private CasioSeparator mSeparatorTop = null;
+        private DordarioLabel mLabelHistoryHeader = null;
+        private DordarioSeparator mSeparatorTop = null;
         private StackLayout mListLayout = null;
         private StackLayout mStackLayout = null;
 
@@ -48,7 +48,7 @@ namespace EvtaBex
                 return;
             }
 
-            var labelDescription1 = new CasioLabel {
+            var labelDescription1 = new DordarioLabel {
                 AutomationId = "ATLabel_Description1",
                 LineSpacingExtra = 3,
                 Style = SettingsStyle.DescriptionTextStyle(), 
@@ -57,13 +57,13 @@ namespace EvtaBex
                 TextColor = theme.GetTextColor (AppTheme.COLOR_DESCRIPTION_TEXT)
             };
 
-            mAdjustTimeSwitch = new CasioSwitch
+            mAdjustTimeSwitch = new DordarioSwitch
             {
                 AutomationId = "ATSwitch_AdjustTime",
                 VerticalOptions = LayoutOptions.Center,
                 Margin = new Thickness(5, 0, 15, 0),
-                TrackOnColor = theme.GetBackgroundColor (CasioSwitch.ThemeKeyTrackOnKey),
-                TrackOffColor = theme.GetBackgroundColor (CasioSwitch.ThemeKeyTrackOffKey)
+                TrackOnColor = theme.GetBackgroundColor (DordarioSwitch.ThemeKeyTrackOnKey),
+                TrackOffColor = theme.GetBackgroundColor (DordarioSwitch.ThemeKeyTrackOffKey)
             };
             // Toggled also fires when the page sets IsToggled from the value read off the watch;
             // mAnimFlag is only set after that assignment, so the programmatic toggle does not
@@ -91,7 +91,7 @@ namespace EvtaBex
                 BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_CELL),
                 Children =
                 {
-                    new CasioLabel {
+                    new DordarioLabel {
                         AutomationId = "ATLabel_Switch",
                         HorizontalOptions=LayoutOptions.FillAndExpand,
                         VerticalOptions = LayoutOptions.Center,
@@ -103,7 +103,7 @@ namespace EvtaBex
                 }
             };
 
-            var labelDescription2 = new CasioLabel
+            var labelDescription2 = new DordarioLabel
             {
                 AutomationId = "ATLabel_Description2",
                 LineSpacingExtra = 3,
@@ -113,18 +113,18 @@ namespace EvtaBex
                 TextColor = theme.GetTextColor (AppTheme.COLOR_CELL_SUBTEXT)
             };
 
-            mLabelHistoryHeader = new CasioLabel {
+            mLabelHistoryHeader = new DordarioLabel {
                 AutomationId = "ATLabel_HistoryHead",
                 Style = SettingsStyle.SettingGroupTitleStyle(), 
                 Text = Resx.AppResources.time_adjustment_history,
                 TextColor = theme.GetTextColor (AppTheme.COLOR_GROUP_TITLE),
                 IsVisible = false
             };
-            mSeparatorTop = new CasioSeparator(){ IsVisible = false };
+            mSeparatorTop = new DordarioSeparator(){ IsVisible = false };
 
             mListLayout = new StackLayout
             {
-                BackgroundColor = theme.GetBackgroundColor(CasioSettingLineButton.ThemeKey),
+                BackgroundColor = theme.GetBackgroundColor(DordarioSettingLineButton.ThemeKey),
                 VerticalOptions = LayoutOptions.Fill,
                 Spacing = 0
             };
@@ -150,11 +150,11 @@ namespace EvtaBex
                 Children =
                 {
                     labelDescription1,
-                    new CasioSeparator (),
+                    new DordarioSeparator (),
                     StackLayout1,
-                    new CasioSeparator (),
+                    new DordarioSeparator (),
                     labelDescription2,
-                    new CasioSeparator(),
+                    new DordarioSeparator(),
                     mLabelHistoryHeader,
                     mSeparatorTop,
                     mStackLayout
@@ -172,7 +172,7 @@ namespace EvtaBex
             var frameHeight = App.Model.Navigation.ContentsArea.Height - 44 - Device.OnPlatform<int>(20, 0, 0);
             AbsoluteLayout.SetLayoutBounds(scrollView, new Rectangle(0, 0, 1, frameHeight));
 
-            mSendWatchButton = new CasioButton
+            mSendWatchButton = new DordarioButton
             {
                 AutomationId = "ATButton_Send",
                 Style = SettingsStyle.SettingButtonStyle(), 
@@ -263,21 +263,21 @@ namespace EvtaBex
                 switch (historyList.Count) {
                 case 1:
                     mListLayout.Children.Add(CreateListItem(historyList[0]));
-                    mListLayout.Children.Add(new CasioSeparator());                     
+                    mListLayout.Children.Add(new DordarioSeparator());                     
                     break;
                 case 2:
                     mListLayout.Children.Add(CreateListItem(historyList[0]));
-                    mListLayout.Children.Add(new CasioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
+                    mListLayout.Children.Add(new DordarioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
                     mListLayout.Children.Add(CreateListItem(historyList[1]));
-                    mListLayout.Children.Add(new CasioSeparator());                     
+                    mListLayout.Children.Add(new DordarioSeparator());                     
                     break;
                 case 3:
                     mListLayout.Children.Add(CreateListItem(historyList[0]));
-                    mListLayout.Children.Add(new CasioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
+                    mListLayout.Children.Add(new DordarioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
                     mListLayout.Children.Add(CreateListItem(historyList[1]));
-                    mListLayout.Children.Add(new CasioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
+                    mListLayout.Children.Add(new DordarioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
                     mListLayout.Children.Add(CreateListItem(historyList[2]));                    
-                    mListLayout.Children.Add(new CasioSeparator());                     
+                    mListLayout.Children.Add(new DordarioSeparator());                     
                     break;
                 // An empty history adds nothing and leaves the header, top separator and list
                 // container hidden.
@@ -285,13 +285,13 @@ namespace EvtaBex
                     break;
                 default:
                     mListLayout.Children.Add(CreateListItem(historyList[0]));
-                    mListLayout.Children.Add(new CasioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
+                    mListLayout.Children.Add(new DordarioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
                     mListLayout.Children.Add(CreateListItem(historyList[1]));
-                    mListLayout.Children.Add(new CasioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
+                    mListLayout.Children.Add(new DordarioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
                     mListLayout.Children.Add(CreateListItem(historyList[2]));                    
-                    mListLayout.Children.Add(new CasioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
+                    mListLayout.Children.Add(new DordarioSeparator (){ Style = SettingsStyle.SettingLineSeparatorStyle() }); 
                     mListLayout.Children.Add(CreateListItem(historyList[3]));
-                    mListLayout.Children.Add(new CasioSeparator());                     
+                    mListLayout.Children.Add(new DordarioSeparator());                     
                     break;
                 }
 
@@ -390,9 +390,9 @@ namespace EvtaBex
         /// <summary>
         /// One history row, 45 units high, showing the history text as it stands.
         /// </summary>
-        private CasioLabel CreateListItem(string aText) {
+        private DordarioLabel CreateListItem(string aText) {
             var theme = App.Model.AppTheme();
-            var listItem = new CasioLabel {
+            var listItem = new DordarioLabel {
                 Text = aText,
                 HeightRequest = 45,
                 HorizontalOptions = LayoutOptions.Start,

@@ -6,7 +6,7 @@ using EvtaBex.Resx;
 using SyraZo;
 using SyraZo.Native;
 using SyraZo.WatchConstants;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 
@@ -26,13 +26,13 @@ namespace EvtaBex
         {
             base.OnAppearingStarted();
 
-            ICasioTheme mCasioTheme = App.Model.AppTheme();
+            IDordarioTheme mCasioTheme = App.Model.AppTheme();
 
             mAirDataManager = AirDataManager.Instance;
 
             #region SoftwareUpdate
 
-            CasioLabel mLabelWatchSoftwareUpdate = new CasioLabel()
+            DordarioLabel mLabelWatchSoftwareUpdate = new DordarioLabel()
             {
                 AutomationId = "ATLabel_WatchSoftwareUpdate",
                 Style = SettingsStyle.SettingCellNameStyle(),
@@ -40,7 +40,7 @@ namespace EvtaBex
                 Text = AppResources.watch_software_data_update
             };
 
-            var mButtonRotating = new CasioImageButton()
+            var mButtonRotating = new DordarioImageButton()
             {
                 AutomationId = "ATButton_WatchSoftwareUpdate",
                 HorizontalOptions = LayoutOptions.End,
@@ -122,7 +122,7 @@ namespace EvtaBex
                             continue;
                         }
                     }
-                    mStackLayoutWatch.Children.Add(new CasioSeparator()
+                    mStackLayoutWatch.Children.Add(new DordarioSeparator()
                     {
                         Style = SettingsStyle.SettingLineSeparatorStyle()
                     });
@@ -153,7 +153,7 @@ namespace EvtaBex
                         }  
                     },
                     mStackLayoutWatch,
-                    new CasioSeparator()
+                    new DordarioSeparator()
                 }
             };
 
@@ -165,7 +165,7 @@ namespace EvtaBex
                     Children =
                     {
                         new BoxView{ Style = SettingsStyle.SettingGroupNoTitleStyle() },
-                        new CasioSeparator(),
+                        new DordarioSeparator(),
                         stackLayout
                     }
                 }
@@ -181,17 +181,17 @@ namespace EvtaBex
         /// </summary>
         private void AddItem(StackLayout aLayout, RegisteredWatch registeredWatch)
         {
-            ICasioTheme mCasioTheme = App.Model.AppTheme();
+            IDordarioTheme mCasioTheme = App.Model.AppTheme();
 
             String modelName = WatchUtils.GetModelName(registeredWatch.WatchModel);
-            CasioLabel mLabel = new CasioLabel()
+            DordarioLabel mLabel = new DordarioLabel()
             {
                 AutomationId = "ATLabel_" + modelName,
                 Style = SettingsStyle.SettingCellNameStyle(),
                 Text = modelName
             };
 
-            CasioImage mImageViewArrow = new CasioImage()
+            DordarioImage mImageViewArrow = new DordarioImage()
             {
                 Style = SettingsStyle.SettingCellIndicatorStyle(),
             };
@@ -212,7 +212,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(tStackLayout, new Rectangle(0, 0, 1, 1));
 
 
-            var mCasioSettingLineButton = new CasioSettingLineButton()
+            var mCasioSettingLineButton = new DordarioSettingLineButton()
             {
                 Style = SettingsStyle.SettingCellSingleStyle(),
                 Children =

@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -7,10 +7,10 @@ namespace EvtaBex
 	/// Tappable overlay with one centered label. It dims to 0.7 opacity while pressed and returns
 	/// to 1 when released or cancelled.
 	/// </summary>
-	internal class SimpleButton4Overlay : CasioCompoundControl
+	internal class SimpleButton4Overlay : DordarioCompoundControl
 	{
 		// variables
-		CasioLabel mLabel;
+		DordarioLabel mLabel;
 
 		// properties
 		internal string TextAutomationId
@@ -78,7 +78,7 @@ namespace EvtaBex
 		{
 			// The label ignores input so taps reach the control, and a single space keeps the text
 			// from being empty before the first measurement.
-			mLabel = new CasioLabel
+			mLabel = new DordarioLabel
 			{
 				InputTransparent = true,
 				BackgroundColor = Color.Transparent,

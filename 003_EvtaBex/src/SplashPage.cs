@@ -2,7 +2,7 @@ using System;
 
 using AdobeAnalytics;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 
@@ -13,7 +13,7 @@ namespace EvtaBex
 		private static string ANIMATION_HANDLE = "ANIMATION_LOGO";
 
 		private AbsoluteLayout mRootLayout;
-		private CasioImage mLogo;
+		private DordarioImage mLogo;
 
         protected override string ScreenNameForAnalytics
         {
@@ -32,7 +32,7 @@ namespace EvtaBex
         {
             ExpandContentToNavigationBar = true;
 
-            mLogo = new CasioImage() { Source = "cmn_renlelor_logo", Opacity = 0.0f };
+            mLogo = new DordarioImage() { Source = "cmn_renlelor_logo", Opacity = 0.0f };
             AbsoluteLayout.SetLayoutFlags(mLogo, AbsoluteLayoutFlags.PositionProportional);
             AbsoluteLayout.SetLayoutBounds(mLogo, new Rectangle(0.5f, 0.5f, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
@@ -99,7 +99,7 @@ namespace EvtaBex
 			{
 				// Navigation happens only if the page is still appearing and is the only page on
 				// the stack, so an interrupted splash does not push a second start page.
-				if (State == CasioContentPage.PageState.Appearing)
+				if (State == DordarioContentPage.PageState.Appearing)
 				{
 					mLogo.Scale = 1;
 					if (Navigation.CountPages == 1)

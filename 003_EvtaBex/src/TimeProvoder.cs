@@ -1,6 +1,6 @@
 using System;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -8,7 +8,7 @@ namespace EvtaBex
 	/// Supplies the time of one city fixed at construction, falling back to phone local time when
 	/// that city has no time info.
 	/// </summary>
-	class TimeProvoder : ICasioTimeProvider
+	class TimeProvoder : IDordarioTimeProvider
 	{
 		readonly SyraZo.City mCity;
 

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using System.Resources;
 
 namespace EvtaBex
 {
-	abstract class WatchView : RelativeLayout, ICasioWorldtimeWatchView
+	abstract class WatchView : RelativeLayout, IDordarioWorldtimeWatchView
     {
 		internal const double MY_WIDTH = 270;
 		internal const double MY_HEIGHT = 420;
@@ -18,9 +18,9 @@ namespace EvtaBex
 		
 		protected Dictionary<PartsId, string> mPartsResources;
 
-		internal CasioImage BodyImage { get { return mWatchBody; } }
-		protected CasioImage mWatchBody;
-		protected CasioShapeView mWatchFaceFlash;
+		internal DordarioImage BodyImage { get { return mWatchBody; } }
+		protected DordarioImage mWatchBody;
+		protected DordarioShapeView mWatchFaceFlash;
 		internal virtual double BODY_WIDTH { get { return (0); } }
 		internal virtual double BODY_HEIGHT { get { return (0); } }
 		
@@ -28,10 +28,10 @@ namespace EvtaBex
 		protected WatchMode mCurrentWatchDisplayMode;
 	  	protected System.DateTime mHomeCityDateTime;
 	  	protected System.DateTime mWorldCityDateTime;
-		protected Dictionary<WatchMode, Dictionary<HandType, CasioImage>> mModeChangeHandSetMap;
-		protected Dictionary<WatchMode, List<CasioImage>> mModeChangeImageListMap;
-		protected Dictionary<string, CasioImage> mImageMapFrom;
-		protected Dictionary<string, CasioImage> mImageMapTo;
+		protected Dictionary<WatchMode, Dictionary<HandType, DordarioImage>> mModeChangeHandSetMap;
+		protected Dictionary<WatchMode, List<DordarioImage>> mModeChangeImageListMap;
+		protected Dictionary<string, DordarioImage> mImageMapFrom;
+		protected Dictionary<string, DordarioImage> mImageMapTo;
 		protected WatchMode mWatchModeFrom = WatchMode.Default;
 		protected WatchMode mWatchModeTo   = WatchMode.Default;
 		
@@ -564,8 +564,8 @@ namespace EvtaBex
 			{
 				Log.Debug("WatchView", "FadeWatchMode() : aDisplayModeFrom={0}, aDisplayModeTo={1}, aProgress={2}", aDisplayModeFrom, aDisplayModeTo, aProgress);
 				mWatchModeFrom = aDisplayModeFrom;
-				mImageMapFrom = new Dictionary<string, CasioImage>();
-				List<CasioImage> modeFromImageList;
+				mImageMapFrom = new Dictionary<string, DordarioImage>();
+				List<DordarioImage> modeFromImageList;
 				if (mModeChangeImageListMap.TryGetValue(aDisplayModeFrom, out modeFromImageList))
 				{
 					for (var i=0; i<modeFromImageList.Count; i++)
@@ -580,8 +580,8 @@ namespace EvtaBex
 				}
 				
 				mWatchModeTo = aDisplayModeTo;
-				mImageMapTo = new Dictionary<string, CasioImage>();
-				List<CasioImage> modeToImageList;
+				mImageMapTo = new Dictionary<string, DordarioImage>();
+				List<DordarioImage> modeToImageList;
 				if (mModeChangeImageListMap.TryGetValue(aDisplayModeTo, out modeToImageList))
 				{
 					for (var i=0; i<modeToImageList.Count; i++)
@@ -642,7 +642,7 @@ namespace EvtaBex
 		/// Looks up by mCurrentWatchMode, not the display mode, so flashing uses the hand set
 		/// registered for the base mode. Returns null when none is registered.
 		/// </summary>
-		Dictionary<HandType, CasioImage> HandSetMap()
+		Dictionary<HandType, DordarioImage> HandSetMap()
 		{
 			return mModeChangeHandSetMap.GetValueOrDefault(mCurrentWatchMode);
 		}
@@ -725,7 +725,7 @@ namespace EvtaBex
 			for (var i=0; i<modeList.Count; i++)
 			{
 				var modeKey = modeList[i];
-				List<CasioImage> imageList;
+				List<DordarioImage> imageList;
 				if (mModeChangeImageListMap.TryGetValue(modeKey, out imageList))
 				{
 					for (var j=0; j<imageList.Count; j++)
@@ -748,7 +748,7 @@ namespace EvtaBex
 			for (var i=0; i<modeList.Count; i++)
 			{
 				var modeKey = modeList[i];
-				List<CasioImage> imageList;
+				List<DordarioImage> imageList;
 				if (mModeChangeImageListMap.TryGetValue(modeKey, out imageList))
 				{
 					for (var j=0; j<imageList.Count; j++)
@@ -771,8 +771,8 @@ namespace EvtaBex
 			{
 				return;
 			}
-			Dictionary<HandType, CasioImage> from_map = GetHandMap(watch_mode_from);
-			Dictionary<HandType, CasioImage> to_map   = GetHandMap(watch_mode_to);
+			Dictionary<HandType, DordarioImage> from_map = GetHandMap(watch_mode_from);
+			Dictionary<HandType, DordarioImage> to_map   = GetHandMap(watch_mode_to);
 			if (from_map == null || to_map == null)
 			{
 				return;
@@ -789,7 +789,7 @@ namespace EvtaBex
 		}
 
 
-		protected void AdjustHandAnglesHomeTime(Dictionary<HandType, CasioImage> hand_map, HandAngles angles)
+		protected void AdjustHandAnglesHomeTime(Dictionary<HandType, DordarioImage> hand_map, HandAngles angles)
 		{
 			ChangeImageAngle(hand_map, HandType.HomeTime24Hour, angles.Hour24Angle);
 			ChangeImageAngle(hand_map, HandType.HomeTimeHour, angles.Hour12Angle);
@@ -798,7 +798,7 @@ namespace EvtaBex
 		}
 
 
-		protected void AdjustHandAnglesWorldTime(Dictionary<HandType, CasioImage> hand_map, HandAngles angles)
+		protected void AdjustHandAnglesWorldTime(Dictionary<HandType, DordarioImage> hand_map, HandAngles angles)
 		{
 			if (hand_map != null)
 			{
@@ -809,9 +809,9 @@ namespace EvtaBex
 		}
 
 
-		protected void ChangeImageAngle(Dictionary<HandType, CasioImage> hand_map, HandType hand_type, double angle)
+		protected void ChangeImageAngle(Dictionary<HandType, DordarioImage> hand_map, HandType hand_type, double angle)
 		{
-			CasioImage hand_image = GetHandImage(hand_map, hand_type);
+			DordarioImage hand_image = GetHandImage(hand_map, hand_type);
 			if (hand_image != null)
 			{
 				hand_image.Rotation = angle;
@@ -819,11 +819,11 @@ namespace EvtaBex
 		}
 
 
-		CasioImage GetHandImage(Dictionary<HandType, CasioImage> hand_map, HandType hand_type)
+		DordarioImage GetHandImage(Dictionary<HandType, DordarioImage> hand_map, HandType hand_type)
 		{
 			if (hand_map != null)
 			{
-				CasioImage hand_image;
+				DordarioImage hand_image;
 				if (hand_map.TryGetValue(hand_type, out hand_image))
 				{
 					return (hand_image);
@@ -834,11 +834,11 @@ namespace EvtaBex
 		}
 
 
-		protected CasioImage CreateParts_simple(wParts parts)
+		protected DordarioImage CreateParts_simple(wParts parts)
 		{
 			if (parts != null)
 			{
-				CasioImage parts_image = CreatePartsImage(parts);
+				DordarioImage parts_image = CreatePartsImage(parts);
 				AddChildrenRelativeWatchBody(parts, parts_image);
 				return (parts_image);
 			}
@@ -846,12 +846,12 @@ namespace EvtaBex
 		}
 
 
-		protected virtual CasioImage CreateParts(WatchMode watch_mode, Dictionary<WatchMode, wParts> parts_map)
+		protected virtual DordarioImage CreateParts(WatchMode watch_mode, Dictionary<WatchMode, wParts> parts_map)
 		{
 			wParts parts = GetParts(watch_mode, parts_map);
 			if (parts != null)
 			{
-				CasioImage parts_image = CreatePartsImage(parts);
+				DordarioImage parts_image = CreatePartsImage(parts);
 				AddChildrenRelativeWatchBody(parts, parts_image);
 				return (parts_image);
 			}
@@ -869,7 +869,7 @@ namespace EvtaBex
 					wParts parts = (wParts)parts_list[i];
 					if( parts != null )
 					{
-						CasioImage parts_image = CreatePartsImage(parts);
+						DordarioImage parts_image = CreatePartsImage(parts);
 						AddChildrenRelativeWatchBody(parts, parts_image);
 					}
 				}
@@ -881,12 +881,12 @@ namespace EvtaBex
 		/// Also registers the image under the mode so that mode switches and fades show, hide and
 		/// fade it.
 		/// </summary>
-		protected virtual CasioImage CreatePartsAndSetModChgLst(WatchMode watch_mode, Dictionary<WatchMode, wParts> parts_map)
+		protected virtual DordarioImage CreatePartsAndSetModChgLst(WatchMode watch_mode, Dictionary<WatchMode, wParts> parts_map)
 		{
 			wParts parts = GetParts(watch_mode, parts_map);
 			if (parts != null)
 			{
-				CasioImage parts_image = CreatePartsImage(parts);
+				DordarioImage parts_image = CreatePartsImage(parts);
 				AddChildrenRelativeWatchBody(parts, parts_image);
 				AppendModeChangeImageList(watch_mode, parts_image);
 				return (parts_image);
@@ -905,7 +905,7 @@ namespace EvtaBex
 					wParts parts = (wParts)parts_list[i];
 					if( parts != null )
 					{
-						CasioImage parts_image = CreatePartsImage(parts);
+						DordarioImage parts_image = CreatePartsImage(parts);
 						AddChildrenRelativeWatchBody(parts, parts_image);
 						AppendModeChangeImageList(watch_mode, parts_image);
 					}
@@ -914,11 +914,11 @@ namespace EvtaBex
 		}
 
 
-		protected CasioImage CreatePartsImage(wParts parts)
+		protected DordarioImage CreatePartsImage(wParts parts)
 		{
 			if (parts != null)
 			{
-				CasioImage parts_image = new CasioImage()
+				DordarioImage parts_image = new DordarioImage()
 				{
 					Source = this.GetImageSource(parts),
 					Opacity = parts.Opacity,
@@ -928,7 +928,7 @@ namespace EvtaBex
 				// Only flash-hand parts get the white filter mode that FlashHands needs.
 				if (parts.IsFlashHands)
 				{
-					parts_image.ColorFilterMode = CasioImage.FilterMode.mono_white;
+					parts_image.ColorFilterMode = DordarioImage.FilterMode.mono_white;
 				}
 				return (parts_image);
 			}
@@ -939,12 +939,12 @@ namespace EvtaBex
 		/// <summary>
 		/// Creates the mode's list on first use. Images are kept in creation order.
 		/// </summary>
-		protected void AppendModeChangeImageList(WatchMode watch_mode, CasioImage parts_image)
+		protected void AppendModeChangeImageList(WatchMode watch_mode, DordarioImage parts_image)
 		{
-			List<CasioImage> imageList;
+			List<DordarioImage> imageList;
 			if (!mModeChangeImageListMap.TryGetValue(watch_mode, out imageList))
 			{
-				imageList = new List<CasioImage>();
+				imageList = new List<DordarioImage>();
 				mModeChangeImageListMap.Add(watch_mode, imageList);
 			}
 			imageList.Add(parts_image);
@@ -987,9 +987,9 @@ namespace EvtaBex
 		}
 
 
-		protected Dictionary<HandType, CasioImage> GetHandMap(WatchMode display_watch_mode)
+		protected Dictionary<HandType, DordarioImage> GetHandMap(WatchMode display_watch_mode)
 		{
-			Dictionary<HandType, CasioImage> hand_map;
+			Dictionary<HandType, DordarioImage> hand_map;
 			if (mModeChangeHandSetMap.TryGetValue(display_watch_mode, out hand_map))
 			{
 				return (hand_map);
@@ -1019,13 +1019,13 @@ namespace EvtaBex
 		protected void AddChildrenRelativeWatchBodyForFlashLayer()
 		{
 			var size = FlashGlassSize();
-			mWatchFaceFlash = new CasioShapeView()
+			mWatchFaceFlash = new DordarioShapeView()
 			{
 				BackgroundColor = Color.White,
 				WidthRequest = size,
 				HeightRequest = size,
 				Opacity = 0.0,
-				Shape = CasioShapeView.ShapeType.oval,
+				Shape = DordarioShapeView.ShapeType.oval,
 			};
 			this.Children.Add(mWatchFaceFlash,
 							  Constraint.RelativeToView(mWatchBody, (parent, sibling) => {return (sibling.X + (sibling.Width / 2)  - size/2);} ),
@@ -1039,7 +1039,7 @@ namespace EvtaBex
 		/// Places the part at the layout's top-left instead of relative to the body; GuideButton
 		/// parts use the full view size.
 		/// </summary>
-		protected void AddChildrenOrigin(wParts parts, CasioImage parts_image)
+		protected void AddChildrenOrigin(wParts parts, DordarioImage parts_image)
 		{
 			this.Children.Add(parts_image,
 							  Constraint.Constant(0),

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -1105,7 +1105,7 @@ namespace EvtaBex
                 }
             }
         }
-        private CasioImage mOverlaySample = null;
+        private DordarioImage mOverlaySample = null;
 
         private bool mIsVisibleOverlay = false; //インジケータ表示/非表示
 
@@ -1171,13 +1171,13 @@ namespace EvtaBex
 
             // Every Init* method adds one hand map per display mode here. Adding the same
             // WatchMode twice would throw, so each mode must be registered by exactly one path.
-            mModeChangeHandSetMap = new Dictionary<WatchMode, Dictionary<HandType, CasioImage>>();
+            mModeChangeHandSetMap = new Dictionary<WatchMode, Dictionary<HandType, DordarioImage>>();
 
             InitWatchParts(mCurrentWatchMode);
 
 
             //  Body
-            mWatchBody = new CasioImage() { Source = GetImageSource(mParts_Body_Bg), Opacity = mParts_Body_Bg.Opacity };
+            mWatchBody = new DordarioImage() { Source = GetImageSource(mParts_Body_Bg), Opacity = mParts_Body_Bg.Opacity };
 
             AddChildrenOrigin(mParts_Body_Bg, mWatchBody);
 
@@ -1428,10 +1428,10 @@ namespace EvtaBex
             mCurrentWatchDisplayMode = aWatchMode;
 
             // ファンクションディス
-            CasioImage lFuncDisk = CreateParts(aWatchMode, mFace_WorldWheel);
+            DordarioImage lFuncDisk = CreateParts(aWatchMode, mFace_WorldWheel);
 
             // デイトサブダイヤル
-            CasioImage lDateSubdial = CreateParts(aWatchMode, mFace_DateWheel);
+            DordarioImage lDateSubdial = CreateParts(aWatchMode, mFace_DateWheel);
 
             // 文字板
             CreatePartsFromList(aWatchMode, mFace_MojibanLayer);
@@ -1440,19 +1440,19 @@ namespace EvtaBex
             CreatePartsFromList(aWatchMode, mFace_WindowLayer);
 
             // ワールドタイム24時間針
-            CasioImage lWorldTime24HourHand = CreateParts(aWatchMode, mHand_WorldTimeHour24);
+            DordarioImage lWorldTime24HourHand = CreateParts(aWatchMode, mHand_WorldTimeHour24);
 
             // ワールドタイム時針
-            CasioImage lWorldTimeHourHand = CreateParts(aWatchMode, mHand_WorldTimeHour12);
+            DordarioImage lWorldTimeHourHand = CreateParts(aWatchMode, mHand_WorldTimeHour12);
 
             // ワールドタイム分針
-            CasioImage lWorldTimeMinuteHand = CreateParts(aWatchMode, mHand_WorldTimeMinute);
+            DordarioImage lWorldTimeMinuteHand = CreateParts(aWatchMode, mHand_WorldTimeMinute);
 
             // ホームタイム24時間針
-            CasioImage lHomeTime24HourHand = CreateParts(aWatchMode, mHand_HomeTimeHour24);
+            DordarioImage lHomeTime24HourHand = CreateParts(aWatchMode, mHand_HomeTimeHour24);
 
             // ファンクション針
-            CasioImage lFuncHand = CreateParts(aWatchMode, mHand_Function);
+            DordarioImage lFuncHand = CreateParts(aWatchMode, mHand_Function);
 
             // 時刻あわせ「ぶんじ」
             CreateParts(aWatchMode, mFace_HourMinuteGaugeLayer);
@@ -1461,13 +1461,13 @@ namespace EvtaBex
             CreatePartsFromList(aWatchMode, mFace_TokijiLayer);
 
             // ホームタイム時計針
-            CasioImage lHomeTimeHourHand = CreateParts(aWatchMode, mHand_HomeTimeHour12);
+            DordarioImage lHomeTimeHourHand = CreateParts(aWatchMode, mHand_HomeTimeHour12);
 
             // ホームタイム分針
-            CasioImage lHomeTimeMinuteHand = CreateParts(aWatchMode, mHand_HomeTimeMinute);
+            DordarioImage lHomeTimeMinuteHand = CreateParts(aWatchMode, mHand_HomeTimeMinute);
 
             // ホームタイム秒針
-            CasioImage lHomeTimeSecondHand = CreateParts(aWatchMode, mHand_HomeTimeSecond);
+            DordarioImage lHomeTimeSecondHand = CreateParts(aWatchMode, mHand_HomeTimeSecond);
 
             // 針制御用マップ(main)の追加
             CreatePartsFromList(aWatchMode, mFace_EffectLayer);
@@ -1477,7 +1477,7 @@ namespace EvtaBex
             // c_TYPE_WORLD_MIN holds the 24-hour world hand and c_TYPE_DATE_SUBDIAL holds the home
             // second hand. Any ChangeImageAngle by HandType rotates the image listed here, so all
             // Init* methods must keep the same pairing.
-            var handSetMap = new Dictionary<HandType, CasioImage> {
+            var handSetMap = new Dictionary<HandType, DordarioImage> {
                 {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk },
                 {HandType.c_TYPE_DATE_LINE , lDateSubdial },
                 {HandType.c_TYPE_WORLD_MIN, lWorldTime24HourHand },
@@ -1530,24 +1530,24 @@ namespace EvtaBex
             // Images registered by the ...SetModChgLst calls are collected per sub-mode here, so
             // visibility can be switched by sub-mode later. Parts made with plain CreateParts are
             // shared by all sub-modes.
-            mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+            mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
             // The buttons are registered only for the two guide-top sub-modes.
             CreatePartsFromListAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Preconnect, mBody_Buttons);
             CreatePartsFromListAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Postconnect, mBody_Buttons);
 
             //ファンクションディス
-            CasioImage lConnect_FuncDisk =
+            DordarioImage lConnect_FuncDisk =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Preconnect, mFace_WorldWheel);
-            CasioImage lGuideHmc_FuncDisk =
+            DordarioImage lGuideHmc_FuncDisk =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Postconnect, mFace_WorldWheel);
-            CasioImage lSettingItem_FuncDisk =
+            DordarioImage lSettingItem_FuncDisk =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_StatusTop, mFace_WorldWheel);
-            CasioImage lTimeAdjust_FuncDisk =
+            DordarioImage lTimeAdjust_FuncDisk =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_WorldTimeTop, mFace_WorldWheel);
 
             //デイトサブダイヤル
-            CasioImage lDateSubdial =
+            DordarioImage lDateSubdial =
                 CreateParts(WatchMode.CasioMenu, mFace_DateWheel);
 
             // 文字板
@@ -1563,56 +1563,56 @@ namespace EvtaBex
             CreatePartsFromListAndSetModChgLst(WatchMode.CasioMenu_WorldTimeTop, mFace_WindowLayer);
 
             //ワールドタイム24時間針
-            CasioImage lConnect_WT24hHand =
+            DordarioImage lConnect_WT24hHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Preconnect, mHand_WorldTimeHour24);
-            CasioImage lGuideHmc_WT24hHand =
+            DordarioImage lGuideHmc_WT24hHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Postconnect, mHand_WorldTimeHour24);
-            CasioImage lSettingItem_WT24hHand =
+            DordarioImage lSettingItem_WT24hHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_StatusTop, mHand_WorldTimeHour24);
-            CasioImage lTimeAdjust_WT24hHand =
+            DordarioImage lTimeAdjust_WT24hHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_WorldTimeTop, mHand_WorldTimeHour24);
 
             //ワールドタイム時針
-            CasioImage lConnect_WTHHand =
+            DordarioImage lConnect_WTHHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Preconnect, mHand_WorldTimeHour12);
-            CasioImage lGuideHmc_WTHHand =
+            DordarioImage lGuideHmc_WTHHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Postconnect, mHand_WorldTimeHour12);
-            CasioImage lSettingItem_WTHHand =
+            DordarioImage lSettingItem_WTHHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_StatusTop, mHand_WorldTimeHour12);
-            CasioImage lTimeAdjust_WTHHand =
+            DordarioImage lTimeAdjust_WTHHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_WorldTimeTop, mHand_WorldTimeHour12);
 
             //ワールドタイム分針
-            CasioImage lConnect_WTMHand =
+            DordarioImage lConnect_WTMHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Preconnect, mHand_WorldTimeMinute);
-            CasioImage lGuideHmc_WTMHand =
+            DordarioImage lGuideHmc_WTMHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Postconnect, mHand_WorldTimeMinute);
-            CasioImage lSettingItem_WTMHand =
+            DordarioImage lSettingItem_WTMHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_StatusTop, mHand_WorldTimeMinute);
-            CasioImage lTimeAdjust_WTMHand =
+            DordarioImage lTimeAdjust_WTMHand =
                 CreatePartsAndSetModChgLst(WatchMode.CasioMenu_WorldTimeTop, mHand_WorldTimeMinute);
 
             //ホームタイム24時間針
-            CasioImage lHT24hHand =
+            DordarioImage lHT24hHand =
                 CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour24);
 
             //ファンクション針
-            CasioImage lFuncHand =
+            DordarioImage lFuncHand =
                 CreateParts(WatchMode.CasioMenu, mHand_Function);
 
             //時刻教示
             CreatePartsFromList(WatchMode.CasioMenu, mFace_TokijiLayer);
 
             //ホームタイム時計針
-            CasioImage lHTHHand =
+            DordarioImage lHTHHand =
                 CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour12);
 
             //ホームタイム分針
-            CasioImage lHTMHand =
+            DordarioImage lHTMHand =
                 CreateParts(WatchMode.CasioMenu, mHand_HomeTimeMinute);
 
             //ホームタイム秒針
-            CasioImage lHTSHand =
+            DordarioImage lHTSHand =
                 CreateParts(WatchMode.CasioMenu, mHand_HomeTimeSecond);
 
             // The effect layer exists only for the two guide-top sub-modes.
@@ -1621,7 +1621,7 @@ namespace EvtaBex
 
             // 針制御用マップの追加
 
-            var mapping = new Dictionary<HandType, CasioImage>{
+            var mapping = new Dictionary<HandType, DordarioImage>{
                                     {HandType.c_TYPE_WORLD_SUBDIAL, lConnect_FuncDisk},
                                     {HandType.c_TYPE_DATE_LINE, lDateSubdial},
                                     {HandType.c_TYPE_WORLD_MIN, lConnect_WT24hHand},
@@ -1635,7 +1635,7 @@ namespace EvtaBex
             };
             mModeChangeHandSetMap.Add(WatchMode.CasioMenu_GuideTop_Preconnect, mapping);
 
-            mapping =new Dictionary<HandType, CasioImage> {
+            mapping =new Dictionary<HandType, DordarioImage> {
                                     {HandType.c_TYPE_WORLD_SUBDIAL, lGuideHmc_FuncDisk},
                                     {HandType.c_TYPE_DATE_LINE, lDateSubdial},
                                     {HandType.c_TYPE_WORLD_MIN, lGuideHmc_WT24hHand},
@@ -1649,7 +1649,7 @@ namespace EvtaBex
             };
             mModeChangeHandSetMap.Add(WatchMode.CasioMenu_GuideTop_Postconnect, mapping);
 
-            mapping =new Dictionary<HandType, CasioImage> {
+            mapping =new Dictionary<HandType, DordarioImage> {
                                     {HandType.c_TYPE_WORLD_SUBDIAL, lSettingItem_FuncDisk},
                                     {HandType.c_TYPE_DATE_LINE, lDateSubdial},
                                     {HandType.c_TYPE_WORLD_MIN, lSettingItem_WT24hHand},
@@ -1663,7 +1663,7 @@ namespace EvtaBex
             };
             mModeChangeHandSetMap.Add(WatchMode.CasioMenu_StatusTop, mapping);
 
-            mapping =new Dictionary<HandType, CasioImage> {
+            mapping =new Dictionary<HandType, DordarioImage> {
                                     {HandType.c_TYPE_WORLD_SUBDIAL, lTimeAdjust_FuncDisk},
                                     {HandType.c_TYPE_DATE_LINE, lDateSubdial},
                                     {HandType.c_TYPE_WORLD_MIN, lTimeAdjust_WT24hHand},
@@ -1681,23 +1681,23 @@ namespace EvtaBex
         {
             // All six AdjustHand sub-modes get their own copy of every rotating part. A rotation
             // in one step is therefore not visible in another.
-            mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+            mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
             // ワールドタイムホイール
-            CasioImage lFuncDisk_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mFace_WorldWheel);
-            CasioImage lFuncDisk_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mFace_WorldWheel);
-            CasioImage lFuncDisk_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mFace_WorldWheel);
-            CasioImage lFuncDisk_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mFace_WorldWheel);
-            CasioImage lFuncDisk_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mFace_WorldWheel);
-            CasioImage lFuncDisk_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mFace_WorldWheel);
+            DordarioImage lFuncDisk_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mFace_WorldWheel);
+            DordarioImage lFuncDisk_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mFace_WorldWheel);
+            DordarioImage lFuncDisk_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mFace_WorldWheel);
+            DordarioImage lFuncDisk_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mFace_WorldWheel);
+            DordarioImage lFuncDisk_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mFace_WorldWheel);
+            DordarioImage lFuncDisk_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mFace_WorldWheel);
 
             // デイトホイール
-            CasioImage lDate_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mFace_DateWheel);
-            CasioImage lDate_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mFace_DateWheel);
-            CasioImage lDate_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mFace_DateWheel);
-            CasioImage lDate_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mFace_DateWheel);
-            CasioImage lDate_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mFace_DateWheel);
-            CasioImage lDate_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mFace_DateWheel);
+            DordarioImage lDate_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mFace_DateWheel);
+            DordarioImage lDate_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mFace_DateWheel);
+            DordarioImage lDate_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mFace_DateWheel);
+            DordarioImage lDate_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mFace_DateWheel);
+            DordarioImage lDate_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mFace_DateWheel);
+            DordarioImage lDate_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mFace_DateWheel);
 
             // 文字板
             CreatePartsFromList(WatchMode.AdjustHand, mFace_MojibanLayer);
@@ -1719,46 +1719,46 @@ namespace EvtaBex
             CreatePartsFromListAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mFace_WindowLayer);
 
             //ワールドタイム24時間針
-            CasioImage lWT24hHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeHour24);
-            CasioImage lWT24hHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_WorldTimeHour24);
-            CasioImage lWT24hHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_WorldTimeHour24);
-            CasioImage lWT24hHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_WorldTimeHour24);
-            CasioImage lWT24hHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_WorldTimeHour24);
-            CasioImage lWT24hHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_WorldTimeHour24);
+            DordarioImage lWT24hHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeHour24);
+            DordarioImage lWT24hHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_WorldTimeHour24);
+            DordarioImage lWT24hHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_WorldTimeHour24);
+            DordarioImage lWT24hHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_WorldTimeHour24);
+            DordarioImage lWT24hHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_WorldTimeHour24);
+            DordarioImage lWT24hHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_WorldTimeHour24);
 
 
             // ワールドタイム時計針
-            CasioImage lWTHHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeHour12);
-            CasioImage lWTHHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_WorldTimeHour12);
-            CasioImage lWTHHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_WorldTimeHour12);
-            CasioImage lWTHHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_WorldTimeHour12);
-            CasioImage lWTHHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_WorldTimeHour12);
-            CasioImage lWTHHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_WorldTimeHour12);
+            DordarioImage lWTHHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeHour12);
+            DordarioImage lWTHHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_WorldTimeHour12);
+            DordarioImage lWTHHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_WorldTimeHour12);
+            DordarioImage lWTHHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_WorldTimeHour12);
+            DordarioImage lWTHHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_WorldTimeHour12);
+            DordarioImage lWTHHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_WorldTimeHour12);
 
             // ワールドタイム分針
-            CasioImage lWTMHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeMinute);
-            CasioImage lWTMHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_WorldTimeMinute);
-            CasioImage lWTMHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_WorldTimeMinute);
-            CasioImage lWTMHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_WorldTimeMinute);
-            CasioImage lWTMHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_WorldTimeMinute);
-            CasioImage lWTMHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_WorldTimeMinute);
+            DordarioImage lWTMHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeMinute);
+            DordarioImage lWTMHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_WorldTimeMinute);
+            DordarioImage lWTMHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_WorldTimeMinute);
+            DordarioImage lWTMHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_WorldTimeMinute);
+            DordarioImage lWTMHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_WorldTimeMinute);
+            DordarioImage lWTMHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_WorldTimeMinute);
 
             //ホームタイム24時間針
-            CasioImage lHT24hHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeHour24);
-            CasioImage lHT24hHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_HomeTimeHour24);
-            CasioImage lHT24hHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_HomeTimeHour24);
-            CasioImage lHT24hHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_HomeTimeHour24);
-            CasioImage lHT24hHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_HomeTimeHour24);
-            CasioImage lHT24hHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_HomeTimeHour24);
+            DordarioImage lHT24hHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeHour24);
+            DordarioImage lHT24hHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_HomeTimeHour24);
+            DordarioImage lHT24hHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_HomeTimeHour24);
+            DordarioImage lHT24hHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_HomeTimeHour24);
+            DordarioImage lHT24hHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_HomeTimeHour24);
+            DordarioImage lHT24hHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_HomeTimeHour24);
 
 
             //ファンクションの針
-            CasioImage lFuncHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_Function);
-            CasioImage lFuncHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_Function);
-            CasioImage lFuncHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_Function);
-            CasioImage lFuncHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_Function);
-            CasioImage lFuncHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_Function);
-            CasioImage lFuncHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_Function);
+            DordarioImage lFuncHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_Function);
+            DordarioImage lFuncHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_Function);
+            DordarioImage lFuncHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_Function);
+            DordarioImage lFuncHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_Function);
+            DordarioImage lFuncHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_Function);
+            DordarioImage lFuncHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_Function);
 
             //時刻教示
             CreatePartsFromListAndSetModChgLst(WatchMode.AdjustHand_Select, mFace_TokijiLayer);
@@ -1769,32 +1769,32 @@ namespace EvtaBex
             CreatePartsFromListAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mFace_TokijiLayer);
 
             //ホームタイム時計針
-            CasioImage lHTHHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeHour12);
-            CasioImage lHTHHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_HomeTimeHour12);
-            CasioImage lHTHHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_HomeTimeHour12);
-            CasioImage lHTHHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_HomeTimeHour12);
-            CasioImage lHTHHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_HomeTimeHour12);
-            CasioImage lHTHHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_HomeTimeHour12);
+            DordarioImage lHTHHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeHour12);
+            DordarioImage lHTHHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_HomeTimeHour12);
+            DordarioImage lHTHHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_HomeTimeHour12);
+            DordarioImage lHTHHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_HomeTimeHour12);
+            DordarioImage lHTHHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_HomeTimeHour12);
+            DordarioImage lHTHHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_HomeTimeHour12);
 
             //ホームタイム分針
-            CasioImage lHTMHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeMinute);
-            CasioImage lHTMHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_HomeTimeMinute);
-            CasioImage lHTMHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_HomeTimeMinute);
-            CasioImage lHTMHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_HomeTimeMinute);
-            CasioImage lHTMHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_HomeTimeMinute);
-            CasioImage lHTMHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_HomeTimeMinute);
+            DordarioImage lHTMHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeMinute);
+            DordarioImage lHTMHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_HomeTimeMinute);
+            DordarioImage lHTMHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_HomeTimeMinute);
+            DordarioImage lHTMHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_HomeTimeMinute);
+            DordarioImage lHTMHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_HomeTimeMinute);
+            DordarioImage lHTMHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_HomeTimeMinute);
 
             //ホームタイム秒針
-            CasioImage lHTSHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeSecond);
-            CasioImage lHTSHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_HomeTimeSecond);
-            CasioImage lHTSHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_HomeTimeSecond);
-            CasioImage lHTSHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_HomeTimeSecond);
-            CasioImage lHTSHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_HomeTimeSecond);
-            CasioImage lHTSHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_HomeTimeSecond);
+            DordarioImage lHTSHand_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeSecond);
+            DordarioImage lHTSHand_TokijiMody = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1, mHand_HomeTimeSecond);
+            DordarioImage lHTSHand_houtatusikanmeimodorito = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand2_3_4_7, mHand_HomeTimeSecond);
+            DordarioImage lHTSHand_NattCity_LN = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand5, mHand_HomeTimeSecond);
+            DordarioImage lHTSHand_NattCity_OV = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand6_8_9, mHand_HomeTimeSecond);
+            DordarioImage lHTSHand_Kakunin = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand10, mHand_HomeTimeSecond);
 
             // 針制御用マップの追加
 
-            var map = new Dictionary<HandType, CasioImage>{
+            var map = new Dictionary<HandType, DordarioImage>{
                                 {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_Select},
                                 {HandType.c_TYPE_DATE_LINE, lDate_Select},
                                 {HandType.c_TYPE_WORLD_MIN, lWT24hHand_Select},
@@ -1808,7 +1808,7 @@ namespace EvtaBex
             }; 
             mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Select, map);
 
-            map = new Dictionary<HandType, CasioImage>{
+            map = new Dictionary<HandType, DordarioImage>{
                                 {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_TokijiMody},
                                 {HandType.c_TYPE_DATE_LINE, lDate_TokijiMody},
                                 {HandType.c_TYPE_WORLD_MIN, lWT24hHand_TokijiMody},
@@ -1822,7 +1822,7 @@ namespace EvtaBex
             };
             mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Execute_Hand1, map);
 
-            map = new Dictionary<HandType, CasioImage>{
+            map = new Dictionary<HandType, DordarioImage>{
                                 {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_houtatusikanmeimodorito},
                                 {HandType.c_TYPE_DATE_LINE, lDate_houtatusikanmeimodorito},
                                 {HandType.c_TYPE_WORLD_MIN, lWT24hHand_houtatusikanmeimodorito},
@@ -1836,7 +1836,7 @@ namespace EvtaBex
             };
             mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Execute_Hand2_3_4_7, map);
 
-            map = new Dictionary<HandType, CasioImage>{
+            map = new Dictionary<HandType, DordarioImage>{
                                 {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_NattCity_LN},
                                 {HandType.c_TYPE_DATE_LINE, lDate_NattCity_LN},
                                 {HandType.c_TYPE_WORLD_MIN, lWT24hHand_NattCity_LN},
@@ -1850,7 +1850,7 @@ namespace EvtaBex
             };
             mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Execute_Hand5, map);
 
-            map = new Dictionary<HandType, CasioImage>{
+            map = new Dictionary<HandType, DordarioImage>{
                                 {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_NattCity_OV},
                                 {HandType.c_TYPE_DATE_LINE, lDate_NattCity_OV},
                                 {HandType.c_TYPE_WORLD_MIN, lWT24hHand_NattCity_OV},
@@ -1864,7 +1864,7 @@ namespace EvtaBex
             };
             mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Execute_Hand6_8_9, map);
 
-            map = new Dictionary<HandType, CasioImage>{
+            map = new Dictionary<HandType, DordarioImage>{
                                 {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_Kakunin},
                                 {HandType.c_TYPE_DATE_LINE, lDate_Kakunin},
                                 {HandType.c_TYPE_WORLD_MIN, lWT24hHand_Kakunin},
@@ -1880,14 +1880,14 @@ namespace EvtaBex
         }
         protected override void InitWatch_forGuideCategory()
         {
-            mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+            mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
             // The buttons are created once under the GuideCategory key and are not per-sub-mode.
             CreatePartsFromList(WatchMode.GuideCategory, mBody_Buttons);
             // ファンクションディス
-            CasioImage lConnect_FuncDisk = CreateParts(WatchMode.GuideCategory, mFace_WorldWheel);
+            DordarioImage lConnect_FuncDisk = CreateParts(WatchMode.GuideCategory, mFace_WorldWheel);
             // デイトサブダイヤル
-            CasioImage lConnect_Date = CreateParts(WatchMode.GuideCategory, mFace_DateWheel);
+            DordarioImage lConnect_Date = CreateParts(WatchMode.GuideCategory, mFace_DateWheel);
             // 文字板
             CreatePartsFromList(WatchMode.GuideCategory, mFace_MojibanLayer);
             // ぶんじ
@@ -1896,35 +1896,35 @@ namespace EvtaBex
             CreatePartsFromListAndSetModChgLst(WatchMode.GuideCate_WorldTime, mFace_WindowLayer);
             CreatePartsFromListAndSetModChgLst(WatchMode.GuideCate_StopWatch, mFace_WindowLayer);
             //ワールドタイム24時間針
-            CasioImage lConnect_WT24hHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_WorldTimeHour24);
-            CasioImage lConnect_NorMal_WT24hHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_WorldTimeHour24);
+            DordarioImage lConnect_WT24hHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_WorldTimeHour24);
+            DordarioImage lConnect_NorMal_WT24hHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_WorldTimeHour24);
             //ワールドタイム時針
-            CasioImage lConnect_WTHHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_WorldTimeHour12);
-            CasioImage lConnect_NorMal_WTHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_WorldTimeHour12);
+            DordarioImage lConnect_WTHHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_WorldTimeHour12);
+            DordarioImage lConnect_NorMal_WTHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_WorldTimeHour12);
             //ワールドタイム分針
-            CasioImage lConnect_WTMHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_WorldTimeMinute);
-            CasioImage lConnect_NorMal_WTMHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_WorldTimeMinute);
+            DordarioImage lConnect_WTMHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_WorldTimeMinute);
+            DordarioImage lConnect_NorMal_WTMHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_WorldTimeMinute);
             //ホームタイム24時間針 
-            CasioImage lConnect_HT24hHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_HomeTimeHour24);
-            CasioImage lConnect_NorMal_HT24hHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_HomeTimeHour24);
+            DordarioImage lConnect_HT24hHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_HomeTimeHour24);
+            DordarioImage lConnect_NorMal_HT24hHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_HomeTimeHour24);
             //ファンクション針
-            CasioImage lConnect_FuncHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_Function);
-            CasioImage lConnect_NorMal_FuncHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_Function);
+            DordarioImage lConnect_FuncHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_Function);
+            DordarioImage lConnect_NorMal_FuncHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_Function);
             //時刻教示
             CreatePartsFromListAndSetModChgLst(WatchMode.GuideCate_WorldTime, mFace_TokijiLayer);
             CreatePartsFromListAndSetModChgLst(WatchMode.GuideCate_StopWatch, mFace_TokijiLayer);
             //ホームタイム時計針
-            CasioImage lConnect_HTHHand = CreateParts(WatchMode.GuideCategory, mHand_HomeTimeHour12);
+            DordarioImage lConnect_HTHHand = CreateParts(WatchMode.GuideCategory, mHand_HomeTimeHour12);
             //ホームタイム分針
-            CasioImage lConnect_HTMHand = CreateParts(WatchMode.GuideCategory, mHand_HomeTimeMinute); ;
+            DordarioImage lConnect_HTMHand = CreateParts(WatchMode.GuideCategory, mHand_HomeTimeMinute); ;
             //ホームタイム秒針
-            CasioImage lConnect_HTSHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_HomeTimeSecond);
-            CasioImage lConnect_NorMal_HTSHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_HomeTimeSecond);
+            DordarioImage lConnect_HTSHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_WorldTime, mHand_HomeTimeSecond);
+            DordarioImage lConnect_NorMal_HTSHand = CreatePartsAndSetModChgLst(WatchMode.GuideCate_StopWatch, mHand_HomeTimeSecond);
 
 
             //針制御用マップ(Connect)の追加
 
-            var mapping = new Dictionary<HandType, CasioImage>{
+            var mapping = new Dictionary<HandType, DordarioImage>{
                                 {HandType.c_TYPE_WORLD_SUBDIAL, lConnect_FuncDisk},
                                 {HandType.c_TYPE_DATE_LINE , lConnect_Date},
                                 {HandType.c_TYPE_WORLD_MIN, lConnect_WT24hHand},
@@ -1939,7 +1939,7 @@ namespace EvtaBex
             mModeChangeHandSetMap.Add(WatchMode.GuideCate_WorldTime, mapping);
 
             //針制御用マップ(Connect)の追加
-            mapping =new Dictionary<HandType, CasioImage> {
+            mapping =new Dictionary<HandType, DordarioImage> {
                                 {HandType.c_TYPE_WORLD_SUBDIAL, lConnect_FuncDisk},
                                 {HandType.c_TYPE_DATE_LINE, lConnect_Date},
                                 {HandType.c_TYPE_WORLD_MIN, lConnect_NorMal_WT24hHand},

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -526,7 +526,7 @@ namespace EvtaBex
                     // This map is created fresh per view. Each mode key may be added only once,
                     // because Dictionary.Add throws on a duplicate key.
                     mModeChangeHandSetMap
-                        = new Dictionary<WatchMode, Dictionary<SyraZo.HandType, CASIO_UI_Kit.CasioImage>>();
+                        = new Dictionary<WatchMode, Dictionary<SyraZo.HandType, DORDARIO_UI_Kit.DordarioImage>>();
 
                     #region 各針画像設定
                     // Part setup runs before any image is created so the shared parts are ready
@@ -535,7 +535,7 @@ namespace EvtaBex
                     #endregion
 
                     // ボディ
-                    mWatchBody = new CasioImage()
+                    mWatchBody = new DordarioImage()
                     {
                         Source = GetImageSource(mParts_Body_Bg),
                         Opacity = mParts_Body_Bg.Opacity,
@@ -644,7 +644,7 @@ namespace EvtaBex
             CreatePartsFromList(aWatchMode, mBody_Buttons);
 
             // 連携登録
-            var HandSet = new Dictionary<HandType, CasioImage>
+            var HandSet = new Dictionary<HandType, DordarioImage>
             {
                 { HandType.Day, imgFace_DateWheel },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24 },
@@ -693,7 +693,7 @@ namespace EvtaBex
         protected override void InitWatch_forCasioMenu()
         {
             // 致命的な原因を限定するため、創作と分離しておく。
-            mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+            mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
             // 共通(二番目の階層)
             /* 
@@ -749,7 +749,7 @@ namespace EvtaBex
             // world-time tops get no button layer here.
             CreatePartsFromListAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Postconnect, mBody_Buttons);
 
-            var HandSet = new Dictionary<HandType, CasioImage>
+            var HandSet = new Dictionary<HandType, DordarioImage>
             {
                 { HandType.Day, imgFace_DateWheel },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24 },
@@ -777,7 +777,7 @@ namespace EvtaBex
         protected override void InitWatch_forAdjustHand()
         {
             // 致命的な原因を限定するため、創作と分離しておく。
-            mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+            mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
             // 共通(二番目の階層) AdjustHand中
             var imgFace_DateWheel_Select = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mFace_DateWheel);
@@ -891,7 +891,7 @@ namespace EvtaBex
             var imgHand_HomeTimeSecond_7t9 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand7_8_9, mHand_HomeTimeSecond);
 
             // 連携登録
-            var HandSet_Select = new Dictionary<HandType, CasioImage>
+            var HandSet_Select = new Dictionary<HandType, DordarioImage>
             {
                 { HandType.Day, imgFace_DateWheel_Select },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24_Select },
@@ -906,7 +906,7 @@ namespace EvtaBex
 
             // Each hand set must reference the copies created for the same sub-screen. Mixing them
             // would rotate images that are hidden on that screen.
-            var HandSet_1 = new Dictionary<HandType, CasioImage>
+            var HandSet_1 = new Dictionary<HandType, DordarioImage>
             {
                 { HandType.Day, imgFace_DateWheel_1 },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24_1 },
@@ -919,7 +919,7 @@ namespace EvtaBex
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond_1 },
             };
 
-            var HandSet_2t4t6 = new Dictionary<HandType, CasioImage>
+            var HandSet_2t4t6 = new Dictionary<HandType, DordarioImage>
             {
                 { HandType.Day, imgFace_DateWheel_2t4 },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24_2t4t6 },
@@ -932,7 +932,7 @@ namespace EvtaBex
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond_2t4t6 },
             };
 
-            var HandSet_5 = new Dictionary<HandType, CasioImage>
+            var HandSet_5 = new Dictionary<HandType, DordarioImage>
             {
                 { HandType.Day, imgFace_DateWheel_5 },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24_5 },
@@ -945,7 +945,7 @@ namespace EvtaBex
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond_5 },
             };
 
-            var HandSet_7t9 = new Dictionary<HandType, CasioImage>
+            var HandSet_7t9 = new Dictionary<HandType, DordarioImage>
             {
                 { HandType.Day, imgFace_DateWheel_7t9 },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24_7t9 },
@@ -974,7 +974,7 @@ namespace EvtaBex
         protected override void InitWatch_forGuideCategory()
         {
             // 致命的な原因を限定するため、創作と分離しておく。
-            mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+            mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
             // 共通(二番目の階層) GuideCategory中
             var imgFace_DateWheel = CreateParts(WatchMode.GuideCategory, mFace_DateWheel);
@@ -1036,7 +1036,7 @@ namespace EvtaBex
             CreatePartsFromList(WatchMode.GuideCategory, mBody_Buttons);
 
             // 連携登録(各モードで必要なパーツ(##_WTは各画像と針のgetter))
-            var HandSet_WT = new Dictionary<HandType, CasioImage>
+            var HandSet_WT = new Dictionary<HandType, DordarioImage>
             {
                 { HandType.Day, imgFace_DateWheel },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24 },
@@ -1051,7 +1051,7 @@ namespace EvtaBex
 
             // Shared images such as the date wheel appear in both sets. Angles written through
             // either set move the same image.
-            var HandSet_RT = new Dictionary<HandType, CasioImage>
+            var HandSet_RT = new Dictionary<HandType, DordarioImage>
             {
                 { HandType.Day, imgFace_DateWheel },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24 },

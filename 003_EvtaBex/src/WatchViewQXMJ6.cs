@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using SyraZo;
 using SyraZo.DataAccess.Models;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -519,12 +519,12 @@ namespace EvtaBex
 			// The handset map must exist before InitWatchParts and the per-mode initialisers,
 			// which add entries to it.
 			mCurrentWatchMode = aWatchMode;
-			mModeChangeHandSetMap = new Dictionary<WatchMode, Dictionary<HandType, CasioImage>>();
+			mModeChangeHandSetMap = new Dictionary<WatchMode, Dictionary<HandType, DordarioImage>>();
 			InitWatchParts(mCurrentWatchMode);
 
 			// The body image is created and attached first, because the parts added below are
 			// placed relative to it.
-			mWatchBody = new CasioImage
+			mWatchBody = new DordarioImage
 			{
 				Source = GetImageSource(mParts_Body_Bg),
 				Opacity = mParts_Body_Bg.Opacity
@@ -601,7 +601,7 @@ namespace EvtaBex
 			mCurrentWatchDisplayMode = aWatchMode;
 			// The handset for the selected sub-mode; each adjust sub-mode has its own images,
 			// created in InitWatch_forAdjustHand.
-			Dictionary<HandType, CasioImage> handMap = GetHandMap(mCurrentWatchDisplayMode);
+			Dictionary<HandType, DordarioImage> handMap = GetHandMap(mCurrentWatchDisplayMode);
 			HandAngles homeTimeAngles = new HandAngles(HandAngles.HWType.HomeTime);
 			HandAngles adjustHandAngles = new HandAngles(HandAngles.HWType.AdjustHand);
 
@@ -670,12 +670,12 @@ namespace EvtaBex
 
 		protected override void InitWatch_forCasioMenu()
 		{
-			mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+			mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
 			// Parts are created in drawing order, back to front: date wheel, dial, sub-dial bases,
 			// sub-dial hands, gauges and indices, main hands, then effects and buttons. Reordering
 			// these calls changes which part covers which.
-			CasioImage dateWheel = CreateParts(WatchMode.CasioMenu, mFace_DateWheel);
+			DordarioImage dateWheel = CreateParts(WatchMode.CasioMenu, mFace_DateWheel);
 			CreatePartsFromList(WatchMode.CasioMenu, mFace_MojibanLayer);
 			CreateParts(WatchMode.CasioMenu, mFace_24hBaseLayer);
 			CreateParts(WatchMode.CasioMenu, mFace_FuncBaseLayer);
@@ -685,16 +685,16 @@ namespace EvtaBex
 			CreatePartsAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Postconnect, mFace_WTBaseLayer);
 			CreatePartsAndSetModChgLst(WatchMode.CasioMenu_StatusTop, mFace_WTBaseLayer);
 			CreatePartsAndSetModChgLst(WatchMode.CasioMenu_WorldTimeTop, mFace_WTBaseLayer);
-			CasioImage worldTimeHour24 = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeHour24);
-			CasioImage worldTimeHour12 = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeHour12);
-			CasioImage worldTimeMinute = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeMinute);
-			CasioImage homeTimeHour24 = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour24);
-			CasioImage funcHand = CreateParts(WatchMode.CasioMenu, mHand_Function);
+			DordarioImage worldTimeHour24 = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeHour24);
+			DordarioImage worldTimeHour12 = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeHour12);
+			DordarioImage worldTimeMinute = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeMinute);
+			DordarioImage homeTimeHour24 = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour24);
+			DordarioImage funcHand = CreateParts(WatchMode.CasioMenu, mHand_Function);
 			CreateParts(WatchMode.CasioMenu, mFace_HourMinuteGaugeLayer);
 			CreateParts(WatchMode.CasioMenu, mFace_TokijiLayer);
-			CasioImage homeTimeHour12 = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour12);
-			CasioImage homeTimeMinute = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeMinute);
-			CasioImage homeTimeSecond = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeSecond);
+			DordarioImage homeTimeHour12 = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour12);
+			DordarioImage homeTimeMinute = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeMinute);
+			DordarioImage homeTimeSecond = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeSecond);
 			CreatePartsFromListAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Preconnect, mFace_EffectLayer);
 			CreatePartsFromListAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Postconnect, mFace_EffectLayer);
 			CreatePartsFromListAndSetModChgLst(WatchMode.CasioMenu_StatusTop, mFace_EffectLayer);
@@ -706,7 +706,7 @@ namespace EvtaBex
 
 			// One handset is shared by all four menu sub-modes, so turning a hand on one menu
 			// screen also turns it on the others.
-			Dictionary<HandType, CasioImage> handSet = new Dictionary<HandType, CasioImage>
+			Dictionary<HandType, DordarioImage> handSet = new Dictionary<HandType, DordarioImage>
 			{
 				{ HandType.DateWheel,           dateWheel },
 				{ HandType.WorldTime24HourHand, worldTimeHour24 },
@@ -726,7 +726,7 @@ namespace EvtaBex
 
 		protected override void InitWatch_forAdjustHand()
 		{
-			mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+			mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
 			// Each adjust sub-mode gets its own copy of every changing part, so switching
 			// sub-modes swaps visible images instead of recolouring them. This list must match the
@@ -740,10 +740,10 @@ namespace EvtaBex
 				WatchMode.AdjustHand_Execute_Hand7_8_9
 			};
 
-			Dictionary<WatchMode, Dictionary<HandType, CasioImage>> handSets = new Dictionary<WatchMode, Dictionary<HandType, CasioImage>>();
+			Dictionary<WatchMode, Dictionary<HandType, DordarioImage>> handSets = new Dictionary<WatchMode, Dictionary<HandType, DordarioImage>>();
 			foreach (WatchMode mode in adjustModes)
 			{
-				handSets[mode] = new Dictionary<HandType, CasioImage>();
+				handSets[mode] = new Dictionary<HandType, DordarioImage>();
 			}
 
 			// Each layer loops over all sub-modes before the next layer starts, so every copy of
@@ -819,7 +819,7 @@ namespace EvtaBex
 
 		protected override void InitWatch_forGuideCategory()
 		{
-			mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+			mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 			CreatePartsFromList(WatchMode.GuideCategory, mBody_Buttons);
 		}
 
@@ -829,25 +829,25 @@ namespace EvtaBex
 			// mode.
 			mCurrentWatchDisplayMode = WatchMode.BtOnGuidance;
 
-			CasioImage dateWheel = CreateParts(mCurrentWatchDisplayMode, mFace_DateWheel);
+			DordarioImage dateWheel = CreateParts(mCurrentWatchDisplayMode, mFace_DateWheel);
 			CreatePartsFromList(mCurrentWatchDisplayMode, mFace_MojibanLayer);
 			CreateParts(mCurrentWatchDisplayMode, mFace_24hBaseLayer);
 			CreateParts(mCurrentWatchDisplayMode, mFace_FuncBaseLayer);
 			CreateParts(mCurrentWatchDisplayMode, mFace_WTBaseLayer);
-			CasioImage worldTimeHour24 = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeHour24);
-			CasioImage worldTimeHour12 = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeHour12);
-			CasioImage worldTimeMinute = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeMinute);
-			CasioImage homeTimeHour24 = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeHour24);
-			CasioImage funcHand = CreateParts(mCurrentWatchDisplayMode, mHand_Function);
+			DordarioImage worldTimeHour24 = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeHour24);
+			DordarioImage worldTimeHour12 = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeHour12);
+			DordarioImage worldTimeMinute = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeMinute);
+			DordarioImage homeTimeHour24 = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeHour24);
+			DordarioImage funcHand = CreateParts(mCurrentWatchDisplayMode, mHand_Function);
 			CreateParts(mCurrentWatchDisplayMode, mFace_HourMinuteGaugeLayer);
 			CreateParts(mCurrentWatchDisplayMode, mFace_TokijiLayer);
-			CasioImage homeTimeHour12 = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeHour12);
-			CasioImage homeTimeMinute = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeMinute);
-			CasioImage homeTimeSecond = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeSecond);
+			DordarioImage homeTimeHour12 = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeHour12);
+			DordarioImage homeTimeMinute = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeMinute);
+			DordarioImage homeTimeSecond = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeSecond);
 			CreatePartsFromList(mCurrentWatchDisplayMode, mFace_EffectLayer);
 			CreatePartsFromList(mCurrentWatchDisplayMode, mBody_Buttons);
 
-			Dictionary<HandType, CasioImage> handSet = new Dictionary<HandType, CasioImage>
+			Dictionary<HandType, DordarioImage> handSet = new Dictionary<HandType, DordarioImage>
 			{
 				{ HandType.DateWheel,           dateWheel },
 				{ HandType.WorldTime24HourHand, worldTimeHour24 },

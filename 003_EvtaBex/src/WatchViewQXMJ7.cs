@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -155,13 +155,13 @@ namespace EvtaBex
                     // This map must exist before the per-mode init methods run, because
                     // InitWatch_forCasioMenu, InitWatch_forAdjustHand and InitWatch_forBlutoothOn
                     // all add to it.
-                    mModeChangeHandSetMap = new Dictionary<WatchMode, Dictionary<HandType, CasioImage>>();
+                    mModeChangeHandSetMap = new Dictionary<WatchMode, Dictionary<HandType, DordarioImage>>();
 
                     InitWatchParts(mCurrentWatchMode);
 
                     // The body background is created before any face part so that it sits beneath
                     // them. Its opacity is taken from the part definition, which is 0.4.
-                    mWatchBody = new CasioImage
+                    mWatchBody = new DordarioImage
                     {
                         Source = GetImageSource(mParts_Body_Bg),
                         Opacity = mParts_Body_Bg.Opacity
@@ -222,7 +222,7 @@ namespace EvtaBex
             // The map is looked up by sub-mode. Only AdjustHand_Select,
             // AdjustHand_Execute_Hand1_2_3 and AdjustHand_Execute_Hand4 were registered in
             // InitWatch_forAdjustHand.
-            Dictionary<HandType, CasioImage> handMap = GetHandMap(mCurrentWatchDisplayMode);
+            Dictionary<HandType, DordarioImage> handMap = GetHandMap(mCurrentWatchDisplayMode);
             var hmHandAngles = new HandAngles(HandAngles.HWType.HomeTime);
             switch (mCurrentWatchDisplayMode)
             {
@@ -270,23 +270,23 @@ namespace EvtaBex
 
         protected override void InitWatch_forCasioMenu()
         {
-            mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+            mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
             // Layers are created bottom to top: date wheel, dial, hour and minute gauge, hour
             // marks, effect, hands, buttons. Changing this order changes what draws over what.
-            CasioImage day = CreateParts(WatchMode.CasioMenu, mFace_DateWheel);
+            DordarioImage day = CreateParts(WatchMode.CasioMenu, mFace_DateWheel);
             CreatePartsFromList(WatchMode.CasioMenu, mFace_MojibanLayer);
             CreateParts(WatchMode.CasioMenu, mFace_HourMinuteGaugeLayer);
             CreateParts(WatchMode.CasioMenu, mFace_TokijiLayer);
             // The connection effect and the buttons are tied to the guide-top modes, so they can
             // be switched on or off per mode. The other layers are shown all the time.
             CreatePartsFromListAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Preconnect, mFace_EffectLayer);
-            CasioImage phH = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour12);
-            CasioImage phM = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeMinute);
-            CasioImage phS = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeSecond);
+            DordarioImage phH = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour12);
+            DordarioImage phM = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeMinute);
+            DordarioImage phS = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeSecond);
             CreatePartsFromListAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Preconnect, mBody_Buttons);
             CreatePartsFromListAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Postconnect, mBody_Buttons);
-            Dictionary<HandType, CasioImage> mapForCasioMenu = new Dictionary<HandType, CasioImage>
+            Dictionary<HandType, DordarioImage> mapForCasioMenu = new Dictionary<HandType, DordarioImage>
             {
                 {HandType.Date3Digits, day},
                 {HandType.PHHour2Digits, phH},
@@ -303,15 +303,15 @@ namespace EvtaBex
 
         protected override void InitWatch_forAdjustHand()
         {
-            mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+            mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
             {
                 // Each AdjustHand sub-mode gets its own copy of every face layer and hand, each
                 // with that sub-mode's colour or opacity variant. Switching sub-mode is then a
                 // visibility change, not an image swap.
-                CasioImage dayPh0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mFace_DateWheel);
-                CasioImage dayPh1To3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_3, mFace_DateWheel);
-                CasioImage dayPh4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand4, mFace_DateWheel);
+                DordarioImage dayPh0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mFace_DateWheel);
+                DordarioImage dayPh1To3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_3, mFace_DateWheel);
+                DordarioImage dayPh4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand4, mFace_DateWheel);
                 // The dial list is created once for AdjustHand. It stacks the black dial under the
                 // half-opacity dial, and it stays the same in every sub-mode.
                 CreatePartsFromList(WatchMode.AdjustHand, mFace_MojibanLayer);
@@ -323,20 +323,20 @@ namespace EvtaBex
                     CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_3, mFace_TokijiLayer);
                     CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand4, mFace_TokijiLayer);
                 }
-                CasioImage phH0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeHour12);
-                CasioImage phH1To3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_3, mHand_HomeTimeHour12);
-                CasioImage phH4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand4, mHand_HomeTimeHour12);
-                CasioImage phM0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeMinute);
-                CasioImage phM1To3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_3, mHand_HomeTimeMinute);
-                CasioImage phM4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand4, mHand_HomeTimeMinute);
-                CasioImage phS0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeSecond);
-                CasioImage phS1To3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_3, mHand_HomeTimeSecond);
-                CasioImage phS4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand4, mHand_HomeTimeSecond);
+                DordarioImage phH0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeHour12);
+                DordarioImage phH1To3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_3, mHand_HomeTimeHour12);
+                DordarioImage phH4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand4, mHand_HomeTimeHour12);
+                DordarioImage phM0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeMinute);
+                DordarioImage phM1To3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_3, mHand_HomeTimeMinute);
+                DordarioImage phM4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand4, mHand_HomeTimeMinute);
+                DordarioImage phS0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeSecond);
+                DordarioImage phS1To3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_3, mHand_HomeTimeSecond);
+                DordarioImage phS4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand4, mHand_HomeTimeSecond);
 
                 {
                     // Each sub-mode's map points at the images created for that sub-mode. Mixing
                     // them up would rotate hands that are hidden.
-                    Dictionary<HandType, CasioImage> mapFor0 = new Dictionary<HandType, CasioImage>
+                    Dictionary<HandType, DordarioImage> mapFor0 = new Dictionary<HandType, DordarioImage>
                     {
                         {HandType.Date3Digits, dayPh0},
                         {HandType.PHHour2Digits, phH0},
@@ -347,7 +347,7 @@ namespace EvtaBex
                 }
 
                 {
-                    Dictionary<HandType, CasioImage> mapFor1_2_3 = new Dictionary<HandType, CasioImage>
+                    Dictionary<HandType, DordarioImage> mapFor1_2_3 = new Dictionary<HandType, DordarioImage>
                     {
                         {HandType.Date3Digits, dayPh1To3},
                         {HandType.PHHour2Digits, phH1To3},
@@ -359,7 +359,7 @@ namespace EvtaBex
 
 
                 {
-                    Dictionary<HandType, CasioImage> mapFor4 = new Dictionary<HandType, CasioImage>
+                    Dictionary<HandType, DordarioImage> mapFor4 = new Dictionary<HandType, DordarioImage>
                     {
                         {HandType.Date3Digits, dayPh4},
                         {HandType.PHHour2Digits, phH4},
@@ -379,18 +379,18 @@ namespace EvtaBex
         {
             mCurrentWatchDisplayMode = WatchMode.BtOnGuidance;
 
-            CasioImage day = CreateParts(mCurrentWatchDisplayMode, mFace_DateWheel);
+            DordarioImage day = CreateParts(mCurrentWatchDisplayMode, mFace_DateWheel);
             CreatePartsFromList(mCurrentWatchDisplayMode, mFace_MojibanLayer);
             CreateParts(mCurrentWatchDisplayMode, mFace_HourMinuteGaugeLayer);
             CreateParts(mCurrentWatchDisplayMode, mFace_TokijiLayer);
             // BtOnGuidance has no entry in mFace_EffectLayer, so this picks up the Default list,
             // which holds the connection guide image.
             CreatePartsFromList(mCurrentWatchDisplayMode, mFace_EffectLayer);
-            CasioImage phH = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeHour12);
-            CasioImage phM = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeMinute);
-            CasioImage phS = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeSecond);
+            DordarioImage phH = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeHour12);
+            DordarioImage phM = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeMinute);
+            DordarioImage phS = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeSecond);
             CreatePartsFromList(mCurrentWatchDisplayMode, mBody_Buttons);
-            Dictionary<HandType, CasioImage> mapForBluetoothGuide = new Dictionary<HandType, CasioImage>
+            Dictionary<HandType, DordarioImage> mapForBluetoothGuide = new Dictionary<HandType, DordarioImage>
             {
                 {HandType.Date3Digits, day},
                 {HandType.PHHour2Digits, phH},

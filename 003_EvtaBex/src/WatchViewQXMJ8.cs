@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -822,7 +822,7 @@ namespace EvtaBex
                     mCurrentWatchMode = aWatchMode;
                     // A new map is made on each construction, so the Add calls in the InitWatch_*
                     // methods do not throw on duplicate keys.
-                    mModeChangeHandSetMap = new Dictionary<WatchMode, Dictionary<HandType, CasioImage>>();
+                    mModeChangeHandSetMap = new Dictionary<WatchMode, Dictionary<HandType, DordarioImage>>();
 
                     //文字盤、BGパーツはchangeMode時に変化しない
                     InitWatchParts(mCurrentWatchMode);
@@ -830,7 +830,7 @@ namespace EvtaBex
                     switch (aWatchMode)
                     {
                         case WatchMode.CasioMenu:
-                            mWatchBody = new CasioImage
+                            mWatchBody = new DordarioImage
                             {
                                 Source = GetImageSource(mParts_Body_Bg),
                                 Opacity = mParts_Body_Bg.Opacity,
@@ -842,7 +842,7 @@ namespace EvtaBex
                             break;
 
                         case WatchMode.AdjustHand:
-                            mWatchBody = new CasioImage
+                            mWatchBody = new DordarioImage
                             {
                                 Source = GetImageSource(mParts_Body_Bg),
                                 Opacity = mParts_Body_Bg.Opacity,
@@ -853,7 +853,7 @@ namespace EvtaBex
                             break;
 
                         case WatchMode.GuideCategory:
-                            mWatchBody = new CasioImage
+                            mWatchBody = new DordarioImage
                             {
                                 Source = GetImageSource(mParts_Body_Bg),
                                 Opacity = mParts_Body_Bg.Opacity,
@@ -865,7 +865,7 @@ namespace EvtaBex
                             break;
 
                         case WatchMode.BtOnGuidance:
-                            mWatchBody = new CasioImage
+                            mWatchBody = new DordarioImage
                             {
                                 Source = GetImageSource(mParts_Body_Bg),
                                 Opacity = mParts_Body_Bg.Opacity,
@@ -878,7 +878,7 @@ namespace EvtaBex
                         case WatchMode.GuideDetail_ModeChange:
                             // This is the only mode that uses the small background, to match the
                             // smaller BODY_WIDTH and BODY_HEIGHT.
-                            mWatchBody = new CasioImage
+                            mWatchBody = new DordarioImage
                             {
                                 Source = GetImageSource(mParts_Body_Bg2),
                                 Opacity = mParts_Body_Bg2.Opacity,
@@ -889,7 +889,7 @@ namespace EvtaBex
 
                         default:
                             //上記以外のモードの場合は常に同じ
-                            mWatchBody = new CasioImage
+                            mWatchBody = new DordarioImage
                             {
                                 Source = GetImageSource(mParts_Body_Bg),
                                 Opacity = mParts_Body_Bg.Opacity,
@@ -1045,10 +1045,10 @@ namespace EvtaBex
         protected override void InitWatch_forCasioMenu()
         {
             //各モード→接続時状態遷移情報に関わるリスト
-            mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+            mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
             // The dial layers are created in this order, and the hands after them.
-            CasioImage funcTopHand = CreateParts(WatchMode.CasioMenu, mFace_DateWheel);
+            DordarioImage funcTopHand = CreateParts(WatchMode.CasioMenu, mFace_DateWheel);
             CreatePartsFromList(WatchMode.CasioMenu, mFace_MojibanLayer);
             CreateParts(WatchMode.CasioMenu, mFace_HourMinuteGaugeLayer);
             CreateParts(WatchMode.CasioMenu, mFace_24hBaseLayer);
@@ -1063,15 +1063,15 @@ namespace EvtaBex
 
             // These images are created once with the CasioMenu images, and all four top modes
             // share them.
-            CasioImage funcTopHandWh = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeHour12);
-            CasioImage funcTopHandSl = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeMinute);
-            CasioImage funcTopHand24 = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeHour24);
-            CasioImage funcTopHandW = CreateParts(WatchMode.CasioMenu, mHand_Function);
+            DordarioImage funcTopHandWh = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeHour12);
+            DordarioImage funcTopHandSl = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeMinute);
+            DordarioImage funcTopHand24 = CreateParts(WatchMode.CasioMenu, mHand_WorldTimeHour24);
+            DordarioImage funcTopHandW = CreateParts(WatchMode.CasioMenu, mHand_Function);
 
-            CasioImage funcTopHand24L = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour24);
-            CasioImage funcTopHandH1 = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour12);
-            CasioImage funcTopHandM = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeMinute);
-            CasioImage funcTopHandS = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeSecond);
+            DordarioImage funcTopHand24L = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour24);
+            DordarioImage funcTopHandH1 = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeHour12);
+            DordarioImage funcTopHandM = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeMinute);
+            DordarioImage funcTopHandS = CreateParts(WatchMode.CasioMenu, mHand_HomeTimeSecond);
 
             //INFO:現状接続時に一定時間表示した画像を非表示にした⇒接続時状態遷移パーツリストに格納
 
@@ -1087,7 +1087,7 @@ namespace EvtaBex
 
             // The same dictionary instance is registered for all four modes. An angle set through
             // one mode's map is seen by the others.
-            var handSetPreconnect = new Dictionary<HandType, CasioImage>()
+            var handSetPreconnect = new Dictionary<HandType, DordarioImage>()
             {
                 {HandType.DateWheel, funcTopHand},
                 {HandType.Hour24_2, funcTopHand24},
@@ -1112,16 +1112,16 @@ namespace EvtaBex
         protected override void InitWatch_forAdjustHand()
         {
             //各モード→接続時状態遷移情報に関わるリスト
-            mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+            mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
             // Each layer gets one image per alignment sub-mode, five in all. A mode change only
             // switches which set is visible.
-            CasioImage f6FuncTopHand1 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mFace_DateWheel);
-            CasioImage f6FuncTopHand2 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_6, mFace_DateWheel);
-            CasioImage f6FuncTopHand3 =
+            DordarioImage f6FuncTopHand1 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mFace_DateWheel);
+            DordarioImage f6FuncTopHand2 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_6, mFace_DateWheel);
+            DordarioImage f6FuncTopHand3 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand3_4_5_7, mFace_DateWheel);
-            CasioImage f6FuncTopHand4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mFace_DateWheel);
-            CasioImage f6FuncTopHand5 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mFace_DateWheel);
+            DordarioImage f6FuncTopHand4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mFace_DateWheel);
+            DordarioImage f6FuncTopHand5 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mFace_DateWheel);
 
             // The dial layer is created once for AdjustHand, not per sub-mode, so it stays the
             // same through every step.
@@ -1145,45 +1145,45 @@ namespace EvtaBex
             CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mFace_WTBaseLayer);
             CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mFace_WTBaseLayer);
 
-            CasioImage f6FuncTopHandWh0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeHour12);
-            CasioImage f6FuncTopHandWh1 =
+            DordarioImage f6FuncTopHandWh0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeHour12);
+            DordarioImage f6FuncTopHandWh1 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_6, mHand_WorldTimeHour12);
-            CasioImage f6FuncTopHandWh2 =
+            DordarioImage f6FuncTopHandWh2 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand3_4_5_7, mHand_WorldTimeHour12);
-            CasioImage f6FuncTopHandWh3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_WorldTimeHour12);
-            CasioImage f6FuncTopHandWh4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_WorldTimeHour12);
+            DordarioImage f6FuncTopHandWh3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_WorldTimeHour12);
+            DordarioImage f6FuncTopHandWh4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_WorldTimeHour12);
 
-            CasioImage f6FuncTopHandSl0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeMinute);
-            CasioImage f6FuncTopHandSl1 =
+            DordarioImage f6FuncTopHandSl0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeMinute);
+            DordarioImage f6FuncTopHandSl1 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_6, mHand_WorldTimeMinute);
-            CasioImage f6FuncTopHandSl2 =
+            DordarioImage f6FuncTopHandSl2 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand3_4_5_7, mHand_WorldTimeMinute);
-            CasioImage f6FuncTopHandSl3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_WorldTimeMinute);
-            CasioImage f6FuncTopHandSl4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_WorldTimeMinute);
+            DordarioImage f6FuncTopHandSl3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_WorldTimeMinute);
+            DordarioImage f6FuncTopHandSl4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_WorldTimeMinute);
 
-            CasioImage f6FuncTopHand240 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeHour24);
-            CasioImage f6FuncTopHand241 =
+            DordarioImage f6FuncTopHand240 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_WorldTimeHour24);
+            DordarioImage f6FuncTopHand241 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_6, mHand_WorldTimeHour24);
-            CasioImage f6FuncTopHand242 =
+            DordarioImage f6FuncTopHand242 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand3_4_5_7, mHand_WorldTimeHour24);
-            CasioImage f6FuncTopHand243 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_WorldTimeHour24);
-            CasioImage f6FuncTopHand244 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_WorldTimeHour24);
+            DordarioImage f6FuncTopHand243 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_WorldTimeHour24);
+            DordarioImage f6FuncTopHand244 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_WorldTimeHour24);
 
-            CasioImage f6FuncTopHandW0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_Function);
-            CasioImage f6FuncTopHandW1 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_6, mHand_Function);
-            CasioImage f6FuncTopHandW2 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand3_4_5_7, mHand_Function);
-            CasioImage f6FuncTopHandW3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_Function);
-            CasioImage f6FuncTopHandW4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_Function);
+            DordarioImage f6FuncTopHandW0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_Function);
+            DordarioImage f6FuncTopHandW1 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_6, mHand_Function);
+            DordarioImage f6FuncTopHandW2 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand3_4_5_7, mHand_Function);
+            DordarioImage f6FuncTopHandW3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_Function);
+            DordarioImage f6FuncTopHandW4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_Function);
 
-            CasioImage f6FuncTopHand2400 =
+            DordarioImage f6FuncTopHand2400 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeHour24);
-            CasioImage f6FuncTopHand2410 =
+            DordarioImage f6FuncTopHand2410 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_6, mHand_HomeTimeHour24);
-            CasioImage f6FuncTopHand2420 =
+            DordarioImage f6FuncTopHand2420 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand3_4_5_7, mHand_HomeTimeHour24);
-            CasioImage f6FuncTopHand2430 =
+            DordarioImage f6FuncTopHand2430 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_HomeTimeHour24);
-            CasioImage f6FuncTopHand2440 =
+            DordarioImage f6FuncTopHand2440 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_HomeTimeHour24);
 
             // The hour and minute gauge and the hour marks are created after the subdial hands and
@@ -1200,34 +1200,34 @@ namespace EvtaBex
             CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mFace_TokijiLayer);
             CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mFace_TokijiLayer);
 
-            CasioImage f6FuncTopHandH10 =
+            DordarioImage f6FuncTopHandH10 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeHour12);
-            CasioImage f6FuncTopHandH11 =
+            DordarioImage f6FuncTopHandH11 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_6, mHand_HomeTimeHour12);
-            CasioImage f6FuncTopHandH12 =
+            DordarioImage f6FuncTopHandH12 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand3_4_5_7, mHand_HomeTimeHour12);
-            CasioImage f6FuncTopHandH13 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_HomeTimeHour12);
-            CasioImage f6FuncTopHandH14 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_HomeTimeHour12);
+            DordarioImage f6FuncTopHandH13 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_HomeTimeHour12);
+            DordarioImage f6FuncTopHandH14 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_HomeTimeHour12);
 
-            CasioImage f6FuncTopHandM0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeMinute);
-            CasioImage f6FuncTopHandM1 =
+            DordarioImage f6FuncTopHandM0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeMinute);
+            DordarioImage f6FuncTopHandM1 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_6, mHand_HomeTimeMinute);
-            CasioImage f6FuncTopHandM2 =
+            DordarioImage f6FuncTopHandM2 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand3_4_5_7, mHand_HomeTimeMinute);
-            CasioImage f6FuncTopHandM3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_HomeTimeMinute);
-            CasioImage f6FuncTopHandM4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_HomeTimeMinute);
+            DordarioImage f6FuncTopHandM3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_HomeTimeMinute);
+            DordarioImage f6FuncTopHandM4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_HomeTimeMinute);
 
-            CasioImage f6FuncTopHandS0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeSecond);
-            CasioImage f6FuncTopHandS1 =
+            DordarioImage f6FuncTopHandS0 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Select, mHand_HomeTimeSecond);
+            DordarioImage f6FuncTopHandS1 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand1_2_6, mHand_HomeTimeSecond);
-            CasioImage f6FuncTopHandS2 =
+            DordarioImage f6FuncTopHandS2 =
                 CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand3_4_5_7, mHand_HomeTimeSecond);
-            CasioImage f6FuncTopHandS3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_HomeTimeSecond);
-            CasioImage f6FuncTopHandS4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_HomeTimeSecond);
+            DordarioImage f6FuncTopHandS3 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand8, mHand_HomeTimeSecond);
+            DordarioImage f6FuncTopHandS4 = CreatePartsAndSetModChgLst(WatchMode.AdjustHand_Execute_Hand9, mHand_HomeTimeSecond);
 
             //針合わせモード
             //"0. 1,2,3,6,7のモード00（NL）"
-            var handSetMode0 = new Dictionary<HandType, CasioImage>()
+            var handSetMode0 = new Dictionary<HandType, DordarioImage>()
             {
                 {HandType.DateWheel, f6FuncTopHand1},
                 {HandType.Hour24_2, f6FuncTopHand240},
@@ -1241,7 +1241,7 @@ namespace EvtaBex
             };
 
             //"1. 1,2,3,6,7のモード01"
-            var handSetMode1 = new Dictionary<HandType, CasioImage>()
+            var handSetMode1 = new Dictionary<HandType, DordarioImage>()
             {
                 {HandType.DateWheel, f6FuncTopHand2},
                 {HandType.Hour24_2, f6FuncTopHand241},
@@ -1255,7 +1255,7 @@ namespace EvtaBex
             };
 
             //"2. 1,2,3,6,7のモード2"
-            var handSetMode2 = new Dictionary<HandType, CasioImage>()
+            var handSetMode2 = new Dictionary<HandType, DordarioImage>()
             {
                 {HandType.DateWheel, f6FuncTopHand3},
                 {HandType.Hour24_2, f6FuncTopHand242},
@@ -1269,7 +1269,7 @@ namespace EvtaBex
             };
 
             //"3. 1,2,3,6,7のモード3"
-            var handSetMode3 = new Dictionary<HandType, CasioImage>()
+            var handSetMode3 = new Dictionary<HandType, DordarioImage>()
             {
                 {HandType.DateWheel, f6FuncTopHand4},
                 {HandType.Hour24_2, f6FuncTopHand243},
@@ -1283,7 +1283,7 @@ namespace EvtaBex
             };
 
             //"4. 1,2,3,6,7のモード4"
-            var handSetMode4 = new Dictionary<HandType, CasioImage>()
+            var handSetMode4 = new Dictionary<HandType, DordarioImage>()
             {
                 {HandType.DateWheel, f6FuncTopHand5},
                 {HandType.Hour24_2, f6FuncTopHand244},
@@ -1311,7 +1311,7 @@ namespace EvtaBex
         protected override void InitWatch_forGuideCategory()
         {
             //各モード→接続時状態遷移情報に関わるリスト
-            mModeChangeImageListMap = new Dictionary<WatchMode, List<CasioImage>>();
+            mModeChangeImageListMap = new Dictionary<WatchMode, List<DordarioImage>>();
 
             // The category screen creates only the buttons. There is no face and no hand set.
             CreatePartsFromList(WatchMode.GuideCategory, mBody_Buttons);
@@ -1325,30 +1325,30 @@ namespace EvtaBex
             // The display mode is set first, because every CreateParts call below is keyed on it.
             mCurrentWatchDisplayMode = WatchMode.BtOnGuidance;
 
-            CasioImage funcTopHand = CreateParts(mCurrentWatchDisplayMode, mFace_DateWheel);
+            DordarioImage funcTopHand = CreateParts(mCurrentWatchDisplayMode, mFace_DateWheel);
             CreatePartsFromList(mCurrentWatchDisplayMode, mFace_MojibanLayer);
             CreateParts(mCurrentWatchDisplayMode, mFace_24hBaseLayer);
             CreateParts(mCurrentWatchDisplayMode, mFace_FuncBaseLayer);
             CreateParts(mCurrentWatchDisplayMode, mFace_WTBaseLayer);
 
-            CasioImage funcTopHandWh = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeHour12);
-            CasioImage funcTopHandSl = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeMinute);
-            CasioImage funcTopHand24 = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeHour24);
-            CasioImage funcTopHandW = CreateParts(mCurrentWatchDisplayMode, mHand_Function);
-            CasioImage funcTopHand24L = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeHour24);
+            DordarioImage funcTopHandWh = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeHour12);
+            DordarioImage funcTopHandSl = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeMinute);
+            DordarioImage funcTopHand24 = CreateParts(mCurrentWatchDisplayMode, mHand_WorldTimeHour24);
+            DordarioImage funcTopHandW = CreateParts(mCurrentWatchDisplayMode, mHand_Function);
+            DordarioImage funcTopHand24L = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeHour24);
             // In this screen the gauge and the hour marks are created after the 24h hands and
             // before the main hands, unlike in CasioMenu.
             CreateParts(mCurrentWatchDisplayMode, mFace_HourMinuteGaugeLayer);
             CreateParts(mCurrentWatchDisplayMode, mFace_TokijiLayer);
-            CasioImage funcTopHandH1 = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeHour12);
-            CasioImage funcTopHandM = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeMinute);
-            CasioImage funcTopHandS = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeSecond);
+            DordarioImage funcTopHandH1 = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeHour12);
+            DordarioImage funcTopHandM = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeMinute);
+            DordarioImage funcTopHandS = CreateParts(mCurrentWatchDisplayMode, mHand_HomeTimeSecond);
 
             //INFO:現状詳細ボタンパーツは移行前後で存続
             CreatePartsFromList(mCurrentWatchDisplayMode, mFace_EffectLayer);
             CreatePartsFromList(mCurrentWatchDisplayMode, mBody_Buttons);
 
-            var handSet = new Dictionary<HandType, CasioImage>()
+            var handSet = new Dictionary<HandType, DordarioImage>()
             {
                 {HandType.DateWheel, funcTopHand},
                 {HandType.Hour24_2, funcTopHand24},

@@ -1,5 +1,5 @@
 using System;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -8,17 +8,17 @@ namespace EvtaBex
     /// Row control showing a city name over its country name, with a favourite toggle at the right
     /// edge; raises Checked when the toggle is clicked.
     /// </summary>
-    class WorldTimeAreaButton : CasioCompoundControl
+    class WorldTimeAreaButton : DordarioCompoundControl
     {
         int mIndexForAutomationId = -1;
-        CasioLabel mLabelCity;
-        CasioLabel mLabelCountry;
-        CasioCheckboxContainer mCheckFavorite;
+        DordarioLabel mLabelCity;
+        DordarioLabel mLabelCountry;
+        DordarioCheckboxContainer mCheckFavorite;
 
         public event EventHandler Checked;
 
-        public CasioLabel CityCaption { get{ return mLabelCity; } }
-        public CasioLabel CountryCaption { get { return mLabelCountry; } }
+        public DordarioLabel CityCaption { get{ return mLabelCity; } }
+        public DordarioLabel CountryCaption { get { return mLabelCountry; } }
 
         public bool IsChecked
         {
@@ -45,21 +45,21 @@ namespace EvtaBex
 
         public WorldTimeAreaButton()
         {
-            mLabelCity = new CasioLabel()
+            mLabelCity = new DordarioLabel()
             {
                 FontSize = 17,
                 MinimumFontSize = 12,
-                Ellipsize = CasioLabel.CasioLabelTruncate.End,
+                Ellipsize = DordarioLabel.DordarioLabelTruncate.End,
                 MaxLines = 1
             };
-            mLabelCountry = new CasioLabel()
+            mLabelCountry = new DordarioLabel()
             {
                 FontSize = 11,
-                Ellipsize = CasioLabel.CasioLabelTruncate.End,
+                Ellipsize = DordarioLabel.DordarioLabelTruncate.End,
                 MaxLines = 1
             };
 
-            var image = new CasioImage
+            var image = new DordarioImage
             {
                 WidthRequest = 24.0,
                 HeightRequest = 24.0
@@ -69,7 +69,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(image, AbsoluteLayoutFlags.PositionProportional);
             AbsoluteLayout.SetLayoutBounds(image, new Rectangle(0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-            mCheckFavorite = new CasioCheckboxContainer()
+            mCheckFavorite = new DordarioCheckboxContainer()
             {
                 WidthRequest = 44,
                 HeightRequest = 44,
@@ -109,8 +109,8 @@ namespace EvtaBex
             
             base.Children.Add(rowContentsView);
 
-            ICasioUIKit theme = Application.Current as ICasioUIKit;
-            // Without an ICasioUIKit application the labels and background keep their default
+            IDordarioUIKit theme = Application.Current as IDordarioUIKit;
+            // Without an IDordarioUIKit application the labels and background keep their default
             // colours and fonts.
             if(null!=theme)
             {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using System;
 using Xamarin.Forms;
 
@@ -14,7 +14,7 @@ namespace EvtaBex
         /// One alphabetical group; Title is the letter shown in the section header and the group
         /// index.
         /// </summary>
-        class CitySection : ObservableCollection<City>, ICasioListViewSection
+        class CitySection : ObservableCollection<City>, IDordarioListViewSection
         {
             public string Title { get; private set;}
 
@@ -38,8 +38,8 @@ namespace EvtaBex
 
         bool mInitSearchbar = false;
 
-        CasioListView mListView;
-        CasioListView mSearchView;
+        DordarioListView mListView;
+        DordarioListView mSearchView;
 
         protected override string ScreenNameForAnalytics 
         { 
@@ -138,13 +138,13 @@ namespace EvtaBex
 
         AbsoluteLayout MakeDefaultView()
         {
-            var texCel = new CasioTextCell();
-            var sectionCell = new CasioSectionCell();
+            var texCel = new DordarioTextCell();
+            var sectionCell = new DordarioSectionCell();
             var theme = App.Model.AppTheme();
             // The 44 subtracted is the height of the header row placed above the lists.
             var listViewHeight = App.Model.Navigation.ContentsArea.Height - 44;
 
-            var labelCityAtHeader = new CasioLabel() {
+            var labelCityAtHeader = new DordarioLabel() {
                 AutomationId = "ATLable_LegendCity",
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -156,7 +156,7 @@ namespace EvtaBex
                 TextColor = theme.GetTextColor(AppTheme.COLOR_WORLD_CELL_TEXT),
                 Text = Resx.AppResources.city_en,
             };
-            var labelCountryAtHeader = new CasioLabel() {
+            var labelCountryAtHeader = new DordarioLabel() {
                 AutomationId = "ATLable_LegendCountry",
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -168,7 +168,7 @@ namespace EvtaBex
                 TextColor = theme.GetTextColor(AppTheme.COLOR_WORLD_CELL_SUBTEXT),
                 Text = Resx.AppResources.country_region_en,
             };
-            var headerSeparator = new CasioSeparator() {
+            var headerSeparator = new DordarioSeparator() {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.End,
             };
@@ -187,25 +187,25 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(rowHeader, AbsoluteLayoutFlags.WidthProportional);
             AbsoluteLayout.SetLayoutBounds(rowHeader, new Rectangle(0, 0, 1, 44));
             
-            var cellTemplate = new DataTemplate(typeof(CasioTextCell));
-            cellTemplate.SetBinding(CasioCell.TitleProperty, "CityName");
-            cellTemplate.SetBinding(CasioCell.DetailProperty, "CountryName");
-            cellTemplate.SetValue(CasioCell.CellHeightProperty, 44);
-            cellTemplate.SetValue(CasioCell.TitleFontSizeProperty, (int)13);
-            cellTemplate.SetValue(CasioCell.TitleColorProperty, theme.GetTextColor(AppTheme.COLOR_WORLD_CELL_TEXT));
-            cellTemplate.SetValue(CasioCell.DetailFontSizeProperty, (int)12);
-            cellTemplate.SetValue(CasioCell.DetailColorProperty, theme.GetTextColor(AppTheme.COLOR_WORLD_CELL_SUBTEXT));
-            cellTemplate.SetValue(CasioCell.SeparatorColorProperty, theme.GetBackgroundColor(CasioSeparator.ThemeKey));
+            var cellTemplate = new DataTemplate(typeof(DordarioTextCell));
+            cellTemplate.SetBinding(DordarioCell.TitleProperty, "CityName");
+            cellTemplate.SetBinding(DordarioCell.DetailProperty, "CountryName");
+            cellTemplate.SetValue(DordarioCell.CellHeightProperty, 44);
+            cellTemplate.SetValue(DordarioCell.TitleFontSizeProperty, (int)13);
+            cellTemplate.SetValue(DordarioCell.TitleColorProperty, theme.GetTextColor(AppTheme.COLOR_WORLD_CELL_TEXT));
+            cellTemplate.SetValue(DordarioCell.DetailFontSizeProperty, (int)12);
+            cellTemplate.SetValue(DordarioCell.DetailColorProperty, theme.GetTextColor(AppTheme.COLOR_WORLD_CELL_SUBTEXT));
+            cellTemplate.SetValue(DordarioCell.SeparatorColorProperty, theme.GetBackgroundColor(DordarioSeparator.ThemeKey));
 
-            var sectionCellTemplate = new DataTemplate(typeof(CasioSectionCell));
-            sectionCellTemplate.SetBinding(CasioCell.TitleProperty, "Title");
-            sectionCellTemplate.SetValue(CasioCell.CellHeightProperty, 25);
-            sectionCellTemplate.SetValue(CasioCell.TitleFontSizeProperty, (int)14);
-            sectionCellTemplate.SetValue(CasioCell.TitleColorProperty, theme.GetTextColor(AppTheme.COLOR_WORLD_GROUP_TITLE));
-            sectionCellTemplate.SetValue(CasioCell.CellBackgroundColorProperty, theme.GetBackgroundColor(AppTheme.COLOR_WORLD_GROUP_TITLE));
+            var sectionCellTemplate = new DataTemplate(typeof(DordarioSectionCell));
+            sectionCellTemplate.SetBinding(DordarioCell.TitleProperty, "Title");
+            sectionCellTemplate.SetValue(DordarioCell.CellHeightProperty, 25);
+            sectionCellTemplate.SetValue(DordarioCell.TitleFontSizeProperty, (int)14);
+            sectionCellTemplate.SetValue(DordarioCell.TitleColorProperty, theme.GetTextColor(AppTheme.COLOR_WORLD_GROUP_TITLE));
+            sectionCellTemplate.SetValue(DordarioCell.CellBackgroundColorProperty, theme.GetBackgroundColor(AppTheme.COLOR_WORLD_GROUP_TITLE));
             
             //デフォルトリスト生成
-            mListView = new CasioListView
+            mListView = new DordarioListView
             {
                 AutomationId = "ATList_Grouped",
                 HasUnevenRows = true,
@@ -223,16 +223,16 @@ namespace EvtaBex
             mListView.ItemTapped += ListView_ItemTapped;
             mListView.Scrolling += ListView_Scrolling;
 
-            var searchTemplate = new DataTemplate(typeof(CasioTextCell));
-            searchTemplate.SetBinding(CasioCell.TitleProperty, "CityName");
-            searchTemplate.SetBinding(CasioCell.DetailProperty, "CountryName");
-            searchTemplate.SetValue(CasioCell.TitleFontSizeProperty, (int)13);
-            searchTemplate.SetValue(CasioCell.TitleColorProperty, theme.GetTextColor(AppTheme.COLOR_WORLD_CELL_TEXT));
-            searchTemplate.SetValue(CasioCell.DetailFontSizeProperty, (int)12);
-            searchTemplate.SetValue(CasioCell.DetailColorProperty, theme.GetTextColor(AppTheme.COLOR_WORLD_CELL_SUBTEXT));
-            searchTemplate.SetValue(CasioCell.SeparatorColorProperty, theme.GetBackgroundColor(CasioSeparator.ThemeKey));
+            var searchTemplate = new DataTemplate(typeof(DordarioTextCell));
+            searchTemplate.SetBinding(DordarioCell.TitleProperty, "CityName");
+            searchTemplate.SetBinding(DordarioCell.DetailProperty, "CountryName");
+            searchTemplate.SetValue(DordarioCell.TitleFontSizeProperty, (int)13);
+            searchTemplate.SetValue(DordarioCell.TitleColorProperty, theme.GetTextColor(AppTheme.COLOR_WORLD_CELL_TEXT));
+            searchTemplate.SetValue(DordarioCell.DetailFontSizeProperty, (int)12);
+            searchTemplate.SetValue(DordarioCell.DetailColorProperty, theme.GetTextColor(AppTheme.COLOR_WORLD_CELL_SUBTEXT));
+            searchTemplate.SetValue(DordarioCell.SeparatorColorProperty, theme.GetBackgroundColor(DordarioSeparator.ThemeKey));
 
-            mSearchView = new CasioListView
+            mSearchView = new DordarioListView
             {
                 AutomationId = "ATList_Filtered",
                 RowHeight = 44,

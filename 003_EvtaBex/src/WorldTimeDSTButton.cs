@@ -1,6 +1,6 @@
 using System;
 using Xamarin.Forms;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
@@ -8,17 +8,17 @@ namespace EvtaBex
 	/// Fixed 75 x 28 button with a rounded background, a left-aligned label and an icon pinned to
 	/// the right edge.
 	/// </summary>
-	class WorldTimeDSTButton : CasioCompoundControl
+	class WorldTimeDSTButton : DordarioCompoundControl
 	{
-		static readonly string FONT_DESIGN = CasioLabel.ROBOTO_REGULAR;
+		static readonly string FONT_DESIGN = DordarioLabel.ROBOTO_REGULAR;
 		const double FONT_SIZE = 11;
 		const double MY_WIDTH = 75;
 		const double MY_HEIGHT = 28;
 		readonly double mDecent = DependencyService.Get<IDependencyUtils>().GetFontMetricsDescent(FONT_DESIGN, FONT_SIZE);
 
-		CasioShapeView mBoxFrame;
-		CasioLabel mLabel;
-		CasioImage mImage;
+		DordarioShapeView mBoxFrame;
+		DordarioLabel mLabel;
+		DordarioImage mImage;
 
 		public Color TextColor
 		{
@@ -46,13 +46,13 @@ namespace EvtaBex
 				base.IsEnabled = value;
 				// Disabled state is shown only by dimming the children to 30% opacity; re-enabling
 				// restores them to fully opaque.
-				CasioCompoundControl.SetOpacityChildren(this, (value ? 1f : 0.3f));
+				DordarioCompoundControl.SetOpacityChildren(this, (value ? 1f : 0.3f));
 			}
 		}
 
 		public WorldTimeDSTButton()
 		{
-			mBoxFrame = new CasioShapeView
+			mBoxFrame = new DordarioShapeView
 			{
 				BorderWidth = 0,
 				CornerRadius = 2f
@@ -61,7 +61,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds(mBoxFrame, new Rectangle(0, 0, 1, 1));
 
 			// ラベル
-			mLabel = new CasioLabel
+			mLabel = new DordarioLabel
 			{
 				FontSize = FONT_SIZE,
 				Text = " "
@@ -74,7 +74,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds(mLabel, new Rectangle(10, baseSpaceLabel, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
 			// ボタン画像
-			mImage = new CasioImage
+			mImage = new DordarioImage
 			{
 				WidthRequest = 10,
 				HeightRequest = 13,
@@ -91,11 +91,11 @@ namespace EvtaBex
 			Children.Add(mLabel);
 			Children.Add(mImage);
 			// Theme colours, font and icon are applied only when the running application
-			// implements ICasioUIKit; otherwise the defaults above remain.
-			ICasioUIKit casioApp = Application.Current as ICasioUIKit;
+			// implements IDordarioUIKit; otherwise the defaults above remain.
+			IDordarioUIKit casioApp = Application.Current as IDordarioUIKit;
 			if (casioApp != null)
 			{
-				ICasioTheme casioTheme = casioApp.GetTheme();
+				IDordarioTheme casioTheme = casioApp.GetTheme();
 				// BG
 				mBoxFrame.BackgroundColor = casioTheme.GetBackgroundColor(AppTheme.COLOR_WORLD_HOME_DST);
 				// ラベル

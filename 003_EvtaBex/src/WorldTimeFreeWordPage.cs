@@ -2,7 +2,7 @@ using SyraZo;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -19,8 +19,8 @@ namespace EvtaBex
 		GarrezoAppPage mCallerPage;
 		bool mInitSearchbar;
 
-		CasioListView mListView;
-		CasioListView mSearchView;
+		DordarioListView mListView;
+		DordarioListView mSearchView;
 
 		public WorldTimeFreeWordPage(GarrezoAppPage aCaller)
 		{
@@ -121,17 +121,17 @@ namespace EvtaBex
 
 		AbsoluteLayout MakeDefaultView()
 		{
-			CasioTextCell cityCell = new CasioTextCell();
-			CasioSectionCell casioSectionCell = new CasioSectionCell();
+			DordarioTextCell cityCell = new DordarioTextCell();
+			DordarioSectionCell casioSectionCell = new DordarioSectionCell();
 
 			// テーマ
-			ICasioTheme casioTheme = App.Model.AppTheme();
+			IDordarioTheme casioTheme = App.Model.AppTheme();
 
 			// サーチバー以降の高さ
 			double listHeight = App.Model.Navigation.ContentsArea.Height - 44;
 
 			// 説明文
-			CasioLabel labelCity = new CasioLabel
+			DordarioLabel labelCity = new DordarioLabel
             {
                 AutomationId = "ATLable_LegendCity",
 				HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -144,7 +144,7 @@ namespace EvtaBex
 				TextColor = casioTheme.GetTextColor(AppTheme.COLOR_WORLD_CELL_TEXT),
 				Text = Resx.AppResources.city_en
 			};
-			CasioLabel labelCountry = new CasioLabel
+			DordarioLabel labelCountry = new DordarioLabel
             {
                 AutomationId = "ATLable_LegendCountry",
 				HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -158,7 +158,7 @@ namespace EvtaBex
 				Text = Resx.AppResources.country_region_en
 			};
 			// 区切り線
-			CasioSeparator sep = new CasioSeparator
+			DordarioSeparator sep = new DordarioSeparator
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.End
@@ -181,25 +181,25 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds(labelStackLayout, new Rectangle(0, 0, 1, 44));
 
 			// Cell 
-			DataTemplate cityItemTemplate = new DataTemplate(typeof(CasioTextCell));
-			cityItemTemplate.SetBinding(CasioTextCell.TitleProperty, "CityName");
-			cityItemTemplate.SetBinding(CasioTextCell.DetailProperty, "CountryName");
-			cityItemTemplate.SetValue(CasioTextCell.CellHeightProperty, 44);
-			cityItemTemplate.SetValue(CasioTextCell.TitleFontSizeProperty, 13);
-			cityItemTemplate.SetValue(CasioTextCell.TitleColorProperty, casioTheme.GetTextColor(AppTheme.COLOR_WORLD_CELL_TEXT));
-			cityItemTemplate.SetValue(CasioTextCell.DetailFontSizeProperty, 12);
-			cityItemTemplate.SetValue(CasioTextCell.DetailColorProperty, casioTheme.GetTextColor(AppTheme.COLOR_WORLD_CELL_SUBTEXT));
-			cityItemTemplate.SetValue(CasioTextCell.SeparatorColorProperty, casioTheme.GetBackgroundColor(CasioSeparator.ThemeKey));
+			DataTemplate cityItemTemplate = new DataTemplate(typeof(DordarioTextCell));
+			cityItemTemplate.SetBinding(DordarioTextCell.TitleProperty, "CityName");
+			cityItemTemplate.SetBinding(DordarioTextCell.DetailProperty, "CountryName");
+			cityItemTemplate.SetValue(DordarioTextCell.CellHeightProperty, 44);
+			cityItemTemplate.SetValue(DordarioTextCell.TitleFontSizeProperty, 13);
+			cityItemTemplate.SetValue(DordarioTextCell.TitleColorProperty, casioTheme.GetTextColor(AppTheme.COLOR_WORLD_CELL_TEXT));
+			cityItemTemplate.SetValue(DordarioTextCell.DetailFontSizeProperty, 12);
+			cityItemTemplate.SetValue(DordarioTextCell.DetailColorProperty, casioTheme.GetTextColor(AppTheme.COLOR_WORLD_CELL_SUBTEXT));
+			cityItemTemplate.SetValue(DordarioTextCell.SeparatorColorProperty, casioTheme.GetBackgroundColor(DordarioSeparator.ThemeKey));
 
-			DataTemplate groupHeaderTemplate = new DataTemplate(typeof(CasioSectionCell));
-			groupHeaderTemplate.SetBinding(CasioTextCell.TitleProperty, "Title");
-			groupHeaderTemplate.SetValue(CasioTextCell.CellHeightProperty, 25);
-			groupHeaderTemplate.SetValue(CasioTextCell.TitleFontSizeProperty, 14);
-			groupHeaderTemplate.SetValue(CasioTextCell.TitleColorProperty, casioTheme.GetTextColor(AppTheme.COLOR_WORLD_GROUP_TITLE));
-			groupHeaderTemplate.SetValue(CasioTextCell.CellBackgroundColorProperty, casioTheme.GetBackgroundColor(AppTheme.COLOR_WORLD_GROUP_TITLE));
+			DataTemplate groupHeaderTemplate = new DataTemplate(typeof(DordarioSectionCell));
+			groupHeaderTemplate.SetBinding(DordarioTextCell.TitleProperty, "Title");
+			groupHeaderTemplate.SetValue(DordarioTextCell.CellHeightProperty, 25);
+			groupHeaderTemplate.SetValue(DordarioTextCell.TitleFontSizeProperty, 14);
+			groupHeaderTemplate.SetValue(DordarioTextCell.TitleColorProperty, casioTheme.GetTextColor(AppTheme.COLOR_WORLD_GROUP_TITLE));
+			groupHeaderTemplate.SetValue(DordarioTextCell.CellBackgroundColorProperty, casioTheme.GetBackgroundColor(AppTheme.COLOR_WORLD_GROUP_TITLE));
 
 			// 都市探しリスト
-			mListView = new CasioListView
+			mListView = new DordarioListView
 			{
                 AutomationId = "ATList_Grouped",
 				HasUnevenRows = true,
@@ -215,18 +215,18 @@ namespace EvtaBex
 			mListView.Scrolling += ListView_Scrolling;
 
 			// 都市名リスト（キーワード検索）
-			DataTemplate cityItemTemplateForSeach = new DataTemplate(typeof(CasioTextCell));
-			cityItemTemplateForSeach.SetBinding(CasioTextCell.TitleProperty, "CityName");
-			cityItemTemplateForSeach.SetBinding(CasioTextCell.DetailProperty, "CountryName");
-			cityItemTemplateForSeach.SetValue(CasioTextCell.TitleFontSizeProperty, 13);
-			cityItemTemplateForSeach.SetValue(CasioTextCell.TitleColorProperty, casioTheme.GetTextColor(AppTheme.COLOR_WORLD_CELL_TEXT));
-			cityItemTemplateForSeach.SetValue(CasioTextCell.DetailFontSizeProperty, 12);
-			cityItemTemplateForSeach.SetValue(CasioTextCell.DetailColorProperty, casioTheme.GetTextColor(AppTheme.COLOR_WORLD_CELL_SUBTEXT));
-			cityItemTemplateForSeach.SetValue(CasioTextCell.SeparatorColorProperty, casioTheme.GetBackgroundColor(CasioSeparator.ThemeKey));
+			DataTemplate cityItemTemplateForSeach = new DataTemplate(typeof(DordarioTextCell));
+			cityItemTemplateForSeach.SetBinding(DordarioTextCell.TitleProperty, "CityName");
+			cityItemTemplateForSeach.SetBinding(DordarioTextCell.DetailProperty, "CountryName");
+			cityItemTemplateForSeach.SetValue(DordarioTextCell.TitleFontSizeProperty, 13);
+			cityItemTemplateForSeach.SetValue(DordarioTextCell.TitleColorProperty, casioTheme.GetTextColor(AppTheme.COLOR_WORLD_CELL_TEXT));
+			cityItemTemplateForSeach.SetValue(DordarioTextCell.DetailFontSizeProperty, 12);
+			cityItemTemplateForSeach.SetValue(DordarioTextCell.DetailColorProperty, casioTheme.GetTextColor(AppTheme.COLOR_WORLD_CELL_SUBTEXT));
+			cityItemTemplateForSeach.SetValue(DordarioTextCell.SeparatorColorProperty, casioTheme.GetBackgroundColor(DordarioSeparator.ThemeKey));
 
 			// The filtered list shows flat City results with no section headers and stays hidden
 			// until text is typed.
-			mSearchView = new CasioListView
+			mSearchView = new DordarioListView
 			{
                 AutomationId = "ATList_Filtered",
 				RowHeight = 44,
@@ -291,7 +291,7 @@ namespace EvtaBex
 			return citiesWithIndex;
 		}
 
-		class CitySection : ObservableCollection<City>, ICasioListViewSection
+		class CitySection : ObservableCollection<City>, IDordarioListViewSection
 		{
 			public string Title { get; private set; }
 			public CitySection(string aTitle)

@@ -1,13 +1,13 @@
 using Xamarin.Forms;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 
 namespace EvtaBex
 {
-	class WorldTimeNoMapButton : CasioCompoundControl
+	class WorldTimeNoMapButton : DordarioCompoundControl
 	{
-		CasioImage mBackGround;
-		CasioLabel mMessage;
+		DordarioImage mBackGround;
+		DordarioLabel mMessage;
 
 		internal string AutomationId4Label
 		{
@@ -18,9 +18,9 @@ namespace EvtaBex
 		public WorldTimeNoMapButton(double aWidth, double aTopOffset, double aHeightMap)
 		{
 			IDependencyUtils dependency = DependencyService.Get<IDependencyUtils>();
-			ICasioTheme casioTheme = App.Model.AppTheme();
+			IDordarioTheme casioTheme = App.Model.AppTheme();
 			// バックグランド
-			mBackGround = new CasioImage
+			mBackGround = new DordarioImage
 			{
 				Source = casioTheme.GetImageString(AppTheme.IMAGE_WORLD_ALTER_BACKGROUND),
 				TileImage = true
@@ -29,7 +29,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds(mBackGround, new Rectangle(0, 0, 1, 1));
 			Children.Add(mBackGround);
 			// メッセージ
-			mMessage = new CasioLabel()
+			mMessage = new DordarioLabel()
 			{
 				DesignFont = casioTheme.GetDesignFont(AppTheme.FONT_ALPHA_REGULAR),
 				FontSize = 22,

@@ -2,21 +2,21 @@ using System;
 
 using Xamarin.Forms;
 
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using SyraZo;
 
 namespace EvtaBex
 {
-    internal class WorldTimeDstInfoView : ContentView, ICasioClockView
+    internal class WorldTimeDstInfoView : ContentView, IDordarioClockView
     {
         const double TEXT_SIZE = 11;
         const double BOTTOM_MARGIN = 15;
         const double SUMMER_TIME_BUTTON_HEIGHT = 28;
 
-        static readonly string FONT_NAME = CasioLabel.ROBOTO_LIGHT;
+        static readonly string FONT_NAME = DordarioLabel.ROBOTO_LIGHT;
 
         City mCity;
-        CasioLabel mSummertimeRange;
+        DordarioLabel mSummertimeRange;
         WorldTimeDSTButton mSummertimeButton;
 
         public WorldTimeDstInfoView(double width, bool isChina)
@@ -29,7 +29,7 @@ namespace EvtaBex
             // Androidは正常に取得できる。
             double fontmetricsDescent = DependencyService.Get<IDependencyUtils>().GetFontMetricsDescent(FONT_NAME, (float)TEXT_SIZE);
 
-            var separator = new CasioSeparator { Color = Color.FromHex("#015DA5") };
+            var separator = new DordarioSeparator { Color = Color.FromHex("#015DA5") };
             separator.HeightRequest = 0.5;
             // The separator spans the width minus 15 on each side.
             AbsoluteLayout.SetLayoutBounds(separator, new Rectangle(WorldTimeDstInfoView.BOTTOM_MARGIN, 0, width - 30, 0.5));
@@ -40,7 +40,7 @@ namespace EvtaBex
             var buttonRect = new Rectangle(width - BOTTOM_MARGIN - 75, 10.5, 75, height);
 
             // サマータイム 
-            var captionLabel = new CasioLabel
+            var captionLabel = new DordarioLabel
             {
                 DesignFont = FONT_NAME,
                 FontSize = TEXT_SIZE,
@@ -55,7 +55,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(captionLabel, new Rectangle(left, captionTop, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
             // サマータイム開始・終了
-            mSummertimeRange = new CasioLabel
+            mSummertimeRange = new DordarioLabel
             {
                 DesignFont = FONT_NAME,
                 FontSize = TEXT_SIZE,
@@ -236,7 +236,7 @@ namespace EvtaBex
         }
     }
 
-    internal class WorldtimeCityInfoView : ContentView, ICasioClockView
+    internal class WorldtimeCityInfoView : ContentView, IDordarioClockView
     {
         const double CITY_NAME_TEXT_SIZE = 20;
 
@@ -251,8 +251,8 @@ namespace EvtaBex
         const double TIMEZONE_RIGHT_MARGIN = 10;
         const double DST_INFO_TOP_MARGIN = 10;
 
-        static readonly string FONT_NAME = CasioLabel.ROBOTO_LIGHT;
-        static readonly string CITY_COUNTRY_FONT_NAME = CasioLabel.ROBOTO_REGULAR;
+        static readonly string FONT_NAME = DordarioLabel.ROBOTO_LIGHT;
+        static readonly string CITY_COUNTRY_FONT_NAME = DordarioLabel.ROBOTO_REGULAR;
 
         public enum InfoViewType { Default, WTCitySelected }
 
@@ -261,13 +261,13 @@ namespace EvtaBex
         
         AbsoluteLayout mLayout;
 
-        CasioLabel mCityCaption;
-        CasioLabel mCountryCaption;
-        CasioDateView mDateView;
-        CasioDigitalClockView mClockView;
+        DordarioLabel mCityCaption;
+        DordarioLabel mCountryCaption;
+        DordarioDateView mDateView;
+        DordarioDigitalClockView mClockView;
 
-        CasioLabel mTimezoneLabel;
-        CasioImage mDstIndicator;
+        DordarioLabel mTimezoneLabel;
+        DordarioImage mDstIndicator;
 
         public InfoViewType ViewType
         {
@@ -324,30 +324,30 @@ namespace EvtaBex
             InputTransparent = true;
 
             // 都市名
-            mCityCaption = new CasioLabel
+            mCityCaption = new DordarioLabel
             {
                 DesignFont = CITY_COUNTRY_FONT_NAME,
                 FontSize = CITY_NAME_TEXT_SIZE,
                 TextColor = Color.White,
                 MinimumFontSize = CITY_NAME_TEXT_MIN_SIZE,
                 MaxLines = 1,
-                Ellipsize = CasioLabel.CasioLabelTruncate.END,
+                Ellipsize = DordarioLabel.DordarioLabelTruncate.END,
                 AutomationId = "ATLabel_City"
             };
 
             // 国名
-            mCountryCaption = new CasioLabel
+            mCountryCaption = new DordarioLabel
             {
                 DesignFont = CITY_COUNTRY_FONT_NAME,
                 FontSize = COUNTRY_NAME_TEXT_SIZE,
                 TextColor = Color.White,
                 MaxLines = 1,
-                Ellipsize = CasioLabel.CasioLabelTruncate.END,
+                Ellipsize = DordarioLabel.DordarioLabelTruncate.END,
                 AutomationId = "ATLabel_Country"
             };
 
             // 日付
-            mDateView = new CasioDateView
+            mDateView = new DordarioDateView
             {
                 DesignFont = FONT_NAME,
                 FontSize = DATE_TEXT_SIZE,
@@ -355,7 +355,7 @@ namespace EvtaBex
                 AutomationId = "ATLabel_Date"
             };
 
-            mClockView = new CasioDigitalClockView
+            mClockView = new DordarioDigitalClockView
             {
                 DesignFont = FONT_NAME,
                 FontSize = CLOCK_TEXT_SIZE,
@@ -368,7 +368,7 @@ namespace EvtaBex
             LayoutClockView();
 
             // タイムゾーン
-            mTimezoneLabel = new CasioLabel
+            mTimezoneLabel = new DordarioLabel
             {
                 DesignFont = FONT_NAME,
                 FontSize = TIMEZONE_TEXT_SIZE,
@@ -389,7 +389,7 @@ namespace EvtaBex
             }
 
             // DST
-            mDstIndicator = new CasioImage { Aspect = Aspect.Fill, Source = dstImageSource, AutomationId = "ATImage_Dst" };
+            mDstIndicator = new DordarioImage { Aspect = Aspect.Fill, Source = dstImageSource, AutomationId = "ATImage_Dst" };
 
             // Built with the same width and theme flag; the parent sets its bounds in
             // ApplyWTCitySelectedLayout.
@@ -453,7 +453,7 @@ namespace EvtaBex
             base.LayoutChildren(x, y, width, height);
 
             // Sizes add to a pending relayout, they never clear one set by ViewType.
-            mNeedsLayout |= !CasioViewUtils.IsSameSize(mOldWidth, mOldHeight, width, height);
+            mNeedsLayout |= !DordarioViewUtils.IsSameSize(mOldWidth, mOldHeight, width, height);
 
             LayoutViews();
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using AdobeAnalytics;
 using SyraZo;
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
 
@@ -34,20 +34,20 @@ namespace EvtaBex
 			= new WorldtimePageModel();
 
 		private WorldtimePage.WorldtimePageState mPageState = WorldtimePageState.None;
-		private readonly CasioViewAnimator mAnimator;
+		private readonly DordarioViewAnimator mAnimator;
 
 		private AbsoluteLayout mRootLayout = null;
 		private readonly LocationManager mLocationManager = LocationManager.Instance;
 
-		private CasioClockUpdater mClockTick = null;
+		private DordarioClockUpdater mClockTick = null;
 		private List<HistoryPanel> mHistoryPanelList = null;
 
 		private Layout<View> mDefaultLayout = null;
 		private IWorldtimeMapView mMapView = null;
 		private RelativeLayout mHistoryPanel = null;
-		private CasioButton mDstSettingDelegationButton = null;
+		private DordarioButton mDstSettingDelegationButton = null;
 		private WorldtimeCityInfoView mCityInfoView = null;
-		private CasioButton mSendButton = null;
+		private DordarioButton mSendButton = null;
 
 		private WorldtimeSendingView mSendingView = null;
 		private Image mMapCoverView = null;
@@ -89,7 +89,7 @@ namespace EvtaBex
 		public WorldtimePage() : base()
 		{
 			this.ExpandContentToNavigationBar = true;
-			mAnimator = new CasioViewAnimator(this);
+			mAnimator = new DordarioViewAnimator(this);
 			mModel.WorldtimeCitySent += MModel_WorldtimeCitySent;
 
 			this.StatusBarBackgroundVisible = true;
@@ -115,12 +115,12 @@ namespace EvtaBex
 				Rectangle contentsArea = Navigation.ContentsArea;
 				double contentsWidth = contentsArea.Width;
 				double contentsHeight = contentsArea.Height;
-				double statusbarHeight = CasioViewConstants.STATUS_BAR_HEIGHT;
-				double navibarHeight = CasioViewConstants.NAVIGATION_BAR_HEIGHT;
+				double statusbarHeight = DordarioViewConstants.STATUS_BAR_HEIGHT;
+				double navibarHeight = DordarioViewConstants.NAVIGATION_BAR_HEIGHT;
 
 				var hometimeProvider = new HometimeProvider(this);
 				var worldtimeProvider = new WorldtimeProvider(this);
-				mClockTick = new CasioClockUpdater(hometimeProvider, worldtimeProvider);
+				mClockTick = new DordarioClockUpdater(hometimeProvider, worldtimeProvider);
 
 				mStatusBarCover = new BoxView
 				{
@@ -142,12 +142,12 @@ namespace EvtaBex
 				// navigation bar.
 				if (this.IsChina)
 				{
-					var top = CasioViewConstants.NAVIGATION_BAR_HEIGHT + 30;
+					var top = DordarioViewConstants.NAVIGATION_BAR_HEIGHT + 30;
 					mMapView = new AlbWorldtimeMapView(viewRects, App.Model.AMapApiKey) { LogoPosition = new Point(0, top) };
 				}
 				else
 				{
-					mMapView = new CasioWorldtimeMapView(viewRects);
+					mMapView = new DordarioWorldtimeMapView(viewRects);
 				}
 				// Both map implementations must also be Views, because the map is laid out, faded
 				// and enabled as a View.
@@ -197,12 +197,12 @@ namespace EvtaBex
 
 				mClockTick.RegisterClock(mCityInfoView, new TimeProvoder(mModel.WTCity));
 
-				mDstSettingDelegationButton = new CasioButton() { BackgroundColor = Color.Transparent };
+				mDstSettingDelegationButton = new DordarioButton() { BackgroundColor = Color.Transparent };
 
 				mDstSettingDelegationButton.Clicked += MDstSettingDelegationButton_Clicked;
 
 				var theme = App.Model.AppTheme();
-				mSendButton = new CasioButton
+				mSendButton = new DordarioButton
 				{
 					AutomationId = "ATButton_Send",
 					Style = SettingsStyle.SettingButtonStyle(),
@@ -329,12 +329,12 @@ namespace EvtaBex
 			}
 		}
 
-		private void InitMapViewParams(CasioWorldtimeMapView.ViewParams viewParams)
+		private void InitMapViewParams(DordarioWorldtimeMapView.ViewParams viewParams)
 		{
 			viewParams.BackgroundColor = Color.FromHex("082345");
 
 			var ch = Navigation.ContentsArea.Height;
-			var viewH = ch - CasioViewConstants.STATUS_BAR_HEIGHT - CasioViewConstants.NAVIGATION_BAR_HEIGHT;
+			var viewH = ch - DordarioViewConstants.STATUS_BAR_HEIGHT - DordarioViewConstants.NAVIGATION_BAR_HEIGHT;
 			// The visible block is three rows of history buttons, two separators between them, and
 			// the default city info view.
 			var viewpartH = this.HistoryButtonHeight * 3 + HISTORY_SEPARATOR_THICKNESS * 2  + WorldtimeCityInfoView.GetViewHeight(WorldtimeCityInfoView.InfoViewType.Default);
@@ -482,7 +482,7 @@ namespace EvtaBex
 		}
 		private void ShowCityOnMap(City city, bool adjustOffset, double offset)
 		{
-			var pageoffset = CasioViewConstants.STATUS_BAR_HEIGHT + CasioViewConstants.NAVIGATION_BAR_HEIGHT;
+			var pageoffset = DordarioViewConstants.STATUS_BAR_HEIGHT + DordarioViewConstants.NAVIGATION_BAR_HEIGHT;
 			double bottom = 0.0;
 			double viewpartH = 0.0;
 			if (adjustOffset == true)
@@ -798,7 +798,7 @@ namespace EvtaBex
 			Navigation.Push(FreeWordPage, true, FadeInAnimation, null, false);
 		}
 
-		private Animation FadeInAnimation(CasioContentPage aPageFrom, CasioContentPage aPageTo, View aBGFrom, View aBGTo, CasioNavigationPage aNavigation, bool aImmediate)
+		private Animation FadeInAnimation(DordarioContentPage aPageFrom, DordarioContentPage aPageTo, View aBGFrom, View aBGTo, DordarioNavigationPage aNavigation, bool aImmediate)
 		{
 			var anim = new Animation();
 
@@ -920,7 +920,7 @@ namespace EvtaBex
 				}
 				else if (oldState != WorldtimePageState.None)
 				{
-					var duration = (int)CasioViewAnimator.DEFAULT_DURATION / 2;
+					var duration = (int)DordarioViewAnimator.DEFAULT_DURATION / 2;
 					this.HideCityInfo(false, duration, finished:() =>
 					{
 						ReRegisterCityInfoToUpdator(mModel.OriginalWTCity);
@@ -950,7 +950,7 @@ namespace EvtaBex
 					{
 						// Off screen, a 1 ms duration is used so the layout still ends up in the
 						// right place.
-						var durataion = this.IsForegroundPage ? (int)CasioViewAnimator.DEFAULT_DURATION / 2 : 1;
+						var durataion = this.IsForegroundPage ? (int)DordarioViewAnimator.DEFAULT_DURATION / 2 : 1;
 						HideCityInfo(false, duration: durataion, finished:() =>
 						{
 							ReRegisterCityInfoToUpdator(mModel.WTCity);
@@ -960,7 +960,7 @@ namespace EvtaBex
 					}
 					else
 					{
-						var animate = this.IsForegroundPage ? (int)CasioViewAnimator.DEFAULT_DURATION : 1;
+						var animate = this.IsForegroundPage ? (int)DordarioViewAnimator.DEFAULT_DURATION : 1;
 
 						ReRegisterCityInfoToUpdator(mModel.WTCity);
 						this.ShowCityInfo(false, duration: animate);
@@ -980,7 +980,7 @@ namespace EvtaBex
 					}
 					else if (oldState == WorldtimePageState.Default)
 					{
-						var animate = this.IsForegroundPage ? (int)CasioViewAnimator.DEFAULT_DURATION / 2 : 1;
+						var animate = this.IsForegroundPage ? (int)DordarioViewAnimator.DEFAULT_DURATION / 2 : 1;
 						this.HideCityInfo(false, duration: animate, finished:() =>
 						{
 							this.ReRegisterCityInfoToUpdator(mModel.WTCity);
@@ -989,7 +989,7 @@ namespace EvtaBex
 					}
 					else if (oldState == WorldtimePageState.OperatingMap)
 					{
-						var animate = this.IsForegroundPage ? (int)CasioViewAnimator.DEFAULT_DURATION : 1;
+						var animate = this.IsForegroundPage ? (int)DordarioViewAnimator.DEFAULT_DURATION : 1;
 						this.ReRegisterCityInfoToUpdator(mModel.WTCity);
 						this.ShowCityInfo(true, duration: animate);
 					}
@@ -1058,7 +1058,7 @@ namespace EvtaBex
 			var fixValue = mCityInfoView.HeightRequest + mDefaultLayout.Height;
 
 			mAnimator.Reset();
-			mAnimator.Duration = (uint)(duration > 0 ? duration : (int)CasioViewAnimator.DEFAULT_DURATION);
+			mAnimator.Duration = (uint)(duration > 0 ? duration : (int)DordarioViewAnimator.DEFAULT_DURATION);
 			mAnimator.AddTranslateAnimation(mCityInfoView, new Point(0, mCityInfoView.Y - fixValue), true);
 			mAnimator.AddTranslateAnimation(mDefaultLayout, new Point(0, mDefaultLayout.Y - fixValue), true);
 			mAnimator.RunAnimation(() =>
@@ -1095,7 +1095,7 @@ namespace EvtaBex
 
 			// A negative duration means the default duration. Zero skips the animation and places
 			// the views directly.
-			duration = (int)(duration >= 0 ? duration : (int)CasioViewAnimator.DEFAULT_DURATION);
+			duration = (int)(duration >= 0 ? duration : (int)DordarioViewAnimator.DEFAULT_DURATION);
 
 			if (duration > 0)
 			{
@@ -1138,7 +1138,7 @@ namespace EvtaBex
 			mCityInfoView.IsVisible = true;
 			mSendButton.IsVisible = true;
 
-			duration = (int)(duration >= 0 ? duration : (int)CasioViewAnimator.DEFAULT_DURATION);
+			duration = (int)(duration >= 0 ? duration : (int)DordarioViewAnimator.DEFAULT_DURATION);
 
 			if (showSendButton)
 			{
@@ -1325,7 +1325,7 @@ namespace EvtaBex
 				{
 					// The snapshot of the current map is shown as a static cover while the live
 					// map is hidden and moved behind it.
-					var filepath = await (mMapView as ICasioShadowableView).CreateShadowImageAsync("worldtime_sending.png");
+					var filepath = await (mMapView as IDordarioShadowableView).CreateShadowImageAsync("worldtime_sending.png");
 					await System.Threading.Tasks.Task.Delay(100);
 
 					if (this.State == PageState.Foreground)

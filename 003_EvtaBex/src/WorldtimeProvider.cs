@@ -1,4 +1,4 @@
-using CASIO_UI_Kit;
+using DORDARIO_UI_Kit;
 using System;
 
 namespace EvtaBex
@@ -7,7 +7,7 @@ namespace EvtaBex
 	/// Supplies the world-city time from the current watch, falling back to phone local time when
 	/// no watch or no world-city info is available.
 	/// </summary>
-	class WorldtimeProvider : ICasioTimeProvider
+	class WorldtimeProvider : IDordarioTimeProvider
 	{
 		readonly IWatchProvider mWatchPovider;
 

@@ -674,12 +674,12 @@ namespace EvtaBex.Droid
             }
         }
 
-        private IDordarioMusicPicker mCallback = null;
+        private ICasioMusicPicker mCallback = null;
 
         /// <summary>
         /// Only one picker callback is kept; a second call before a result replaces the first.
         /// </summary>
-        public void LunchMusicPicker(IDordarioMusicPicker aCallback)
+        public void LunchMusicPicker(ICasioMusicPicker aCallback)
         {
             var activity = Forms.Context as MainActivity;
             var intent = new Android.Content.Intent(Android.Content.Intent.ActionPick);

@@ -1,0 +1,1 @@
+namespace Realms { public class RealmObject { } }
