@@ -260,7 +260,7 @@ namespace SyraZo
                         {
                             // 保存済みの可能性を加味して確認する
                             if ((args.ConnectionState == ConnectionState.Connected ||
-                                 args.ConnectionState == ConnectionState.Intermidiate) &&
+                                 args.ConnectionState == ConnectionState.Connecting) &&
                                 GetRegisteredWatch(mNewRegisteredWatchIdentifier) != null)
                             {
                                 // The watch remembered at Connecting is now stored, so it is
@@ -284,7 +284,7 @@ namespace SyraZo
                                 // DigitalAttention; others notify from the watch itself.
                                 if (WatchUtils.IsUseDigitalAttention(watch.WatchModel))
                                 {
-                                    new DigitalAttention(watch.Identifier, args.KindOfConnection).CheckBattery();
+                                    new DigitalAttention(watch.Identifier, args.KindOfConnection, true, true).CheckBattery();
                                 }
                                 else
                                 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SyraZo.Internal;
 using SyraZo.Native;
-using SyraZo.Utils;
 using Xamarin.Forms.Internals;
 
 namespace SyraZo

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SyraZo.Internal;
-using SyraZo.MessagePack;
 using SyraZo.Native;
 using Xamarin.Forms;
 

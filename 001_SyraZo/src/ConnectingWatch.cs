@@ -94,7 +94,7 @@ namespace SyraZo
         public void UpdateWTCityHistoriesOnWrite(uint wtCityNo)
         {
             // Only normal cities are kept in the history; other city types leave it unchanged.
-            if (CityUtils.GetCityType(wtCityNo) != CityConstants.CityType.Normal) // DSTも含めて、通常都市のみ履歴管理
+            if (CityUtils.GetCityType(wtCityNo) != CityConstants.CityType.WTApp) // DSTも含めて、通常都市のみ履歴管理
                 return;
 
             var list = WTCityHistories;
@@ -190,7 +190,7 @@ namespace SyraZo
         internal void NotifyBatteryChargeIfNeeded(KindOfConnection kindOfConnection)
         {
             // 未接続、または、FindMe接続時は処理をスキップ
-            if (kindOfConnection == KindOfConnection.Disconnected ||
+            if (kindOfConnection == KindOfConnection.Unknown ||
                 kindOfConnection == KindOfConnection.FindMe)
                 return;
 

@@ -5,6 +5,10 @@ using Xamarin.Forms;
 
 namespace SyraZo {
 	public class LibraryUtils {
+		public const int MillsPerSecond = 1000;
+		public const int SecondsPerMinute = 60;
+		public const int MinutesPerHour = 60;
+
 		public static LibraryUtils Instance { get; } = new LibraryUtils();
 
 		private readonly Native.ILibraryUtils mLibraryUtils;

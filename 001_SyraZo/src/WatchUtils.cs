@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using SyraZo.Native;
-using static SyraZo.Native.WatchConstants;
+using static SyraZo.WatchConstants;
 
 namespace SyraZo
 {

@@ -376,7 +376,7 @@ namespace SyraZo.Internal
         public override bool IsEnableAutomaticHandSet(HandType handType)
         {
             var motor = GetMotorFromHand(handType);
-            return (motor != null) && (motor.AutomaticHandSetType != AutomaticHandSetType.Disable);
+            return (motor != null) && (motor.AutomaticHandSetType != AutomaticHandSetType.Unsupport);
         }
 
         /// <summary>Write automatic handset preparation.</summary>

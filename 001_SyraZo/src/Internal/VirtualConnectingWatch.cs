@@ -596,7 +596,7 @@ namespace SyraZo.Internal
 
 		private void NotifyOnUpdatedResponse(WatchConstants.GattTarget target, byte[] value)
 		{
-			Log.Debug(Library.TAG, $"VirtualConnectingWatch update characteristic. target={target}, value={LibraryUtils.ToHaxString(value)}");
+			Log.Debug(Library.TAG, $"VirtualConnectingWatch update characteristic. target={target}, value={LibraryUtils.ToHaxString(value, 0)}");
 			var eventArgs = new UpdatedResponseEventArgs
 			{
 				Result = GattResultForCallback,
@@ -677,7 +677,7 @@ namespace SyraZo.Internal
 
 		public override void WriteCharacteristic(WatchConstants.GattTarget target, byte[] value)
 		{
-			Log.Debug(Library.TAG, $"VirtualConnectingWatch write characteristic. target={target}, value={LibraryUtils.ToHaxString(value)}");
+			Log.Debug(Library.TAG, $"VirtualConnectingWatch write characteristic. target={target}, value={LibraryUtils.ToHaxString(value, 0)}");
 			if (target == WatchConstants.GattTarget.LinkCheck)
 			{
 				WriteLinkCheck();
@@ -896,8 +896,8 @@ namespace SyraZo.Internal
 				case HandSetCommandId.SendSetPosition:
 					callbackCommandId = HandSetCommandId.Result;
 					break;
-				case HandSetCommandId.SendStartAutomaticSearch:
-				case HandSetCommandId.SendResumeAutomaticSearch:
+				case HandSetCommandId.StartEachAutomaticSearch:
+				case HandSetCommandId.StartAllAutomaticSearch:
 					callbackCommandId = HandSetCommandId.ResultAutomaticSearchSucceed;
 					break;
 				// Any other command gets only the write response and no later result.
@@ -941,7 +941,7 @@ namespace SyraZo.Internal
 					alarmInfo.Signal = false;
 					almSetting.SetAlarmInfo(m, alarmInfo);
 				}
-				Log.Debug(Library.TAG, $"VirtualConnectingWatch.UpdateAlmSettingValueOnUpdateModeCustomizeSetting() before={LibraryUtils.ToHaxString(oldAlmSettingValue)}, after={LibraryUtils.ToHaxString(almSetting.Value)}");
+				Log.Debug(Library.TAG, $"VirtualConnectingWatch.UpdateAlmSettingValueOnUpdateModeCustomizeSetting() before={LibraryUtils.ToHaxString(oldAlmSettingValue, 0)}, after={LibraryUtils.ToHaxString(almSetting.Value, 0)}");
 				mCharacteristicValue[WatchConstants.GattTarget.AlarmSetting] = almSetting.Value;
 			}
         }

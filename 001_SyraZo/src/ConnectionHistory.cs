@@ -1,0 +1,7 @@
+namespace SyraZo
+{
+    public class ConnectionHistory
+    {
+        public string DumpLogs { get; set; }
+    }
+}

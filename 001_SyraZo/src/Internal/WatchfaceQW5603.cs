@@ -1,0 +1,59 @@
+using System;
+
+namespace SyraZo.Internal
+{
+	/// <summary>Hand and motor layout for OCW-S5000 and OCW-B1200.</summary>
+	internal class WatchfaceQW5603 : Watchface
+	{
+		private static readonly Hand HomeTimeSecondHand = new Hand(HandType.HomeTimeSecond, 60);
+		private static readonly Hand HomeTimeMinuteHand = new Hand(HandType.HomeTimeMinute, 360);
+		private static readonly Hand HomeTimeHour12Hand = new Hand(HandType.HomeTimeHour12, 4320);
+		private static readonly Hand WorldTimeMinuteHand = new Hand(HandType.WorldTimeMinute, 60);
+		private static readonly Hand WorldTimeHour12Hand = new Hand(HandType.WorldTimeHour12, 720);
+		private static readonly Hand DatewheelHand = new Hand(HandType.Datewheel, 31);
+
+		private class HomeTimeSecondMotor : Motor
+		{
+			private Hand[] mHands = new Hand[] { HomeTimeSecondHand };
+			public override Hand[] Hands => mHands;
+			public override int MotorNum => 0;
+			public override void SetSelectHandStep() => Step = MaxStep * 36 / 60;
+		}
+
+		private class HomeTimeMinuteHourMotor : Motor
+		{
+			private Hand[] mHands = new Hand[] { HomeTimeMinuteHand, HomeTimeHour12Hand };
+			public override Hand[] Hands => mHands;
+			public override int MotorNum => 1;
+			public override void SetSelectHandStep() => Step = (int)(MaxStep * (10L * 3600 + 8 * 60) / (12 * 3600));  // 10 hour 8 min.
+		}
+
+		private class WorldTimeMotor : Motor
+		{
+			private Hand[] mHands = new Hand[] { WorldTimeMinuteHand, WorldTimeHour12Hand };
+			public override Hand[] Hands => mHands;
+			public override int MotorNum => 2;
+			public override void SetSelectHandStep() => Step = (int)(MaxStep * (10L * 3600 + 8 * 60) / (12 * 3600));  // 10 hour 8 min.
+		}
+
+		private class DatewheelMotor : Motor
+		{
+			private Hand[] mHands = new Hand[] { DatewheelHand };
+			public override Hand[] Hands => mHands;
+			public override int MotorNum => 3;
+			public override void SetSelectHandStep() => Step = 0;
+			public override void UpdateStandardPositionStep(DateTime htDateTime) => StandardPositionStep = DatewheelHand.RoundStep * (htDateTime.Day - 1) / 31;
+		}
+
+		public WatchfaceQW5603(WatchConstants.WatchModel watchModel) { }
+
+		private Motor[] mMotors = new Motor[]
+		{
+			new HomeTimeSecondMotor(),
+			new HomeTimeMinuteHourMotor(),
+			new WorldTimeMotor(),
+			new DatewheelMotor(),
+		};
+		public override Motor[] Motors => mMotors;
+	}
+}

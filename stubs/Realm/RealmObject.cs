@@ -1,1 +1,0 @@
-namespace Realms { public class RealmObject { } }
