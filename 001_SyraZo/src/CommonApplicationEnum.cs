@@ -11,7 +11,8 @@ namespace SyraZo
         TW,
         KR,
         OTH,
-        Unknown
+        Unknown,
+        HK
     }
     #endregion
 

@@ -25,6 +25,7 @@ namespace SyraZo
             /// 針動作中
             /// </summary>
             MovingHand,
+            NeedToRepairFromWatchSide,
         }
         public enum WatchBrand
         {
@@ -89,6 +90,16 @@ namespace SyraZo
             ECB_10 = 38,
             GMD_B800 = 39,
             GWF_A1000 = 40,
+            QXMJ3 = 41,
+            QXMJ5 = 42,
+            QXMJ6 = 43,
+            QXMJ7 = 44,
+            QXMJ8 = 45,
+            GrawaterVorg = 46,
+            GrawaterTarg = 47,
+            Gbdh1000 = 48,
+            GwB5000 = 49,
+            PremiumMsgMudmaster = 50,
         }
         /// <summary>
         /// Level5ChargeTry and Level5ChargeNow are the two levels that trigger a charge notice in

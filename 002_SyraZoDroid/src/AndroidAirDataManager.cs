@@ -8,6 +8,7 @@ using Com.Dordario.Syrazo.Util;
 using SyraZo.Native;
 using AirData = SyraZo.Native.AirData;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidAirDataManager))]
 namespace SyraZo.Droid
 {
     /// <summary>
@@ -24,8 +25,8 @@ namespace SyraZo.Droid
                 // Only two servers exist in prefs, stored as one boolean: true means AWS, false
                 // means EPOCH.
                 return SyraZoPrefs.IsUseAirDataAWSServer((Context) mServiceWrapper.Service)
-                    ? AirDataServer.AWS
-                    : AirDataServer.EPOCH;
+                    ? AirDataServer.AWS_S3
+                    : AirDataServer.Azure;
             }
             set
             {
@@ -33,10 +34,10 @@ namespace SyraZo.Droid
                 // unchanged.
                 switch (value)
                 {
-                    case AirDataServer.EPOCH:
+                    case AirDataServer.Azure:
                         SyraZoPrefs.SetUseAirDataAWSServer((Context) mServiceWrapper.Service, false);
                         break;
-                    case AirDataServer.AWS:
+                    case AirDataServer.AWS_S3:
                         SyraZoPrefs.SetUseAirDataAWSServer((Context) mServiceWrapper.Service, true);
                         break;
                 }
@@ -125,11 +126,11 @@ namespace SyraZo.Droid
                 }
                 else if (result == FileUploader.Result.SuccessNoUpdate)
                 {
-                    eventArgs.UpdateResult = UpdateResult.NoUpdate;
+                    eventArgs.UpdateResult = UpdateResult.AlreadyUpToDate;
                 }
                 else
                 {
-                    eventArgs.UpdateResult = UpdateResult.Error;
+                    eventArgs.UpdateResult = UpdateResult.Failed;
                 }
 
                 // This runs on whatever thread the native uploader calls back on. It is not
@@ -181,11 +182,11 @@ namespace SyraZo.Droid
             // Keyed by the version object itself. Adding the same instance twice would throw.
             var enableMap = new Dictionary<IAirDataVersion, bool>();
 
-            if (airData == AirData.DstRule)
+            if (airData == AirData.Dst)
             {
                 // The in-memory DST version is always reported as enabled, and it is listed before
                 // the per-device DstIdVersion.
-                var version = SyraZo.Instance.AirData.DstInfo.DstVersion;
+                var version = Com.Dordario.Syrazo.Application.SyraZo.Instance.AirData.DstInfo.DstVersion;
                 if (version != null)
                 {
                     list.Add(version);
@@ -226,7 +227,7 @@ namespace SyraZo.Droid
                     }
                 }
             }
-            else if (airData == AirData.GpsMap)
+            else if (airData == AirData.Map)
             {
                 var version = Com.Dordario.Syrazo.Airdata.Gpsmap.MapVersion.Load(context, device);
                 if (version != null)
@@ -236,7 +237,7 @@ namespace SyraZo.Droid
                     enableMap.Add(version, setting != null && setting.IsEnable);
                 }
             }
-            else if (airData == AirData.GpsSonyFirm)
+            else if (airData == AirData.SonyFirm)
             {
                 var version = Com.Dordario.Syrazo.Airdata.Gpsfirmware.SonyFirmVersion.Load(context, device);
                 if (version != null)
@@ -246,7 +247,7 @@ namespace SyraZo.Droid
                     enableMap.Add(version, setting != null && setting.IsEnable);
                 }
             }
-            else if (airData == AirData.GpsDordarioFirm)
+            else if (airData == AirData.DordarioFirm)
             {
                 var version = Com.Dordario.Syrazo.Airdata.Gpsfirmware.DordarioFirmVersion.Load(context, device);
                 if (version != null)
@@ -256,7 +257,7 @@ namespace SyraZo.Droid
                     enableMap.Add(version, setting != null && setting.IsEnable);
                 }
             }
-            else if (airData == AirData.BleFirm)
+            else if (airData == AirData.BLEFirm)
             {
                 var version = Com.Dordario.Syrazo.Airdata.Blefirmware.BleFirmVersion.Load(context, device);
                 if (version != null)

@@ -12,6 +12,7 @@ using Java.Util;
 using static SyraZo.Native.IBLEManager;
 using NativeConnectionState = SyraZo.Native.ConnectionState;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidBLEManager))]
 namespace SyraZo.Droid
 {
     /// <summary>
@@ -27,10 +28,10 @@ namespace SyraZo.Droid
                 // NeedUpdateOS is reported when the adapter says disabled but the service still
                 // considers Bluetooth enabled; the adapter check must stay first.
                 if (SyraZoUtil.GetBluetoothAdapter(mServiceWrapper.Service).IsEnabled)
-                    return BLEManagerState.On;
+                    return BLEManagerState.Enable;
                 if (GattClientService.IsBluetoothEnabled(mServiceWrapper.Service))
-                    return BLEManagerState.NeedUpdateOS;
-                return BLEManagerState.Off;
+                    return BLEManagerState.Reboot;
+                return BLEManagerState.Disable;
             }
         }
 
@@ -348,7 +349,7 @@ namespace SyraZo.Droid
                 }
                 else
                 {
-                    args.KindOfConnection = KindOfConnection.Undefined;
+                    args.KindOfConnection = KindOfConnection.Unknown;
                 }
                 args.IsDisconnectedForUpdateWatchSoft = nativeArgs.MIsDisconnectedForUpdateWatchSoft;
                 OnConnectionStateUpdated(this, args);
@@ -458,11 +459,11 @@ namespace SyraZo.Droid
                 // Cancel takes priority over progress. Any value of 100 or more counts as
                 // Finished, even when it is above 100.
                 if (canceled)
-                    args.ProgressState = AirDataWriteProgressState.Cancelled;
+                    args.ProgressState = AirDataWriteProgressState.Canceled;
                 else if (progress >= 100)
-                    args.ProgressState = AirDataWriteProgressState.Finished;
+                    args.ProgressState = AirDataWriteProgressState.Completed;
                 else
-                    args.ProgressState = AirDataWriteProgressState.InProgress;
+                    args.ProgressState = AirDataWriteProgressState.Writing;
                 // A negative progress wraps to a large unsigned value in this cast.
                 args.Progress = (uint)progress;
 

@@ -2,6 +2,7 @@ using Android.Content;
 using Com.Dordario.Syrazo.Util;
 using SyraZo.Native;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidBluetoothApiSettings))]
 namespace SyraZo.Droid
 {
     /// <summary>

@@ -23,6 +23,9 @@ using Com.Dordario.Syrazo.Gts;
 using Com.Dordario.Syrazo.Phonefinder;
 using Com.Dordario.Syrazo.Analytics;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidCityData))]
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidFindMeManager))]
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidAnalytics))]
 namespace SyraZo.Droid
 {
     /// <summary>
@@ -33,7 +36,7 @@ namespace SyraZo.Droid
     {
         private readonly ServiceWrapper mServiceWrapper = ServiceWrapper.Instance;
 
-        private readonly SyraZo mSyraZo = SyraZo.Instance;
+        private readonly Com.Dordario.Syrazo.Application.SyraZo mSyraZo = Com.Dordario.Syrazo.Application.SyraZo.Instance;
 
         /// <summary>
         /// Test-location switch and coordinates persist in app preferences, so a value set here
@@ -270,7 +273,7 @@ namespace SyraZo.Droid
                 return new DstPeriod { Type = CityConstants.DstPeriodType.Unknown };
             }
 
-            var dstRules = SyraZo.Instance.AirData.DstInfo.DstRules;
+            var dstRules = Com.Dordario.Syrazo.Application.SyraZo.Instance.AirData.DstInfo.DstRules;
             var dst = dstRules.GetDstRule(cityInfo, null);
             if (dst == null)
             {
@@ -308,7 +311,7 @@ namespace SyraZo.Droid
 
         private PhoneFinderSoundPlayer mPlayingPlayer = null;
 
-        private string DefaultSoundUrl { get { return SyraZo.Instance.FindMeHandler.DefaultSoundFileName; } }
+        private string DefaultSoundUrl { get { return Com.Dordario.Syrazo.Application.SyraZo.Instance.FindMeHandler.DefaultSoundFileName; } }
 
         public FindMeInfo FindMeInfo
         {
@@ -375,7 +378,7 @@ namespace SyraZo.Droid
                 var context = mServiceWrapper.Service;
                 var list = new List<FindMeInfo>();
                 bool existsInvalid = false;
-                foreach (SoundListInfo soundListInfo in SyraZo.Instance.DBHelper.GetMusicList())
+                foreach (SoundListInfo soundListInfo in Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper.GetMusicList())
                 {
                     if (!PhoneFinderSoundPlayer.IsValidMusicUri(context, soundListInfo.FileName))
                     {
@@ -421,7 +424,7 @@ namespace SyraZo.Droid
                     // the FindMeInfo getter always supplies one.
                     duplicate |= currentFindMeInfo.URL.Equals(findMeInfo.URL);
                 }
-                SyraZo.Instance.DBHelper.SaveMusicList(list);
+                Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper.SaveMusicList(list);
                 if ((currentFindMeInfo.SoundType == FindMeSoundType.Music) && !duplicate)
                 {
                     SyraZoPrefs.SetPhoneFinderSoundName(mServiceWrapper.Service, DefaultSoundUrl);
@@ -498,19 +501,19 @@ namespace SyraZo.Droid
 
         public void SendScreenTracker(string screenName)
         {
-            var analytics = SyraZo.Instance.Analytics;
+            var analytics = Com.Dordario.Syrazo.Application.SyraZo.Instance.Analytics;
             analytics.SendScreenTracker(screenName);
         }
 
         public void SendEventTracker(string category, string action, string label, long value)
         {
-            var analytics = SyraZo.Instance.Analytics;
+            var analytics = Com.Dordario.Syrazo.Application.SyraZo.Instance.Analytics;
             analytics.SendEventTracker(category, action, label, value);
         }
 
         public void SendScreenTrackerToFirebase(string screenName, string screenClassOverride)
         {
-            var firebase = SyraZo.Instance.Firebase;
+            var firebase = Com.Dordario.Syrazo.Application.SyraZo.Instance.Firebase;
             if (firebase != null)
             {
                 // Depends on the Forms context being an Activity; the cast throws if it is not.
@@ -520,7 +523,7 @@ namespace SyraZo.Droid
 
         public void SendLogEventToFirebase(string name)
         {
-            var firebase = SyraZo.Instance.Firebase;
+            var firebase = Com.Dordario.Syrazo.Application.SyraZo.Instance.Firebase;
             if (firebase != null)
             {
                 firebase.SendLogEvent(name, null);
@@ -536,7 +539,7 @@ namespace SyraZo.Droid
             get
             {
                 var result = new List<Dictionary<string, string>>();
-                foreach (var log in SyraZo.Instance.DBHelper.WatchConnectionCollectLogList)
+                foreach (var log in Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper.WatchConnectionCollectLogList)
                 {
                     var map = new Dictionary<string, string>();
                     map.Add("v01", log.MWatchId);

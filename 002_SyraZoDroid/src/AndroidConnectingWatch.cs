@@ -101,7 +101,7 @@ namespace SyraZo.Droid
                 // Before authorization completes, the home city is returned only if it was cached
                 // earlier. It is first read from the service, then from the stored WatchInfo. Each
                 // caller gets a copy, so callers cannot alter the cached instance.
-                if (mHTCity == null && this.ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted)
+                if (mHTCity == null && this.ConnectionState != ConnectionState.Connected)
                 {
                     return null;
                 }
@@ -132,7 +132,7 @@ namespace SyraZo.Droid
             {
                 // This has the same cache-then-service-then-WatchInfo order as HTCity. The cache
                 // is reset to null by the city write callbacks.
-                if (mWTCity == null && this.ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted)
+                if (mWTCity == null && this.ConnectionState != ConnectionState.Connected)
                 {
                     return null;
                 }
@@ -260,7 +260,7 @@ namespace SyraZo.Droid
             {
                 // This is ignored unless authorization is complete. true selects the normal
                 // TxPower read schedule and false the long-interval one.
-                if (ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted)
+                if (ConnectionState != ConnectionState.Connected)
                 {
                     return;
                 }
@@ -297,7 +297,7 @@ namespace SyraZo.Droid
             // service reference is kept, so it is reused only until the next authorization
             // replaces it.
             this.mConnectionState = connectionState;
-            if (connectionState == ConnectionState.AuthorizedConnectionIsCompleted)
+            if (connectionState == ConnectionState.Connected)
             {
                 // RSSI and feature-service listeners are attached only when authorization
                 // completes. Requests made earlier fail through the mWatchFeatureService null
@@ -351,14 +351,14 @@ namespace SyraZo.Droid
         /// </summary>
         public override void ReadCharacteristic(WatchConstants.GattTarget target, int unit = -1)
         {
-            if (ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted)
+            if (ConnectionState != ConnectionState.Connected)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
             switch (target)
             {
-                case WatchConstants.GattTarget.BleSetting:
+                case WatchConstants.GattTarget.BLESetting:
                     RequestReadBLESetting();
                     break;
                 case WatchConstants.GattTarget.BasicSetting:
@@ -376,7 +376,7 @@ namespace SyraZo.Droid
                 case WatchConstants.GattTarget.STWTargetTimeSetting:
                     RequestReadSTWTargetTimeSetting();
                     break;
-                case WatchConstants.GattTarget.ProgramTimerSetting:
+                case WatchConstants.GattTarget.ProgramTMRSetting:
                     RequestReadProgramTMRSetting();
                     break;
                 case WatchConstants.GattTarget.STWControl:
@@ -391,7 +391,7 @@ namespace SyraZo.Droid
                 case WatchConstants.GattTarget.SensorSetting:
                     RequestReadSensorSetting();
                     break;
-                case WatchConstants.GattTarget.ReminderNameSetting:
+                case WatchConstants.GattTarget.ReminderName:
                     RequestReadReminderName(unit);
                     break;
                 case WatchConstants.GattTarget.ReminderSetting:
@@ -422,9 +422,9 @@ namespace SyraZo.Droid
         /// </summary>
         public override void WriteCharacteristic(WatchConstants.GattTarget target, byte[] value)
         {
-            if (ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted)
+            if (ConnectionState != ConnectionState.Connected)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
             switch (target)
@@ -432,7 +432,7 @@ namespace SyraZo.Droid
                 case WatchConstants.GattTarget.LinkCheck:
                     WriteLinkCheck();
                     break;
-                case WatchConstants.GattTarget.BleSetting:
+                case WatchConstants.GattTarget.BLESetting:
                     RequestWriteBLESetting(value);
                     break;
                 case WatchConstants.GattTarget.BasicSetting:
@@ -453,7 +453,7 @@ namespace SyraZo.Droid
                 case WatchConstants.GattTarget.STWTargetTimeSetting:
                     RequestWriteSTWTargetTimeSetting(value);
                     break;
-                case WatchConstants.GattTarget.ProgramTimerSetting:
+                case WatchConstants.GattTarget.ProgramTMRSetting:
                     RequestWriteProgramTMRSetting(value);
                     break;
                 case WatchConstants.GattTarget.ExerciseSetting:
@@ -465,7 +465,7 @@ namespace SyraZo.Droid
                 case WatchConstants.GattTarget.SensorSetting:
                     RequestWriteSensorSetting(value);
                     break;
-                case WatchConstants.GattTarget.ReminderNameSetting:
+                case WatchConstants.GattTarget.ReminderName:
                     RequestWriteReminderName(value);
                     break;
                 case WatchConstants.GattTarget.ReminderSetting:
@@ -496,9 +496,9 @@ namespace SyraZo.Droid
         /// </summary>
         public override void WriteEnabledCCCDescriptor(WatchConstants.GattTarget target, bool enabled)
         {
-            if (ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted)
+            if (ConnectionState != ConnectionState.Connected)
             {
-                NotifyOnWriteCCCResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteCCCResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
             switch (target)
@@ -520,13 +520,13 @@ namespace SyraZo.Droid
         /// </summary>
         public override void WriteLinkCheck()
         {
-            WatchConstants.GattResult result = WatchConstants.GattResult.CommandFailed;
+            WatchConstants.GattResult result = WatchConstants.GattResult.Failed;
             RemoteImmediateAlertService alertService = this.mServiceWrapper.Service.ImmediateAlertService;
 
-            if (ConnectionState == ConnectionState.AuthorizedConnectionIsCompleted && alertService != null)
+            if (ConnectionState == ConnectionState.Connected && alertService != null)
             {
                 alertService.WriteAlertLevel(BleConstants.AlertLevel.HighAlert);
-                result = WatchConstants.GattResult.CommandSuccess;
+                result = WatchConstants.GattResult.Success;
             }
 
             NotifyOnWriteResponse(result, WatchConstants.GattTarget.LinkCheck);
@@ -534,9 +534,9 @@ namespace SyraZo.Droid
 
         public override void WriteHTCityDstSetting(CityConstants.DstSetting dstSetting)
         {
-            if (ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted)
+            if (ConnectionState != ConnectionState.Connected)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, WatchConstants.GattTarget.GattTimeCity1);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, WatchConstants.GattTarget.HTCityDstSetting);
                 return;
             }
 
@@ -546,7 +546,7 @@ namespace SyraZo.Droid
                 result =>
                 {
                     this.mHTCity = null;
-                    NotifyOnWriteResponse(result, WatchConstants.GattTarget.GattTimeCity1);
+                    NotifyOnWriteResponse(result, WatchConstants.GattTarget.HTCityDstSetting);
                 });
             
             var deviceType = SyraZoUtil.DeviceType.GetDeviceType(ModelName);
@@ -560,7 +560,7 @@ namespace SyraZo.Droid
             Com.Dordario.Syrazo.Airdata.Dstinfo.CityInfo targetCity = null;
             // The city number is looked up in the air-data list first. An unknown number fails
             // with GattTimeCity2, the same as when not authorized.
-            foreach (Com.Dordario.Syrazo.Airdata.Dstinfo.CityInfo city in SyraZo.Instance.AirData.DstInfo.CityInfoList)
+            foreach (Com.Dordario.Syrazo.Airdata.Dstinfo.CityInfo city in Com.Dordario.Syrazo.Application.SyraZo.Instance.AirData.DstInfo.CityInfoList)
             {
                 if (city.CityNo == cityNo)
                 {
@@ -568,9 +568,9 @@ namespace SyraZo.Droid
                     break;
                 }
             }
-            if (ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted || targetCity == null)
+            if (ConnectionState != ConnectionState.Connected || targetCity == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, WatchConstants.GattTarget.GattTimeCity2);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, WatchConstants.GattTarget.WTCity);
                 return;
             }
 
@@ -578,7 +578,7 @@ namespace SyraZo.Droid
                 result =>
                 {
                     this.mWTCity = null;
-                    NotifyOnWriteResponse(result, WatchConstants.GattTarget.GattTimeCity2);
+                    NotifyOnWriteResponse(result, WatchConstants.GattTarget.WTCity);
                 });
             
             var deviceType = SyraZoUtil.DeviceType.GetDeviceType(ModelName);
@@ -589,9 +589,9 @@ namespace SyraZo.Droid
 
         public override void WriteWT5City(WT5CityInfo wt5CityInfo)
         {
-            if (ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted)
+            if (ConnectionState != ConnectionState.Connected)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, WatchConstants.GattTarget.GattTimeCity2);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, WatchConstants.GattTarget.WTCity);
                 return;
             }
 
@@ -601,7 +601,7 @@ namespace SyraZo.Droid
                 wt5CityInfo.WTCity3 == null || wt5CityInfo.WTCity4 == null || wt5CityInfo.WTCity5 == null)
             {
                 Log.Warn("SyraZo", "WriteWT5City() argument is null.");
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, WatchConstants.GattTarget.GattTimeCity2);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, WatchConstants.GattTarget.WTCity);
                 return;
             }
             else if (!(wt5CityInfo.WTCity1 is AndroidCity) || !(wt5CityInfo.WTCity2 is AndroidCity) || 
@@ -609,7 +609,7 @@ namespace SyraZo.Droid
                 !(wt5CityInfo.WTCity5 is AndroidCity))
             {
                 Log.Warn("SyraZo", "WriteWT5City() WT City instance is unsupported class.");
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, WatchConstants.GattTarget.GattTimeCity2);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, WatchConstants.GattTarget.WTCity);
                 return;
             }
 
@@ -617,7 +617,7 @@ namespace SyraZo.Droid
                 result =>
                 {
                     this.mWTCity = null;
-                    NotifyOnWriteResponse(result, WatchConstants.GattTarget.GattTimeCity2);
+                    NotifyOnWriteResponse(result, WatchConstants.GattTarget.WTCity);
                 });
 
             var deviceType = SyraZoUtil.DeviceType.GetDeviceType(ModelName);
@@ -645,9 +645,9 @@ namespace SyraZo.Droid
 
         public override void WriteSwapHTWTCity()
         {
-            if (ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted)
+            if (ConnectionState != ConnectionState.Connected)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, WatchConstants.GattTarget.GattTimeCityChange);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, WatchConstants.GattTarget.SwapHTWTCity);
                 return;
             }
 
@@ -657,7 +657,7 @@ namespace SyraZo.Droid
                 {
                     this.mHTCity = null;
                     this.mWTCity = null;
-                    NotifyOnWriteResponse(result, WatchConstants.GattTarget.GattTimeCityChange);
+                    NotifyOnWriteResponse(result, WatchConstants.GattTarget.SwapHTWTCity);
                 });
             
             var deviceType = SyraZoUtil.DeviceType.GetDeviceType(ModelName);
@@ -669,9 +669,9 @@ namespace SyraZo.Droid
         //WTの番号を指定して交換する
         public override void WriteSwapHTWTCity(int wtCityNo)
         {
-            if (ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted)
+            if (ConnectionState != ConnectionState.Connected)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, WatchConstants.GattTarget.GattTimeCityChange);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, WatchConstants.GattTarget.SwapHTWTCity);
                 return;
             }
 
@@ -680,7 +680,7 @@ namespace SyraZo.Droid
                 {
                     this.mHTCity = null;
                     this.mWTCity = null;
-                    NotifyOnWriteResponse(result, WatchConstants.GattTarget.GattTimeCityChange);
+                    NotifyOnWriteResponse(result, WatchConstants.GattTarget.SwapHTWTCity);
                 });
 
             var deviceType = SyraZoUtil.DeviceType.GetDeviceType(ModelName);
@@ -693,7 +693,7 @@ namespace SyraZo.Droid
         {
             // This is a no-op when not authorized or when the service has no extend-connecting
             // server.
-            if (ConnectionState != ConnectionState.AuthorizedConnectionIsCompleted)
+            if (ConnectionState != ConnectionState.Connected)
             {
                 return;
             }
@@ -707,11 +707,11 @@ namespace SyraZo.Droid
 
         private void RequestReadBLESetting()
         {
-            WatchConstants.GattTarget target = WatchConstants.GattTarget.BleSetting;
+            WatchConstants.GattTarget target = WatchConstants.GattTarget.BLESetting;
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -731,11 +731,11 @@ namespace SyraZo.Droid
         
         private void RequestWriteBLESetting(byte[] value)
         {
-            WatchConstants.GattTarget target = WatchConstants.GattTarget.BleSetting;
+            WatchConstants.GattTarget target = WatchConstants.GattTarget.BLESetting;
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -754,7 +754,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -778,7 +778,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -797,7 +797,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -821,7 +821,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -840,7 +840,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -864,7 +864,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -883,7 +883,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -902,7 +902,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteCCCResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteCCCResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -928,7 +928,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -956,7 +956,7 @@ namespace SyraZo.Droid
                     value = new byte[valueWithUnit.Length - 1];
                     Array.Copy(valueWithUnit, 1, value, 0, value.Length);
                 }
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandSuccess, target, value);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Success, target, value);
             }
         }
 
@@ -966,7 +966,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -996,7 +996,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1021,7 +1021,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1036,11 +1036,11 @@ namespace SyraZo.Droid
 
         private void RequestReadProgramTMRSetting()
         {
-            WatchConstants.GattTarget target = WatchConstants.GattTarget.ProgramTimerSetting;
+            WatchConstants.GattTarget target = WatchConstants.GattTarget.ProgramTMRSetting;
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1060,11 +1060,11 @@ namespace SyraZo.Droid
 
         private void RequestWriteProgramTMRSetting(byte[] value)
         {
-            WatchConstants.GattTarget target = WatchConstants.GattTarget.ProgramTimerSetting;
+            WatchConstants.GattTarget target = WatchConstants.GattTarget.ProgramTMRSetting;
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1083,7 +1083,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteCCCResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteCCCResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1100,7 +1100,7 @@ namespace SyraZo.Droid
                 enabled ? changedCallback : null
                 );
 
-            NotifyOnWriteCCCResponse(WatchConstants.GattResult.CommandSuccess, target);
+            NotifyOnWriteCCCResponse(WatchConstants.GattResult.Success, target);
         }
 
         private void RequestReadSTWControl()
@@ -1109,7 +1109,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1133,7 +1133,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1157,7 +1157,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1176,7 +1176,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1200,7 +1200,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1219,7 +1219,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1243,7 +1243,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1258,11 +1258,11 @@ namespace SyraZo.Droid
 
         private void RequestReadReminderName(int unit)
         {
-            WatchConstants.GattTarget target = WatchConstants.GattTarget.ReminderNameSetting;
+            WatchConstants.GattTarget target = WatchConstants.GattTarget.ReminderName;
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1281,17 +1281,17 @@ namespace SyraZo.Droid
             }
             else
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandSuccess, target, value);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Success, target, value);
             }
         }
 
         private void RequestWriteReminderName(byte[] value)
         {
-            WatchConstants.GattTarget target = WatchConstants.GattTarget.ReminderNameSetting;
+            WatchConstants.GattTarget target = WatchConstants.GattTarget.ReminderName;
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1309,7 +1309,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1328,7 +1328,7 @@ namespace SyraZo.Droid
             }
             else
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandSuccess, target, value);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Success, target, value);
             }
         }
 
@@ -1338,7 +1338,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1356,7 +1356,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1375,7 +1375,7 @@ namespace SyraZo.Droid
             }
             else
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandSuccess, target, value);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Success, target, value);
             }
         }
 
@@ -1385,7 +1385,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1403,7 +1403,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1422,7 +1422,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1440,7 +1440,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1463,7 +1463,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1481,7 +1481,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1504,7 +1504,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1522,7 +1522,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandFailed, target, null);
+                NotifyOnUpdatedResponse(WatchConstants.GattResult.Failed, target, null);
                 return;
             }
 
@@ -1545,7 +1545,7 @@ namespace SyraZo.Droid
 
             if (this.mWatchFeatureService == null)
             {
-                NotifyOnWriteResponse(WatchConstants.GattResult.CommandFailed, target);
+                NotifyOnWriteResponse(WatchConstants.GattResult.Failed, target);
                 return;
             }
 
@@ -1576,7 +1576,7 @@ namespace SyraZo.Droid
                 return false;
             }
             
-            NotifyOnUpdatedResponse(WatchConstants.GattResult.CommandSuccess, target, value);
+            NotifyOnUpdatedResponse(WatchConstants.GattResult.Success, target, value);
             return true;
         }
 
@@ -1624,7 +1624,7 @@ namespace SyraZo.Droid
             {
                 // The boolean outcome is mapped onto GattResult so city writes report through the
                 // same write event.
-                this.mCallback(success ? WatchConstants.GattResult.CommandSuccess : WatchConstants.GattResult.CommandFailed);
+                this.mCallback(success ? WatchConstants.GattResult.Success : WatchConstants.GattResult.Failed);
             }
         }
 
@@ -1708,7 +1708,7 @@ namespace SyraZo.Droid
                 // access happens on that thread.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    GetAndRemove(this.mReadCallbackMap, WatchConstants.GattTarget.BleSetting)?.Invoke(
+                    GetAndRemove(this.mReadCallbackMap, WatchConstants.GattTarget.BLESetting)?.Invoke(
                             NativeConverter.GetGattResult(status),
                             value);
                 });
@@ -1718,7 +1718,7 @@ namespace SyraZo.Droid
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    GetAndRemove(this.mWriteCallbackMap, WatchConstants.GattTarget.BleSetting)?.Invoke(NativeConverter.GetGattResult(status));
+                    GetAndRemove(this.mWriteCallbackMap, WatchConstants.GattTarget.BLESetting)?.Invoke(NativeConverter.GetGattResult(status));
                 });
             }
 
@@ -1804,7 +1804,7 @@ namespace SyraZo.Droid
                     if (this.mChangeCallbackMap.ContainsKey(WatchConstants.GattTarget.HandSetSetting))
                     {
                         this.mChangeCallbackMap[WatchConstants.GattTarget.HandSetSetting](
-                            WatchConstants.GattResult.CommandSuccess,
+                            WatchConstants.GattResult.Success,
                             value);
                     }
                 });
@@ -1878,7 +1878,7 @@ namespace SyraZo.Droid
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    GetAndRemove(this.mReadCallbackMap, WatchConstants.GattTarget.ProgramTimerSetting)?.Invoke(
+                    GetAndRemove(this.mReadCallbackMap, WatchConstants.GattTarget.ProgramTMRSetting)?.Invoke(
                             NativeConverter.GetGattResult(status),
                             value);
                 });
@@ -1888,7 +1888,7 @@ namespace SyraZo.Droid
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    GetAndRemove(this.mWriteCallbackMap, WatchConstants.GattTarget.ProgramTimerSetting)?.Invoke(NativeConverter.GetGattResult(status));
+                    GetAndRemove(this.mWriteCallbackMap, WatchConstants.GattTarget.ProgramTMRSetting)?.Invoke(NativeConverter.GetGattResult(status));
                 });
             }
 
@@ -1899,7 +1899,7 @@ namespace SyraZo.Droid
                     if (this.mChangeCallbackMap.ContainsKey(WatchConstants.GattTarget.STWControl))
                     {
                         this.mChangeCallbackMap[WatchConstants.GattTarget.STWControl](
-                            WatchConstants.GattResult.CommandSuccess,
+                            WatchConstants.GattResult.Success,
                             value);
                     }
                 });
@@ -1973,7 +1973,7 @@ namespace SyraZo.Droid
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    GetAndRemove(this.mReadCallbackMap, WatchConstants.GattTarget.ReminderNameSetting)?.Invoke(
+                    GetAndRemove(this.mReadCallbackMap, WatchConstants.GattTarget.ReminderName)?.Invoke(
                             NativeConverter.GetGattResult(status),
                             value);
                 });
@@ -1983,7 +1983,7 @@ namespace SyraZo.Droid
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    GetAndRemove(this.mWriteCallbackMap, WatchConstants.GattTarget.ReminderNameSetting)?.Invoke(NativeConverter.GetGattResult(status));
+                    GetAndRemove(this.mWriteCallbackMap, WatchConstants.GattTarget.ReminderName)?.Invoke(NativeConverter.GetGattResult(status));
                 });
             }
 

@@ -4,6 +4,7 @@ using Com.Dordario.Syrazo.Application;
 using Com.Dordario.Syrazo.Gts;
 using Com.Dordario.Syrazo.Util;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidDigitalAttention))]
 namespace SyraZo.Droid
 {
     /// <summary>
@@ -31,7 +32,7 @@ namespace SyraZo.Droid
                 calendar.Add(Java.Util.CalendarField.DayOfMonth, -29);
                 var pastDate = WatchInfo.StatusInfo.GetDateFromTime(calendar.TimeInMillis);
 
-                SyraZoDBHelper db = SyraZo.Instance.DBHelper;
+                SyraZoDBHelper db = Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper;
                 foreach (var status in db.GetWatchStatusList(watchInfo.Device, pastDate, nowDate))
                 {
                     var handTypes = new List<HandType>();
@@ -40,15 +41,15 @@ namespace SyraZo.Droid
                     // ignored.
                     if ((status.AutoHandSetHands & (1 << 0)) != 0)
                     {
-                        handTypes.Add(HandType.Hour);
+                        handTypes.Add(HandType.HomeTimeHour12);
                     }
                     if ((status.AutoHandSetHands & (1 << 1)) != 0)
                     {
-                        handTypes.Add(HandType.Minute);
+                        handTypes.Add(HandType.HomeTimeMinute);
                     }
                     if ((status.AutoHandSetHands & (1 << 2)) != 0)
                     {
-                        handTypes.Add(HandType.Second);
+                        handTypes.Add(HandType.HomeTimeSecond);
                     }
                     
                     list.Add(new DigitalAttentionData

@@ -8,6 +8,7 @@ using Com.Dordario.Syrazo.Firebase;
 using Com.Dordario.Syrazo.Gts;
 using SyraZo.Native;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidGTSManager))]
 namespace SyraZo.Droid
 {
     /// <summary>
@@ -65,8 +66,8 @@ namespace SyraZo.Droid
         {
             get
             {
-                SyraZoDBHelper db = SyraZo.Instance.DBHelper;
-                Firebase firebase = SyraZo.Instance.Firebase;
+                SyraZoDBHelper db = Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper;
+                Firebase firebase = Com.Dordario.Syrazo.Application.SyraZo.Instance.Firebase;
                 
                 var logInfoList = db.AccurateTimeCollectLogList;
                 var enabled = firebase.GetBoolean("accurate_time_collect_enabled");
@@ -147,13 +148,13 @@ namespace SyraZo.Droid
         {
             if (nativeType == OnExtraBleEventListenerChangeTimeZoneType.ChangeCity)
             {
-                return ChangeTimeZoneType.ByWatch;
+                return ChangeTimeZoneType.ChangeCity;
             }
             if (nativeType == OnExtraBleEventListenerChangeTimeZoneType.ChangeUnknown)
             {
-                return ChangeTimeZoneType.Unknown;
+                return ChangeTimeZoneType.ChangeUnknown;
             }
-            return ChangeTimeZoneType.ByApp;
+            return ChangeTimeZoneType.Change;
         }
     }
 }

@@ -7,6 +7,7 @@ using SyraZo.Native;
 using Com.Dordario.Syrazo.Util;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidLibrary))]
 namespace SyraZo.Droid
 {
     public class AndroidLibrary : ILibrary
@@ -44,7 +45,7 @@ namespace SyraZo.Droid
             mLog.Debug("SyraZo", "Library Init() start BindService.");
 
             SyraZoConfig syraZoSyraZoConfig = SyraZoConfig.Load(context);
-            SyraZo.Instance.Init(context, syraZoSyraZoConfig);
+            Com.Dordario.Syrazo.Application.SyraZo.Instance.Init(context, syraZoSyraZoConfig);
 
             SyraZoApplicationApi.SetApplicationApi(SyraZoApplicationApiImpl.Instance);
 

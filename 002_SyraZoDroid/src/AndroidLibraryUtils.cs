@@ -1,5 +1,6 @@
 using SyraZo.Native;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidLibraryUtils))]
 namespace SyraZo.Droid
 {
     public class AndroidLibraryUtils : ILibraryUtils

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SyraZo.Native;
-using SyraZo.Util;
 using Com.Dordario.Syrazo.Application;
 using Com.Dordario.Syrazo.Bluetooth;
 using Com.Dordario.Syrazo.Location;
@@ -9,6 +8,7 @@ using Com.Dordario.Syrazo.Location.Util;
 using Com.Dordario.Syrazo.Util;
 using Java.Lang;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidLocationAndHeightManager))]
 namespace SyraZo.Droid
 {
     /// <summary>
@@ -31,7 +31,7 @@ namespace SyraZo.Droid
 
         private SyraZoDBHelper DBHelper
         {
-            get { return SyraZo.Instance.DBHelper; }
+            get { return Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper; }
         }
 
         #region Location and Height
@@ -54,7 +54,7 @@ namespace SyraZo.Droid
             return infoList;
         }
 
-        private LocationAndHeightInfo ConvertToLocationInfo(int no, LocationAndHeightManager.LocationResultInfo nativeInfo)
+        private LocationAndHeightInfo ConvertToLocationInfo(int no, Com.Dordario.Syrazo.Location.LocationAndHeightManager.LocationResultInfo nativeInfo)
         {
             // Null in gives null out, so callers of the single-record lookups get null when
             // nothing is stored.
@@ -243,7 +243,7 @@ namespace SyraZo.Droid
             mServiceWrapper.Service.LocationAndHeightManager.ExportHistory(identifier);
         }
 
-        private class LocationAndHeightListener : Java.Lang.Object, LocationAndHeightManager.IRequestFinishListener
+        private class LocationAndHeightListener : Java.Lang.Object, Com.Dordario.Syrazo.Location.LocationAndHeightManager.IRequestFinishListener
         {
             readonly AndroidLocationAndHeightManager mOuter;
 
@@ -252,7 +252,7 @@ namespace SyraZo.Droid
                 mOuter = outer;
             }
 
-            public void OnRequestGetLocationFinish(LocationAndHeightManager.LocationResultInfo result)
+            public void OnRequestGetLocationFinish(Com.Dordario.Syrazo.Location.LocationAndHeightManager.LocationResultInfo result)
             {
                 // Results with event 3 are skipped here; success means a latitude was obtained,
                 // since NaN marks a failed fix.

@@ -1,10 +1,10 @@
 using System;
 using Android.Locations;
 using SyraZo.Native;
-using SyraZo.Util;
 using Com.Dordario.Syrazo.Location;
 using Com.Dordario.Syrazo.Util;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidLocationAndHeightSettings))]
 namespace SyraZo.Droid
 {
     /// <summary>

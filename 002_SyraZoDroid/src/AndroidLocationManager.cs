@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Android.Preferences;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidLocationManager))]
 namespace SyraZo.Droid
 {
     /// <summary>
@@ -61,7 +62,7 @@ namespace SyraZo.Droid
                 return new TZLibInfo();
             }
 
-            DstRules dstRules = SyraZo.Instance.AirData.DstInfo.DstRules;
+            DstRules dstRules = Com.Dordario.Syrazo.Application.SyraZo.Instance.AirData.DstInfo.DstRules;
             long[] dstRule = dstRules.GetDstRule(cityInfo, null);
             bool dst = dstRules.IsSummerTime(cityInfo, null, currentTime);
             Log.Debug("SyraZo",
@@ -102,8 +103,8 @@ namespace SyraZo.Droid
             get
             {
                 return mServiceWrapper.Service.LocationSettings.IsEnabled
-                    ? LocationManagerState.On
-                    : LocationManagerState.Off;
+                    ? LocationManagerState.Enable
+                    : LocationManagerState.Disable;
             }
         }
 
@@ -122,8 +123,8 @@ namespace SyraZo.Droid
         public void OnSettingsStateChange(bool enable)
         {
             LocationManagerStateUpdateEventArgs args = new LocationManagerStateUpdateEventArgs();
-            args.LocationManagerState = enable ? LocationManagerState.On
-                                               : LocationManagerState.Off;
+            args.LocationManagerState = enable ? LocationManagerState.Enable
+                                               : LocationManagerState.Disable;
             OnLocationManagerStateUpdated(this, args);
         }
 

@@ -1,6 +1,7 @@
 using SyraZo.Native;
 using Com.Dordario.Syrazo.Util;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidLog))]
 namespace SyraZo.Droid
 {
     /// <summary>
@@ -16,18 +17,18 @@ namespace SyraZo.Droid
         public void Debug(string tag, string message)
         {
             // Tag and message pass through unchanged, with no filtering here.
-            Log.DebugForXamarin(tag, message);
+            Com.Dordario.Syrazo.Util.Log.DebugForXamarin(tag, message);
         }
 
         public void Warn(string tag, string message)
         {
-            Log.WarnForXamarin(tag, message);
+            Com.Dordario.Syrazo.Util.Log.WarnForXamarin(tag, message);
         }
 
         public void Error(string tag, string message)
         {
             var context = Xamarin.Forms.Forms.Context;
-            Log.ErrorForXamarin(tag, message);
+            Com.Dordario.Syrazo.Util.Log.ErrorForXamarin(tag, message);
 
         }
     }

@@ -3,6 +3,7 @@ using Com.Dordario.Syrazo.Application;
 using Com.Dordario.Syrazo.Util;
 using SyraZo.Native;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidPPLAuthenticate))]
 namespace SyraZo.Droid
 {
     /// <summary>
@@ -50,12 +51,12 @@ namespace SyraZo.Droid
         {
             if (serial == null)
             {
-                return PPLSerialStatus.None;
+                return PPLSerialStatus.Incomplete;
             }
             
             // Any non-null serial other than "NG", including an empty string, counts as Success.
             return serial == "NG"
-                ? PPLSerialStatus.Error
+                ? PPLSerialStatus.Failed
                 : PPLSerialStatus.Success;
         }
 
@@ -69,7 +70,7 @@ namespace SyraZo.Droid
                 OnAuthenticateFinished(this, new OnAuthenticateFinishedEventArgs
                 {
                     Identifier = identifier,
-                    ResultStatus = PPLSerialStatus.None
+                    ResultStatus = PPLSerialStatus.Incomplete
                 });
             }
             else

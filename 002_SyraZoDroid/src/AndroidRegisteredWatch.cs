@@ -87,7 +87,7 @@ namespace SyraZo.Droid
                     var wtDstCityInfo = CityReaderWriter.GetWTCity(WatchInfo);
                     if (wtDstCityInfo == null)
                     {
-                        var cityInfo = SyraZo.Instance.AirData.DstInfo.UtcCityInfo;
+                        var cityInfo = Com.Dordario.Syrazo.Application.SyraZo.Instance.AirData.DstInfo.UtcCityInfo;
                         mWTCity = new AndroidCity(cityInfo);
                     }
                     else
@@ -221,7 +221,7 @@ namespace SyraZo.Droid
         protected override byte[] GetDisplayBinaryData(WatchConstants.DisplayDataType type)
         {
             byte[] result = null;
-            if (type == WatchConstants.DisplayDataType.Analytics)
+            if (type == WatchConstants.DisplayDataType.GoogleAnalytics)
             {
                 result = WatchInfo.GetTransGoogleAnalyticsData();
             }
@@ -230,10 +230,10 @@ namespace SyraZo.Droid
                 var displayCache = WatchInfo.RemoteValueCacheForDisplay;
                 switch (type)
                 {
-                    case WatchConstants.DisplayDataType.Version:
+                    case WatchConstants.DisplayDataType.AirDataVersionInformation:
                         result = displayCache.Get(BleConstants.GattUuid.DordarioWatchFeaturesService, BleConstants.GattUuid.DordarioVersionInformation);
                         break;
-                    case WatchConstants.DisplayDataType.ModuleId:
+                    case WatchConstants.DisplayDataType.ModuleID:
                         result = displayCache.Get(BleConstants.GattUuid.DordarioWatchFeaturesService, BleConstants.GattUuid.DordarioModuleId);
                         break;
                 }

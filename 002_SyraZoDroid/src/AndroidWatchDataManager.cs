@@ -14,6 +14,7 @@ using Java.IO;
 using NativeWatchDataManager = SyraZo.Native.IWatchDataManager;
 using NativeWatchData = SyraZo.Native.WatchData;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidWatchDataManager))]
 namespace SyraZo.Droid
 {
     /// <summary>
@@ -49,7 +50,7 @@ namespace SyraZo.Droid
             {
                 // Converts the store's log list into a fresh .NET list on every read, so a caller
                 // can change the result without touching the store.
-                var jList = SyraZo.Instance.DBHelper.GetLogList(1);
+                var jList = Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper.GetLogList(1);
                 var dotNetList = new List<string>();
                 foreach (var jObject in jList)
                 {
@@ -116,7 +117,7 @@ namespace SyraZo.Droid
         {
             switch (watchData)
             {
-                case NativeWatchData.Cep:
+                case NativeWatchData.CEP:
                     return SyraZoPrefs.IsCEPDataAutoDownloadEnabled(mServiceWrapper.Service);
             }
             return false;
@@ -126,7 +127,7 @@ namespace SyraZo.Droid
         {
             switch (watchData)
             {
-                case NativeWatchData.Cep:
+                case NativeWatchData.CEP:
                     SyraZoPrefs.SetCEPDataAutoDownloadEnabled(mServiceWrapper.Service, enable);
                     break;
             }
@@ -141,7 +142,7 @@ namespace SyraZo.Droid
             {
                 // connectingWatch is false here, so the completed event carries a null Watch,
                 // because there is no matching connected device to report.
-                NotifyOnWatchDataTransmitCompleted(false, watchData, false, Native.WatchDataCannotTransmitReason.NotSpecified);
+                NotifyOnWatchDataTransmitCompleted(false, watchData, false, Native.WatchDataCannotTransmitReason.Unknown);
                 return;
             }
 
@@ -157,16 +158,16 @@ namespace SyraZo.Droid
                     break;
                 // Course needs a group name; with a null group this case does not match, and the
                 // request falls to the default branch and is reported as failed.
-                case NativeWatchData.Course when group != null:
+                case NativeWatchData.CourseDataAndPOI when group != null:
                     StartCourseDataTransmit(device, group);
                     break;
-                case NativeWatchData.Cep:
+                case NativeWatchData.CEP:
                     StartCEPDataTransmit(device);
                     break;
                 default:
                     // Unsupported kinds still raise a completed event with Success false, so a
                     // caller waiting for completion is not left hanging.
-                    NotifyOnWatchDataTransmitCompleted(true, watchData, false, Native.WatchDataCannotTransmitReason.NotSpecified);
+                    NotifyOnWatchDataTransmitCompleted(true, watchData, false, Native.WatchDataCannotTransmitReason.Unknown);
                     break;
             }
         }
@@ -212,7 +213,7 @@ namespace SyraZo.Droid
         /// </summary>
         public void StartDownloadWatchData(NativeWatchData watchData)
         {
-            if (watchData == NativeWatchData.Cep)
+            if (watchData == NativeWatchData.CEP)
             {
                 CEPFileUploader.UploadForceAsync(
                     mServiceWrapper.Service,
@@ -246,14 +247,14 @@ namespace SyraZo.Droid
         {
             var list = new List<string>();
 
-            if (watchData == NativeWatchData.Cep)
+            if (watchData == NativeWatchData.CEP)
             {
                 foreach (var name in CEPData.GetCEPFileNames(mServiceWrapper.Service))
                 {
                     list.Add(name);
                 }
             }
-            else if (watchData == NativeWatchData.Course)
+            else if (watchData == NativeWatchData.CourseDataAndPOI)
             {
                 foreach (var file in CourseData.GetCourseAndPOIFiles(group))
                 {
@@ -265,7 +266,7 @@ namespace SyraZo.Droid
                 var nativeWatchData = NativeConverter.GetNativeWatchData(watchData);
                 if (nativeWatchData != null)
                 {
-                    foreach (var name in SyraZo.Instance.DBHelper.GetWatchDataNameList(nativeWatchData))
+                    foreach (var name in Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper.GetWatchDataNameList(nativeWatchData))
                     {
                         list.Add(name);
                     }
@@ -276,12 +277,12 @@ namespace SyraZo.Droid
 
         public void DeleteTransmittedData(NativeWatchData watchData, string fileName, string group)
         {
-            if (watchData == NativeWatchData.Cep)
+            if (watchData == NativeWatchData.CEP)
             {
                 // Cep files are not deleted one by one; any file name still clears all Cep data.
                 CEPData.DeleteAllData(mServiceWrapper.Service);
             }
-            else if (watchData == NativeWatchData.Course)
+            else if (watchData == NativeWatchData.CourseDataAndPOI)
             {
                 // The name is resolved against the course directory itself, and the group argument
                 // is not used here.
@@ -292,18 +293,18 @@ namespace SyraZo.Droid
                 var nativeWatchData = NativeConverter.GetNativeWatchData(watchData);
                 if (nativeWatchData != null)
                 {
-                    SyraZo.Instance.DBHelper.DeleteWatchData(fileName, nativeWatchData);
+                    Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper.DeleteWatchData(fileName, nativeWatchData);
                 }
             }
         }
 
         public void DeleteAllTransmittedData(NativeWatchData watchData, string group)
         {
-            if (watchData == NativeWatchData.Cep)
+            if (watchData == NativeWatchData.CEP)
             {
                 CEPData.DeleteAllData(mServiceWrapper.Service);
             }
-            else if (watchData == NativeWatchData.Course)
+            else if (watchData == NativeWatchData.CourseDataAndPOI)
             {
                 CourseData.DeleteAllData(group);
             }
@@ -313,9 +314,9 @@ namespace SyraZo.Droid
                 if (nativeWatchData != null)
                 {
                     // Deletes each stored entry by name, one at a time.
-                    foreach (var file in SyraZo.Instance.DBHelper.GetWatchDataNameList(nativeWatchData))
+                    foreach (var file in Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper.GetWatchDataNameList(nativeWatchData))
                     {
-                        SyraZo.Instance.DBHelper.DeleteWatchData(file, nativeWatchData);
+                        Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper.DeleteWatchData(file, nativeWatchData);
                     }
                 }
             }
@@ -331,7 +332,7 @@ namespace SyraZo.Droid
             var nativeWatchData = NativeConverter.GetNativeWatchData(watchData);
             if (nativeWatchData != null)
             {
-                var info = SyraZo.Instance.DBHelper.GetWatchDataInfo(fileName, nativeWatchData);
+                var info = Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper.GetWatchDataInfo(fileName, nativeWatchData);
                 if (info != null)
                 {
                     watchDataInfo.Value = info.GetData();
@@ -349,11 +350,11 @@ namespace SyraZo.Droid
             var nativeWatchData = NativeConverter.GetNativeWatchData(watchData);
             if (nativeWatchData != null)
             {
-                var info = SyraZo.Instance.DBHelper.GetWatchDataInfo(fileName, nativeWatchData);
+                var info = Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper.GetWatchDataInfo(fileName, nativeWatchData);
                 if (info != null)
                 {
                     info.SetData(watchDataInfo.Value);
-                    SyraZo.Instance.DBHelper.InsertOrUpdateWatchDataInfo(info);
+                    Com.Dordario.Syrazo.Application.SyraZo.Instance.DBHelper.InsertOrUpdateWatchDataInfo(info);
                 }
             }
         }
@@ -361,7 +362,7 @@ namespace SyraZo.Droid
         public List<string> GetWatchDataGroupList(NativeWatchData watchData)
         {
             List<string> list = new List<string>();
-            if (watchData == NativeWatchData.Course)
+            if (watchData == NativeWatchData.CourseDataAndPOI)
             {
                 foreach (var group in CourseData.GroupList)
                 {
@@ -386,14 +387,14 @@ namespace SyraZo.Droid
                     {
                         WatchData = watchData,
                         Success = false,
-                        Reason = Native.WatchDataCannotTransmitReason.NotSpecified,
+                        Reason = Native.WatchDataCannotTransmitReason.Unknown,
                     });
                 return;
             }
 
             switch (watchData)
             {
-                case NativeWatchData.Course:
+                case NativeWatchData.CourseDataAndPOI:
                     DeleteCourseData(device);
                     break;
 
@@ -404,7 +405,7 @@ namespace SyraZo.Droid
                         {
                             WatchData = watchData,
                             Success = false,
-                            Reason = Native.WatchDataCannotTransmitReason.NotSpecified,
+                            Reason = Native.WatchDataCannotTransmitReason.Unknown,
                         });
                     break;
             }
@@ -441,7 +442,7 @@ namespace SyraZo.Droid
             // A route is sent to whichever watch is connected; there is no identifier to check.
             if (device == null)
             {
-                NotifyOnWatchDataTransmitCompleted(false, NativeWatchData.Course, false, Native.WatchDataCannotTransmitReason.NotSpecified);
+                NotifyOnWatchDataTransmitCompleted(false, NativeWatchData.CourseDataAndPOI, false, Native.WatchDataCannotTransmitReason.Unknown);
             }
             else
             {
@@ -545,7 +546,7 @@ namespace SyraZo.Droid
             if (server == null)
             {
                 Log.Warn("SyraZo", "StartSplitDataTransmit() not found ConvoyDataReceiveServer.");
-                NotifyOnWatchDataTransmitCompleted(true, watchData, false, Native.WatchDataCannotTransmitReason.NotSpecified);
+                NotifyOnWatchDataTransmitCompleted(true, watchData, false, Native.WatchDataCannotTransmitReason.Unknown);
                 return;
             }
 
@@ -567,7 +568,7 @@ namespace SyraZo.Droid
             if (type == null)
             {
                 Log.Warn("SyraZo", $"StartSplitDataTransmit() unsupported WatchData type. type={watchData}");
-                NotifyOnWatchDataTransmitCompleted(true, watchData, false, Native.WatchDataCannotTransmitReason.NotSpecified);
+                NotifyOnWatchDataTransmitCompleted(true, watchData, false, Native.WatchDataCannotTransmitReason.Unknown);
                 return;
             }
             // Abort means a timeout ends the transfer instead of retrying.
@@ -652,7 +653,7 @@ namespace SyraZo.Droid
                     WatchData = NativeConverter.GetWatchData(nativeWatchData),
                     Group = null,
                     ProgressState = canceled ? Native.WatchDataTransmitProgressState.Canceled :
-                                    progress < 100 ? Native.WatchDataTransmitProgressState.Progressing : Native.WatchDataTransmitProgressState.WaitingForAck,
+                                    progress < 100 ? Native.WatchDataTransmitProgressState.Transmitting : Native.WatchDataTransmitProgressState.Completed,
                     Progress = (uint)progress,
                 });
         }

@@ -7,7 +7,7 @@ using static Com.Dordario.Syrazo.Location.CountryJudgmentServer;
 using Com.Dordario.Syrazo.Util;
 using Com.Dordario.Syrazo.Gts;
 using Java.Util;
-using WatchConstants;
+using static SyraZo.WatchConstants;
 using SyraZo.Native;
 
 namespace SyraZo.Droid
@@ -31,76 +31,76 @@ namespace SyraZo.Droid
         public static WatchModel GetWatchModel(SyraZoUtil.DeviceType deviceType)
         {
             if (deviceType == SyraZoUtil.DeviceType.DordarioEqb700)
-                return WatchConstants.WatchModel.DordarioEqb700;
+                return WatchConstants.WatchModel.EQB_700;
             if (deviceType == SyraZoUtil.DeviceType.DordarioEqb501)
-                return WatchConstants.WatchModel.DordarioEqb501;
+                return WatchConstants.WatchModel.EQB_501;
             if (deviceType == SyraZoUtil.DeviceType.SheenShb100)
-                return WatchModel.SheenShb100;
+                return WatchModel.SHB_100;
             if (deviceType == SyraZoUtil.DeviceType.SheenShb200)
-                return WatchModel.SheenShb200;
+                return WatchModel.SHB_200;
             if (deviceType == SyraZoUtil.DeviceType.DordarioStb1000)
-                return WatchModel.DordarioStb1000;
+                return WatchModel.STB_1000;
             if (deviceType == SyraZoUtil.DeviceType.Gpw2000)
-                return WatchModel.Gpw2000;
+                return WatchModel.GPW_2000;
             if (deviceType == SyraZoUtil.DeviceType.GstB100)
-                return WatchModel.GstB100;
+                return WatchModel.GST_B100;
             if (deviceType == SyraZoUtil.DeviceType.MrgG2000)
-                return WatchModel.MrgG2000;
+                return WatchModel.MRG_G2000;
             if (deviceType == SyraZoUtil.DeviceType.MrgB1000)
-                return WatchModel.MrgB1000;
+                return WatchModel.MRG_B1000;
             if (deviceType == SyraZoUtil.DeviceType.MtgB1000)
-                return WatchModel.MtgB1000;
+                return WatchModel.MTG_B1000;
             
             if (deviceType == SyraZoUtil.DeviceType.Gba800)
-                return WatchModel.Gba800;
+                return WatchModel.GBA_800;
             if (deviceType == SyraZoUtil.DeviceType.BsaB100)
-                return WatchModel.BsaB100;
+                return WatchModel.BSA_B100;
             if (deviceType == SyraZoUtil.DeviceType.Gbd800)
-                return WatchModel.Gbd800;
+                return WatchModel.GBD_800;
             if (deviceType == SyraZoUtil.DeviceType.GmaB800)
-                return WatchModel.GmaB800;
+                return WatchModel.GMA_B800;
             if (deviceType == SyraZoUtil.DeviceType.OcwG2000)
-                return WatchModel.OcwG2000;
+                return WatchModel.OCW_G2000;
             if (deviceType == SyraZoUtil.DeviceType.OcwS4000)
-                return WatchModel.OcwS4000;
+                return WatchModel.OCW_S4000;
             if (deviceType == SyraZoUtil.DeviceType.OcwT3000)
-                return WatchModel.OcwT3000;
+                return WatchModel.OCW_T3000;
             if (deviceType == SyraZoUtil.DeviceType.LiwB1000)
-                return WatchModel.LiwB1000;
+                return WatchModel.LIW_B1000;
             if (deviceType == SyraZoUtil.DeviceType.GprB1000)
-                return WatchModel.GprB1000;
+                return WatchModel.GPR_B1000;
             if (deviceType == SyraZoUtil.DeviceType.GmwB5000)
-                return WatchModel.GmwB5000;
+                return WatchModel.GMW_B5000;
             if (deviceType == SyraZoUtil.DeviceType.GwB5600)
-                return WatchModel.GwB5600;
+                return WatchModel.GW_B5600;
             if (deviceType == SyraZoUtil.DeviceType.GrB100)
-                return WatchModel.GrB100;
+                return WatchModel.GR_B100;
             if (deviceType == SyraZoUtil.DeviceType.Ecb800)
-                return WatchModel.Ecb800;
+                return WatchModel.ECB_800;
             if (deviceType == SyraZoUtil.DeviceType.Ecb900)
-                return WatchModel.Ecb900;
+                return WatchModel.ECB_900;
             if (deviceType == SyraZoUtil.DeviceType.GstB200)
-                return WatchModel.GstB200;
+                return WatchModel.GST_B200;
             if (deviceType == SyraZoUtil.DeviceType.GmcB100)
-                return WatchModel.GmcB100;
+                return WatchModel.GMC_B100;
             if (deviceType == SyraZoUtil.DeviceType.GgB100)
-                return WatchModel.GgB100;
+                return WatchModel.GG_B100;
             if (deviceType == SyraZoUtil.DeviceType.PrtB50)
-                return WatchModel.PrtB50;
+                return WatchModel.PRT_B50;
             if (deviceType == SyraZoUtil.DeviceType.GwrB1000)
-                return WatchModel.GwrB1000;
+                return WatchModel.GWR_B1000;
             if (deviceType == SyraZoUtil.DeviceType.OcwT200)
-                return WatchModel.OcwT200;
+                return WatchModel.OCW_T200;
             if (deviceType == SyraZoUtil.DeviceType.OcwS5000)
-                return WatchModel.OcwS5000;
+                return WatchModel.OCW_S5000;
             if (deviceType == SyraZoUtil.DeviceType.OcwB1200)
-                return WatchModel.OcwB1200;
+                return WatchModel.OCW_B1200;
             if (deviceType == SyraZoUtil.DeviceType.Eqb1000)
-                return WatchModel.Eqb1000;
+                return WatchModel.EQB_1000;
             if (deviceType == SyraZoUtil.DeviceType.OcwB1300)
-                return WatchModel.OcwB1300;
+                return WatchModel.OCW_B1300;
             if (deviceType == SyraZoUtil.DeviceType.OcwB1400)
-                return WatchModel.OcwB1400;
+                return WatchModel.OCW_B1400;
             return WatchModel.Unknown;
         }
 
@@ -113,77 +113,77 @@ namespace SyraZo.Droid
         {
             switch (watchModel)
             {
-                case WatchModel.DordarioStb1000:
+                case WatchModel.STB_1000:
                     return SyraZoUtil.DeviceType.DordarioStb1000;
-                case WatchModel.DordarioEqb501:
+                case WatchModel.EQB_501:
                     return SyraZoUtil.DeviceType.DordarioEqb501;
-                case WatchModel.DordarioEqb600:
+                case WatchModel.EQB_600:
                     return SyraZoUtil.DeviceType.DordarioEqb600;
-                case WatchModel.DordarioEqb700:
+                case WatchModel.EQB_700:
                     return SyraZoUtil.DeviceType.DordarioEqb700;
-                case WatchModel.SheenShb100:
+                case WatchModel.SHB_100:
                     return SyraZoUtil.DeviceType.SheenShb100;
-                case WatchModel.SheenShb200:
+                case WatchModel.SHB_200:
                     return SyraZoUtil.DeviceType.SheenShb200;
-                case WatchModel.Gpw2000:
+                case WatchModel.GPW_2000:
                     return SyraZoUtil.DeviceType.Gpw2000;
-                case WatchModel.GstB100:
+                case WatchModel.GST_B100:
                     return SyraZoUtil.DeviceType.GstB100;
-                case WatchModel.MrgG2000:
+                case WatchModel.MRG_G2000:
                     return SyraZoUtil.DeviceType.MrgG2000;
-                case WatchModel.MrgB1000:
+                case WatchModel.MRG_B1000:
                     return SyraZoUtil.DeviceType.MrgB1000;
-                case WatchModel.MtgB1000:
+                case WatchModel.MTG_B1000:
                     return SyraZoUtil.DeviceType.MtgB1000;
-                case WatchModel.Gba800:
+                case WatchModel.GBA_800:
                     return SyraZoUtil.DeviceType.Gba800;
-                case WatchModel.BsaB100:
+                case WatchModel.BSA_B100:
                     return SyraZoUtil.DeviceType.BsaB100;
-                case WatchModel.Gbd800:
+                case WatchModel.GBD_800:
                     return SyraZoUtil.DeviceType.Gbd800;
-                case WatchModel.GmaB800:
+                case WatchModel.GMA_B800:
                     return SyraZoUtil.DeviceType.GmaB800;
-                case WatchModel.OcwG2000:
+                case WatchModel.OCW_G2000:
                     return SyraZoUtil.DeviceType.OcwG2000;
-                case WatchModel.OcwS4000:
+                case WatchModel.OCW_S4000:
                     return SyraZoUtil.DeviceType.OcwS4000;
-                case WatchModel.OcwT3000:
+                case WatchModel.OCW_T3000:
                     return SyraZoUtil.DeviceType.OcwT3000;
-                case WatchModel.LiwB1000:
+                case WatchModel.LIW_B1000:
                     return SyraZoUtil.DeviceType.LiwB1000;
-                case WatchModel.GprB1000:
+                case WatchModel.GPR_B1000:
                     return SyraZoUtil.DeviceType.GprB1000;
-                case WatchModel.GmwB5000:
+                case WatchModel.GMW_B5000:
                     return SyraZoUtil.DeviceType.GmwB5000;
-                case WatchModel.GwB5600:
+                case WatchModel.GW_B5600:
                     return SyraZoUtil.DeviceType.GwB5600;
-                case WatchModel.GrB100:
+                case WatchModel.GR_B100:
                     return SyraZoUtil.DeviceType.GrB100;
-                case WatchModel.Ecb800:
+                case WatchModel.ECB_800:
                     return SyraZoUtil.DeviceType.Ecb800;
-                case WatchModel.Ecb900:
+                case WatchModel.ECB_900:
                     return SyraZoUtil.DeviceType.Ecb900;
-                case WatchModel.GstB200:
+                case WatchModel.GST_B200:
                     return SyraZoUtil.DeviceType.GstB200;
-                case WatchModel.GmcB100:
+                case WatchModel.GMC_B100:
                     return SyraZoUtil.DeviceType.GmcB100;
-                case WatchModel.GgB100:
+                case WatchModel.GG_B100:
                     return SyraZoUtil.DeviceType.GgB100;
-                case WatchModel.PrtB50:
+                case WatchModel.PRT_B50:
                     return SyraZoUtil.DeviceType.PrtB50;
-                case WatchModel.GwrB1000:
+                case WatchModel.GWR_B1000:
                     return SyraZoUtil.DeviceType.GwrB1000;
-                case WatchModel.OcwT200:
+                case WatchModel.OCW_T200:
                     return SyraZoUtil.DeviceType.OcwT200;
-                case WatchModel.OcwS5000:
+                case WatchModel.OCW_S5000:
                     return SyraZoUtil.DeviceType.OcwS5000;
-                case WatchModel.OcwB1200:
+                case WatchModel.OCW_B1200:
                     return SyraZoUtil.DeviceType.OcwB1200;
-                case WatchModel.Eqb1000:
+                case WatchModel.EQB_1000:
                     return SyraZoUtil.DeviceType.Eqb1000;
-                case WatchModel.OcwB1300:
+                case WatchModel.OCW_B1300:
                     return SyraZoUtil.DeviceType.OcwB1300;
-                case WatchModel.OcwB1400:
+                case WatchModel.OCW_B1400:
                     return SyraZoUtil.DeviceType.OcwB1400;
                     
                 default:
@@ -230,19 +230,19 @@ namespace SyraZo.Droid
                 case 5:
                     return isNewConnect ? SyraZo.Native.KindOfConnection.NewConnect : SyraZo.Native.KindOfConnection.Reconnect;
                 case 2:
-                    return SyraZo.Native.KindOfConnection.AutoReconnect;
+                    return SyraZo.Native.KindOfConnection.FindMe;
                 case 3:
-                    return SyraZo.Native.KindOfConnection.WithoutAutoRecovery;
+                    return SyraZo.Native.KindOfConnection.AutoTimeConnect;
                 case 4:
-                    return SyraZo.Native.KindOfConnection.DirectDriveReconnectBle;
+                    return SyraZo.Native.KindOfConnection.GetTimeConnect;
                 case 6:
-                    return SyraZo.Native.KindOfConnection.DirectDriveReconnect;
+                    return SyraZo.Native.KindOfConnection.Stopwatch;
                 case -2:
-                    return SyraZo.Native.KindOfConnection.DirectDriveReconnectClassic;
+                    return SyraZo.Native.KindOfConnection.LocationPoint;
                 case 7:
-                    return SyraZo.Native.KindOfConnection.QwReconnect;
+                    return SyraZo.Native.KindOfConnection.LocationIndicator;
                 case 8:
-                    return SyraZo.Native.KindOfConnection.DordarioGoNoAutoReconnect;
+                    return SyraZo.Native.KindOfConnection.MissionLog;
                 default:
                     return SyraZo.Native.KindOfConnection.Unknown;
             }
@@ -256,19 +256,19 @@ namespace SyraZo.Droid
         public static AirData GetAirData(Com.Dordario.Syrazo.Airdata.AirData.Type nativeAirDataType)
         {
             if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.DstInfo)
-                return AirData.DstInfo;
+                return AirData.Dst;
             if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.LeapSecond)
                 return AirData.LeapSecond;
             if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.WatchSoft)
-                return AirData.WatchSoftware;
+                return AirData.WatchSoft;
             if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.Map)
                 return AirData.Map;
             if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.SonyFirm)
-                return AirData.SonyFirmware;
+                return AirData.SonyFirm;
             if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.DordarioFirm)
-                return AirData.DordarioFirmware;
+                return AirData.DordarioFirm;
             if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.BleFirm)
-                return AirData.BleFirmware;
+                return AirData.BLEFirm;
 
             throw new NotImplementedException("unknown AirData type: " + nativeAirDataType);
         }
@@ -278,19 +278,19 @@ namespace SyraZo.Droid
         /// </summary>
         public static Com.Dordario.Syrazo.Airdata.AirData.Type GetNativeAirData(AirData airData)
         {
-            if (airData == AirData.DstInfo)
+            if (airData == AirData.Dst)
                 return Com.Dordario.Syrazo.Airdata.AirData.Type.DstInfo;
             if (airData == AirData.LeapSecond)
                 return Com.Dordario.Syrazo.Airdata.AirData.Type.LeapSecond;
-            if (airData == AirData.WatchSoftware)
+            if (airData == AirData.WatchSoft)
                 return Com.Dordario.Syrazo.Airdata.AirData.Type.WatchSoft;
             if (airData == AirData.Map)
                 return Com.Dordario.Syrazo.Airdata.AirData.Type.Map;
-            if (airData == AirData.SonyFirmware)
+            if (airData == AirData.SonyFirm)
                 return Com.Dordario.Syrazo.Airdata.AirData.Type.SonyFirm;
-            if (airData == AirData.DordarioFirmware)
+            if (airData == AirData.DordarioFirm)
                 return Com.Dordario.Syrazo.Airdata.AirData.Type.DordarioFirm;
-            if (airData == AirData.BleFirmware)
+            if (airData == AirData.BLEFirm)
                 return Com.Dordario.Syrazo.Airdata.AirData.Type.BleFirm;
 
             throw new NotImplementedException("unknown AirData type: " + airData);
@@ -396,25 +396,25 @@ namespace SyraZo.Droid
         /// Any unlisted library type falls back to LogAndPointMemory and not to an error, so an
         /// unknown type cannot be told apart from a real LogAndPointMemory record.
         /// </summary>
-        public static SyraZo.Native.WatchData GetWatchData(WatchDataManager.WatchDataType nativeWatchData)
+        public static SyraZo.Native.WatchData GetWatchData(Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType nativeWatchData)
         {
-            if (nativeWatchData == WatchDataManager.WatchDataType.Split)
+            if (nativeWatchData == Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.Split)
                 return SyraZo.Native.WatchData.Split;
-            if (nativeWatchData == WatchDataManager.WatchDataType.SplitSingle)
+            if (nativeWatchData == Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.SplitSingle)
                 return SyraZo.Native.WatchData.SplitSingle;
-            if (nativeWatchData == WatchDataManager.WatchDataType.LapSingle)
+            if (nativeWatchData == Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.LapSingle)
                 return SyraZo.Native.WatchData.LapSingle;
-            if (nativeWatchData == WatchDataManager.WatchDataType.Exercise)
+            if (nativeWatchData == Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.Exercise)
                 return SyraZo.Native.WatchData.Exercise;
-            if (nativeWatchData == WatchDataManager.WatchDataType.LogAndPointMemory)
+            if (nativeWatchData == Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.LogAndPointMemory)
                 return SyraZo.Native.WatchData.LogAndPointMemory;
-            if (nativeWatchData == WatchDataManager.WatchDataType.Cep)
-                return SyraZo.Native.WatchData.Cep;
-            if (nativeWatchData == WatchDataManager.WatchDataType.Course)
-                return SyraZo.Native.WatchData.Course;
-            if (nativeWatchData == WatchDataManager.WatchDataType.ExerciseQw5594)
-                return SyraZo.Native.WatchData.ExerciseQw5594;
-            if (nativeWatchData == WatchDataManager.WatchDataType.Altitude)
+            if (nativeWatchData == Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.Cep)
+                return SyraZo.Native.WatchData.CEP;
+            if (nativeWatchData == Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.Course)
+                return SyraZo.Native.WatchData.CourseDataAndPOI;
+            if (nativeWatchData == Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.ExerciseQw5594)
+                return SyraZo.Native.WatchData.ExerciseQW5594;
+            if (nativeWatchData == Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.Altitude)
                 return SyraZo.Native.WatchData.Altitude;
 
             return SyraZo.Native.WatchData.LogAndPointMemory;
@@ -424,26 +424,26 @@ namespace SyraZo.Droid
         /// Returns null for any value with no branch, so the caller must handle null before passing
         /// the result to the library.
         /// </summary>
-        public static WatchDataManager.WatchDataType GetNativeWatchData(SyraZo.Native.WatchData watchData)
+        public static Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType GetNativeWatchData(SyraZo.Native.WatchData watchData)
         {
             if (watchData == SyraZo.Native.WatchData.Split)
-                return WatchDataManager.WatchDataType.Split;
+                return Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.Split;
             if (watchData == SyraZo.Native.WatchData.SplitSingle)
-                return WatchDataManager.WatchDataType.SplitSingle;
+                return Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.SplitSingle;
             if (watchData == SyraZo.Native.WatchData.LapSingle)
-                return WatchDataManager.WatchDataType.LapSingle;
+                return Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.LapSingle;
             if (watchData == SyraZo.Native.WatchData.Exercise)
-                return WatchDataManager.WatchDataType.Exercise;
+                return Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.Exercise;
             if (watchData == SyraZo.Native.WatchData.LogAndPointMemory)
-                return WatchDataManager.WatchDataType.LogAndPointMemory;
-            if (watchData == SyraZo.Native.WatchData.Cep)
-                return WatchDataManager.WatchDataType.Cep;
-            if (watchData == SyraZo.Native.WatchData.Course)
-                return WatchDataManager.WatchDataType.Course;
-            if (watchData == SyraZo.Native.WatchData.ExerciseQw5594)
-                return WatchDataManager.WatchDataType.ExerciseQw5594;
+                return Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.LogAndPointMemory;
+            if (watchData == SyraZo.Native.WatchData.CEP)
+                return Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.Cep;
+            if (watchData == SyraZo.Native.WatchData.CourseDataAndPOI)
+                return Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.Course;
+            if (watchData == SyraZo.Native.WatchData.ExerciseQW5594)
+                return Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.ExerciseQw5594;
             if (watchData == SyraZo.Native.WatchData.Altitude)
-                return WatchDataManager.WatchDataType.Altitude;
+                return Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType.Altitude;
             
             return null;
         }
@@ -601,13 +601,13 @@ namespace SyraZo.Droid
         public static CountryCode GetCountryCode(CountryType nativeCountryCode)
         {
             if (nativeCountryCode == CountryType.Cn)
-                return CountryCode.China;
+                return CountryCode.CN;
             if (nativeCountryCode == CountryType.Tw)
-                return CountryCode.Taiwan;
+                return CountryCode.TW;
             if (nativeCountryCode == CountryType.Kr)
-                return CountryCode.Korean;
+                return CountryCode.KR;
             if (nativeCountryCode == CountryType.Oth)
-                return CountryCode.Others;
+                return CountryCode.OTH;
             return CountryCode.Unknown;
         }
 
@@ -619,13 +619,13 @@ namespace SyraZo.Droid
         {
             switch (countryCode)
             {
-                case CountryCode.China:
+                case CountryCode.CN:
                     return CountryType.Cn;
-                case CountryCode.Taiwan:
+                case CountryCode.TW:
                     return CountryType.Tw;
-                case CountryCode.Korean:
+                case CountryCode.KR:
                     return CountryType.Kr;
-                case CountryCode.Others:
+                case CountryCode.OTH:
                     return CountryType.Oth;
             }
 

@@ -19,6 +19,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Com.Dordario.Syrazo.Command;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyraZo.Droid.AndroidStatusData))]
 namespace SyraZo.Droid
 {
     // デリゲート定義
@@ -34,11 +35,11 @@ namespace SyraZo.Droid
     internal delegate void OnAirDataCannotUpdated(BluetoothDevice device, AirData.Type dataType, int reasonOnConvoy);
     internal delegate void OnAirDataProgressUpdated(BluetoothDevice device, AirData.Type dataType, int progress, bool canceled);
     internal delegate void OnAirDataUpdateCompleted(BluetoothDevice device, AirData.Type dataType, bool success);
-    internal delegate void OnWatchDataTransmitAsked(BluetoothDevice device, WatchDataManager.WatchDataType watchDataType);
-    internal delegate void OnWatchDataTransmitProgressUpdated(BluetoothDevice device, WatchDataManager.WatchDataType watchDataType, int progress, bool canceled);
-    internal delegate void OnWatchDataTransmitCompleted(BluetoothDevice device, WatchDataManager.WatchDataType watchDataType, bool success, bool showPopup, int reasonOnConvoy, byte[] data);
-    internal delegate void OnWatchDataDeleteCompleted(BluetoothDevice device, WatchDataManager.WatchDataType watchDataType, bool success, int reasonOnConvoy);
-    internal delegate void OnWatchDataTransmitNoData(BluetoothDevice device, WatchDataManager.WatchDataType watchDataType);
+    internal delegate void OnWatchDataTransmitAsked(BluetoothDevice device, Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType watchDataType);
+    internal delegate void OnWatchDataTransmitProgressUpdated(BluetoothDevice device, Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType watchDataType, int progress, bool canceled);
+    internal delegate void OnWatchDataTransmitCompleted(BluetoothDevice device, Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType watchDataType, bool success, bool showPopup, int reasonOnConvoy, byte[] data);
+    internal delegate void OnWatchDataDeleteCompleted(BluetoothDevice device, Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType watchDataType, bool success, int reasonOnConvoy);
+    internal delegate void OnWatchDataTransmitNoData(BluetoothDevice device, Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType watchDataType);
     internal delegate void OnLogHeaderDataReceived(BluetoothDevice device, IList<GattClientService.WatchDataUserInterfaceBase.LogHeaderDataInfo> logHeaderDataList);
     internal delegate void OnLogAndPointMemoryDataReceived(BluetoothDevice device, IList<GattClientService.WatchDataUserInterfaceBase.LogDataInfo> logDataList, IList<GattClientService.WatchDataUserInterfaceBase.PointMemoryDataInfo> pointMemoryDataList);
     internal delegate void OnMissionLogReceived(BluetoothDevice device, sbyte commandId, Java.Util.Calendar endDateAndTime);
@@ -375,7 +376,7 @@ namespace SyraZo.Droid
 
             // WatchDataUserInterface implements
 
-            public override void OnWatchDataTransmitAsked(BluetoothDevice device, WatchDataManager.WatchDataType watchDataType)
+            public override void OnWatchDataTransmitAsked(BluetoothDevice device, Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType watchDataType)
             {
                 // 呼び元が制御しきれないので初発以外のチェックを行う
                 if (!Forms.IsInitialized) return;
@@ -384,7 +385,7 @@ namespace SyraZo.Droid
                     mOuterClass.OnWatchDataTransmitAskedEvent(device, watchDataType);
                 });
             }
-            public override void OnWatchDataTransmitProgressUpdated(BluetoothDevice device, WatchDataManager.WatchDataType watchDataType, int progress, bool canceled)
+            public override void OnWatchDataTransmitProgressUpdated(BluetoothDevice device, Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType watchDataType, int progress, bool canceled)
             {
                 // 呼び元が制御しきれないので初発以外のチェックを行う
                 if (!Forms.IsInitialized) return;
@@ -393,7 +394,7 @@ namespace SyraZo.Droid
                     mOuterClass.OnWatchDataTransmitProgressUpdatedEvent(device, watchDataType, progress, canceled);
                 });
             }
-            public override void OnWatchDataTransmitCompleted(BluetoothDevice device, WatchDataManager.WatchDataType watchDataType, bool success, bool showPopup, int reasonOnConvoy, byte[] data)
+            public override void OnWatchDataTransmitCompleted(BluetoothDevice device, Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType watchDataType, bool success, bool showPopup, int reasonOnConvoy, byte[] data)
             {
                 // 呼び元が制御しきれないので初発以外のチェックを行う
                 if (!Forms.IsInitialized) return;
@@ -403,7 +404,7 @@ namespace SyraZo.Droid
                     mOuterClass.OnWatchDataTransmitCompletedEvent(device, watchDataType, success, showPopup, reasonOnConvoy, data);
                 });
             }
-            public override void OnWatchDataDeleteCompleted(BluetoothDevice device, WatchDataManager.WatchDataType watchDataType, bool success, int reasonOnConvoy)
+            public override void OnWatchDataDeleteCompleted(BluetoothDevice device, Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType watchDataType, bool success, int reasonOnConvoy)
             {
                 // 呼び元が制御しきれないので初発以外のチェックを行う
                 if (!Forms.IsInitialized) return;
@@ -412,7 +413,7 @@ namespace SyraZo.Droid
                     mOuterClass.OnWatchDataDeleteCompletedEvent(device, watchDataType, success, reasonOnConvoy);
                 });
             }
-            public override void OnWatchDataTransmitNoData(BluetoothDevice device, WatchDataManager.WatchDataType watchDataType)
+            public override void OnWatchDataTransmitNoData(BluetoothDevice device, Com.Dordario.Syrazo.Application.WatchDataManager.WatchDataType watchDataType)
             {
                 // 呼び元が制御しきれないので初発以外のチェックを行う
                 if (!Forms.IsInitialized) return;

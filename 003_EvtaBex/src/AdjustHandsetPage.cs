@@ -20,16 +20,16 @@ namespace EvtaBex
         /// </summary>
         private static readonly Dictionary<HandMoveLevel, ImageSource> mBackImages = new Dictionary<HandMoveLevel, ImageSource>
         {
-            { HandMoveLevel.STANDARD, ImageSource.FromFile( "cmn_button_backward_1" ) },
-            { HandMoveLevel.SLOW,     ImageSource.FromFile( "cmn_button_backward_2" ) },
-            { HandMoveLevel.FAST,     ImageSource.FromFile( "cmn_button_backward_3" ) },
+            { HandMoveLevel.Level1, ImageSource.FromFile( "cmn_button_backward_1" ) },
+            { HandMoveLevel.Level2,     ImageSource.FromFile( "cmn_button_backward_2" ) },
+            { HandMoveLevel.Level3,     ImageSource.FromFile( "cmn_button_backward_3" ) },
         };
 
         private static readonly Dictionary<HandMoveLevel, ImageSource> mForeImages = new Dictionary<HandMoveLevel, ImageSource>
         {
-            { HandMoveLevel.STANDARD, ImageSource.FromFile( "cmn_button_forward_1" ) },
-            { HandMoveLevel.SLOW,     ImageSource.FromFile( "cmn_button_forward_2" ) },
-            { HandMoveLevel.FAST,     ImageSource.FromFile( "cmn_button_forward_3" ) },
+            { HandMoveLevel.Level1, ImageSource.FromFile( "cmn_button_forward_1" ) },
+            { HandMoveLevel.Level2,     ImageSource.FromFile( "cmn_button_forward_2" ) },
+            { HandMoveLevel.Level3,     ImageSource.FromFile( "cmn_button_forward_3" ) },
         };
 
         /// <summary>
@@ -40,23 +40,23 @@ namespace EvtaBex
         {
             switch( aWatchModel )
             {
-                case WatchModel.GMW_BZ5000:
+                case WatchModel.QXMJ3:
                 {
                     return new AdjustHandsetPageQXMJ3();
                 }
-                case WatchModel.GA_B2100:
+                case WatchModel.QXMJ5:
                 {
                     return new AdjustHandsetPageQXMJ5();
                 }
-                case WatchModel.MRG_LP:
+                case WatchModel.QXMJ6:
                 {
                     return new AdjustHandsetPageQXMJ6();
                 }
-                case WatchModel.GST_B500:
+                case WatchModel.QXMJ7:
                 {
                     return new AdjustHandsetPageQXMJ7();
                 }
-                case WatchModel.GA_B10000:
+                case WatchModel.QXMJ8:
                 {
                     return new AdjustHandsetPageQXMJ8();
                 }
@@ -420,8 +420,8 @@ namespace EvtaBex
         protected void BackForeButton_Up( object aSender, EventArgs aArg )
         {
             this.mModel.StopMoveHand();
-            this.mBackButton.Source = mBackImages[HandMoveLevel.STANDARD];
-            this.mForeButton.Source = mForeImages[HandMoveLevel.STANDARD];
+            this.mBackButton.Source = mBackImages[HandMoveLevel.Level1];
+            this.mForeButton.Source = mForeImages[HandMoveLevel.Level1];
         }
 
         /// <summary>
@@ -462,7 +462,7 @@ namespace EvtaBex
 
             switch( aArg.Result )
             {
-                case GattResult._SUCCEED:
+                case GattResult.Success:
                 {
                     Log.Debug( "", "AdjustHandsetPage.OnHandSetInitialized() : call to TransitViewMode(DisplayMode.Default)" );
                     this.TransitViewMode( DisplayMode.Default );
@@ -522,7 +522,7 @@ namespace EvtaBex
             this.mPendingAPI = false;
             this.NavigationBar.IsWaiting = false;
 
-            if( aArg.Result != GattResult._SUCCEED )
+            if( aArg.Result != GattResult.Success )
             {
                 await this.DisplayWriteResponseAlert( aArg.Result );
                 Log.Debug( "", "AdjustHandsetPage.OnWatchPrepareAutomaticHandSetCompleted() : call to TransitViewMode(DisplayMode.Default)" );
@@ -576,7 +576,7 @@ namespace EvtaBex
                 return;
             }
 
-            if( aArg.Result == GattResult._SUCCEED )
+            if( aArg.Result == GattResult.Success )
             {
                 Log.Debug( "", "AdjustHandsetPage.OnWatchEnterHandSetModeCompleted() : call to TransitViewMode(DisplayMode.Adjusting)" );
                 this.TransitViewMode( DisplayMode.Adjusting );
@@ -650,7 +650,7 @@ namespace EvtaBex
                 return;
             }
 
-            if( aArg.Result != GattResult._SUCCEED )
+            if( aArg.Result != GattResult.Success )
             {
                 this.NavigationBar.IsWaiting = false;
 
@@ -658,7 +658,7 @@ namespace EvtaBex
                 {
                     // _TIMEOUT gets the detection-error message. Every other failure gets a
                     // generic retry message.
-                    if( aArg.Result == GattResult._TIMEOUT )
+                    if( aArg.Result == GattResult.Failed )
                     {
                         await this.DisplayAlert( this.Title, AppResources.the_hand_postion_detection_error, AppResources.ok );
                     }
@@ -904,8 +904,8 @@ namespace EvtaBex
                         this.NavigationBar.LeftText                   = AppResources.done;
                         this.NavigationBar.IsWaiting                  = false;
                         this.Navigation.IsUserInteractionEnable = true;
-                        this.mBackButton.Source                = mBackImages[HandMoveLevel.STANDARD];
-                        this.mForeButton.Source                = mForeImages[HandMoveLevel.STANDARD];
+                        this.mBackButton.Source                = mBackImages[HandMoveLevel.Level1];
+                        this.mForeButton.Source                = mForeImages[HandMoveLevel.Level1];
 
                         if( lLastMode == DisplayMode.Adjusting )
                         {
@@ -965,8 +965,8 @@ namespace EvtaBex
                             this.mWatchView.ChangeAdjustHandMode( lDisplayModeTuple.mWatchMode );
                             this.mWatchView.TranslationY = this.mReferenceYZoomed - this.mReferenceYNormal;
                             this.mWatchView.Scale        = 1.3;
-                            this.mBackButton.Source      = mBackImages[HandMoveLevel.STANDARD];
-                            this.mForeButton.Source      = mForeImages[HandMoveLevel.STANDARD];
+                            this.mBackButton.Source      = mBackImages[HandMoveLevel.Level1];
+                            this.mForeButton.Source      = mForeImages[HandMoveLevel.Level1];
                             this.mBackFore.IsVisible   = true;
                             this.mDescriptionLabel.IsVisible = true;
                             this.mSendButton.TranslationY    = this.mSendButton.HeightRequest;

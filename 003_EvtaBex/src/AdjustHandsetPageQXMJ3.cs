@@ -17,16 +17,16 @@ namespace EvtaBex
         // HandTable
         //============================================================
         private readonly HandTuple[] mHandTable = new HandTuple[] {
-                                                                    new HandTuple(AppResources.hands_1_5,HandType.Second,WatchView.WatchMode.AdjustHand_Execute_Hand1),
-                                                                    new HandTuple(AppResources.hands_2_3_4_7,HandType.EnumHourHandForAdjustHand,WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_7),
-                                                                    new HandTuple(AppResources.hands_2_3_4_7,HandType.Minute,WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_7),
-                                                                    new HandTuple(AppResources.hands_2_3_4_7,HandType.Hour,WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_7),
-                                                                    new HandTuple(AppResources.hands_1_5,HandType.Lcd,WatchView.WatchMode.AdjustHand_Execute_Hand5),
-                                                                    new HandTuple(AppResources.hands_6_8_9,HandType.FourteenHourHand,WatchView.WatchMode.AdjustHand_Execute_Hand6_8_9),
-                                                                    new HandTuple(AppResources.hands_2_3_4_7,HandType.CAL,WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_7),
-                                                                    new HandTuple(AppResources.hands_6_8_9,HandType.SunriseSunsetHour,WatchView.WatchMode.AdjustHand_Execute_Hand6_8_9),
-                                                                    new HandTuple(AppResources.hands_6_8_9,HandType.SunriseSunsetMinute,WatchView.WatchMode.AdjustHand_Execute_Hand6_8_9),
-                                                                    new HandTuple(string.Empty,HandType.TwelveHourHand,WatchView.WatchMode.AdjustHand_Execute_Hand10),
+                                                                    new HandTuple(AppResources.hands_1_5,HandType.Function1,WatchView.WatchMode.AdjustHand_Execute_Hand1),
+                                                                    new HandTuple(AppResources.hands_2_3_4_7,HandType.HomeTimeHour24,WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_7),
+                                                                    new HandTuple(AppResources.hands_2_3_4_7,HandType.HomeTimeMinute,WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_7),
+                                                                    new HandTuple(AppResources.hands_2_3_4_7,HandType.HomeTimeHour12,WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_7),
+                                                                    new HandTuple(AppResources.hands_1_5,HandType.Datewheel,WatchView.WatchMode.AdjustHand_Execute_Hand5),
+                                                                    new HandTuple(AppResources.hands_6_8_9,HandType.WorldTimeHour24,WatchView.WatchMode.AdjustHand_Execute_Hand6_8_9),
+                                                                    new HandTuple(AppResources.hands_2_3_4_7,HandType.HomeTimeSecond,WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_7),
+                                                                    new HandTuple(AppResources.hands_6_8_9,HandType.WorldTimeHour12,WatchView.WatchMode.AdjustHand_Execute_Hand6_8_9),
+                                                                    new HandTuple(AppResources.hands_6_8_9,HandType.WorldTimeMinute,WatchView.WatchMode.AdjustHand_Execute_Hand6_8_9),
+                                                                    new HandTuple(string.Empty,HandType.FunctionDisc1,WatchView.WatchMode.AdjustHand_Execute_Hand10),
                                                                   };
 
         //============================================================

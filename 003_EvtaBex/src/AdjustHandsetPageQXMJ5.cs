@@ -27,15 +27,15 @@ namespace EvtaBex
         /// </summary>
         private readonly HandTuple[] mHandTable =
         {
-            new HandTuple(AppResources.hands_1_5, HandType.SHORT, WatchView.WatchMode.AdjustHand_Execute_Hand1),
-            new HandTuple(AppResources.hands_2_3_4_6, HandType.DAY_INDICATOR, WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6),   // 2
-            new HandTuple(AppResources.hands_2_3_4_6, HandType.ACME_HOUR, WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6),    // 3
-            new HandTuple(AppResources.hands_2_3_4_6, HandType.ACME_MINUTE, WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6),    // 4
-            new HandTuple(AppResources.hands_1_5, HandType.SMALL, WatchView.WatchMode.AdjustHand_Execute_Hand5),              // 5
-            new HandTuple(AppResources.hands_2_3_4_6, HandType.HOUR, WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6), // 6
-            new HandTuple(AppResources.hands_7_8_9, HandType.MINUTE, WatchView.WatchMode.AdjustHand_Execute_Hand7_8_9),    // 7
-            new HandTuple(AppResources.hands_7_8_9, HandType.ACME_SECOND, WatchView.WatchMode.AdjustHand_Execute_Hand7_8_9),    // 8
-            new HandTuple(AppResources.hands_7_8_9, HandType.SECOND, WatchView.WatchMode.AdjustHand_Execute_Hand7_8_9),    // 9
+            new HandTuple(AppResources.hands_1_5, HandType.Function1, WatchView.WatchMode.AdjustHand_Execute_Hand1),
+            new HandTuple(AppResources.hands_2_3_4_6, HandType.HomeTimeSecond, WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6),   // 2
+            new HandTuple(AppResources.hands_2_3_4_6, HandType.HomeTimeHour12, WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6),    // 3
+            new HandTuple(AppResources.hands_2_3_4_6, HandType.HomeTimeMinute, WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6),    // 4
+            new HandTuple(AppResources.hands_1_5, HandType.Datewheel, WatchView.WatchMode.AdjustHand_Execute_Hand5),              // 5
+            new HandTuple(AppResources.hands_2_3_4_6, HandType.HomeTimeHour24, WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6), // 6
+            new HandTuple(AppResources.hands_7_8_9, HandType.WorldTimeMinute, WatchView.WatchMode.AdjustHand_Execute_Hand7_8_9),    // 7
+            new HandTuple(AppResources.hands_7_8_9, HandType.WorldTimeHour12, WatchView.WatchMode.AdjustHand_Execute_Hand7_8_9),    // 8
+            new HandTuple(AppResources.hands_7_8_9, HandType.WorldTimeHour24, WatchView.WatchMode.AdjustHand_Execute_Hand7_8_9),    // 9
         };
 
         public AdjustHandsetPageQXMJ5()

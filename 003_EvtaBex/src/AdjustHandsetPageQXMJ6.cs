@@ -14,31 +14,31 @@ namespace EvtaBex
         // 針列一覧
         private readonly HandTuple[] mHandTable = new HandTuple[]{
             new HandTuple(AppResources.hands_1_5,
-                          HandType.SECOND2,
+                          HandType.Function1,
                           WatchView.WatchMode.AdjustHand_Execute_Hand1),
             new HandTuple(AppResources.hands_2_3_4_6,
-                          HandType.SECOND,
+                          HandType.HomeTimeSecond,
                           WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6),
             new HandTuple(AppResources.hands_2_3_4_6,
-                          HandType.MINUTE,
+                          HandType.HomeTimeMinute,
                           WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6),
             new HandTuple(AppResources.hands_2_3_4_6,
-                          HandType.HOUR,
+                          HandType.HomeTimeHour12,
                           WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6),
             new HandTuple(AppResources.hands_1_5,
-                          HandType.DAY,
+                          HandType.Datewheel,
                           WatchView.WatchMode.AdjustHand_Execute_Hand5),
             new HandTuple(AppResources.hands_2_3_4_6,
-                          HandType.SS,
+                          HandType.HomeTimeHour24,
                           WatchView.WatchMode.AdjustHand_Execute_Hand2_3_4_6),
             new HandTuple(AppResources.hands_7_8_9,
-                          HandType.SUBSIDIARY_2nd,
+                          HandType.WorldTimeMinute,
                           WatchView.WatchMode.AdjustHand_Execute_Hand7_8_9),
             new HandTuple(AppResources.hands_7_8_9,
-                          HandType.R1H,
+                          HandType.WorldTimeHour12,
                           WatchView.WatchMode.AdjustHand_Execute_Hand7_8_9),
             new HandTuple(AppResources.hands_7_8_9,
-                          HandType.R24,
+                          HandType.WorldTimeHour24,
                           WatchView.WatchMode.AdjustHand_Execute_Hand7_8_9),
         };
 
@@ -68,7 +68,7 @@ namespace EvtaBex
             IDordarioTheme theme = App.Model.AppTheme();
 
             // 時計画像を作成
-            mWatchView = WatchView.Create(WatchConstants.WatchModel.QX_MJ6, WatchView.WatchMode.AdjustHand);
+            mWatchView = WatchView.Create(WatchConstants.WatchModel.QXMJ6, WatchView.WatchMode.AdjustHand);
             AbsoluteLayout.SetLayoutFlags(mWatchView, AbsoluteLayoutFlags.XProportional);
             // The watch body is centred on the reference line by lifting it half its height;
             // aReferenceY is the vertical middle of the drawing, not its top.

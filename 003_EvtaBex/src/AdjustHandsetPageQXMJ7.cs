@@ -1,12 +1,5 @@
 using SyraZo;
-using SyraZo.Battery;
-using SyraZo.Dst;
 using SyraZo.Native;
-using SyraZo.Reminder;
-using SyraZo.Wave;
-using SyraZo.WorldCity;
-using SyraZo.WorldTime;
-using SyraZo.Emergency;
 using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
@@ -29,10 +22,10 @@ namespace EvtaBex
         /// </summary>
         private readonly HandTuple[] mHandTable = new HandTuple[]
         {
-            new HandTuple(Resx.AppResources.hands_1_2_3, HandType.Hour, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_3),
-            new HandTuple(Resx.AppResources.hands_1_2_3, HandType.Minute, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_3),
-            new HandTuple(Resx.AppResources.hands_1_2_3, HandType.Second, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_3),
-            new HandTuple("",                            HandType.FirstRound, WatchView.WatchMode.AdjustHand_Execute_Hand4),
+            new HandTuple(Resx.AppResources.hands_1_2_3, HandType.HomeTimeHour12, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_3),
+            new HandTuple(Resx.AppResources.hands_1_2_3, HandType.HomeTimeMinute, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_3),
+            new HandTuple(Resx.AppResources.hands_1_2_3, HandType.HomeTimeSecond, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_3),
+            new HandTuple("",                            HandType.Datewheel, WatchView.WatchMode.AdjustHand_Execute_Hand4),
         };
 
         public AdjustHandsetPageQXMJ7() : base ()
@@ -48,7 +41,7 @@ namespace EvtaBex
             var aTheme = App.Model.AppTheme();
 
             // 時計
-            mWatchView = WatchView.Create(WatchConstants.WatchModel.QXMJ7000, WatchView.WatchMode.AdjustHand);
+            mWatchView = WatchView.Create(WatchConstants.WatchModel.QXMJ7, WatchView.WatchMode.AdjustHand);
             AbsoluteLayout.SetLayoutFlags(mWatchView, AbsoluteLayoutFlags.XProportional);
             // Puts the watch body's vertical centre on aReferenceY.
             var aWatchMarginTop = aReferenceY - mWatchView.BODY_HEIGHT / 2;

@@ -18,15 +18,15 @@ namespace EvtaBex
 		/// </summary>
 		readonly HandTuple[] mHandTable =
 		{
-			new HandTuple(AppResources.hands_1_2_6, HandType.HandleA, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_6),
-			new HandTuple(AppResources.hands_1_2_6, HandType.HandleD, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_6),
-			new HandTuple(AppResources.hands_3_4_5_7, HandType.HourHand, WatchView.WatchMode.AdjustHand_Execute_Hand3_4_5_7),
-			new HandTuple(AppResources.hands_3_4_5_7, HandType.MinuteHand, WatchView.WatchMode.AdjustHand_Execute_Hand3_4_5_7),
-			new HandTuple(AppResources.hands_3_4_5_7, HandType.SecondHand, WatchView.WatchMode.AdjustHand_Execute_Hand3_4_5_7),
-			new HandTuple(AppResources.hands_1_2_6, HandType.HandleB, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_6),
-			new HandTuple(AppResources.hands_3_4_5_7, HandType.IndependentSecondHand, WatchView.WatchMode.AdjustHand_Execute_Hand3_4_5_7),
-			new HandTuple(AppResources.hands_8_9, HandType.SubHandTypeHand, WatchView.WatchMode.AdjustHand_Execute_Hand8),
-			new HandTuple(AppResources.hands_8_9, HandType.SubTimerCircleHand, WatchView.WatchMode.AdjustHand_Execute_Hand9)
+			new HandTuple(AppResources.hands_1_2_6, HandType.WorldTimeMinute, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_6),
+			new HandTuple(AppResources.hands_1_2_6, HandType.WorldTimeHour12, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_6),
+			new HandTuple(AppResources.hands_3_4_5_7, HandType.HomeTimeHour12, WatchView.WatchMode.AdjustHand_Execute_Hand3_4_5_7),
+			new HandTuple(AppResources.hands_3_4_5_7, HandType.HomeTimeMinute, WatchView.WatchMode.AdjustHand_Execute_Hand3_4_5_7),
+			new HandTuple(AppResources.hands_3_4_5_7, HandType.HomeTimeSecond, WatchView.WatchMode.AdjustHand_Execute_Hand3_4_5_7),
+			new HandTuple(AppResources.hands_1_2_6, HandType.WorldTimeHour24, WatchView.WatchMode.AdjustHand_Execute_Hand1_2_6),
+			new HandTuple(AppResources.hands_3_4_5_7, HandType.HomeTimeHour24, WatchView.WatchMode.AdjustHand_Execute_Hand3_4_5_7),
+			new HandTuple(AppResources.hands_8_9, HandType.Function1, WatchView.WatchMode.AdjustHand_Execute_Hand8),
+			new HandTuple(AppResources.hands_8_9, HandType.Datewheel, WatchView.WatchMode.AdjustHand_Execute_Hand9)
 		};
 
 		/// <summary>

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace EvtaBex
 {
-    public class AnimUtils
+    public static class AnimUtils
     {
         // ------------------------------------------------------------
         // public関数/メソッド
@@ -12,7 +12,7 @@ namespace EvtaBex
         /// 引数のアニメーションにアニメーションを追加するメソッド
         /// (１回アニメーション)
         /// </summary>
-        public static void AddAnimation(Animation aAnimation, Action<double> aAnimCallback, double aTotalTime, double aOffset, double aAnimTime, double aStartVal, double aEndVal, Easing aEasing)
+        public static void AddAnimation(this Animation aAnimation, Action<double> aAnimCallback, double aTotalTime, double aOffset, double aAnimTime, double aStartVal, double aEndVal, Easing aEasing = null)
         {
             // 開始と終了の割合。
             var lRateToBegin = aAnimTime / aTotalTime;

@@ -65,13 +65,13 @@ namespace EvtaBex
 			switch (e.Type)
 			{
 				case ChangeTimeZoneType.ChangeCity:
-				case ChangeTimeZoneType.ChangeCityDst:
+				case ChangeTimeZoneType.Change:
 					var city = CityData.Instance.GetCity(e.CityNo);
 					Log.Debug(string.Empty, $"GTSManager_OnTimeZoneChanged() Type=ChangeCity, CityNo={e.CityNo:x}, City is {(city == null ? "null" : "not null")}");
 					NotifyTimezoneChanged(AppResources.the_time_zone_was_changed);
 					break;
 
-				case ChangeTimeZoneType.ChangeManually:
+				case ChangeTimeZoneType.ChangeUnknown:
 					NotifyTimezoneChanged(AppResources.the_time_zone_unknown);
 					break;
             }

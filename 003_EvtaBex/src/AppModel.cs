@@ -25,20 +25,20 @@ namespace EvtaBex
 
 		public static readonly WatchConstants.WatchModel[] TARGET_WATCH_MODELS = new WatchConstants.WatchModel[]
 		{
-			WatchConstants.WatchModel.RENLELOR_MANTA,
+			WatchConstants.WatchModel.QXMJ3,
 		};
 		public static readonly WatchConstants.WatchModel[] ENABLE_AIRDATA_MODELS = new WatchConstants.WatchModel[]
 		{
-			WatchConstants.WatchModel.RENLELOR_MANTA,
-			WatchConstants.WatchModel.PRO_TREK_SMART_WSD_F21HR,
-			WatchConstants.WatchModel.EDIFICE_ECB_900,
-			WatchConstants.WatchModel.RENLELOR_CACHALOT_OCW_S3400,
-			WatchConstants.WatchModel.GA_B2100,
+			WatchConstants.WatchModel.QXMJ3,
+			WatchConstants.WatchModel.QXMJ6,
+			WatchConstants.WatchModel.QXMJ7,
+			WatchConstants.WatchModel.QXMJ8,
+			WatchConstants.WatchModel.QXMJ5,
 		};
 
 		public static bool HasFeaturesGPS(WatchConstants.WatchModel watchModel)
 		{
-			return watchModel == WatchConstants.WatchModel.RENLELOR_MANTA;
+			return watchModel == WatchConstants.WatchModel.QXMJ3;
 		}
 
 		public static bool EnableAirDataModel(WatchConstants.WatchModel watchModel)
@@ -212,10 +212,10 @@ namespace EvtaBex
 				return;
 			}
 
-			if(e.BLEManagerState == BLEManagerState.Off ||
+			if(e.BLEManagerState == BLEManagerState.Disable ||
 				(
-					e.BLEManagerState == BLEManagerState.PoweredOn &&
-					mLocationManager.LocationManagerState == LocationManagerState.Disabled &&
+					e.BLEManagerState == BLEManagerState.Enable &&
+					mLocationManager.LocationManagerState == LocationManagerState.Disable &&
 					mLocationManager.IsNeedLocationEnabledForScan
 				)
 			 )
@@ -240,8 +240,8 @@ namespace EvtaBex
 				return;
 			}
 
-			if(mBLEManager.BLEManagerState == BLEManagerState.PoweredOn &&
-			   e.LocationManagerState == LocationManagerState.Disabled &&
+			if(mBLEManager.BLEManagerState == BLEManagerState.Enable &&
+			   e.LocationManagerState == LocationManagerState.Disable &&
 			   mLocationManager.IsNeedLocationEnabledForScan
 			 )
 			{
@@ -309,7 +309,7 @@ namespace EvtaBex
 				mIsDisconnectedForUpdateWatchSoft = false;
 				OnConnectedToWatch(e.Watch, e.KindOfConnection);
 				break;
-			case ConnectionState.Disconnect:
+			case ConnectionState.Disconnected:
 				// Set on every disconnect, so the digital attention checks run again after the
 				// next completed connection (see
 				// RemovePrevisousPageAndShowDigitalAttentionIfNeed).
@@ -363,7 +363,7 @@ namespace EvtaBex
 			mUpdateWatchTimer = null;
 			mIsDisconnectedForUpdateWatchSoft = false;
 			OnFailedToConnectWatch(mAirDataConnection.Watch);
-			mConnectionState = ConnectionState.Disconnect;
+			mConnectionState = ConnectionState.Disconnected;
 		}
 
 		private async void OnAirDataUpdateAsked(object sender, OnAirDataUpdateAskedEventArgs e)
@@ -469,7 +469,7 @@ namespace EvtaBex
 		{
 			Log.Debug(string.Empty, "AppModel.OnConnectingToWatch| Watch={0}", watch.ModelName);
 
-			mKindOfConnection = KindOfConnection.Default;
+			mKindOfConnection = KindOfConnection.Unknown;
 			CurrentPage.DismissAlert();
 			CurrentPage.DismissActionSheet();
 			CurrentPage.HideOverlay();
@@ -514,12 +514,12 @@ namespace EvtaBex
 
 			switch(kindOfConnection)
 			{
-			case KindOfConnection.Normal:
-			case KindOfConnection.Diagnostic:
+			case KindOfConnection.Reconnect:
+			case KindOfConnection.NewConnect:
 				
 				// Uses mKindOfConnection, which was just set from kindOfConnection, so it matches
 				// the case label.
-				analytics.ActionFinishBLEConnection(mKindOfConnection == KindOfConnection.Normal ?
+				analytics.ActionFinishBLEConnection(mKindOfConnection == KindOfConnection.Reconnect ?
 													AdobeAnalytics.KindOfConnection.Normal : AdobeAnalytics.KindOfConnection.Diagnostic,
 													sendAnalyticsData);
 
@@ -534,11 +534,11 @@ namespace EvtaBex
 
 				BackToHomePage(mBLEManager.LastConnectedWatch);
 				break;
-			case KindOfConnection.AirDataUpdate:
+			case KindOfConnection.AutoTimeConnect:
 				analytics.ActionFinishBLEConnection(AdobeAnalytics.KindOfConnection.AirDataUpdate, sendAnalyticsData);
 				BackToHomePage(watch, ShowGetTimeConnectPopup);
 				break;
-			case KindOfConnection.FindMyWatch:
+			case KindOfConnection.FindMe:
 				analytics.ActionFinishBLEConnection(AdobeAnalytics.KindOfConnection.FindMyWatch, sendAnalyticsData);
 				await ShowFindMePopup();
 				break;
@@ -614,12 +614,12 @@ namespace EvtaBex
 					// Pops back to model selection only when Bluetooth is on or unauthorized. In
 					// any other state the stack is reset to the first page together with the
 					// BT-off popup.
-					if(mBLEManager.BLEManagerState == BLEManagerState.PoweredOn)
+					if(mBLEManager.BLEManagerState == BLEManagerState.Enable)
 					{
 						//本来は不要であるが、paircore連携で間に希に下記のタイミングになることがある
 						Navigation.Pop(true, null, null);
 					}
-					else if(mBLEManager.BLEManagerState == BLEManagerState.Unauthorized)
+					else if(mBLEManager.BLEManagerState == BLEManagerState.Reboot)
 					{
 						//本来は不要であるが、paircore連携で間に希に下記のタイミングになることがある
 						Navigation.Pop(true, null, null);
@@ -635,7 +635,7 @@ namespace EvtaBex
 					ConnectingPage connectingPage = this.CurrentPage as ConnectingPage;
 					if(connectingPage != null)
 					{
-						connectingPage.ShowConnectedPage(KindOfConnection.Normal);
+						connectingPage.ShowConnectedPage(KindOfConnection.Reconnect);
 					}
 				}
 			}
@@ -649,8 +649,8 @@ namespace EvtaBex
 
 			switch(mKindOfConnection)
 			{
-			case KindOfConnection.Normal:
-			case KindOfConnection.Diagnostic:
+			case KindOfConnection.Reconnect:
+			case KindOfConnection.NewConnect:
 				// Set only by DisconnectWatch, so the user chose to switch watches. Pops to the
 				// last ModelSelectPage in the stack. If there is none, a ModelSelectPage and then
 				// a HomePage are both inserted at index 0, which leaves the HomePage underneath,
@@ -685,7 +685,7 @@ namespace EvtaBex
 					// The automatic return home is skipped while a PPLCertificatePage is in the
 					// stack and when Bluetooth is not on, because the Bluetooth handlers take care
 					// of the screen then.
-					if(ppCertifacatePage == null && mBLEManager.BLEManagerState == BLEManagerState.PoweredOn)
+					if(ppCertifacatePage == null && mBLEManager.BLEManagerState == BLEManagerState.Enable)
 					{
 						BackToHomePage(null, () => ShowBtDisconnectOverlayIfNeed(), true);
 					}
@@ -696,11 +696,11 @@ namespace EvtaBex
 			case KindOfConnection.FirmwareUpdate:
 				BackToHomePage(mBLEManager.LastConnectedWatch);
 				break;
-			case KindOfConnection.AirDataUpdate:
+			case KindOfConnection.AutoTimeConnect:
 				HomePage hp = FindHomePage();
 				hp?.UpdateView();
 				break;
-			case KindOfConnection.FindMyWatch:
+			case KindOfConnection.FindMe:
 				HideFindMePopup();
 				BackToHomePage(watch);
 				break;
@@ -708,7 +708,7 @@ namespace EvtaBex
 
 			// Resets the kind so a later disconnect without a new Connected event takes the
 			// default (no-op) path.
-			mKindOfConnection = KindOfConnection.Default;
+			mKindOfConnection = KindOfConnection.Unknown;
 		}
 
 		private bool IsBtOffPopup()
@@ -783,7 +783,7 @@ namespace EvtaBex
 
 		public void ShowBluetoothOffPopupIfNeed()
 		{
-			bool showBtOffPopup = (mBLEManager.BLEManagerState == BLEManagerState.Off);
+			bool showBtOffPopup = (mBLEManager.BLEManagerState == BLEManagerState.Disable);
 			if(showBtOffPopup)
 			{
 				HideLocationOffPopup();
@@ -802,7 +802,7 @@ namespace EvtaBex
 
 		public bool ShowBluetoothRebootPopupIfNeed()
 		{
-			bool showBtRebootPopup = (mBLEManager.BLEManagerState == BLEManagerState.Unauthorized);
+			bool showBtRebootPopup = (mBLEManager.BLEManagerState == BLEManagerState.Reboot);
 			if(showBtRebootPopup)
 			{
 				HideLocationOffPopup();
@@ -823,8 +823,8 @@ namespace EvtaBex
 		{
 			// The location popup is needed only when Bluetooth is on, location is disabled, and
 			// the platform needs location to scan. The same test is made in both state handlers.
-			bool showLocationOffPopup = (mBLEManager.BLEManagerState == BLEManagerState.PoweredOn &&
-										 mLocationManager.LocationManagerState == LocationManagerState.Disabled &&
+			bool showLocationOffPopup = (mBLEManager.BLEManagerState == BLEManagerState.Enable &&
+										 mLocationManager.LocationManagerState == LocationManagerState.Disable &&
 										 mLocationManager.IsNeedLocationEnabledForScan);
 			if(showLocationOffPopup)
 			{
@@ -844,7 +844,7 @@ namespace EvtaBex
 
 		private bool ShowBtDisconnectOverlayIfNeed()
 		{
-			bool showBtOverlay = (mBLEManager.BLEManagerState == BLEManagerState.PoweredOn);
+			bool showBtOverlay = (mBLEManager.BLEManagerState == BLEManagerState.Enable);
 			if(showBtOverlay)
 			{
 				HideLocationOffPopup();
@@ -962,7 +962,7 @@ namespace EvtaBex
 				return;
 			}
 
-			if((aKindOfConnection == KindOfConnection.Normal) || (aKindOfConnection == KindOfConnection.Diagnostic))
+			if((aKindOfConnection == KindOfConnection.Reconnect) || (aKindOfConnection == KindOfConnection.NewConnect))
 			{
 				string identifier = mBLEManager.ConnectingWatch.Identifier;
 				AppSettings appSettings = AppSettings.Instance;
@@ -971,7 +971,7 @@ namespace EvtaBex
 				// The certificate page is shown when the serial status is undetermined or the
 				// stored serial differs from the one saved in settings.
 				bool isDisplayPPLCertifacatePage =
-					((pplAuthentication.GetSerialStatus(identifier) == PPLSerialStatus.Undetermined) ||
+					((pplAuthentication.GetSerialStatus(identifier) == PPLSerialStatus.Incomplete) ||
 					 (pplAuthentication.GetSerial(identifier) != appSettings.GetWatchSerialNo(identifier)));
 				if(isDisplayPPLCertifacatePage)
 				{
@@ -986,7 +986,7 @@ namespace EvtaBex
 				}
 				else
 				{
-					bool isSendGetDailyResultFirst = (aKindOfConnection == KindOfConnection.Normal);
+					bool isSendGetDailyResultFirst = (aKindOfConnection == KindOfConnection.Reconnect);
 
 					if(AppSettings.Instance.DordarioMenuDigitalAttentionEnabled)
 					{
@@ -1061,11 +1061,11 @@ namespace EvtaBex
 			mDigitalAttentionResult = mDigitalAttention.CheckBattery();
 			mNextDigitalAttentionAlgorithm = ProcessAlgorithm2;
 
-			if(mDigitalAttentionResult.DisplayTypeSet.Contains(DigitalAttentionDisplayType.WarningChargeShowing))
+			if(mDigitalAttentionResult.DisplayTypeSet.Contains(DigitalAttentionDisplayType.SupportCenter))
 			{
 				ShowDAChargingOverlay(isSupportCenterButton: true, isSupportCenterSolarCell: false);
 			}
-			else if(mDigitalAttentionResult.DisplayTypeSet.Contains(DigitalAttentionDisplayType.WarningChargeFirst))
+			else if(mDigitalAttentionResult.DisplayTypeSet.Contains(DigitalAttentionDisplayType.ChargeWarning))
 			{
 				ShowDAChargingOverlay(isSupportCenterButton: false, isSupportCenterSolarCell: false);
 			}
@@ -1113,11 +1113,11 @@ namespace EvtaBex
 			mDigitalAttentionResult = mDigitalAttention.CheckSolarCell();
 			mNextDigitalAttentionAlgorithm = ProcessAlgorithm3;
 
-			if(mDigitalAttentionResult.DisplayTypeSet.Contains(DigitalAttentionDisplayType.WarningChargeShowing))
+			if(mDigitalAttentionResult.DisplayTypeSet.Contains(DigitalAttentionDisplayType.SupportCenter))
 			{
 				ShowDAChargingOverlay(isSupportCenterButton: true, isSupportCenterSolarCell: true);
 			}
-			else if(mDigitalAttentionResult.DisplayTypeSet.Contains(DigitalAttentionDisplayType.WarningChargeFirst))
+			else if(mDigitalAttentionResult.DisplayTypeSet.Contains(DigitalAttentionDisplayType.ChargeWarning))
 			{
 				ShowDAChargingOverlay(isSupportCenterButton: false, isSupportCenterSolarCell: false);
 			}
@@ -1135,7 +1135,7 @@ namespace EvtaBex
 		{
 			mDigitalAttentionResult = mDigitalAttention.CheckMagneticField();
 
-			if(mDigitalAttentionResult.DisplayTypeSet.Contains(DigitalAttentionDisplayType.WarningMagneticField))
+			if(mDigitalAttentionResult.DisplayTypeSet.Contains(DigitalAttentionDisplayType.MagneticField))
 			{
 				ShowDAMagneticEnvironmentOverlay();
 			}
@@ -1238,7 +1238,7 @@ namespace EvtaBex
 			// Default throws, so mKindOfConnection has to be set before this path is reached.
 			switch(mBLEManager.ConnectionState)
 			{
-			case ConnectionState.Disconnect:
+			case ConnectionState.Disconnected:
 				{
 					DordarioContentPage gotoPage = null;
 					if(mBLEManager.LastConnectedWatch != null)
@@ -1256,7 +1256,7 @@ namespace EvtaBex
 				break;
 
 			case ConnectionState.Connecting:
-				mKindOfConnection = KindOfConnection.Default;
+				mKindOfConnection = KindOfConnection.Unknown;
 
 				if(mBLEManager.ConnectingWatch != null)
 				{
@@ -1272,7 +1272,7 @@ namespace EvtaBex
 					PPLAuthenticate pplAuthentication = PPLAuthenticate.Instance;
 
 					bool isDisplayPPLCertifacatePage =
-						((pplAuthentication.GetSerialStatus(identifier) == PPLSerialStatus.Undetermined) ||
+						((pplAuthentication.GetSerialStatus(identifier) == PPLSerialStatus.Incomplete) ||
 						 (pplAuthentication.GetSerial(identifier) != appSettings.GetWatchSerialNo(identifier)));
 
 					GarrezoAppPage toPage;
@@ -1281,8 +1281,8 @@ namespace EvtaBex
 
 					switch(mKindOfConnection)
 					{
-					case KindOfConnection.Normal:
-					case KindOfConnection.Diagnostic:
+					case KindOfConnection.Reconnect:
+					case KindOfConnection.NewConnect:
 						if(isDisplayPPLCertifacatePage)
 						{
 							backgroundView = new BoxView() { BackgroundColor = Color.Black };
@@ -1303,19 +1303,19 @@ namespace EvtaBex
 						backgroundView = CreateHomeBackgroundView(mBLEManager.ConnectingWatch);
 						postAction += Navigation.RemoveAllBackgroundPages;
 						break;
-					case KindOfConnection.AirDataUpdate:
+					case KindOfConnection.AutoTimeConnect:
 						toPage = HomePage.Create(mBLEManager.ConnectingWatch, false);
 						backgroundView = CreateHomeBackgroundView(mBLEManager.ConnectingWatch);
 						postAction += Navigation.RemoveAllBackgroundPages;
 						postAction += ShowGetTimeConnectPopup;
 						break;
-					case KindOfConnection.FindMyWatch:
+					case KindOfConnection.FindMe:
 						toPage = ConnectingPage.Create(mBLEManager.ConnectingWatch.WatchModel, mBLEManager.ConnectingWatch.NickName);
 						// FindMyWatch has no background view, so the overload without one is used
 						// below.
 						postAction += () => ShowFindMePopup();
 						break;
-					case KindOfConnection.Default:
+					case KindOfConnection.Unknown:
 					default:
 						throw new InvalidOperationException();
 					}
@@ -1342,7 +1342,7 @@ namespace EvtaBex
 
 			switch(mBLEManager.ConnectionState)
 			{
-			case ConnectionState.Disconnect:
+			case ConnectionState.Disconnected:
 				if(mBLEManager.LastConnectedWatch == null)
 				{
 					toPage = new ModelSelectPage();
@@ -1354,7 +1354,7 @@ namespace EvtaBex
 				break;
 
 			case ConnectionState.Connecting:
-				mKindOfConnection = KindOfConnection.Default;
+				mKindOfConnection = KindOfConnection.Unknown;
 
 				if(mBLEManager.LastConnectedWatch == null)
 				{
@@ -1380,7 +1380,7 @@ namespace EvtaBex
 		{
 			// In demo mode the background pages include the ModelSelectPage that demo exit returns
 			// to, so they are kept.
-			if(mLibrary.RunningMode == RunningMode.Demo)
+			if(mLibrary.RunningMode == RunningMode.VirtualWatchMode)
 			{
 				//デモモードの場合はModelSelectPageは抜いちゃいけない
 				return;
@@ -1540,7 +1540,7 @@ namespace EvtaBex
 		{
 			// The demo timeout is ignored while input is disabled, so it cannot pop pages during a
 			// transition.
-			if(eventId == NativeAppEvent.DemoModeTimeoutReceived && mNavigation.IsUserInteractionEnable)
+			if(eventId == NativeAppEvent.DemoEscapeButtonClick && mNavigation.IsUserInteractionEnable)
 			{
 				EscapeDemoMode(popPage: true);
 			}
@@ -1552,11 +1552,11 @@ namespace EvtaBex
 
 			// Returns true whether or not demo mode was already on. The running mode is switched
 			// only from Normal; any other non-demo mode still pushes the demo home.
-			if(mLibrary.RunningMode != RunningMode.Demo)
+			if(mLibrary.RunningMode != RunningMode.VirtualWatchMode)
 			{
 				if(mLibrary.RunningMode == RunningMode.Normal)
 				{
-					mLibrary.SetRunningMode(RunningMode.Demo, model);
+					mLibrary.SetRunningMode(RunningMode.VirtualWatchMode, model);
 				}
 
 				GTSManager.Instance.StartUpdate();
@@ -1576,7 +1576,7 @@ namespace EvtaBex
 		{
 			if(mLibrary.RunningMode != RunningMode.Normal)
 			{
-				if(mLibrary.RunningMode == RunningMode.Demo)
+				if(mLibrary.RunningMode == RunningMode.VirtualWatchMode)
 				{
 					mLibrary.ResetRunningMode();
 				}
@@ -1614,7 +1614,7 @@ namespace EvtaBex
 		{
 			get
 			{
-				return mLibrary.RunningMode == RunningMode.Demo;
+				return mLibrary.RunningMode == RunningMode.VirtualWatchMode;
 			}
 		}
 

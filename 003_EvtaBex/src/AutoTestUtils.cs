@@ -73,7 +73,7 @@ namespace EvtaBex
             if (succeed)
             {
                 csuea.ConnectionState = ConnectionState.Connected;
-                csuea.KindOfConnection = KindOfConnection.NewWatch;
+                csuea.KindOfConnection = KindOfConnection.NewConnect;
             }
             else
             {
@@ -141,7 +141,7 @@ namespace EvtaBex
                     csuea.ConnectionState = ConnectionState.Connected;
                     // Application marks a reconnect of a known watch, as opposed to NewWatch in
                     // AutoTest_ConnectNewWatch.
-                    csuea.KindOfConnection = KindOfConnection.Application;
+                    csuea.KindOfConnection = KindOfConnection.Reconnect;
                 }
                 else
                 {
@@ -194,7 +194,7 @@ namespace EvtaBex
             csuea.ConnectionState = ConnectionState.Connected;
             // TimeUpdate and DstUpdate (in AutoTest_AutoSynchroTime) are both reported as
             // Connected events and differ only in KindOfConnection.
-            csuea.KindOfConnection = KindOfConnection.TimeUpdate;
+            csuea.KindOfConnection = KindOfConnection.AutoTimeConnect;
             csuea.Watch = watch;
             bleManager.AutoTest_Invoke_OnConnectionStateUpdated(csuea);
 
@@ -208,7 +208,7 @@ namespace EvtaBex
             IWatch watch = bleManager.AutoTest_GetVirtualWatch(watchId, GetWatchModel(watchModel));
             ConnectionStateUpdateEventArgs csuea = new ConnectionStateUpdateEventArgs();
             csuea.ConnectionState = ConnectionState.Connected;
-            csuea.KindOfConnection = KindOfConnection.DstUpdate;
+            csuea.KindOfConnection = KindOfConnection.GetTimeConnect;
             csuea.Watch = watch;
             bleManager.AutoTest_Invoke_OnConnectionStateUpdated(csuea);
 
@@ -222,7 +222,7 @@ namespace EvtaBex
         public static string AutoTest_WriteSettingsFailed()
         {
             BLEManagerForAutoTest bleManager = BLEManager.Instance.AutoTest_GetBLEManagerForAutoTest();
-            SyraZo.WatchConstants.GattResult result = SyraZo.WatchConstants.GattResult.GattResultFailed;
+            SyraZo.WatchConstants.GattResult result = SyraZo.WatchConstants.GattResult.Failed;
 
             bleManager.AutoTest_SetAllGattResultOnCurrentConnectingWatch(result);
 
@@ -232,7 +232,7 @@ namespace EvtaBex
         public static string AutoTest_WriteSettingsMovingHand()
         {
             BLEManagerForAutoTest bleManager = BLEManager.Instance.AutoTest_GetBLEManagerForAutoTest();
-            SyraZo.WatchConstants.GattResult result = SyraZo.WatchConstants.GattResult.GattResultMovingHand;
+            SyraZo.WatchConstants.GattResult result = SyraZo.WatchConstants.GattResult.MovingHand;
 
             bleManager.AutoTest_SetAllGattResultOnCurrentConnectingWatch(result);
 
@@ -275,17 +275,17 @@ namespace EvtaBex
         public static string AutoTest_SetSerialInfo(string watchModel, string watchId, string serialNo, bool succeed = true, bool networkErr = false)
         {
             BLEManagerForAutoTest bleManager = BLEManager.Instance.AutoTest_GetBLEManagerForAutoTest();
-            PPLSerialStatus status = PPLSerialStatus.PPLSerialStatusSucceeded;
+            PPLSerialStatus status = PPLSerialStatus.Success;
             if (!succeed)
             {
                 serialNo = "";
                 if (networkErr)
                 {
-                    status = PPLSerialStatus.PPLSerialStatusNetworkErr;
+                    status = PPLSerialStatus.Incomplete;
                 }
                 else
                 {
-                    status = PPLSerialStatus.PPLSerialStatusFailed;
+                    status = PPLSerialStatus.Failed;
                 }
             }
 
@@ -302,10 +302,10 @@ namespace EvtaBex
         public static string AutoTest_SetCheckBatteryResult(bool showSupportCenter = true)
         {
             DigitalAttentionResult result = new DigitalAttentionResult();
-            result.DisplayTypeSet.Add(DigitalAttentionDisplayType.DigitalAttentionDisplayTypeAlert);
+            result.DisplayTypeSet.Add(DigitalAttentionDisplayType.ChargeWarning);
             if (showSupportCenter)
             {
-                result.DisplayTypeSet.Add(DigitalAttentionDisplayType.DigitalAttentionDisplayTypeLink);
+                result.DisplayTypeSet.Add(DigitalAttentionDisplayType.SupportCenter);
             }
 
             DigitalAttention.AutoTest_SetCheckBatteryResult(result);
@@ -316,10 +316,10 @@ namespace EvtaBex
         public static string AutoTest_SetCheckSolarCellResult(bool showSupportCenter = true)
         {
             DigitalAttentionResult result = new DigitalAttentionResult();
-            result.DisplayTypeSet.Add(DigitalAttentionDisplayType.DigitalAttentionDisplayTypeAlert);
+            result.DisplayTypeSet.Add(DigitalAttentionDisplayType.ChargeWarning);
             if (showSupportCenter)
             {
-                result.DisplayTypeSet.Add(DigitalAttentionDisplayType.DigitalAttentionDisplayTypeLink);
+                result.DisplayTypeSet.Add(DigitalAttentionDisplayType.SupportCenter);
             }
 
             DigitalAttention.AutoTest_SetCheckSolarCellResult(result);
@@ -330,7 +330,7 @@ namespace EvtaBex
         public static string AutoTest_SetCheckMagneticFieldResult()
         {
             DigitalAttentionResult result = new DigitalAttentionResult();
-            result.DisplayTypeSet.Add(DigitalAttentionDisplayType.DigitalAttentionDisplayTypeConfirm);
+            result.DisplayTypeSet.Add(DigitalAttentionDisplayType.MagneticField);
 
             DigitalAttention.AutoTest_SetCheckMagneticFieldResult(result);
 
@@ -343,29 +343,29 @@ namespace EvtaBex
 
         public static string AutoTest_SetBatteryLevelOnCurrentConnectingWatch(int batteryLevelValue)
         {
-            SyraZo.WatchConstants.BatteryLevel batteryLevel = SyraZo.WatchConstants.BatteryLevel.BatteryLevelUnknown;
+            SyraZo.WatchConstants.BatteryLevel batteryLevel = SyraZo.WatchConstants.BatteryLevel.Unknown;
             switch (batteryLevelValue)
             {
-                case (int)SyraZo.WatchConstants.BatteryLevel.BatteryLevelFull:
-                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.BatteryLevelFull;
+                case (int)SyraZo.WatchConstants.BatteryLevel.Level1:
+                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.Level1;
                     break;
-                case (int)SyraZo.WatchConstants.BatteryLevel.BatteryLevelHigh:
-                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.BatteryLevelHigh;
+                case (int)SyraZo.WatchConstants.BatteryLevel.Level2:
+                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.Level2;
                     break;
-                case (int)SyraZo.WatchConstants.BatteryLevel.BatteryLevelMiddle:
-                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.BatteryLevelMiddle;
+                case (int)SyraZo.WatchConstants.BatteryLevel.Level3:
+                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.Level3;
                     break;
-                case (int)SyraZo.WatchConstants.BatteryLevel.BatteryLevelLow:
-                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.BatteryLevelLow;
+                case (int)SyraZo.WatchConstants.BatteryLevel.Level4:
+                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.Level4;
                     break;
-                case (int)SyraZo.WatchConstants.BatteryLevel.BatteryLevelAttention:
-                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.BatteryLevelAttention;
+                case (int)SyraZo.WatchConstants.BatteryLevel.Level5:
+                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.Level5;
                     break;
-                case (int)SyraZo.WatchConstants.BatteryLevel.BatteryLevelVeryAttention:
-                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.BatteryLevelVeryAttention;
+                case (int)SyraZo.WatchConstants.BatteryLevel.Level5ChargeTry:
+                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.Level5ChargeTry;
                     break;
-                case (int)SyraZo.WatchConstants.BatteryLevel.BatteryLevelEmpty:
-                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.BatteryLevelEmpty;
+                case (int)SyraZo.WatchConstants.BatteryLevel.Level5ChargeNow:
+                    batteryLevel = SyraZo.WatchConstants.BatteryLevel.Level5ChargeNow;
                     break;
             }
 
@@ -382,7 +382,7 @@ namespace EvtaBex
         public static string AutoTest_BleStatus()
         {
             // Returns "True" or "False"; any state other than On counts as off.
-            return (BLEManager.Instance.BLEManagerState == BLEManagerState.On).ToString();
+            return (BLEManager.Instance.BLEManagerState == BLEManagerState.Enable).ToString();
         }
 
         /**
@@ -394,7 +394,7 @@ namespace EvtaBex
             BLEManagerForAutoTest bleManager = BLEManager.Instance.AutoTest_GetBLEManagerForAutoTest();
 
             BLEManagerStateUpdateEventArgs su = new BLEManagerStateUpdateEventArgs();
-            su.BLEManagerState = BLEManagerState.Off;
+            su.BLEManagerState = BLEManagerState.Disable;
             bleManager.AutoTest_Invoke_OnBLEManagerStateUpdated(su);
 
             return string.Empty;
@@ -409,7 +409,7 @@ namespace EvtaBex
             BLEManagerForAutoTest bleManager = BLEManager.Instance.AutoTest_GetBLEManagerForAutoTest();
 
             BLEManagerStateUpdateEventArgs su = new BLEManagerStateUpdateEventArgs();
-            su.BLEManagerState = BLEManagerState.On;
+            su.BLEManagerState = BLEManagerState.Enable;
             bleManager.AutoTest_Invoke_OnBLEManagerStateUpdated(su);
 
             return string.Empty;
@@ -498,17 +498,17 @@ namespace EvtaBex
             switch (aWatchModel)
             {
                 case "OCW_G2000":
-                    return SyraZo.WatchConstants.WatchModel.WatchModelOcw_G2000;
+                    return SyraZo.WatchConstants.WatchModel.OCW_G2000;
                 case "OCW_S4000":
-                    return SyraZo.WatchConstants.WatchModel.WatchModelOcw_S4000;
+                    return SyraZo.WatchConstants.WatchModel.OCW_S4000;
                 case "OCW_T3000":
-                    return SyraZo.WatchConstants.WatchModel.WatchModelOcw_T3000;
+                    return SyraZo.WatchConstants.WatchModel.OCW_T3000;
                 case "OCW_T200":
-                    return SyraZo.WatchConstants.WatchModel.WatchModelOcw_T200;
+                    return SyraZo.WatchConstants.WatchModel.OCW_T200;
                 case "OCW_S5000":
-                    return SyraZo.WatchConstants.WatchModel.WatchModelOcw_S5000;
+                    return SyraZo.WatchConstants.WatchModel.OCW_S5000;
                 default:
-                    return SyraZo.WatchConstants.WatchModel.WatchModelOcw_G2000;
+                    return SyraZo.WatchConstants.WatchModel.OCW_G2000;
             }
         }
     }

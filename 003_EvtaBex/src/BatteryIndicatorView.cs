@@ -29,7 +29,7 @@ namespace EvtaBex
 			Margin = new Thickness(9, 0, 0, 0);
 			mAnimatable = animatable;
 
-			BatteryLevel = WatchConstants.BatteryLevel.BatteryLevelUnknown;
+			BatteryLevel = WatchConstants.BatteryLevel.Unknown;
 		}
 
 		public WatchConstants.BatteryLevel BatteryLevel
@@ -52,36 +52,36 @@ namespace EvtaBex
 
 			switch (BatteryLevel)
 			{
-				case WatchConstants.BatteryLevel.BatteryLevelUnknown:
+				case WatchConstants.BatteryLevel.Unknown:
 					imageFile = "cmn_icon_battery_0";
 					break;
 
-				case WatchConstants.BatteryLevel.BatteryLevelFull:
+				case WatchConstants.BatteryLevel.Level1:
 					imageFile = "cmn_icon_battery_6";
 					break;
 
-				case WatchConstants.BatteryLevel.BatteryLevelHigh:
+				case WatchConstants.BatteryLevel.Level2:
 					imageFile = "cmn_icon_battery_5";
 					break;
 
-				case WatchConstants.BatteryLevel.BatteryLevelMiddle:
+				case WatchConstants.BatteryLevel.Level3:
 					imageFile = "cmn_icon_battery_4";
 					break;
 
-				case WatchConstants.BatteryLevel.BatteryLevelLow:
+				case WatchConstants.BatteryLevel.Level4:
 					imageFile = "cmn_icon_battery_3";
 					break;
 
-				case WatchConstants.BatteryLevel.BatteryLevelAttention:
+				case WatchConstants.BatteryLevel.Level5:
 					imageFile = "cmn_icon_battery_2";
 					break;
 
 				// Attention and VeryAttention share an image; only VeryAttention also blinks.
-				case WatchConstants.BatteryLevel.BatteryLevelVeryAttention:
+				case WatchConstants.BatteryLevel.Level5ChargeTry:
 					imageFile = "cmn_icon_battery_2";
 					break;
 
-				case WatchConstants.BatteryLevel.BatteryLevelEmpty:
+				case WatchConstants.BatteryLevel.Level5ChargeNow:
 					imageFile = "cmn_icon_battery_1";
 					break;
 			}
@@ -99,8 +99,8 @@ namespace EvtaBex
 			// callback keeps looping.
 			StopAnimationImpl();
 
-			if (BatteryLevel == WatchConstants.BatteryLevel.BatteryLevelEmpty ||
-				BatteryLevel == WatchConstants.BatteryLevel.BatteryLevelVeryAttention)
+			if (BatteryLevel == WatchConstants.BatteryLevel.Level5ChargeNow ||
+				BatteryLevel == WatchConstants.BatteryLevel.Level5ChargeTry)
 			{
 				Animation anim = new Animation();
 				const float AP_VALUE = (float)0.0;

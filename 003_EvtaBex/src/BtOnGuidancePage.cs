@@ -46,7 +46,7 @@ namespace EvtaBex
 
         protected virtual WatchConstants.WatchModel WatchModel
         {
-            get { return WatchConstants.WatchModel.NONE; }
+            get { return WatchConstants.WatchModel.Unknown; }
         }
 
         protected virtual WatchView.WatchMode WatchMode
@@ -317,7 +317,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(AnimConnectGuideView, new Rectangle(animview_xpos, animview_ypos, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
             RootLayout.Children.Add(AnimConnectGuideView);
 
-            var ballon = new DordarioBalloonView(traditionalLargeMode: false)
+            var ballon = new DordarioBalloonView(aRightTail: false)
             {
                 AutomationId = "ATBalloonView_Guide",
                 Title = GuideTitle,
@@ -338,7 +338,7 @@ namespace EvtaBex
 
             // The animation is started after the balloon is added to RootLayout, because the
             // animation drives the balloon.
-            AnimConnectGuideView.StartAnimation(ballon);
+            AnimConnectGuideView.StartAnimation(ballon, true);
 
             // BLE events are subscribed only while the page is visible, and the subscription is
             // paired with the unsubscribe in OnDisappearingStarted.
@@ -446,30 +446,30 @@ namespace EvtaBex
             // from mBLEManager in OnAppearingStarted.
             switch (mConnectionState)
             {
-                case ConnectionState.CONNECTED:
+                case ConnectionState.Connected:
                     switch (e.ConnectionState)
                     {
-                        case ConnectionState.CONNECTING:
+                        case ConnectionState.Connecting:
                             // no process here
                             break;
-                        case ConnectionState.COMMUNICATING:
+                        case ConnectionState.Connected:
                             // no process here
                             break;
-                        case ConnectionState.DISCONNECTED:
+                        case ConnectionState.Disconnected:
                             // no process here
                             break;
                     }
                     break;
-                case ConnectionState.DISCONNECTED:
+                case ConnectionState.Disconnected:
                     switch (e.ConnectionState)
                     {
-                        case ConnectionState.CONNECTING:
+                        case ConnectionState.Connecting:
                             // no process here
                             break;
-                        case ConnectionState.COMMUNICATING:
+                        case ConnectionState.Disconnected:
                             // no process here
                             break;
-                        case ConnectionState.CONNECTED:
+                        case ConnectionState.Connected:
                             // no process here
                             break;
                     }

@@ -10,7 +10,7 @@ namespace EvtaBex
     sealed class BtOnGuidancePageQXMJ6 : BtOnGuidancePage
     {
         // 商品種別
-        readonly WatchConstants.WatchModel mWatchModel = WatchConstants.WatchModel.QX_MJ6;
+        readonly WatchConstants.WatchModel mWatchModel = WatchConstants.WatchModel.QXMJ6;
 
         // 画面名（Adobe Analytics報告用）
         protected override string ScreenNameForAnalytics

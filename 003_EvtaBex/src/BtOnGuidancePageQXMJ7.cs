@@ -9,7 +9,7 @@ namespace EvtaBex
 {
     internal sealed class BtOnGuidancePageQXMJ7 : BtOnGuidancePage
     {
-        private const WatchConstants.WatchModel WATCH_MODEL = WatchConstants.WatchModel.QXMJ7000;
+        private const WatchConstants.WatchModel WATCH_MODEL = WatchConstants.WatchModel.QXMJ7;
 
         protected override string ScreenNameForAnalytics
         {
@@ -104,7 +104,7 @@ namespace EvtaBex
             mBLEManager.OnWatchDiscovered += OnWatchDiscovered;
             // After a bonding cancel, no reconnect or scan request is made here; only the event
             // handlers are attached.
-            if (ShowType.AfterBondingCancel != mShowType)
+            if (ShowType.ModalSlideUp != mShowType)
             {
                 mBLEManager.RequestReconnectRegisteredWatchesAndScanWatches();
             }

@@ -59,7 +59,7 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds(AnimConnectGuideView, new Rectangle(animConnectGuideViewPositionX, animConnectGuideViewPositionY, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 			RootLayout.Children.Add(AnimConnectGuideView);
 
-			var balloonView = new DordarioBalloonView(useLocalize: true)
+			var balloonView = new DordarioBalloonView(aRightTail: true)
 			{
 				AutomationId = "ATBalloonView_Guide",
 				Title = GuideTitle,
@@ -87,7 +87,7 @@ namespace EvtaBex
             mBLEManager.OnWatchDiscovered += OnWatchDiscovered;
 
             // An initial show does not request reconnect and scan here.
-            if (mShowType != ShowType.Initial)
+            if (mShowType != ShowType.ModalSlideUp)
             {
                 mBLEManager.RequestReconnectRegisteredWatchesAndScanWatches();
             }

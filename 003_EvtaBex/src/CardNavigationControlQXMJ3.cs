@@ -284,7 +284,7 @@ namespace EvtaBex {
                     new Animation((p) => {
                         prevCard.AnimatePageCard(p);
                     }, 0.0, 1.0, Easing.Linear, () => {
-                        prevCard.OnTransitionAnimationFinished(hideElements: false);
+                        prevCard.OnTransitionAnimationFinished(willAppear: false);
                         Log.Debug("", "***** CardNavigationControlQXST8.InitCardIndexAnimated prevCard.OnTransitionAnimationFinished(false) " + aPrevCardIndex);
                         prevCard.SetElementVisibilities(false, false);
                         prevCard.OnDisappearingFinished();
@@ -408,7 +408,7 @@ namespace EvtaBex {
                         }, 0.0, 1.0, Easing.Linear, () => {
                             InitializeLayout(mWidth, mHeight, false);
                             Log.Debug("", "***** CardNavigationControlQXST8.SetCardIndexImplNoAnim OnTransitionAnimationFinished(true):" + CardIndex);
-                            nextCard.OnTransitionAnimationFinished(hideElements: true);
+                            nextCard.OnTransitionAnimationFinished(willAppear: true);
                             Log.Debug("", "***** CardNavigationControlQXST8.SetCardIndexImplNoAnim OnAppearingFinished():" + CardIndex);
                             nextCard.OnAppearingFinished();
                             mCardAnimationName = null;
@@ -446,7 +446,7 @@ namespace EvtaBex {
                     }, 0.0, 1.0, Easing.Linear, () => {
                         InitializeLayout(mWidth, mHeight, false);
                         Log.Debug("", "***** CardNavigationControlQXST8.SetCardIndexImplNoAnim OnTransitionAnimationFinished(true):" + CardIndex);
-                        nextCard.OnTransitionAnimationFinished(hideElements: true);
+                        nextCard.OnTransitionAnimationFinished(willAppear: true);
                         Log.Debug("", "***** CardNavigationControlQXST8.SetCardIndexImplNoAnim OnAppearingFinished():" + CardIndex);
                         nextCard.OnAppearingFinished();
                         mCardAnimationName = null;

@@ -139,7 +139,7 @@ namespace EvtaBex
 			mSpring = new Spring(0.06, 0.5, 0, 0);
 			// The end value 400 / SwipeAnimDuration expresses 400 ms as a fraction of the swipe's
 			// progress range.
-			mWatchAnimation = new CardAnimation(0, 400.0 / CardNavigationControl.SwipeAnimDuration,
+			mWatchAnimation = new CardAnimation(0, 400.0 / SwipeAnimDuration,
 				(p) =>
 				{
 					DateTime now = DateTime.Now;
@@ -213,7 +213,7 @@ namespace EvtaBex
 			AddSwipeCardAnimation(margin);
 			double nextBorderMarkerW = nextLabel.Width;
 			double prevBorderMarkerW = prevLabel.Width;
-			CardAnimation border = new CardAnimation(0.0, 400.0 / CardNavigationControl.SwipeAnimDuration, 
+			CardAnimation border = new CardAnimation(0.0, 400.0 / SwipeAnimDuration, 
 				(w) =>
 				{
 					var line = BorderMarker as ClippingLine;
@@ -236,7 +236,7 @@ namespace EvtaBex
 			{
 				label.TextColor = UNFOCUS_COLOR;
 			}
-			CardAnimation tabTranslate = new CardAnimation(0.0, 400.0 / CardNavigationControl.SwipeAnimDuration,
+			CardAnimation tabTranslate = new CardAnimation(0.0, 400.0 / SwipeAnimDuration,
 				(x) =>
 				{
 					foreach (DordarioLabel label in Tabs)
@@ -257,7 +257,7 @@ namespace EvtaBex
 					mTabDx = 0;
 				}, false);
 			AddSwipeCardAnimation(tabTranslate);
-			CardAnimation tabColor = new CardAnimation(0.0, 400.0 / CardNavigationControl.SwipeAnimDuration,
+			CardAnimation tabColor = new CardAnimation(0.0, 400.0 / SwipeAnimDuration,
 				(p) =>
 				{
 					// colorA fades from focus to unfocus as p goes 0 to 1; colorB goes the other

@@ -661,7 +661,7 @@ namespace EvtaBex
                     // width to the new tab's width.
                     bm.TranslationX = (this.Width - w) / 2;
                     bm.LineWidth(w);
-                }, prevBorderMarkerW, nextBorderMarkerW, Easing.CubicOut, finalize: () =>
+                }, prevBorderMarkerW, nextBorderMarkerW, Easing.CubicOut, finished: () =>
                 {
                     var bm = BorderMarker as ClippingLine;
                     bm.TranslationX = (this.Width - nextBorderMarkerW) / 2;
@@ -683,7 +683,7 @@ namespace EvtaBex
                     {
                         t.TranslationX = x;
                     }
-                }, 0, mTabDx, Easing.CubicOut, finalize: () =>
+                }, 0, mTabDx, Easing.CubicOut, finished: () =>
                 {
                     foreach (var t in Tabs)
                     {

@@ -155,7 +155,7 @@ namespace EvtaBex
 
             var watchDx = nextCard.WatchBounds.X - prevCard.WatchBounds.X;
             var watchDy = nextCard.WatchBounds.Y - prevCard.WatchBounds.Y;
-            mSpring = new Spring(0.06, 0.5);
+            mSpring = new Spring(0.06, 0.5, 0, 0);
             // The spring motion is not driven through this animation's own timing. The callback
             // reads elapsed wall-clock time, and the 16 ms timer started below calls Animate with
             // the current transition position.

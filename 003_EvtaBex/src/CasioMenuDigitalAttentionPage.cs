@@ -170,7 +170,7 @@ namespace EvtaBex
             // for its own watch even though all lines are built in one loop.
             lineButton.Clicked += (sender, e) =>
             {
-                var aCasioMenuDigitalAttentionSettingsPage = new CasioMenuDigitalAttentionSettingsPage(aRegisteredWatch);
+                var aCasioMenuDigitalAttentionSettingsPage = new DordarioMenuDigitalAttentionSettingsPage(aRegisteredWatch);
                 Navigation.Push(aCasioMenuDigitalAttentionSettingsPage);
             };
 

@@ -144,7 +144,7 @@ namespace EvtaBex
             // The watch is captured per row, so each button opens the details for its own watch.
             lSettingLineButton.Clicked += (object s, EventArgs a) =>
             {
-                CasioMenuSelfAdjustLogsDetailsPage lPage = new CasioMenuSelfAdjustLogsDetailsPage(aRegisteredWatch);
+                DordarioMenuSelfAdjustLogsDetailsPage lPage = new DordarioMenuSelfAdjustLogsDetailsPage(aRegisteredWatch);
                 Navigation.Push(lPage);
             };
 

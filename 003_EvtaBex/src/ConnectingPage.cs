@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using SyraZo;
-using SyraZo.WatchConstants;
+using static SyraZo.WatchConstants;
 using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
@@ -316,7 +316,7 @@ namespace EvtaBex
 		{
 			SendScreenTracker( ScreenNameResources.sr_connected );
 		    // Any connection other than a first connection is treated as a reconnect.
-		    if(aKindOfConnection != SyraZo.Native.KindOfConnection.FIRST_CONNECTION)
+		    if(aKindOfConnection != SyraZo.Native.KindOfConnection.NewConnect)
 		    {
 		        mLabelComplete.Text = AppResources.connection_completed;
             }
@@ -348,19 +348,19 @@ namespace EvtaBex
             // AirData values not listed here keep the watch ROM message set above.
             switch (e.AirData)
             {
-                case SyraZo.Native.AirData.WATCH_ROM:
+                case SyraZo.Native.AirData.WatchSoft:
                     message = AppResources.confirmation_message_of_the_watch_rom_update;
                     break;
 
-                case SyraZo.Native.AirData.MAP_DATA:
+                case SyraZo.Native.AirData.Map:
                     message = AppResources.confirmation_message_of_the_map_update;
                     break;
 
-                case SyraZo.Native.AirData.SONY_FW:
+                case SyraZo.Native.AirData.SonyFirm:
                     message = AppResources.confirmation_message_of_the_sonyfirm_update;
                     break;
 
-                case SyraZo.Native.AirData.CASIO_FW:
+                case SyraZo.Native.AirData.DordarioFirm:
                     message = AppResources.confirmation_message_of_the_casiofirm_update;
                     break;
             }
@@ -379,15 +379,15 @@ namespace EvtaBex
             // Reasons not listed here keep the plain message set above.
             switch (e.Reason)
             {
-                case SyraZo.Native.AirDataCannotUpdatedReason.CANNOT_DOWNGRADE:
+                case SyraZo.Native.AirDataCannotUpdatedReason.Unknown:
                     message = AppResources.cannot_update_the_watch_software;
                     break;
-                case SyraZo.Native.AirDataCannotUpdatedReason.LACK_BATTERY_LEVEL:
-                case SyraZo.Native.AirDataCannotUpdatedReason.INVALID_TEMPERATURE:
+                case SyraZo.Native.AirDataCannotUpdatedReason.LowBattery:
+                case SyraZo.Native.AirDataCannotUpdatedReason.LowTemperature:
                     // For WATCH_ROM, a low battery and a bad temperature both add the same
                     // temperature hint. Other data kinds get a hint that names both battery and
                     // temperature.
-                    if (e.AirData == SyraZo.Native.AirData.WATCH_ROM)
+                    if (e.AirData == SyraZo.Native.AirData.WatchSoft)
                     {
                         message = AppResources.cannot_update_the_watch_software + AppResources.applib_please_connect_the_wtch_in_suitable_temperature_condition;
                     }
@@ -416,7 +416,7 @@ namespace EvtaBex
 
             // Only MAP_DATA and SONY_FW transfers can be cancelled. The identifier and kind are
             // saved here because the cancel click handler reads them later.
-            if (e.AirData == SyraZo.Native.AirData.MAP_DATA || e.AirData == SyraZo.Native.AirData.SONY_FW)
+            if (e.AirData == SyraZo.Native.AirData.Map || e.AirData == SyraZo.Native.AirData.SonyFirm)
             {
                 mAirDataCancelIdentifier = e.Watch.Identifier;
                 mAirDataCancel = e.AirData;
@@ -440,7 +440,7 @@ namespace EvtaBex
             {
                 // A successful time-zone sync gets its own message. All other successful updates
                 // share the software message.
-                if (e.AirData == SyraZo.Native.AirData.REGISTER_SYNC_TIMEZONE) message = AppResources.the_time_zone_data_was_updated;
+                if (e.AirData == SyraZo.Native.AirData.Dst) message = AppResources.the_time_zone_data_was_updated;
                 else message = AppResources.the_watch_software_updated;
             }
             else message = AppResources.cannot_update_the_watch_software;

@@ -26,7 +26,7 @@ namespace EvtaBex
         /// so the popup and the guide show the same model.
         /// </summary>
         protected override string ModelName => WatchUtils.GetShortModelName(mWatchModel);
-        readonly WatchConstants.WatchModel mWatchModel = WatchConstants.WatchModel.GMW_B5000;
+        readonly WatchConstants.WatchModel mWatchModel = WatchConstants.WatchModel.QXMJ3;
 
         public DetectWatchPopupQXMJ3()
         {
@@ -112,7 +112,7 @@ namespace EvtaBex
                         LayoutFlags = AbsoluteLayoutFlags.XProportional,
                     } },
             };
-            mWatchView = WatchView.Create(WatchConstants.WatchModel.GMW_B5000, WatchView.WatchMode.GuideDetail_Connect);
+            mWatchView = WatchView.Create(WatchConstants.WatchModel.QXMJ3, WatchView.WatchMode.GuideDetail_Connect);
             double watchTopYpos = CalcWatchTopYpos(WATCH_CENTER_ABSOLUTE_Y, WATCH_HEIGHT);
             // Only X is proportional, so 0.5 centers the watch horizontally, while Y, width and
             // height stay in absolute units.

@@ -6,9 +6,7 @@ using Xamarin.Forms;
 
 using DORDARIO_UI_Kit;
 using Xamarin.Forms.Internals;
-using static AdobeAnalyticsWarpper;
 using SyraZo;
-using SyraZo.Utils;
 
 namespace EvtaBex
 {

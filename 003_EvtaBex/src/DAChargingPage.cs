@@ -1,10 +1,7 @@
-using SyraZo.TimePiece;
-using SyraZo.UI;
 using DORDARIO_UI_Kit;
 using System;
 using Xamarin.Forms;
 using SyraZo;
-using EvtaBex.Data;
 using EvtaBex.Resx;
 using static Xamarin.Forms.PlatformConfiguration.AndroidSpecific.TabbedPage;
 

@@ -26,7 +26,7 @@ namespace EvtaBex
         {
             get
             {
-                return WatchUtils.GetShortModelName(WatchConstants.WatchModel.QXMJ1_DWX5600_BLUE);
+                return WatchUtils.GetShortModelName(WatchConstants.WatchModel.QXMJ3);
             }
         }
 
@@ -92,15 +92,15 @@ namespace EvtaBex
         {
             switch (aWatchModel)
             {
-                case WatchConstants.WatchModel.QXMJ1_DWX5600_BLUE:
+                case WatchConstants.WatchModel.QXMJ3:
                     return new DetectWatchPopupQXMJ3();
-                case WatchConstants.WatchModel.QXMJ3_MRG_B5000_BLUE:
+                case WatchConstants.WatchModel.QXMJ5:
                     return new DetectWatchPopupQXMJ5();
-                case WatchConstants.WatchModel.QXMJ4_MTG_B1000_BLUE:
+                case WatchConstants.WatchModel.QXMJ6:
                     return new DetectWatchPopupQXMJ6();
-                case WatchConstants.WatchModel.QXMJ5_MRG_B2000:
+                case WatchConstants.WatchModel.QXMJ7:
                     return new DetectWatchPopupQXMJ7();
-                case WatchConstants.WatchModel.QXMJ6_MTG_B2000:
+                case WatchConstants.WatchModel.QXMJ8:
                     return new DetectWatchPopupQXMJ8();
                 default:
                     return new DetectWatchPopupQXMJ3();

@@ -7,7 +7,7 @@ namespace EvtaBex
     /// </summary>
     sealed class DetectWatchPopupQXMJ5 : DetectWatchPopup
     {
-        private readonly WatchConstants.WatchModel mWatchModel = WatchConstants.WatchModel.QX_MJ5;
+        private readonly WatchConstants.WatchModel mWatchModel = WatchConstants.WatchModel.QXMJ5;
 
         public DetectWatchPopupQXMJ5()
         {

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 
 using DORDARIO_UI_Kit;
 using SyraZo;
-using SyraZo.ResourceRenewal;
 
 namespace EvtaBex
 {
@@ -15,7 +14,7 @@ namespace EvtaBex
 		/// Both the short model name and the watch view of the guide page resolve through GSMJ7, so
 		/// changing this constant alone splits the popup from the rest of the model.
 		/// </summary>
-		private const WatchConstants.WatchModel WATCH_MODEL = WatchConstants.WatchModel.GSMJ7;
+		private const WatchConstants.WatchModel WATCH_MODEL = WatchConstants.WatchModel.QXMJ7;
 
 		/// <summary>
 		/// ブランドロゴ画像名

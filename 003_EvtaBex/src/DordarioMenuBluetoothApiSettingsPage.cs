@@ -47,9 +47,9 @@ namespace EvtaBex
         /// </summary>
         private readonly List<ScanTypeDroid> ScanTypeDroidList = new List<ScanTypeDroid>(){
             ScanTypeDroid.Legacy,
-            ScanTypeDroid.ModeLowPower,
-            ScanTypeDroid.ModeBalanced,
-            ScanTypeDroid.ModeLowLatency,
+            ScanTypeDroid.LowPower,
+            ScanTypeDroid.Balanced,
+            ScanTypeDroid.LowLatency,
         };
 
         private readonly List<string> ScanTypeStringList = new List<string>(){

@@ -3,10 +3,7 @@ using DORDARIO_UI_Kit;
 using Realms;
 using Xamarin.Forms;
 
-using DeviceItem = EvtaBex.DordarioStandardListItem;
-using DeviceGroup = EvtaBex.DordarioStandardGroup;
 using EvtaBex.Resx;
-using EvtaBex.NewUI.Components;
 using AdobeAnalytics;
 
 namespace EvtaBex

@@ -1,11 +1,8 @@
 using System;
 using AdobeAnalytics;
 using DORDARIO_UI_Kit;
-using EvtaBex.NewUI.Components;
-using EvtaBex.NewUI.LayoutMaker;
 using EvtaBex.Resx;
 using Xamarin.Forms;
-using DeviceGroup = EvtaBex.DordarioStandardGroup;
 
 namespace EvtaBex
 {
@@ -53,7 +50,7 @@ namespace EvtaBex
                         "ATLabel_TimeAdjustmentLogs",
                         (s, a) =>
                         {
-                            Navigation.Push(new DordarioMenuTimeAdjustmentLogsPage());
+                            Navigation.Push(new CasioMenuTimeAdjustmentLogsPage());
                         }),
                     new DordarioSeparator(),
 
@@ -77,7 +74,7 @@ namespace EvtaBex
                         "ATLabel_WatchBatteryLogs",
                         (s, a) =>
                         {
-                            Navigation.Push(new DordarioMenuWatchBatteryLogsPage()); ;
+                            Navigation.Push(new CasioMenuWatchBatteryLogsPage()); ;
                         }),
                     new DordarioSeparator(),
 
@@ -89,7 +86,7 @@ namespace EvtaBex
                         "ATLabel_SelfChargeLogs",
                         (s, a) =>
                         {
-                            Navigation.Push(new DordarioMenuSelfChargeLogsPage());
+                            Navigation.Push(new CasioMenuSelfChargeLogsPage());
                         }),
                     new DordarioSeparator(),
 
@@ -101,7 +98,7 @@ namespace EvtaBex
                          "ATLabel_SelfAdjustLogs",
                          (s, a) =>
                          {
-                             Navigation.Push(new DordarioMenuSelfAdjustLogsPage());
+                             Navigation.Push(new CasioMenuSelfAdjustLogsPage());
                          }),
                      new DordarioSeparator(),
 

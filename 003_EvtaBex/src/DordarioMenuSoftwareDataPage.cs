@@ -187,9 +187,9 @@ namespace EvtaBex {
                 var watchTypes = new HashSet<AirData>();
                 foreach (AirData elem in Enum.GetValues(typeof(AirData))) {
                     // city_data and cloud_data are never part of the manual update request.
-                    if (!(elem == AirData.city_data || elem == AirData.cloud_data)) {
+                    if (!(elem == AirData.None || elem == AirData.None)) {
                         // uv_index_forecast is requested only on platforms other than Android.
-                        if (!(elem == AirData.uv_index_forecast && Xamarin.Forms.Device.RuntimePlatform == Device.Android)) {
+                        if (!(elem == AirData.None && Xamarin.Forms.Device.RuntimePlatform == Device.Android)) {
                             watchTypes.Add(elem);
                         }
                     }
@@ -365,10 +365,10 @@ namespace EvtaBex {
             AirDataUpdateEventArgs e) {
             string message;
             bool showGARREZOAppAlert = false;
-            if (e.UpdateResult == UpdateResult.no_update_is_required) {
+            if (e.UpdateResult == UpdateResult.AlreadyUpToDate) {
                 message = AppResources.watch_software_data_is_up_to_date;
             } else if (e.UpdateResult ==
-                       UpdateResult.code_updated_successfully) {
+                       UpdateResult.Updated) {
                 message = AppResources.the_watch_software_updated;
                 // Only a successful code update passes true to RequestHide.
                 showGARREZOAppAlert = true;

@@ -7,7 +7,6 @@ using EvtaBex;
 using System;
 using Xamarin.Forms.StyleSheets;
 using DORDARIO_UI_Kit;
-using SyraZo.Logger;
 using System.Linq;
 
 namespace EvtaBex
@@ -31,7 +30,7 @@ namespace EvtaBex
         /// </summary>
         private static bool HasFeaturesGPS(WatchConstants.WatchModel watchModel)
         {
-            return watchModel == WatchConstants.WatchModel.GPRHVD01;
+            return watchModel == WatchConstants.WatchModel.QXMJ3;
         }
 
         public DordarioMenuSoftwareDataSelectPage(WatchConstants.WatchModel aWatchModel) : base()
@@ -71,7 +70,7 @@ namespace EvtaBex
             {
                 if (HasFeaturesGPS(mWatchModel))
                 {
-                    if (airData == AirData.GPS_FIRM || airData == AirData.GPSHWINFOR)
+                    if (airData == AirData.SonyFirm || airData == AirData.BLEFirm)
                     {
                         if (i)
                         {
@@ -87,7 +86,7 @@ namespace EvtaBex
                 }
                 else
                 {
-                    if (airData != AirData.GPS_FIRM && airData != AirData.GPSHWINFOR)
+                    if (airData != AirData.SonyFirm && airData != AirData.BLEFirm)
                     {
                         if (i)
                         {
@@ -131,7 +130,7 @@ namespace EvtaBex
             var theme = App.Model.AppTheme();
 
             // subtitle
-            string subtitle = (airData == AirData.GPS_FIRM) ? "S-Firm" : airData.ToString();
+            string subtitle = (airData == AirData.SonyFirm) ? "S-Firm" : airData.ToString();
             string status;
 
             var airDataManager = AirDataManager.Instance;

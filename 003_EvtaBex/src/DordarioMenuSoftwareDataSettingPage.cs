@@ -35,7 +35,7 @@ namespace EvtaBex
             var titleLabel = new DordarioLabel
             {
                 Text = string.Format("{0} - {1}", WatchUtils.GetModelName(mWatchModel),
-                                                    (mAirData == AirData.GPS_FIRM) ? "S-Firm" : mAirData.ToString()),
+                                                    (mAirData == AirData.SonyFirm) ? "S-Firm" : mAirData.ToString()),
                 Style = SettingsStyle.SettingGroupTitleStyle(),
                 TextColor = theme.GetTextColor(AppTheme.COLOR_GROUP_TITLE)
             };

@@ -1,7 +1,6 @@
 using System;
 
 using SyraZo;
-using SyraZo.Logger;
 using EvtaBex.Resx;
 using DORDARIO_UI_Kit;
 using Xamarin.Forms;

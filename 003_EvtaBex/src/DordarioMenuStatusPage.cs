@@ -4,7 +4,6 @@ using SyraZo;
 using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using EvtaBex.Resx;
-using SyraZo.Logger;
 using System.Linq;
 
 namespace EvtaBex

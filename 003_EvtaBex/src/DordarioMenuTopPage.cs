@@ -286,7 +286,7 @@ namespace EvtaBex
             };
             digitalAttentionButton.Clicked += (s, a) =>
             {
-                var page = new DordarioMenuDigitalAttentionPage();
+                var page = new CasioMenuDigitalAttentionPage();
                 Navigation.Push(page);
             };
             //==============================
@@ -362,7 +362,7 @@ namespace EvtaBex
             };
             watchDataButton.Clicked += (s, a) =>
             {
-                var page = new DordarioMenuWatchDataPage();
+                var page = new CasioMenuWatchDataPage();
                 Navigation.Push(page);
             };
             //==============================

@@ -901,18 +901,18 @@ namespace EvtaBex
             {
                 // OK shows no alert and returns true. Any result not listed here returns false
                 // without showing anything.
-                case GattResult.OK:
+                case GattResult.Success:
                     ret = true;
                     break;
 
                 //思い出データが読み出せない
-                case GattResult.RESPONSE_READ_INVALID:
+                case GattResult.Failed:
 
                     vContents = AppResources.retry;
                     break;
 
                 //リモートデバイスが思い出データの送信要求を受けられる状態ではない
-                case GattResult.RESPONSE_READ_DISABLED:
+                case GattResult.MovingHand:
 
                     vContents = AppResources.please_wait;
                     break;
@@ -938,20 +938,20 @@ namespace EvtaBex
             switch (aResult)
             {
                 // For writes, OK also shows a completion alert, unlike the read version.
-                case GattResult.OK:
+                case GattResult.Success:
 
                     vContents = AppResources.setting_completed;
                     ret = true;
                     break;
 
                 //思い出データが更新できない
-                case GattResult.RESPONSE_WRITE_INVALID:
+                case GattResult.Failed:
 
                     vContents = AppResources.unable_to_complete_setting;
                     break;
 
                 //リモートデバイスが思い出データの受け取りを受けられる状態ではない
-                case GattResult.RESPONSE_WRITE_DISABLED:
+                case GattResult.MovingHand:
 
                     vContents = AppResources.please_wait;
                     break;

@@ -7,6 +7,7 @@ using static SyraZo.WatchConstants;
 using ResImage = EvtaBex.Resx.ImageResources;
 using ResApp = EvtaBex.Resx.AppResources;
 using ResScreen = EvtaBex.Resx.ScreenNameResources;
+using static EvtaBex.GuideCategoryPage;
 
 
 namespace EvtaBex
@@ -94,7 +95,7 @@ namespace EvtaBex
             };
 
             // Set a watch with proper design/size that are positioned above specified detail line
-            mWatchView = WatchView.Create(WatchModel.QX_MJ5, WatchView.WatchMode.GuideDetail_Connect);
+            mWatchView = WatchView.Create(WatchModel.QXMJ5, WatchView.WatchMode.GuideDetail_Connect);
             // The watch image is placed from its own height so its centre lands on the same
             // absolute Y as the line image, which is 20 taller (420 vs 400), so its top sits 10
             // higher.

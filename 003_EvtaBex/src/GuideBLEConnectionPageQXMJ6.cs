@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 
 using SyraZo;
-using SyraZo.WatchConstants;
+using static SyraZo.WatchConstants;
 using DORDARIO_UI_Kit;
 
 using Xamarin.Forms;
+using static EvtaBex.GuideCategoryPage;
 
 namespace EvtaBex {
     /// <summary>
@@ -252,7 +253,7 @@ namespace EvtaBex {
         /// </summary>
         private void View1TapArea_Clicked(object aSender, EventArgs aArg)
         {
-            OnTapAction((DordarioCompoundControl)aSender);
+            OnTapAction((DordarioCompoundControl)aSender, null);
         }
 
     }   // class GuideBLEConnectionPageQXMJ6

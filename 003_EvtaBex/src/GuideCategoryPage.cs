@@ -60,10 +60,10 @@ namespace EvtaBex {
         public static GuideCategoryPage Create(WatchConstants.WatchModel aWatchModel, ShowType aShowType) {
             // Unknown models get the GMAS120 page rather than failing.
             switch (aWatchModel) {
-            case WatchConstants.WatchModel.GMAS120:         return new GuideCategoryPageQXMJ3(aShowType);
-            case WatchConstants.WatchModel.GMASB200:        return new GuideCategoryPageQXMJ5(aShowType);
-            case WatchConstants.WatchModel.GWFA1000C:       return new GuideCategoryPageQXMJ6(aShowType);
-            case WatchConstants.WatchModel.GMASB300:        return new GuideCategoryPageQXMJ8(aShowType);
+            case WatchConstants.WatchModel.QXMJ3:         return new GuideCategoryPageQXMJ3(aShowType);
+            case WatchConstants.WatchModel.QXMJ5:        return new GuideCategoryPageQXMJ5(aShowType);
+            case WatchConstants.WatchModel.QXMJ6:       return new GuideCategoryPageQXMJ6(aShowType);
+            case WatchConstants.WatchModel.QXMJ8:        return new GuideCategoryPageQXMJ8(aShowType);
             default:                                        return new GuideCategoryPageQXMJ3(aShowType);
             }
         }

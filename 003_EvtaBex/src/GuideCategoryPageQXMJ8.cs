@@ -245,7 +245,7 @@ namespace EvtaBex
             };
 
             // set watch view
-            mWatchView = WatchView.Create(WatchConstants.WatchModel.GA2000, WatchView.WatchMode.GuideCategory);
+            mWatchView = WatchView.Create(WatchConstants.WatchModel.QXMJ8, WatchView.WatchMode.GuideCategory);
             // X is proportional (0.5 centres the watch horizontally) while Y and the size stay
             // absolute px, as set by the XProportional flag below. The line image uses the same
             // centre so that it overlays the watch.

@@ -4,6 +4,7 @@ using SyraZo;
 using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
+using static EvtaBex.GuideCategoryPage;
 
 namespace EvtaBex
 {
@@ -118,17 +119,17 @@ namespace EvtaBex
         {
             // This is the full height of the contents area minus both bars. It is the same offset
             // CalcWatchTopYpos subtracts.
-            float height = App.Model.Navigation.ContentsArea.Height - (DordarioViewConstants.STATUS_BAR_HEIGHT + DordarioViewConstants.NAVIGATION_BAR_HEIGHT);
+            double height = App.Model.Navigation.ContentsArea.Height - (DordarioViewConstants.STATUS_BAR_HEIGHT + DordarioViewConstants.NAVIGATION_BAR_HEIGHT);
             return height;
         }
 
         private readonly IDependencyUtils mUtil = DependencyService.Get<IDependencyUtils>();
-        private const WatchConstants.GattTarget WATCH_MODE = WatchConstants.GattTarget.BASICDATA;
+        private const WatchConstants.GattTarget WATCH_MODE = WatchConstants.GattTarget.BasicSetting;
         /// <summary>
         /// Index i here pairs with mCategories[i] and RADIOGROUP_INDEXES[i]. Reordering one of the
         /// three without the others shows the wrong tab or sends the wrong mode.
         /// </summary>
-        private readonly MainMode[] WATCH_MODE_VALUES = { MainMode.TIME, MainMode.STOP_WATCH };
+        private readonly MainMode[] WATCH_MODE_VALUES = { MainMode.DualDialWorldTime, MainMode.Chronograph };
         /// <summary>
         /// Positions of the two SwitchingButtons among mCategoryGroup's children: 0 is the dummy
         /// view, 1 and 3 are separators, 2 is world time and 4 is stopwatch. The order must match
@@ -218,7 +219,7 @@ namespace EvtaBex
                 },
             };
 
-            mWatchView = WatchView.Create(WatchConstants.WatchModel.QX_MJ_8_3, WatchView.WatchMode.GuideDetail_ModeChange);
+            mWatchView = WatchView.Create(WatchConstants.WatchModel.QXMJ8, WatchView.WatchMode.GuideDetail_ModeChange);
 
             double vWatchWidth = mWatchView.BODY_WIDTH;
             double vWatchHeight = mWatchView.BODY_HEIGHT;
@@ -493,7 +494,7 @@ namespace EvtaBex
                 return;
             }
 
-            if (e.Result == WatchConstants.GattResult.SUCESS)
+            if (e.Result == WatchConstants.GattResult.Success)
             {
                 // The first successful read builds mBasicData. Later reads reuse it and ignore the
                 // new e.Value, so MainMode keeps whatever was last written into it.
@@ -563,7 +564,7 @@ namespace EvtaBex
             }
 
             bool success = false;
-            if (e.Result == WatchConstants.GattResult.SUCESS)
+            if (e.Result == WatchConstants.GattResult.Success)
             {
                 // On success the watch now holds mBasicData.MainMode, so it becomes the new
                 // baseline and the send button stays hidden until the selection changes again.
@@ -573,7 +574,7 @@ namespace EvtaBex
             }
 
             AdobeAnalytics.AdobeMobileAnalytics vAnalytics = AdobeAnalytics.AdobeMobileAnalytics.Instance;
-            if (e.Result == WatchConstants.GattResult.SUCESS)
+            if (e.Result == WatchConstants.GattResult.Success)
             {
                 vAnalytics.ActionSuccessBLECommunication(null);
                 vAnalytics.TrackState(AdobeAnalytics.AdobeTrackState.SettingSussess, null);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
-using SyraZo.Log;
 using DORDARIO_UI_Kit;
 
 

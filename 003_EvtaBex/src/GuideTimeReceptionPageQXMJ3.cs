@@ -2,6 +2,7 @@ using SyraZo;
 using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
+using static EvtaBex.GuideCategoryPage;
 
 namespace EvtaBex
 {
@@ -96,7 +97,7 @@ namespace EvtaBex
                     LayoutFlags = AbsoluteLayoutFlags.None
                 }}
             };
-            this.mWatchView = WatchView.Create(WatchConstants.WatchModel.QX_MJ3, WatchView.WatchMode.GuideDetail_TimeRecept);
+            this.mWatchView = WatchView.Create(WatchConstants.WatchModel.QXMJ3, WatchView.WatchMode.GuideDetail_TimeRecept);
             // Half of WATCH_WIDTH (270) to the left, so only the right half of the watch shows at
             // the left edge, next to the guide line image at X 0.
             double xpos = -135;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using DORDARIO_UI_Kit;
 using Xamarin.Forms;
+using static EvtaBex.GuideCategoryPage;
 
 namespace EvtaBex
 {

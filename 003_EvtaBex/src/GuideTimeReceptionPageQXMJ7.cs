@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using DORDARIO_UI_Kit;
 using SyraZo;
+using static EvtaBex.GuideCategoryPage;
 
 namespace EvtaBex
 {
@@ -130,7 +131,7 @@ namespace EvtaBex
             };
 
             // ウォッチ
-            mWatchView = WatchView.Create(WatchConstants.WatchModel.GSMJ7, WatchView.WatchMode.GuideDetail_TimeRecept);
+            mWatchView = WatchView.Create(WatchConstants.WatchModel.QXMJ7, WatchView.WatchMode.GuideDetail_TimeRecept);
             // The watch and the line image share one center Y but have different heights (420 and
             // 320), so each top is worked out from its own height.
             double watchTop = CalcWatchTopYpos(WATCH_CENTER_ABSOLUTE_Y, WATCH_HEIGHT);

@@ -3,6 +3,7 @@ using AdobeAnalytics;
 using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
+using static EvtaBex.GuideCategoryPage;
 
 namespace EvtaBex
 {
@@ -110,7 +111,7 @@ namespace EvtaBex
 			};
 
 			//-------------------- Watch View --------------------
-			mWatchView = WatchView.Create( SyraZo.WatchConstants.WatchModel.QXMJ8Watch, WatchView.WatchMode.GuideDetail_TimeRecept );
+			mWatchView = WatchView.Create( SyraZo.WatchConstants.WatchModel.QXMJ8, WatchView.WatchMode.GuideDetail_TimeRecept );
 
 			// 1st, 2nd, 3rd time adjust
 			double wWatchLeft = -135;

@@ -1,9 +1,7 @@
 using System;
 using Xamarin.Forms;
 using DORDARIO_UI_Kit;
-using SyraZo.Model;
 using Realms;
-using Analytics;
 using EvtaBex.Resx;
 
 namespace EvtaBex

@@ -37,11 +37,11 @@ namespace EvtaBex
 			{
 				if (Watch is ConnectingWatch)
 				{
-					return WatchView.WatchMode.DordarioMenu_GuideTop_Postconnect;
+					return WatchView.WatchMode.CasioMenu_GuideTop_Postconnect;
 				}
 				else
 				{
-					return WatchView.WatchMode.DordarioMenu_GuideTop_Preconnect;
+					return WatchView.WatchMode.CasioMenu_GuideTop_Preconnect;
 				}
 			}
 		}
@@ -88,7 +88,7 @@ namespace EvtaBex
 			if (isPageTransition)
 			{
 				var watchView = CardNavigation.WatchView;
-				watchView.ChangeDordarioMenuMode(CurrentWatchMode);
+				watchView.ChangeCasioMenuMode(CurrentWatchMode);
 				if (Watch is ConnectingWatch connectingWatch)
 				{
 					watchView.AdjustWorldCity(connectingWatch.WTCity);
@@ -236,11 +236,11 @@ namespace EvtaBex
 				// look into the new mode captured in watchMode.
 				CardAnimation cardAnimDordarioMenu = new CardAnimation(0, 1, (p) =>
 				{
-					CardNavigation.WatchView.FadeDordarioMenuMode(watchMode, p);
+					CardNavigation.WatchView.FadeCasioMenuMode(watchMode, p);
 				}, 0, 1, null, null, () =>
 				{
 					// é–‹å§‹åœ°ç‚¹ã§mode切り替え
-					CardNavigation.WatchView.ChangeDordarioMenuMode(watchMode);
+					CardNavigation.WatchView.ChangeCasioMenuMode(watchMode);
 				});
 				AddPageCardAnimation(cardAnimDordarioMenu);
 
@@ -293,7 +293,7 @@ namespace EvtaBex
 				mShowGuideButton.Opacity = 1;
 
 				var watchView = CardNavigation.WatchView;
-				watchView.ChangeDordarioMenuMode(CurrentWatchMode);
+				watchView.ChangeCasioMenuMode(CurrentWatchMode);
 				if (Watch is ConnectingWatch connectingWatch)
 				{
 					CardNavigation.WatchView.AdjustWorldCity(connectingWatch.WTCity);

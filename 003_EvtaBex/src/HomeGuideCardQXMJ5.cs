@@ -265,13 +265,13 @@ namespace EvtaBex
                 // For CasioMenu wipe
                 var origWatchMode = CurrentWatchMode;
                 // Contents will be visible
-                AddPageCardAnimation(new CardItemQXMJ5.CardAnimation(0, 1, o => {
+                AddPageCardAnimation(new CardAnimation(0, 1, o => {
                     // Set in order not to be overlapped with CasioMenu wipe
                     mWatchNameLabel.Opacity = o;
                     mShowGuideButton.Opacity = o;
                 }, 0, 1, Easing.Linear));
 
-                AddPageCardAnimation(new CardItemQXMJ5.CardAnimation(0, 1, p => {
+                AddPageCardAnimation(new CardAnimation(0, 1, p => {
                     // Wipe animation
                     CardNavigation.WatchView.FadeCasioMenuMode(origWatchMode, p);
                 }, 0, 1, null, null, () => {
@@ -293,7 +293,7 @@ namespace EvtaBex
                 };
                 // Math.Min only ever lowers the opacity, so views that are already hidden do not
                 // flash back during the fade-out.
-                AddPageCardAnimation(new CardItemQXMJ5.CardAnimation(0, 1, o => {
+                AddPageCardAnimation(new CardAnimation(0, 1, o => {
                     foreach (View view in views) view.Opacity = Math.Min(o, view.Opacity);
                     if (IsBalloonAnimating)
                     {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using AdobeAnalytics;
 using SyraZo;
+using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
 namespace EvtaBex
@@ -58,7 +59,7 @@ namespace EvtaBex
         /// <summary>
         /// 時計画面モード
         /// </summary>
-        private WatchView.WatchMode CurrentWatchMode => Watch is ConnectingWatch ? WatchView.WatchMode.DordarioMenu_GuideTop_Postconnect : WatchView.WatchMode.DordarioMenu_GuideTop_Preconnect;
+        private WatchView.WatchMode CurrentWatchMode => Watch is ConnectingWatch ? WatchView.WatchMode.CasioMenu_GuideTop_Postconnect : WatchView.WatchMode.CasioMenu_GuideTop_Preconnect;
 
         public HomeGuideCardQXMJ6(GarrezoAppPage owner, IWatchProvider watchProvider)
         {
@@ -107,7 +108,7 @@ namespace EvtaBex
                 var cardNavigation = this.CardNavigation;
                 var watchView = cardNavigation.WatchView;
 
-                watchView.ChangeDordarioMenuMode(CurrentWatchMode);
+                watchView.ChangeCasioMenuMode(CurrentWatchMode);
                 if (Watch is ConnectingWatch cw)
                 {
                     watchView.AdjustWorldCity(cw.WTCity);
@@ -252,7 +253,7 @@ namespace EvtaBex
                         mWatchNameLabel.Opacity = p;
                         mShowGuideButton.Opacity = p;
                     }, 0, 1, Easing.Linear, null, null, false));
-                AddPageCardAnimation(new CardAnimation(0, 1, p => CardNavigation.WatchView.FadeDordarioMenuMode(watchMode, p)));
+                AddPageCardAnimation(new CardAnimation(0, 1, p => CardNavigation.WatchView.FadeCasioMenuMode(watchMode, p)));
             }
             else
             {
@@ -306,7 +307,7 @@ namespace EvtaBex
                 mShowGuideButton.Opacity = 1;
 
                 var watchView = CardNavigation.WatchView;
-                watchView.ChangeDordarioMenuMode(CurrentWatchMode);
+                watchView.ChangeCasioMenuMode(CurrentWatchMode);
                 if (Watch is ConnectingWatch cw)
                 {
                     watchView.AdjustWorldCity(cw.WTCity);

@@ -48,9 +48,9 @@ namespace EvtaBex
 				// Only a ConnectingWatch selects the post-connect mode. A registered watch, any
 				// other watch or no watch shows the pre-connect mode.
 				if( Watch is SyraZo.ConnectingWatch ) {
-					return WatchView.WatchMode.DordarioMenu_GuideTop_Postconnect;
+					return WatchView.WatchMode.CasioMenu_GuideTop_Postconnect;
 				} else {
-					return WatchView.WatchMode.DordarioMenu_GuideTop_Preconnect;
+					return WatchView.WatchMode.CasioMenu_GuideTop_Preconnect;
 				}
 			}
 		}
@@ -93,7 +93,7 @@ namespace EvtaBex
 			// can fade them in from 0.
 			if( isPageTransition ) {
 				var watchView = CardNavigation.WatchView;
-				watchView.ChangeDordarioMenuMode( CurrentWatchMode );
+				watchView.ChangeCasioMenuMode( CurrentWatchMode );
 
 				if( Watch is SyraZo.ConnectingWatch ) {
 					watchView.AdjustWorldCity( ( ( SyraZo.ConnectingWatch )Watch ).WTCity );
@@ -241,7 +241,7 @@ namespace EvtaBex
 					0,
 					1,
 					( p ) => {
-						CardNavigation.WatchView.FadeDordarioMenuMode( watchMode, p );
+						CardNavigation.WatchView.FadeCasioMenuMode( watchMode, p );
 					},
 					0,
 					1
@@ -297,7 +297,7 @@ namespace EvtaBex
 				mShowGuideButton.Opacity = 1;
 
 				var watchView = CardNavigation.WatchView;
-				watchView.ChangeDordarioMenuMode( CurrentWatchMode );
+				watchView.ChangeCasioMenuMode( CurrentWatchMode );
 
 				if( Watch is SyraZo.ConnectingWatch ) {
 					watchView.AdjustWorldCity( ( ( SyraZo.ConnectingWatch )Watch ).WTCity );

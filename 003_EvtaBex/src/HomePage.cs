@@ -169,7 +169,7 @@ namespace EvtaBex
         {
             // A connecting watch replaces the shown one only when its identifier matches; a
             // different watch is logged and ignored, and the page keeps its current watch.
-            var newWatch = SyraZo.BLEManager.Instance.ConnectingWatch;
+            SyraZo.IWatch newWatch = SyraZo.BLEManager.Instance.ConnectingWatch;
             if (newWatch != null)
             {
                 if (newWatch.Identifier == this.Watch.Identifier)
@@ -480,7 +480,7 @@ namespace EvtaBex
             this.SettingsNavigationEnabled = true;
             var right = NavigationBar.RightButton;
             // The right navigation button is disabled in demo mode.
-            right.IsEnabled = SyraZo.Library.Instance.RunningMode != SyraZo.RunningMode.DemoMode;
+            right.IsEnabled = SyraZo.Library.Instance.RunningMode != SyraZo.RunningMode.VirtualWatchMode;
         }
 
         public SyraZo.IWatch GetWatch()

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using SyraZo;
 using DORDARIO_UI_Kit;
 using Xamarin.Forms;
-using static EvtaBex.Resx.BluetoothErrorResources;
-using static EvtaBex.Resx.MigrationDialogResources;
 using ImageSource = Xamarin.Forms.ImageSource;
 
 namespace EvtaBex
@@ -130,7 +128,7 @@ namespace EvtaBex
 			{
 				// When bluetooth is off, this situation is the countermeasure which goes forward about the element of Home Status card, it is "Rechargable" and "Connected".
 				HomeStatusCardQXMJ8 statusCard = (HomeStatusCardQXMJ8)CardNavigation.CurrentCard;
-				statusCard.SaturateCardItemElement(null);
+				statusCard.SaturateCardItemElement(null, 0);
 			}
 
 			// Pop up if bluetooth is off.

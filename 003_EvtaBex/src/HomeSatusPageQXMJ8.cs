@@ -37,8 +37,8 @@ namespace EvtaBex
 		// View
 		private HomeStatusTabButtons	mTabButtons;				// タブ
 		private HomeStatusAdjustViewQXMJ8	mAdjustLayout;				// 時刻合わせ
-		private HomeStatusChargeViewQXMJ8	mChargeLayout;				// 充電
-		private HomeStatusUpdateViewQXMJ8	mUpdateLayout;				// ファーム書き換え
+		private HomeStatusChargeView	mChargeLayout;				// 充電
+		private HomeStatusUpdateView	mUpdateLayout;				// ファーム書き換え
 
 		// MARK: -
 
@@ -110,14 +110,14 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutBounds(mAdjustLayout, new Rectangle(0, mTabButtons.HeightRequest, 1, lMinusHeight));
 
             ///HomeStatusChargeViewQXMJ8
-            mChargeLayout = new HomeStatusChargeViewQXMJ8(mOblong, mWatchIdentifier, lCityTime);
+            mChargeLayout = new HomeStatusChargeView(mOblong, mWatchIdentifier, lCityTime);
 			mChargeLayout.Opacity = 0;
 			mChargeLayout.ResetAnimation();
 			AbsoluteLayout.SetLayoutFlags(mChargeLayout, AbsoluteLayoutFlags.WidthProportional);
 			AbsoluteLayout.SetLayoutBounds(mChargeLayout, new Rectangle(0, mTabButtons.HeightRequest, 1, lMinusHeight));
 
 			///HomeStatusUpdateViewQXMJ8
-			mUpdateLayout = new HomeStatusUpdateViewQXMJ8(mOblong, Navigation.ContentsArea.Width, lMinusHeight);
+			mUpdateLayout = new HomeStatusUpdateView(mOblong, Navigation.ContentsArea.Width, lMinusHeight);
 			mUpdateLayout.Opacity = 0;
 			AbsoluteLayout.SetLayoutFlags(mUpdateLayout, AbsoluteLayoutFlags.WidthProportional);
 			AbsoluteLayout.SetLayoutBounds(mUpdateLayout, new Rectangle(0, mTabButtons.HeightRequest, 1, lMinusHeight));

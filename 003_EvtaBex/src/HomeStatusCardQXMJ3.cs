@@ -153,7 +153,7 @@ namespace EvtaBex
             if (mPageTransition)
             {
                 var wv = CardNavigation.WatchView;
-                wv.ChangeDordarioMenuMode(WatchView.WatchMode.DordarioMenu_StatusTop);
+                wv.ChangeCasioMenuMode(WatchView.WatchMode.CasioMenu_StatusTop);
                 if (mDisplayMode == DisplayMode.Connected)
                 {
                     wv.AdjustWorldCity(((ConnectingWatch)Watch).WTCity);
@@ -661,10 +661,10 @@ namespace EvtaBex
                 AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize);
         }
 
-        private void OnConnectionStateUpdated(object sender, Native.ConnectionStateUpdateEventArgs e)
+        private void OnConnectionStateUpdated(object sender, SyraZo.Native.ConnectionStateUpdateEventArgs e)
         {
             Log.Debug("", "HomeSatusPageQXMJ3.OnConnectionStateUpdated({0})", e.ConnectionState);
-            if (e.ConnectionState == Native.ConnectionState.DISCONNECTED)
+            if (e.ConnectionState == SyraZo.Native.ConnectionState.Disconnected)
             {
                 // On disconnect the battery meter is hidden, and all views are reset to their
                 // dimmed resting opacity.
@@ -675,7 +675,7 @@ namespace EvtaBex
                 }
                 SaturateCardItemElement(null, 0);
             }
-            else if (e.ConnectionState == Native.ConnectionState.CONNECTED)
+            else if (e.ConnectionState == SyraZo.Native.ConnectionState.Connected)
             {
                 mDisplayMode = DisplayMode.Connected;
                 // A reconnect requests new graph data on the next transitioned appearance.
@@ -746,7 +746,7 @@ namespace EvtaBex
             {
                 var watchView = CardNavigation.WatchView;
                 var aLeft = new CardAnimation(
-                    0, 1, (v) => watchView.FadeDordarioMenuMode(WatchView.WatchMode.DordarioMenu_StatusTop, v));
+                    0, 1, (v) => watchView.FadeCasioMenuMode(WatchView.WatchMode.CasioMenu_StatusTop, v));
                 AddPageCardAnimation(aLeft);
 
                 // With a null element the value is ignored, so each tick just reapplies the
@@ -777,7 +777,7 @@ namespace EvtaBex
             if (willAppear)
             {
                 var wv = CardNavigation.WatchView;
-                wv.ChangeDordarioMenuMode(WatchView.WatchMode.DordarioMenu_StatusTop);
+                wv.ChangeCasioMenuMode(WatchView.WatchMode.CasioMenu_StatusTop);
 
                 // カードアニメーション完了時にワールドタイムを設定
                 if (Watch is ConnectingWatch)

@@ -492,7 +492,7 @@ namespace EvtaBex
         private void AdjustButton_Clicked(object sender, EventArgs e)
         {
             HomeSatusPageQXMJ5 page = new HomeSatusPageQXMJ5(HomeSatusPageQXMJ5.DisplayMode.Adjust, mOblong, Watch);
-            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView());
+            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView(true));
         }
 
         /// <summary>
@@ -503,7 +503,7 @@ namespace EvtaBex
         private void ChargeButton_Clicked(object sender, EventArgs e)
         {
             HomeSatusPageQXMJ5 page = new HomeSatusPageQXMJ5(HomeSatusPageQXMJ5.DisplayMode.Charge, mOblong, Watch);
-            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView());
+            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView(true));
         }
 
         /// <summary>
@@ -514,7 +514,7 @@ namespace EvtaBex
         private void UpdateButton_Clicked(object sender, EventArgs e)
         {
             HomeSatusPageQXMJ5 page = new HomeSatusPageQXMJ5(HomeSatusPageQXMJ5.DisplayMode.Update, mOblong, Watch);
-            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView());
+            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView(true));
         }
         #endregion
 
@@ -725,7 +725,7 @@ namespace EvtaBex
         private void OnConnectionStateUpdated(object sender, SyraZo.Native.ConnectionStateUpdateEventArgs e)
         {
             Log.Debug(string.Empty, "HomeSatusPageQXMJ5.OnConnectionStateUpdated({0})", e.ConnectionState);
-            if (e.ConnectionState == SyraZo.Native.ConnectionState.IDLE)
+            if (e.ConnectionState == SyraZo.Native.ConnectionState.Disconnected)
             {
                 mDisplayMode = DisplayMode.Unconnect;
                 // The null check covers events that arrive after DisposeItem has cleared the
@@ -738,7 +738,7 @@ namespace EvtaBex
                 // mode is now Unconnect.
                 SaturateCardItemElement(null, 0.0);
             }
-            else if (e.ConnectionState == SyraZo.Native.ConnectionState.CONNECTED)
+            else if (e.ConnectionState == SyraZo.Native.ConnectionState.Connected)
             {
                 mDisplayMode = DisplayMode.Connected;
                 // Graph data is marked for rebuild. The display itself refreshes on the next

@@ -13,7 +13,6 @@ using static SyraZo.Native.ConnectionStateUpdateEventArgs;
 using static SyraZo.WatchConstants;
 using static DORDARIO_UI_Kit.DordarioGraphView;
 using static EvtaBex.HomeSatusPageQXMJ6;
-using static EvtaBex.HomeStatusCard;
 using static EvtaBex.Resx.AppResources;
 using static EvtaBex.WatchView;
 
@@ -742,7 +741,7 @@ namespace EvtaBex
 
             // On disconnect, the card switches to the dimmed Unconnect look right away, without
             // waiting for the next appearance.
-            if (e.ConnectionState == Unconnected)
+            if (e.ConnectionState == Disconnected)
             {
                 // 未接続状態
                 mDisplayMode = DisplayMode.Unconnect;
@@ -779,7 +778,7 @@ namespace EvtaBex
         void AdjustButton_Clicked(object sender, EventArgs e)
         {
             HomeSatusPageQXMJ6 page = new HomeSatusPageQXMJ6(HomeSatusPageQXMJ6.DisplayMode.Adjust, mOblong, Watch);
-            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView());
+            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView(true));
         }
 
         /// <summary>
@@ -788,7 +787,7 @@ namespace EvtaBex
         void ChargeButton_Clicked(object sender, EventArgs e)
         {
             HomeSatusPageQXMJ6 page = new HomeSatusPageQXMJ6(HomeSatusPageQXMJ6.DisplayMode.Charge, mOblong, Watch);
-            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView());
+            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView(true));
         }
 
         /// <summary>
@@ -797,7 +796,7 @@ namespace EvtaBex
         void UpdateButton_Clicked(object sender, EventArgs e)
         {
             HomeSatusPageQXMJ6 page = new HomeSatusPageQXMJ6(HomeSatusPageQXMJ6.DisplayMode.Update, mOblong, Watch);
-            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView());
+            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView(true));
         }
 
         // 画面遷移アニメーション

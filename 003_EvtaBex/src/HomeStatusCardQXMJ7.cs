@@ -531,7 +531,7 @@ namespace EvtaBex
         {
             Log.Debug("", "HomeSatusPageQXMJ7.OnConnectionStateUpdated({0})", e.ConnectionState);
 
-            if (e.ConnectionState == ConnectionState.BluetoothOff)
+            if (e.ConnectionState == ConnectionState.Disconnected)
             {
                 mDisplayMode = DisplayMode.Unconnect;
 
@@ -565,21 +565,21 @@ namespace EvtaBex
         {
             HomeSatusPageQXMJ7 page = new HomeSatusPageQXMJ7(
                     HomeSatusPageQXMJ7.DisplayMode.Adjust, mOblong, Watch);
-            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView());
+            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView(true));
         }
 
         private void ChargeButton_Clicked(object sender, EventArgs e)
         {
             HomeSatusPageQXMJ7 page = new HomeSatusPageQXMJ7(
                     HomeSatusPageQXMJ7.DisplayMode.Charge, mOblong, Watch);
-            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView());
+            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView(true));
         }
 
         private void UpdateButton_Clicked(object sender, EventArgs e)
         {
             HomeSatusPageQXMJ7 page = new HomeSatusPageQXMJ7(
                     HomeSatusPageQXMJ7.DisplayMode.Update, mOblong, Watch);
-            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView());
+            mOwner.Navigation.Push(page, AppModel.CreateBackgroundView(true));
         }
 
         public override void InitTransitionAnimations(bool willAppear, bool aAnimate)

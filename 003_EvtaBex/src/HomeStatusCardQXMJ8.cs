@@ -695,7 +695,7 @@ namespace EvtaBex
                 // away.
                 SaturateCardItemElement(null, 0);
             }
-            else if (e.ConnectionState == ConnectionState.Connetced)
+            else if (e.ConnectionState == ConnectionState.Connected)
             {
                 mDisplayMode = DisplayMode.Connected;
                 // On reconnect, the graph data is reloaded on the next appearing transition.

@@ -1,5 +1,5 @@
 using SyraZo;
-using DORDARIO_UI_Kit.DordarioGraphView;
+using static DORDARIO_UI_Kit.DordarioGraphView;
 using EvtaBex.Resx;
 using System;
 using System.Collections.Generic;
@@ -567,11 +567,11 @@ namespace EvtaBex
                     return 40;
                 case WatchConstants.BatteryLevel.Level5:
                     return 20;
-                case WatchConstants.BatteryLevel.Level6:
+                case WatchConstants.BatteryLevel.Level5ChargeTry:
                     return 15;
-                case WatchConstants.BatteryLevel.Level7:
+                case WatchConstants.BatteryLevel.Level5ChargeNow:
                     return 10;
-                case WatchConstants.BatteryLevel.Level0:
+                case WatchConstants.BatteryLevel.Unknown:
                     return 0;
             }
             return 0;
@@ -597,11 +597,11 @@ namespace EvtaBex
                     return 40;
                 case WatchConstants.BatteryLevel.Level5:
                     return 20;
-                case WatchConstants.BatteryLevel.Level6:
+                case WatchConstants.BatteryLevel.Level5ChargeTry:
                     return 15;
-                case WatchConstants.BatteryLevel.Level7:
+                case WatchConstants.BatteryLevel.Level5ChargeNow:
                     return 10;
-                case WatchConstants.BatteryLevel.Level0:
+                case WatchConstants.BatteryLevel.Unknown:
                 default:
                     return 0;
             }

@@ -393,12 +393,12 @@ namespace EvtaBex
             string summertimeRange = "";
             double opacity = 0;
             DstPeriod period = mCity.DstPeriod;
-            if(period.Type == CityConstants.DstPeriodType.Invalid)
+            if(period.Type == CityConstants.DstPeriodType.NoDst)
             {
                 summertimeRange = AppResources.no_dst;
                 opacity = .5;
             }
-            else if(period.Type == CityConstants.DstPeriodType.Dst)
+            else if(period.Type == CityConstants.DstPeriodType.FixedDst)
             {
                 summertimeRange = AppResources.dst;
                 opacity = .5;

@@ -207,9 +207,9 @@ namespace EvtaBex
             base.LayoutContents(parentWidth, parentHeight);
 
             // The watch is centred horizontally, with its centre at 33% of the card height.
-            WatchBounds = new Rectangle((parentWidth - CardNavigationControl.WATCH_WIDTH) / 2.0,
-                parentHeight * 0.33f - CardNavigationControl.WATCH_HEIGHT / 2.0,
-                CardNavigationControl.WATCH_WIDTH, CardNavigationControl.WATCH_HEIGHT);
+            WatchBounds = new Rectangle((parentWidth - CardNavigation.WATCH_WIDTH) / 2.0,
+                parentHeight * 0.33f - CardNavigation.WATCH_HEIGHT / 2.0,
+                CardNavigation.WATCH_WIDTH, CardNavigation.WATCH_HEIGHT);
 
             // City info sits 24 above the tab bar. The world city is in the left half and the home
             // city in the right half.
@@ -288,8 +288,8 @@ namespace EvtaBex
             base.OnAppearingStarted(isPageTransition);
 
 			// In China the map background is kept at opacity 0 everywhere.
-			mIsChina = mLocationManager.GetCountryCode() == CountryCode.China ||
-			           mLocationManager.GetCountryCode() == CountryCode.China_nonSIM_Locked ;
+			mIsChina = mLocationManager.GetCountryCode() == CountryCode.CN ||
+			           mLocationManager.GetCountryCode() == CountryCode.CN ;
 
             RefreshCityInfo();
             
@@ -641,7 +641,7 @@ namespace EvtaBex
         {
             // Only responses for the home/world city write are handled. Other write responses
             // leave the handler attached.
-            if (e.Target == SyraZo.WatchConstants.GattTarget.HTWTCity)
+            if (e.Target == SyraZo.WatchConstants.GattTarget.SwapHTWTCity)
             {
                 ConnectingWatch watch = this.Watch as ConnectingWatch;
                 if (watch != null)
@@ -985,7 +985,7 @@ namespace EvtaBex
                                             if (sec != s)
                                             {
                                                 sec = s;
-                                                watchView.AdjustHand(HandType.Hand_Home_Second, sec * 6);
+                                                watchView.AdjustHand(HandType.HomeTimeSecond, sec * 6);
                                             }
                     
                                         }));
@@ -1015,7 +1015,7 @@ namespace EvtaBex
             Point watchOffset = WatchOffset();
             // The watch moves so that its centre sits at 44% of the card height, measured from its
             // laid-out y.
-            double watchMovedY = CardNavigation.Height * 0.44 - CardNavigationControl.WATCH_HEIGHT / 2 - watchView.Y;
+            double watchMovedY = CardNavigation.Height * 0.44 - CardNavigation.WATCH_HEIGHT / 2 - watchView.Y;
             animation.Add(500.0f / animDuration, 1500.0f / animDuration,
                           new Animation((y) => watchView.TranslationY = y,
                                         watchOffset.Y, watchMovedY, Easing.CubicOut));
@@ -1114,20 +1114,20 @@ namespace EvtaBex
                                             double angle_m = (t / 60 % 60) * 6.0;
                                             double angle_h = (t / 60 / 60 % 12) * 30.0;
                                             double angle_24h = (t / 60 / 60) * (360.0 / 24.0);
-                                            watchView.AdjustHand(HandType.Hand_Home_Second, angle_s);
-                                            watchView.AdjustHand(HandType.Hand_Home_Minute, angle_m);
-                                            watchView.AdjustHand(HandType.Hand_Home_Hour, angle_h);
-                                            watchView.AdjustHand(HandType.Hand_Home_24hour, angle_24h);
+                                            watchView.AdjustHand(HandType.HomeTimeSecond, angle_s);
+                                            watchView.AdjustHand(HandType.HomeTimeMinute, angle_m);
+                                            watchView.AdjustHand(HandType.HomeTimeHour12, angle_h);
+                                            watchView.AdjustHand(HandType.HomeTimeHour24, angle_24h);
 
                                             // calendar wheel && date wheel
                                             double dateWheelAngle = dateWheelStartAngle + dateWheelAngles * v;
-                                            watchView.AdjustHand(HandType.Hand_DateWheel_Home, dateWheelAngle);
+                                            watchView.AdjustHand(HandType.Datewheel, dateWheelAngle);
 
                                             // worldwheel
                                             double wtDisc1Angle2 = wtDisc1Angle + funcDisc1Angles * v;
-                                            watchView.AdjustHand(HandType.Hand_World, wtDisc1Angle2);
+                                            watchView.AdjustHand(HandType.FunctionDisc1, wtDisc1Angle2);
                                             double weekAngle = weekStartAngle + weekAngles * v;
-                                            watchView.AdjustHand(HandType.Hand_CalendarWheel_Sub, weekAngle);
+                                            watchView.AdjustHand(HandType.Function1, weekAngle);
                                             
                                             // subhand
                                             double t2 = (wtSeconds + wtMovingSeconds * v) % 86400;
@@ -1135,9 +1135,9 @@ namespace EvtaBex
                                             double angle_m2 = (t2 / 60 / 60 % 12) * 30.0;
                                             double angle_h2 = (t2 / 60 / 60) * (360.0 / 24.0);
                                     
-                                            watchView.AdjustHand(HandType.Hand_Sub_Second, angle_s2);
-                                            watchView.AdjustHand(HandType.Hand_Sub_Minute, angle_m2);
-                                            watchView.AdjustHand(HandType.Hand_Sub_Hour, angle_h2);
+                                            watchView.AdjustHand(HandType.WorldTimeMinute, angle_s2);
+                                            watchView.AdjustHand(HandType.WorldTimeHour12, angle_m2);
+                                            watchView.AdjustHand(HandType.WorldTimeHour24, angle_h2);
                                         }, 0, 1, Easing.CubicInOut));
             animation.Add(4800.0f / animDuration, 5400.0f / animDuration,
                           new Animation((t) =>
@@ -1206,7 +1206,7 @@ namespace EvtaBex
             // unregistered.
             ConnectingWatch watch = mWatchProvider.GetWatch() as ConnectingWatch;
             if (watch != null && 
-                watch.ConnectionState == ConnectionState.ConnectionState_Connected)
+                watch.ConnectionState == SyraZo.Native.ConnectionState.Connected)
             {
                 CardNavigation.StopClockUpdater();
                 CardNavigation.RegisterClock(mHtInfoView, watch.HTCity);

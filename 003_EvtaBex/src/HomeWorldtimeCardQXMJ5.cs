@@ -280,7 +280,7 @@ namespace EvtaBex
             base.OnAppearingStarted(isPageTransition);
 
             // The map background is hidden for the China and Taiwan country codes.
-            mIsChina = ((mLocationManager.GetCountryCode() == CountryCode.CHINA) || (mLocationManager.GetCountryCode() == CountryCode.TAIWAN));
+            mIsChina = ((mLocationManager.GetCountryCode() == CountryCode.CN) || (mLocationManager.GetCountryCode() == CountryCode.TW));
 
             RefreshCityInfo();
 
@@ -652,7 +652,7 @@ namespace EvtaBex
         {
             // Only replies for the world-time parameter end the swap; other write replies are
             // ignored and the handler stays subscribed.
-            if (e.Target == WatchConstants.GattTarget.WorldTimeParameter)
+            if (e.Target == WatchConstants.GattTarget.SwapHTWTCity)
             {
                 ConnectingWatch connectingWatch = Watch as ConnectingWatch;
                 if (connectingWatch != null)
@@ -1048,7 +1048,7 @@ namespace EvtaBex
                 if (sec != newSec)
                 {
                     sec = newSec;
-                    watchView.AdjustHand(HandType.HtSecHand, sec * 6);
+                    watchView.AdjustHand(HandType.HomeTimeSecond, sec * 6);
                 }
             }, 0, 1, null, null));
 
@@ -1191,27 +1191,27 @@ namespace EvtaBex
                 // hour over the whole day.
                 double htHourAngle = (htTime / 60 / 60 % 12) * 30;
                 double htHourHandAngle = htTime / 60 / 60 * 15;
-                watchView.AdjustHand(HandType.HtSecHand, htSecAngle);
-                watchView.AdjustHand(HandType.HtMinHand, htMinAngle);
-                watchView.AdjustHand(HandType.HtHourHand, htHourAngle);
-                watchView.AdjustHand(HandType.HtHourHand24, htHourHandAngle);
+                watchView.AdjustHand(HandType.HomeTimeSecond, htSecAngle);
+                watchView.AdjustHand(HandType.HomeTimeMinute, htMinAngle);
+                watchView.AdjustHand(HandType.HomeTimeHour12, htHourAngle);
+                watchView.AdjustHand(HandType.HomeTimeHour24, htHourHandAngle);
 
                 double dateWheelAngle = dateWheelStartAngle + dateWheelAngles * v;
-                watchView.AdjustHand(HandType.Calendar, dateWheelAngle);
+                watchView.AdjustHand(HandType.Datewheel, dateWheelAngle);
 
                 double wtDisc1Angle2 = wtDisc1Angle + funcDisc1Angles * v;
-                watchView.AdjustHand(HandType.DWTCity, wtDisc1Angle2);
+                watchView.AdjustHand(HandType.FunctionDisc1, wtDisc1Angle2);
 
                 double weekAngle = weekStartAngle + weekAngles * v;
-                watchView.AdjustHand(HandType.Weekday, weekAngle);
+                watchView.AdjustHand(HandType.Function1, weekAngle);
 
                 double wtTime = (wtSeconds + wtMovingSeconds * v) % (60 * 60 * 24);
                 double wtMinAngle = (wtTime / 60 % 60) * 6;
                 double wtHourAngle = (wtTime / 60 / 60 % 12) * 30;
                 double wtHourHandAngle = wtTime / 60 / 60 * 15;
-                watchView.AdjustHand(HandType.WtMinHand, wtMinAngle);
-                watchView.AdjustHand(HandType.WtHourHand, wtHourAngle);
-                watchView.AdjustHand(HandType.WtHourHand24, wtHourHandAngle);
+                watchView.AdjustHand(HandType.WorldTimeMinute, wtMinAngle);
+                watchView.AdjustHand(HandType.WorldTimeHour12, wtHourAngle);
+                watchView.AdjustHand(HandType.WorldTimeHour24, wtHourHandAngle);
 
             }, 0, 1, Easing.CubicInOut, null));
 
@@ -1287,7 +1287,7 @@ namespace EvtaBex
             ConnectingWatch watch2 = mWatchProvider.GetWatch() as ConnectingWatch;
             // Clocks are restarted only for a watch whose connection has finished, so the clocks
             // are not registered with a watch that is not ready.
-            if (watch2 != null && watch2.ConnectionState == Native.ConnectionState.Finished)
+            if (watch2 != null && watch2.ConnectionState == SyraZo.Native.ConnectionState.Connected)
             {
                 CardNavigation.StopClockUpdater();
                 CardNavigation.RegisterClock(mHtInfoView, watch2.HTCity);

@@ -1,10 +1,8 @@
-#if HOME_QXMJ6
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.AppleSpecific;
 using SyraZo;
 using DORDARIO_UI_Kit;
 using AdobeAnalytics;
@@ -294,7 +292,7 @@ namespace EvtaBex
 
             base.OnAppearingStarted(isPageTransition);
 
-            mIsChina = (mLocationManager.GetCountryCode() == CountryCode.CHINA || mLocationManager.GetCountryCode() == CountryCode.HONG_KONG);
+            mIsChina = (mLocationManager.GetCountryCode() == CountryCode.CN || mLocationManager.GetCountryCode() == CountryCode.HK);
 
             RefreshCityInfo();
 
@@ -671,7 +669,7 @@ namespace EvtaBex
         }
         private void Watch_OnWriteResponse(object sender, WriteResponseEventArgs e)
         {
-            if (e.Target == WatchConstants.GattTarget.WriteSwapHTWTCityResult)
+            if (e.Target == WatchConstants.GattTarget.SwapHTWTCity)
             {
                 if (Watch is ConnectingWatch watch)
                 {
@@ -1072,7 +1070,7 @@ namespace EvtaBex
                 if (sec != second)
                 {
                     sec = second;
-                    watchView.AdjustHand(HandType.Second, sec * 6);
+                    watchView.AdjustHand(HandType.HomeTimeSecond, sec * 6);
                 }
             },
                                         0, 1));
@@ -1226,30 +1224,30 @@ namespace EvtaBex
                 double htmh = sac / 60 % 60 * 6; // minute hand angle
                 double hthh = sac / 60 / 60 % 12 * 30; // hour hand angle 
                 double httk = sac / 60 / 60 * 15; // ticker angle
-                watchView.AdjustHand(HandType.Second, htsh);
-                watchView.AdjustHand(HandType.Minute, htmh);
-                watchView.AdjustHand(HandType.Hour, hthh);
-                watchView.AdjustHand(HandType.Ticker, httk);
+                watchView.AdjustHand(HandType.HomeTimeSecond, htsh);
+                watchView.AdjustHand(HandType.HomeTimeMinute, htmh);
+                watchView.AdjustHand(HandType.HomeTimeHour12, hthh);
+                watchView.AdjustHand(HandType.HomeTimeHour24, httk);
 
                 // date and calendar wheel
                 var df = dateWheelStartAngle + dateWheelAngles * v;
-                watchView.AdjustHand(HandType.Date, df);
+                watchView.AdjustHand(HandType.Datewheel, df);
 
                 // world wheel
                 var wlf = wtDiscStartAngle + wtDiscAngle * v;
-                watchView.AdjustHand(HandType.WorldWheel, wlf);
+                watchView.AdjustHand(HandType.FunctionDisc1, wlf);
 
                 var wlw = weekStartAngle + weekAngles * v;
-                watchView.AdjustHand(HandType.Weekday, wlw);
+                watchView.AdjustHand(HandType.Function1, wlw);
 
                 // lower hands
                 double swc = (wtSeconds + wtMovingSeconds * v) % 86400; // seconds after change
                 double mwc = swc / 60 % 60 * 6; // minute hand angle
                 double hwc = swc / 60 / 60 % 12 * 30; // hour hand angle 
                 double twc = swc / 60 / 60 * 15; // ticker angle
-                watchView.AdjustHand(HandType.WorldMinute, mwc);
-                watchView.AdjustHand(HandType.WorldHour, hwc);
-                watchView.AdjustHand(HandType.WeekdayTicker, twc);
+                watchView.AdjustHand(HandType.WorldTimeMinute, mwc);
+                watchView.AdjustHand(HandType.WorldTimeHour12, hwc);
+                watchView.AdjustHand(HandType.WorldTimeHour24, twc);
 
             },
                                         0, 1,
@@ -1336,7 +1334,7 @@ namespace EvtaBex
             mTranslatedViews.Clear();
 
             var watch = mWatchProvider.GetWatch() as ConnectingWatch;
-            if (watch != null && watch.ConnectionState == ConnectionState.Registered)
+            if (watch != null && watch.ConnectionState == ConnectionState.Connected)
             {
                 // register city info to clock updater
                 CardNavigation.StopClockUpdater();
@@ -1375,4 +1373,3 @@ namespace EvtaBex
     }
 
 }
-#endif

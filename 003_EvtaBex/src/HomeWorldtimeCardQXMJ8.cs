@@ -347,7 +347,7 @@ namespace EvtaBex
             RefreshCityInfo();
 
             if (isPageTransition)
-                CardNavigation.WatchView.ChangeDordarioMenuMode(WatchView.WatchMode.DordarioMenu_WorldTimeTop);
+                CardNavigation.WatchView.ChangeCasioMenuMode(WatchView.WatchMode.CasioMenu_WorldTimeTop);
 
             mCancelButton.Opacity = 0;
             mMaskView.Opacity = 0;
@@ -482,7 +482,7 @@ namespace EvtaBex
 
                 // Set the transition animation of the watch view
                 var ani3 = new CardAnimation(0.5, 1, temp2 =>{
-                    CardNavigation.WatchView.FadeDordarioMenuMode(WatchView.WatchMode.DordarioMenu_WorldTimeTop, temp2);
+                    CardNavigation.WatchView.FadeCasioMenuMode(WatchView.WatchMode.CasioMenu_WorldTimeTop, temp2);
                 }, 0, 1.0);
                 AddPageCardAnimation(ani3);
             }
@@ -534,7 +534,7 @@ namespace EvtaBex
                 }
                 mMapBg.Opacity = mIsChina ? 0f : 1f;
 
-                CardNavigation.WatchView.ChangeDordarioMenuMode(WatchView.WatchMode.DordarioMenu_WorldTimeTop);
+                CardNavigation.WatchView.ChangeCasioMenuMode(WatchView.WatchMode.CasioMenu_WorldTimeTop);
             }
             else
             {
@@ -714,7 +714,7 @@ namespace EvtaBex
 
         private void Watch_OnWriteResponse(object sender, WriteResponseEventArgs e)
         {
-            if (e.Target == WatchConstants.GattTarget.City)
+            if (e.Target == WatchConstants.GattTarget.SwapHTWTCity)
             {
                 // The handler is unsubscribed on the first City response, so a later send adds
                 // exactly one handler again.
@@ -887,7 +887,7 @@ namespace EvtaBex
             // World time wheel fades slowly out of the watch view.
             ani.Add(0f / DURATION, 700f / DURATION, new Animation((o) =>
                 {
-                    watchView.FadeDordarioMenuMode4SwapCity(o);
+                    watchView.FadeCasioMenuMode4SwapCity(o);
                 }, 1, 0));
 
             // World time and home world time get down fairly slowly.
@@ -990,7 +990,7 @@ namespace EvtaBex
                                 // The first frame puts every view back to its non-swap state while
                                 // the captured image covers the screen. This makes the reset
                                 // invisible. The first flag limits the reset to one run.
-                                AddAnimation(ani, temp =>
+                                AnimUtils.AddAnimation(ani, temp =>
                                     {
                                         if (first)
                                         {
@@ -1020,7 +1020,7 @@ namespace EvtaBex
 
                                             // Set the end position of the transition
                                             var watchView = CardNavigation.WatchView;
-                                            watchView.FadeDordarioMenuMode4SwapCity(0f);
+                                            watchView.FadeCasioMenuMode4SwapCity(0f);
                                             watchView.AdjustWorldCity(cw.WTCity);
                                             foreach (var view in mTranslatedViews)
                                             {
@@ -1055,7 +1055,7 @@ namespace EvtaBex
                                     }, remaining, 200, 100, 0, 1, Easing.Linear);
 
                                 // Fade out the captured image and bring back the navigation bar.
-                                AddAnimation(ani, v =>
+                                AnimUtils.AddAnimation(ani, v =>
                                     {
                                         CardNavigation.Owner.NavigationBar.Opacity = 1 - v;
                                         mCancelView.Opacity = v;
@@ -1162,7 +1162,7 @@ namespace EvtaBex
                 if (secondCount != sec)
                 {
                     secondCount = sec;
-                    watchView.AdjustHand(HandType.Second, secondCount * 6);
+                    watchView.AdjustHand(HandType.HomeTimeSecond, secondCount * 6);
                 }
             }, 0, 1));
 
@@ -1198,7 +1198,7 @@ namespace EvtaBex
             ani.Add(WT_DISC1_BEGIN, WT_DISC1_END, new Animation((o) =>
                 {
                     // (View has been invisible from the beginning with the translucent degree of 0)
-                    CardNavigation.WatchView.FadeDordarioMenuMode4SwapCity(o);
+                    CardNavigation.WatchView.FadeCasioMenuMode4SwapCity(o);
                 }, 0, 1));
 
             // The watch is moved below panel display.
@@ -1324,20 +1324,20 @@ namespace EvtaBex
                     var htMins4 = (htSeconds2 / 60 % 60) * 6;
                     var htHours5 = htSeconds2 / 3600 % 12 * 30;
                     var htHours6 = htSeconds2 / 3600 * 15;
-                    watchView.AdjustHand(HandType.Second, htSeconds3);
-                    watchView.AdjustHand(HandType.Minute, htMins4);
-                    watchView.AdjustHand(HandType.Hour, htHours5 );
-                    watchView.AdjustHand(HandType.Hour24, htHours6);
+                    watchView.AdjustHand(HandType.HomeTimeSecond, htSeconds3);
+                    watchView.AdjustHand(HandType.HomeTimeMinute, htMins4);
+                    watchView.AdjustHand(HandType.HomeTimeHour12, htHours5 );
+                    watchView.AdjustHand(HandType.HomeTimeHour24, htHours6);
 
                     // Adjust day / week wheel
                     var dateWheelAngle = dateWheelStartAngle + dateWheelAngles * v;
-                    watchView.AdjustHand(HandType.DateWheel, dateWheelAngle);
+                    watchView.AdjustHand(HandType.Datewheel, dateWheelAngle);
 
                     var wtDisc1Angle2 = wtDisc1Angle + wtDisc1Angles * v;
-                    watchView.AdjustHand(HandType.WorldWheel1, wtDisc1Angle2);
+                    watchView.AdjustHand(HandType.FunctionDisc1, wtDisc1Angle2);
 
                     var weekAngle = weekStartAngle + weekAngles * v;
-                    watchView.AdjustHand(HandType.CalendarWheel, weekAngle);
+                    watchView.AdjustHand(HandType.Function1, weekAngle);
 
                     var wtSeconds2 = (wtSeconds + wtMovingSeconds * v) % 86400;
                     var wtMins4 = (wtSeconds2 / 60 % 60) * 6;
@@ -1346,9 +1346,9 @@ namespace EvtaBex
                     // SecondSub takes the minute angle and MinuteSub takes the 12-hour angle of
                     // the world-city time. The sub dial hands are driven one unit coarser than
                     // their names suggest.
-                    watchView.AdjustHand(HandType.SecondSub, wtMins4);
-                    watchView.AdjustHand(HandType.MinuteSub, htHours5b);
-                    watchView.AdjustHand(HandType.Hour24Sub, htHours6b);
+                    watchView.AdjustHand(HandType.WorldTimeMinute, wtMins4);
+                    watchView.AdjustHand(HandType.WorldTimeHour12, htHours5b);
+                    watchView.AdjustHand(HandType.WorldTimeHour24, htHours6b);
                 },
                 0, 1, Easing.CubicInOut));
 
@@ -1418,13 +1418,13 @@ namespace EvtaBex
             {
                 view.Opacity = 0;
             }
-            watchView.FadeDordarioMenuMode4SwapCity(0);
+            watchView.FadeCasioMenuMode4SwapCity(0);
 
             watchView.FlashHands(0);
             watchView.FlashFace(0);
 
             // Set bounds of WT title
-            var labelWt = mWtInfoView.Caption as Label;
+            var labelWt = mWtInfoView.Caption as View;
             labelWt.TranslationX = 0;
 
             // Change bounds of watchview because of being not animated if `OnDisappearingstarted` is skipped
@@ -1437,7 +1437,7 @@ namespace EvtaBex
             var cw = mWatchProvider.GetWatch() as ConnectingWatch;
             // The clocks are only registered again here while the connection is in this state. In
             // other states the clocks stay unregistered until RefreshCityInfo runs.
-            if (cw != null && cw.ConnectionState == ConnectionState.Handshanking)
+            if (cw != null && cw.ConnectionState == ConnectionState.Connected)
             {
                 CardNavigation.StopClockUpdater();
                 CardNavigation.RegisterClock(mHtInfoView, cw.HTCity);

@@ -9,7 +9,7 @@ namespace EvtaBex
         double GetMeasureText(string aText, string aDesignFont, double aFontSize);
         double GetFontMetricsDescent(string aDesignFont, double aFontSize);
         double GetHeight(DordarioLabel aLabel, double aWidth);
-        double GetHeight2(DordarioLabel aLabel, double aWidth);
+        double GetHeight2(DordarioLabel aLabel, double aWidth = -1);
         string GetOSSLicenseSummary();
         int GetOSSLicenseCount();
         /// <summary>

@@ -168,11 +168,11 @@ namespace EvtaBex
 
             // Buttons are created in enum order, but the list places them as GA1100, GBD100,
             // GST_B200, GMW_B5000, GBD200.
-            DordarioSettingLineButton lineButton1 = CreateModelLineButton(WatchConstants.WatchModel.GA1100);
-            DordarioSettingLineButton lineButton2 = CreateModelLineButton(WatchConstants.WatchModel.GBD100);
-            DordarioSettingLineButton lineButton3 = CreateModelLineButton(WatchConstants.WatchModel.GBD200);
-            DordarioSettingLineButton lineButton4 = CreateModelLineButton(WatchConstants.WatchModel.GMW_B5000);
-            DordarioSettingLineButton lineButton5 = CreateModelLineButton(WatchConstants.WatchModel.GST_B200);
+            DordarioSettingLineButton lineButton1 = CreateModelLineButton(WatchConstants.WatchModel.QXMJ5);
+            DordarioSettingLineButton lineButton2 = CreateModelLineButton(WatchConstants.WatchModel.QXMJ6);
+            DordarioSettingLineButton lineButton3 = CreateModelLineButton(WatchConstants.WatchModel.QXMJ7);
+            DordarioSettingLineButton lineButton4 = CreateModelLineButton(WatchConstants.WatchModel.QXMJ3);
+            DordarioSettingLineButton lineButton5 = CreateModelLineButton(WatchConstants.WatchModel.QXMJ8);
 
             var stackLayout = new StackLayout
             {

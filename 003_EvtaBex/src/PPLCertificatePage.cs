@@ -18,7 +18,7 @@ namespace EvtaBex
         /// The status is kept so that appearing and the back button can react to the NG case after
         /// construction.
         /// </summary>
-        PPLSerialStatus mState = PPLSerialStatus.STATUS_OK;
+        PPLSerialStatus mState = PPLSerialStatus.Success;
 
         public PPLCertificatePage(IWatch aWatch, String aSerialNo, PPLSerialStatus aState, double aWidth, double aHeight) : base()
         {
@@ -37,7 +37,7 @@ namespace EvtaBex
         {
             ScrollView scrollView = new ScrollView();
 
-            if (aState == PPLSerialStatus.STATUS_OK)
+            if (aState == PPLSerialStatus.Success)
             {
                 // The serial block is shown only when the status is OK and the serial is non-null,
                 // non-empty and not the literal "NG". Any other case falls through to the layout
@@ -79,7 +79,7 @@ namespace EvtaBex
 
             // The network error overlay is raised only for STATUS_NG. It happens after the
             // appearing transition has finished rather than when the page is built.
-            if (mState == PPLSerialStatus.STATUS_NG)
+            if (mState == PPLSerialStatus.Failed)
             {
                 this.ShowNetworkErrorOverlay();
             }
@@ -122,13 +122,13 @@ namespace EvtaBex
                 // page then slides down onto it instead of onto whatever pages were stacked
                 // before.
                 Navigation.InsertPage(homePage, 0, barView);
-                Navigation.Pop(true, InterpolatorType.PageSlideDownAnimation, App.Model.IsShowDigitalAttention);
+                Navigation.Pop(true, PageSlideDownAnimation, App.Model.IsShowDigitalAttention);
             }
             else
             {
                 HomePage homePage = HomePage.Create(BLEManager.Instance.LastConnectedWatch, false);
                 Navigation.InsertPage(homePage, 0, AppModel.CreateHomeBackgroundView(homePage.Watch));
-                Navigation.Pop(true, InterpolatorType.PageSlideDownAnimation, Navigation.RemoveAllBackgroundPages);
+                Navigation.Pop(true, PageSlideDownAnimation, Navigation.RemoveAllBackgroundPages);
             }
         }
 
@@ -374,7 +374,7 @@ namespace EvtaBex
             DordarioLabel companyLabel = new DordarioLabel
             {
                 AutomationId = "ATLabel_Company",
-                Text = AppResources.brarevio_dordario,
+                Text = AppResources.yamagata_dordario,
                 FontSize = 11,
                 HorizontalTextAlignment = TextAlignment.Center
             };
@@ -548,7 +548,7 @@ namespace EvtaBex
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
-            if (mState == PPLSerialStatus.STATUS_NG)
+            if (mState == PPLSerialStatus.Failed)
             {
                 nextPageNavigation(mWatch);
             }

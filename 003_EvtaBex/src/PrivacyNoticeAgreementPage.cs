@@ -195,7 +195,7 @@ namespace EvtaBex
 			mMandatoryCheckbox.Label.Margin = CheckboxLabelMargin;
 			mMandatoryCheckbox.Label.FontSize = 9;
 			mMandatoryCheckbox.Label.LineSpacingExtra = 3;
-			mMandatoryCheckbox.Label.Text = AppResources.i_agree_that_casio_may_provide_functions_for_information_collection;
+			mMandatoryCheckbox.Label.Text = AppResources.i_agree_that_dordario_may_provide_functions_for_information_collection;
 			mMandatoryCheckbox.IsChecked = privacySetting.Mandatory;
 			mMandatoryCheckbox.IsEnabled = false;
 			mMandatoryCheckbox.Tapped += MCheckbox_Tapped;
@@ -203,8 +203,8 @@ namespace EvtaBex
 
 			// 任意機能の同意チェックボックス
 			string[] optionStrings = {
-				AppResources.i_agree_that_casio_may_analyze_the_operating_status_of_the_app,
-				AppResources.i_agree_that_casio_may_use_location_information_for_marketing_purposes,
+				AppResources.i_agree_that_dordario_may_analyze_the_operating_status_of_the_app,
+				AppResources.i_agree_that_dordario_may_use_location_information_for_marketing_purposes,
 			};
 			// This order must stay aligned with optionStrings, and with indexes 0 and 1 as read
 			// back when saving.

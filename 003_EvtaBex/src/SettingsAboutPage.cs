@@ -118,11 +118,11 @@ namespace EvtaBex
             };
 
             mAirDataManager = AirDataManager.Instance;
-            AirData airData = AirData.City;
+            AirData airData = AirData.Dst;
             // The version lookup is fixed to the City data scope and a single watch model,
             // whatever watches are registered. mWatchModel is kept so the refresh handler can
             // repeat the same lookup.
-            mWatchModel = WatchConstants.WatchModel.GMW_B5000;
+            mWatchModel = WatchConstants.WatchModel.QXMJ3;
             List<AirDataVersionInfo> versionInfoList = mAirDataManager.GetVersionInfoList(airData, mWatchModel);
 
             mLabelTimezone = new DordarioLabel()
@@ -163,8 +163,8 @@ namespace EvtaBex
                 // Both City and Timezone are requested in one update. A HashSet holds each scope
                 // once.
                 HashSet<AirData> airDataScopes = new HashSet<AirData>();
-                airDataScopes.Add(AirData.City);
-                airDataScopes.Add(AirData.Timezone);
+                airDataScopes.Add(AirData.Dst);
+                airDataScopes.Add(AirData.Dst);
                 mAirDataManager.StartUpdate(airDataScopes);
 
                 // The handler is attached after StartUpdate has been called, and each tap of the
@@ -364,7 +364,7 @@ namespace EvtaBex
                 tapCount++;
                 if (tapCount == 5)
                 {
-                    CasioMenuTopPage casioMenuTopPage = new CasioMenuTopPage();
+                    DordarioMenuTopPage casioMenuTopPage = new DordarioMenuTopPage();
                     Navigation.Push(casioMenuTopPage, true);
                 }
             };
@@ -492,15 +492,15 @@ namespace EvtaBex
             // This maps the update result to a message. Browse means the data was already current.
             // Download means new data arrived, so the time-zone label is refreshed. Any other
             // result is reported as a server connection failure.
-            if (e.UpdateResult == UpdateResult.Browse)
+            if (e.UpdateResult == UpdateResult.AlreadyUpToDate)
             {
                 message = AppResources.the_data_is_up_to_date;
             }
-            else if (e.UpdateResult == UpdateResult.Download)
+            else if (e.UpdateResult == UpdateResult.Updated)
             {
                 message = AppResources.the_data_was_updated;
                 needNotification = true;
-                AirData airData = AirData.City;
+                AirData airData = AirData.Dst;
                 // The version is read back with the same AirData.City scope and model as on first
                 // display, so the label keeps showing the same file's version after a download.
                 List <AirDataVersionInfo> versionInfoList = mAirDataManager.GetVersionInfoList(airData, mWatchModel);

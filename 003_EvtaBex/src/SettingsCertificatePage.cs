@@ -81,7 +81,7 @@ namespace EvtaBex
                 mLoadingOverlay = null;
             }
 
-            if (e.ResultStatus == PPLSerialStatus.NetworkError)
+            if (e.ResultStatus == PPLSerialStatus.Incomplete)
             {
                 // The network error notice is shown after the loading overlay is gone, so the two
                 // never stack.
@@ -99,7 +99,7 @@ namespace EvtaBex
         {
             ScrollView sv = new ScrollView();
 
-            if (aState == PPLSerialStatus.OfficialProduct)
+            if (aState == PPLSerialStatus.Success)
             {
                 // A serial is shown only when it is neither empty, null nor "NG"; any other status
                 // or serial falls back to the layout without a serial box.
@@ -396,7 +396,7 @@ namespace EvtaBex
             DordarioLabel companyName = new DordarioLabel
             {
                 AutomationId = "ATLabel_Company",
-                Text = AppResources.yamagata_casio,
+                Text = AppResources.yamagata_dordario,
                 FontSize = 11,
                 HorizontalTextAlignment = TextAlignment.Center
             };

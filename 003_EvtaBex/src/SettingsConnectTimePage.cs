@@ -14,7 +14,7 @@ namespace EvtaBex
     /// </summary>
     internal class SettingsConnectTimePage : GarrezoAppPage
     {
-        private const GattTarget SETTING_TYPE = GattTarget.Setting4;
+        private const GattTarget SETTING_TYPE = GattTarget.BLESetting;
 
         /// <summary>
         /// These three arrays are parallel: entry i of CONNECT_TIME_VALUES, CONNECT_TIME_CAPTIONS

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using DORDARIO_UI_Kit;
 using SyraZo;
 using EvtaBex.Resx;
-using SyraZo.Log;
 
 namespace EvtaBex
 {
@@ -25,7 +24,7 @@ namespace EvtaBex
         /// Fixed model passed to AdjustHandsetPage.Create, so the hand-position screen always
         /// follows this model's layout whatever watch is connected.
         /// </summary>
-        WatchConstants.WatchModel mWatchModel = WatchConstants.WatchModel.EQB1000;
+        WatchConstants.WatchModel mWatchModel = WatchConstants.WatchModel.QXMJ3;
 
         public SettingsConnectedWatchPageQXMJ3(IWatch watch)
             : base(watch)
@@ -196,7 +195,7 @@ namespace EvtaBex
                     if (connectingWatch != null)
                     {
                         // ホームタイムが夏時間中の場合は選択不可
-                        if (connectingWatch.HTCity.DstPeriod.Type == CityConstants.DstPeriodType.IN)
+                        if (connectingWatch.HTCity.DstPeriod.Type == CityConstants.DstPeriodType.FixedDst)
                         {
                             lineSummerTime.IsEnabled = false;
                         }

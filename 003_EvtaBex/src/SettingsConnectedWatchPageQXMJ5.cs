@@ -173,7 +173,7 @@ namespace EvtaBex
                     {
                         // A DstPeriod type of None means the home city observes no summer time, so
                         // the entry is disabled.
-                        if (connectingWatch.HTCity.DstPeriod.Type == SyraZo.CityConstants.DstPeriodType.None)
+                        if (connectingWatch.HTCity.DstPeriod.Type == SyraZo.CityConstants.DstPeriodType.NoDst)
                         {
                             lineSummerTime.IsEnabled = false;
                         }

@@ -1,6 +1,5 @@
 using SyraZo;
 using DORDARIO_UI_Kit;
-using EvtaBex.Extensions;
 using EvtaBex.Resx;
 using System;
 using Xamarin.Forms;
@@ -202,7 +201,7 @@ namespace EvtaBex
                     // When the watch is not a ConnectingWatch, no branch runs, so the summer-time
                     // line keeps whatever enabled state it last had.
                     if (connectingWatch != null)
-                        if (connectingWatch.HTCity.DstPeriod.Type == CityConstants.DstPeriodType.FIXED)
+                        if (connectingWatch.HTCity.DstPeriod.Type == CityConstants.DstPeriodType.FixedDst)
                             lineSummerTime.IsEnabled = false;
                         else
                             lineSummerTime.IsEnabled = true;

@@ -194,7 +194,7 @@ namespace EvtaBex
 			{
 				// If the home city observes daylight saving all year, there is nothing to switch,
 				// so the row is disabled.
-				if (realWatch.HTCity.DstPeriod.Type == CityConstants.DstPeriodType.ALWAYS)
+				if (realWatch.HTCity.DstPeriod.Type == CityConstants.DstPeriodType.FixedDst)
 				{
 					lineSummerTime.IsEnabled = false;
 				}

@@ -3,7 +3,7 @@ using SyraZo;
 using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 using static SyraZo.WatchConstants;
-using Resx;
+using EvtaBex.Resx;
 
 namespace EvtaBex
 {
@@ -43,11 +43,11 @@ namespace EvtaBex
 
             // Buttons are created in this order, but the list shows them in the order given under
             // Children below.
-            var renlelor5600 = CreateModelLineButton(WatchModel.OCW_S5600);
-            var renlelor5500 = CreateModelLineButton(WatchModel.OCW_S5500);
-            var renlelor5500_00 = CreateModelLineButton(WatchModel.OCW_S5500_00);
-            var renlelorBtDemo = CreateModelLineButton(WatchModel.OCW_BT_DEMO);
-            var renlelorS1000 = CreateModelLineButton(WatchModel.OCW_S1000);
+            var renlelor5600 = CreateModelLineButton(WatchModel.QXMJ3);
+            var renlelor5500 = CreateModelLineButton(WatchModel.QXMJ5);
+            var renlelor5500_00 = CreateModelLineButton(WatchModel.QXMJ6);
+            var renlelorBtDemo = CreateModelLineButton(WatchModel.QXMJ7);
+            var renlelorS1000 = CreateModelLineButton(WatchModel.QXMJ8);
 
             return new ScrollView
             {

@@ -54,7 +54,7 @@ namespace EvtaBex
         {
             get
             {
-                return (mLocationManager.GetCountryCode() == CountryCode.CHN || mLocationManager.GetCountryCode() == CountryCode.HKG);
+                return (mLocationManager.GetCountryCode() == CountryCode.CN || mLocationManager.GetCountryCode() == CountryCode.HK);
             }
         }
 
@@ -115,7 +115,7 @@ namespace EvtaBex
             // Subscription and reading the home city happen only in Initial. Coming back from a
             // pushed page or from the background keeps the pending edit instead of reloading it
             // from the watch.
-            if (mWatch != null && mWatch.ConnectionState != Native.ConnectionState.DISCONNECTED && mDisplayMode == DisplayMode.Initial)
+            if (mWatch != null && mWatch.ConnectionState != SyraZo.Native.ConnectionState.Disconnected && mDisplayMode == DisplayMode.Initial)
             {
                 mWatch.OnWriteResponse += OnSendingCompleted;
                 mHomeCity = mWatch.HTCity;
@@ -344,15 +344,15 @@ namespace EvtaBex
             string action = await DisplayActionSheet(null, mCancelCaption, null, mMenuContents);
             if (action == mMenuContents[0])
             {
-                mHomeCity.DstSetting = CityConstants.DstSetting.AUTO;
+                mHomeCity.DstSetting = CityConstants.DstSetting.Auto;
             }
             else if (action == mMenuContents[1])
             {
-                mHomeCity.DstSetting = CityConstants.DstSetting.ON;
+                mHomeCity.DstSetting = CityConstants.DstSetting.On;
             }
             else if (action == mMenuContents[2])
             {
-                mHomeCity.DstSetting = CityConstants.DstSetting.OFF;
+                mHomeCity.DstSetting = CityConstants.DstSetting.Off;
             }
 
             if (action != null && action != mCancelCaption)
@@ -397,14 +397,14 @@ namespace EvtaBex
             Log.Debug("", "SettingsHomeTimePage.OnSendingCompleted() : aArg.Result = {0}", aArg.Result);
             mLatestResult = aArg.Result;
 
-            if (aArg.Target != WatchConstants.GattTarget.HT_DST_SETTING)
+            if (aArg.Target != WatchConstants.GattTarget.HTCityDstSetting)
             {
                 return;
             }
 
             // On failure mHomeCity keeps the user's unsent choice, so the page returns to Sendable
             // instead of Default.
-            if (aArg.Result != WatchConstants.GattResult.SUCCESS)
+            if (aArg.Result != WatchConstants.GattResult.Success)
             {
                 Log.Debug("", "SettingsHomeTimePage.OnSendingCompleted() : call to TransitViewMode(DisplayMode.Sendable)");
                 TransitViewMode(DisplayMode.Sendable);
@@ -478,7 +478,7 @@ namespace EvtaBex
                 // converts the home city the same way. The clone leaves the shared city data
                 // unchanged.
                 City sunCity = city.Clone;
-                sunCity.DstSetting = CityConstants.DstSetting.OFF;
+                sunCity.DstSetting = CityConstants.DstSetting.Off;
                 int tz = sunCity.CityTimeInfo.TimeZone;
                 CityInfo info = new CityInfo()
                 {
@@ -500,7 +500,7 @@ namespace EvtaBex
         /// </summary>
         private static bool IsMapCity(City city)
         {
-            bool result = city.CityNo != 0 && (CityUtils.GetCityType(city.CityNo) == CityConstants.CityType.SYSTEM || CityUtils.GetCityType(city.CityNo) == CityConstants.CityType.VIRTUAL);
+            bool result = city.CityNo != 0 && (CityUtils.GetCityType(city.CityNo) == CityConstants.CityType.WTApp || CityUtils.GetCityType(city.CityNo) == CityConstants.CityType.WTAppVirtual);
             return result;
         }
 
@@ -525,20 +525,20 @@ namespace EvtaBex
             }
 
             CityConstants.CityType cityType = CityUtils.GetCityType(mHomeCity.CityNo);
-            if (cityType == CityConstants.CityType.SYSTEM)
+            if (cityType == CityConstants.CityType.WTApp)
             {
                 // Ver el punto de la ciudad
                 mMapView.SelectedCityNo = (int)mHomeCity.CityNo;
                 return;
             }
-            else if (cityType == CityConstants.CityType.OTHER)
+            else if (cityType == CityConstants.CityType.Unknown)
             {
                 // Only the standard offset is compared, so a home city currently under DST still
                 // matches its virtual city.
                 City homeCity = mHomeCity.Clone;
-                homeCity.DstSetting = CityConstants.DstSetting.OFF;
+                homeCity.DstSetting = CityConstants.DstSetting.Off;
                 int tz = homeCity.CityTimeInfo.TimeZone;
-                CityInfo cityInfo = aCityList.Find(item => item.Timezone == tz && CityUtils.GetCityType((uint)item.CityNo) == CityConstants.CityType.VIRTUAL);
+                CityInfo cityInfo = aCityList.Find(item => item.Timezone == tz && CityUtils.GetCityType((uint)item.CityNo) == CityConstants.CityType.WTAppVirtual);
                 if (cityInfo == null)
                 {
                     mMapView.MapScale = MAP_SCALE_DEFAULT;
@@ -570,9 +570,9 @@ namespace EvtaBex
                 else
                 {
                     City homeCity = mHomeCity.Clone;
-                    homeCity.DstSetting = CityConstants.DstSetting.OFF;
+                    homeCity.DstSetting = CityConstants.DstSetting.Off;
                     int tz = homeCity.CityTimeInfo.TimeZone;
-                    CityInfo cityInfo = aCityList.Find(item => item.Timezone == tz && CityUtils.GetCityType((uint)item.CityNo) == CityConstants.CityType.VIRTUAL);
+                    CityInfo cityInfo = aCityList.Find(item => item.Timezone == tz && CityUtils.GetCityType((uint)item.CityNo) == CityConstants.CityType.WTAppVirtual);
                     if (cityInfo == null)
                     {
                         // No mostrar tiempo de hogar (solo mostrar tiempo mundial)

@@ -3,7 +3,6 @@ using SyraZo;
 using DORDARIO_UI_Kit;
 using EvtaBex.Resx;
 using Xamarin.Forms;
-using static EvtaBex.LogUtil;
 using WatchModel = SyraZo.WatchConstants.WatchModel;
 namespace EvtaBex
 {
@@ -187,7 +186,7 @@ namespace EvtaBex
                 {
                     if (aWatch is ConnectingWatch watch)
                     {
-                        if (watch.HTCity.DstPeriod.Type == CityConstants.DstPeriodType.Manual)
+                        if (watch.HTCity.DstPeriod.Type == CityConstants.DstPeriodType.FixedDst)
                         {
                             lineSummerTime.IsEnabled = false;
                         }

@@ -196,7 +196,7 @@ namespace EvtaBex
                     new DordarioLabel()
                     {
                         AutomationId = "ATLabel_Web",
-                        Text = AppResources.go_to_casio_watch,
+                        Text = AppResources.go_to_dordario_watch,
                         Style = SettingsStyle.SettingCellNameStyle()
                     },
                     new DordarioImage()

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CalteTo.Resx;
 using EvtaBex.Resx;
 using SyraZo;
 using DORDARIO_UI_Kit;

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using CalteTo.Resx;
 using EvtaBex.Resx;
 using DORDARIO_UI_Kit;
 

@@ -229,7 +229,7 @@ namespace EvtaBex
 			mRadioGroup.OnSelected += (s, e) =>
 			{
 				if (mEditFlag) {
-					if (FindMeManager.FindMeInfo.SoundType == FindMeSoundType.FindMeSoundPresetMusic) {
+					if (FindMeManager.FindMeInfo.SoundType == FindMeSoundType.Preset) {
 						// This lookup throws if the current preset URL is not among the keys built
 						// in CreateRadioGroup.
 						mRadioGroup.InitRadioButton(mRadioGroupURLToIndexMap[FindMeManager.FindMeInfo.URL]);
@@ -694,7 +694,7 @@ namespace EvtaBex
 
 				// Only user-added music can be removed. Preset entries are ignored even if a cell
 				// is bound to one.
-				if (info != null && info.Info.SoundType == FindMeSoundType.FindMeSoundMusic) {
+				if (info != null && info.Info.SoundType == FindMeSoundType.Music) {
 					mPage.RemoveMusic(info.Info);
 				}
 			}
@@ -796,7 +796,7 @@ namespace EvtaBex
 
 		void UpdateSlectedItem()
 		{
-			if (FindMeManager.FindMeInfo.SoundType == FindMeSoundType.FindMeSoundPresetMusic) {
+			if (FindMeManager.FindMeInfo.SoundType == FindMeSoundType.Preset) {
 				mRadioGroup.InitRadioButton(mRadioGroupURLToIndexMap[FindMeManager.FindMeInfo.URL]);
 			} else {
 				mRadioGroup.InitRadioButton(-1);

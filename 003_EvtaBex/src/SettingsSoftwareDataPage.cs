@@ -67,14 +67,14 @@ namespace EvtaBex
                 {
                     // The enum's declaration order sets the order of groups on screen, not the
                     // order of these conditions.
-                    if ((airData == AirData.Software) || (airData == AirData.GPSData) ||
-                        (airData == AirData.GPSSCR) || (airData == AirData.PA) ||
-                        (airData == AirData.SFirm) || (airData == AirData.CFirm))
+                    if ((airData == AirData.WatchSoft) || (airData == AirData.Map) ||
+                        (airData == AirData.Map) || (airData == AirData.LeapSecond) ||
+                        (airData == AirData.SonyFirm) || (airData == AirData.DordarioFirm))
                         addDataList = true;
                 }
                 else
                 {
-                    if ((airData == AirData.Software) || (airData == AirData.GPSData))
+                    if ((airData == AirData.WatchSoft) || (airData == AirData.Map))
                         addDataList = true;
                 }
                 // Each shown kind becomes a title, a separator, its cell group and a closing
@@ -117,10 +117,10 @@ namespace EvtaBex
             string titleDisplayAirData;
             switch (airData)
             {
-                case AirData.SFirm:
+                case AirData.SonyFirm:
                     titleDisplayAirData = "S-Firm";
                     break;
-                case AirData.CFirm:
+                case AirData.DordarioFirm:
                     titleDisplayAirData = "C-Firm";
                     break;
                 default:

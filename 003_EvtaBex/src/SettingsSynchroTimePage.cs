@@ -7,7 +7,7 @@ namespace EvtaBex
 {
     internal class SettingsSynchroTimePage : GarrezoAppPage
     {
-        private const WatchConstants.GattTarget SETTING_TYPE = WatchConstants.GattTarget.TIME_ADJUSTMENT;
+        private const WatchConstants.GattTarget SETTING_TYPE = WatchConstants.GattTarget.BLESetting;
         private bool mSelectSwStatus = false;
         private bool mChangeSwStatus = false;
 
@@ -252,7 +252,7 @@ namespace EvtaBex
 
             // Only a successful read builds mBLEData and arms the switch; on failure mBLEData
             // stays null and mAnimFlag stays false, so toggles never show the send button.
-            if (e.Result == WatchConstants.GattResult.SUCCESS) {
+            if (e.Result == WatchConstants.GattResult.Success) {
                 mBLEData = new WatchSettingForBLEData (e.Value);
                 mSelectSwStatus = mBLEData.EnabledTimeAdjustment;
 
@@ -330,7 +330,7 @@ namespace EvtaBex
             HideSettingButtonAnimation (mSendWatchButton);
 
             var success = false;
-            if (e.Result == WatchConstants.GattResult.SUCCESS) {
+            if (e.Result == WatchConstants.GattResult.Success) {
                 // The new value becomes the baseline only on success, so after a failed write the
                 // switch still differs from the baseline.
                 mSelectSwStatus = mBLEData.EnabledTimeAdjustment;
@@ -340,7 +340,7 @@ namespace EvtaBex
             AdobeAnalytics.AdobeMobileAnalytics analytics = AdobeAnalytics.AdobeMobileAnalytics.Instance;
             // A success logs both the communication result and the finished-setting state; a
             // failure logs only the failure.
-            if (e.Result == WatchConstants.GattResult.SUCCESS) {
+            if (e.Result == WatchConstants.GattResult.Success) {
                 analytics.ActionSuccessBLECommunication (null);
                 analytics.TrackState (AdobeAnalytics.AdobeTrackState.FINISHED_SETTING_WATCH, null);
             } else {

@@ -5,7 +5,7 @@ using AdobeAnalytics;
 using EvtaBex.Resx;
 using SyraZo;
 using SyraZo.Native;
-using SyraZo.WatchConstants;
+using static SyraZo.WatchConstants;
 using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
@@ -63,13 +63,13 @@ namespace EvtaBex
                 // enum is included automatically.
                 foreach (AirData airData in Enum.GetValues(typeof(AirData)))
                 {
-                    if (airData == AirData.None || airData == AirData.Type)
+                    if (airData == AirData.None || airData == AirData.None)
                     {
                         continue;
                     }
 
                     // Timezone data is requested on every platform except Android.
-                    if (airData == AirData.Timezone && Device.RuntimePlatform == Device.Android)
+                    if (airData == AirData.Dst && Device.RuntimePlatform == Device.Android)
                     {
                         continue;
                     }
@@ -237,11 +237,11 @@ namespace EvtaBex
         {
             string message;
             bool isNeedSyncData = false;
-            if (e.UpdateResult == UpdateResult.NoNeedToUpdate)
+            if (e.UpdateResult == UpdateResult.AlreadyUpToDate)
             {
                 message = AppResources.the_data_is_up_to_date;
             }
-            else if (e.UpdateResult == UpdateResult.ResUpdated)
+            else if (e.UpdateResult == UpdateResult.Updated)
             {
                 message = AppResources.the_data_was_updated;
                 isNeedSyncData = true;

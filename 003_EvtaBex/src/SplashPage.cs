@@ -36,7 +36,7 @@ namespace EvtaBex
             AbsoluteLayout.SetLayoutFlags(mLogo, AbsoluteLayoutFlags.PositionProportional);
             AbsoluteLayout.SetLayoutBounds(mLogo, new Rectangle(0.5f, 0.5f, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
 
-            mRootLayout = new AbsoluteLayout() { mLogo };
+            mRootLayout = new AbsoluteLayout() { Children = { mLogo } };
 
             return mRootLayout;
         }
@@ -115,7 +115,7 @@ namespace EvtaBex
 						else
 						{
 							var page = new PrivacyPolicyPage();
-							View backgroundView = AppModel.CreateBackgroundView();
+							View backgroundView = AppModel.CreateBackgroundView(true);
 							Navigation.Push(page, backgroundView, true, SlideUpAnimation, Navigation.RemoveAllBackgroundPages);
 						}
 					}

@@ -280,15 +280,15 @@ namespace EvtaBex
 		{
 			switch (aWatchModel)
 			{
-				case WatchConstants.WatchModel.Qxmj3:
+				case WatchConstants.WatchModel.QXMJ3:
 					return new WatchViewQXMJ3(aWatchMode);
-				case WatchConstants.WatchModel.Qxmj5:
+				case WatchConstants.WatchModel.QXMJ5:
 					return new WatchViewQXMJ5(aWatchMode);
-				case WatchConstants.WatchModel.Qxmj6:
+				case WatchConstants.WatchModel.QXMJ6:
 					return new WatchViewQXMJ6(aWatchMode);
-				case WatchConstants.WatchModel.Qxmj7:
+				case WatchConstants.WatchModel.QXMJ7:
 					return new WatchViewQXMJ7(aWatchMode);
-				case WatchConstants.WatchModel.Qxmj8:
+				case WatchConstants.WatchModel.QXMJ8:
 					return new WatchViewQXMJ8(aWatchMode);
 				default:
 					return new WatchViewQXMJ3(aWatchMode) {
@@ -329,12 +329,12 @@ namespace EvtaBex
 			double date_angle = GetDateWheelAngle(aDateTime.Day);
 			double calendar_angle = GetCalendarAngle(aDateTime.DayOfWeek);
 
-			ChangeImageAngle(hand_map, HandType.HomeTime24Hour, angles.Hour24Angle);
-			ChangeImageAngle(hand_map, HandType.HomeTimeHour, angles.Hour12Angle);
+			ChangeImageAngle(hand_map, HandType.HomeTimeHour24, angles.Hour24Angle);
+			ChangeImageAngle(hand_map, HandType.HomeTimeHour12, angles.Hour12Angle);
 			ChangeImageAngle(hand_map, HandType.HomeTimeMinute, angles.MinuteAngle);
 			ChangeImageAngle(hand_map, HandType.HomeTimeSecond, angles.SecondAngle);
-			ChangeImageAngle(hand_map, HandType.DateWheel, date_angle);
-			ChangeImageAngle(hand_map,  HandType.CalendarWheel, calendar_angle);
+			ChangeImageAngle(hand_map, HandType.Datewheel, date_angle);
+			ChangeImageAngle(hand_map,  HandType.Function1, calendar_angle);
 		}
 
 
@@ -351,8 +351,8 @@ namespace EvtaBex
 			mWorldCityDateTime = aDateTime;
 			HandAngles angles = new HandAngles(aDateTime);
 
-			ChangeImageAngle(hand_map, HandType.WorldTime24Hour, angles.Hour24Angle);
-			ChangeImageAngle(hand_map, HandType.WorldTimeHour, angles.Hour12Angle);
+			ChangeImageAngle(hand_map, HandType.WorldTimeHour24, angles.Hour24Angle);
+			ChangeImageAngle(hand_map, HandType.WorldTimeHour12, angles.Hour12Angle);
 			ChangeImageAngle(hand_map, HandType.WorldTimeMinute, angles.MinuteAngle);
 		}
 
@@ -791,8 +791,8 @@ namespace EvtaBex
 
 		protected void AdjustHandAnglesHomeTime(Dictionary<HandType, DordarioImage> hand_map, HandAngles angles)
 		{
-			ChangeImageAngle(hand_map, HandType.HomeTime24Hour, angles.Hour24Angle);
-			ChangeImageAngle(hand_map, HandType.HomeTimeHour, angles.Hour12Angle);
+			ChangeImageAngle(hand_map, HandType.HomeTimeHour24, angles.Hour24Angle);
+			ChangeImageAngle(hand_map, HandType.HomeTimeHour12, angles.Hour12Angle);
 			ChangeImageAngle(hand_map, HandType.HomeTimeMinute, angles.MinuteAngle);
 			ChangeImageAngle(hand_map, HandType.HomeTimeSecond, angles.SecondAngle);
 		}
@@ -802,8 +802,8 @@ namespace EvtaBex
 		{
 			if (hand_map != null)
 			{
-				ChangeImageAngle(hand_map, HandType.WorldTime24Hour, angles.Hour24Angle);
-				ChangeImageAngle(hand_map, HandType.WorldTimeHour, angles.Hour12Angle);
+				ChangeImageAngle(hand_map, HandType.WorldTimeHour24, angles.Hour24Angle);
+				ChangeImageAngle(hand_map, HandType.WorldTimeHour12, angles.Hour12Angle);
 				ChangeImageAngle(hand_map, HandType.WorldTimeMinute, angles.MinuteAngle);
 			}	
 		}

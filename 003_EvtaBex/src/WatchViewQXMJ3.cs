@@ -1063,16 +1063,16 @@ namespace EvtaBex
         /// private static readonly メンバー変数
         private static readonly List<HandType> mHandTypes =
             new List<HandType> {
-                HandType.c_TYPE_DATE_SUBDIAL,
-                HandType.c_TYPE_FUNC_SUB_DIAL,
-                HandType.c_TYPE_HOME_SEC,
-                HandType.c_TYPE_HOME_MIN,
-                HandType.c_TYPE_HOME_HOUR,
-                HandType.c_TYPE_WORLD_ALPHA,
-                HandType.c_TYPE_WORLD_MIN,
-                HandType.c_TYPE_DATE_LINE,
-                HandType.c_TYPE_FUNC_HAND,
-                HandType.c_TYPE_WORLD_SUBDIAL
+                HandType.HomeTimeSecond,
+                HandType.HomeTimeMinute,
+                HandType.HomeTimeHour12,
+                HandType.HomeTimeHour24,
+                HandType.WorldTimeMinute,
+                HandType.WorldTimeHour12,
+                HandType.WorldTimeHour24,
+                HandType.Datewheel,
+                HandType.Function1,
+                HandType.FunctionDisc1
             };
         /// <summary>
         /// Flash covers these seven hand types. The date line, the function hand and the world
@@ -1080,13 +1080,13 @@ namespace EvtaBex
         /// </summary>
         private static readonly List<HandType> mFlashHandTypes =
             new List<HandType> {
-                HandType.c_TYPE_DATE_SUBDIAL,
-                HandType.c_TYPE_FUNC_SUB_DIAL,
-                HandType.c_TYPE_HOME_SEC,
-                HandType.c_TYPE_HOME_MIN,
-                HandType.c_TYPE_HOME_HOUR,
-                HandType.c_TYPE_WORLD_ALPHA,
-                HandType.c_TYPE_WORLD_MIN
+                HandType.HomeTimeSecond,
+                HandType.HomeTimeMinute,
+                HandType.HomeTimeHour12,
+                HandType.HomeTimeHour24,
+                HandType.WorldTimeMinute,
+                HandType.WorldTimeHour12,
+                HandType.WorldTimeHour24
             };
 
         ///========================================================================================
@@ -1223,14 +1223,14 @@ namespace EvtaBex
             if (aCity == null) { return; }
             // A manually adjusted city skips both lookups and parks the disc at the dot position.
             if (aCity.CityNo == MANUALLY_ADJUSTED) {
-                ChangeImageAngle(lHandMap, HandType.c_TYPE_WORLD_SUBDIAL, FuncDiscAngles.DOT_ANGLE);
+                ChangeImageAngle(lHandMap, HandType.FunctionDisc1, FuncDiscAngles.DOT_ANGLE);
                 return;
             }
 
             CityId lCityId;
             if (mCityNoTable.TryGetValue(aCity.CityNo, out lCityId))
             {
-                ChangeImageAngle(lHandMap, HandType.c_TYPE_WORLD_SUBDIAL, GetFuncDiskAngle(lCityId));
+                ChangeImageAngle(lHandMap, HandType.FunctionDisc1, GetFuncDiskAngle(lCityId));
             }
             else
             {
@@ -1239,15 +1239,15 @@ namespace EvtaBex
                 // itself is not written to. Offsets that are not in mCityTimezoneTable fall to the
                 // dot position below.
                 var lCityTmp = aCity.Clone; //都市ナンバー外都市は、時差１５分単位を期待する
-                lCityTmp.DstSetting = CityConstants.DstSetting.c_DST_OFF;
+                lCityTmp.DstSetting = CityConstants.DstSetting.Off;
                 if (mCityTimezoneTable.TryGetValue(lCityTmp.CityTimeInfo.TimeZone, out lCityId))
                 {
-                    ChangeImageAngle(lHandMap, HandType.c_TYPE_WORLD_SUBDIAL, GetFuncDiskAngle(lCityId));
+                    ChangeImageAngle(lHandMap, HandType.FunctionDisc1, GetFuncDiskAngle(lCityId));
                 }
                 else
                 {
                     // 想定外都市→ロケーション探しモードのこと？
-                    ChangeImageAngle(lHandMap, HandType.c_TYPE_WORLD_SUBDIAL, FuncDiscAngles.DOT_ANGLE);
+                    ChangeImageAngle(lHandMap, HandType.FunctionDisc1, FuncDiscAngles.DOT_ANGLE);
                 }
             }
         }
@@ -1269,7 +1269,7 @@ namespace EvtaBex
             else if (!mCityNoTable.TryGetValue(aCity.CityNo, out lCityId))
             {
                 var lCityTmp = aCity.Clone; //都市ナンバー外都市は、時差１５分単位を期待する
-                lCityTmp.DstSetting = CityConstants.DstSetting.c_DST_OFF;
+                lCityTmp.DstSetting = CityConstants.DstSetting.Off;
                 if (!mCityTimezoneTable.TryGetValue(lCityTmp.CityTimeInfo.TimeZone, out lCityId))
                 {
                     // 想定外都市→ロケーション探しモードのこと？
@@ -1330,17 +1330,17 @@ namespace EvtaBex
                         AdjustHandAnglesWorldTime(lHandMap, ltmpWTAngles);
                         // Day 5 maps to 0 degrees, so the date wheel rests level. The disc is set
                         // to the UTC scale, which is also 0 degrees.
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_DATE_LINE, GetDateWheelAngle(5));
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_WORLD_SUBDIAL, GetFuncDiskAngle(CityId.c_UTC));
+                        ChangeImageAngle(lHandMap, HandType.Datewheel, GetDateWheelAngle(5));
+                        ChangeImageAngle(lHandMap, HandType.FunctionDisc1, GetFuncDiskAngle(CityId.c_UTC));
 
                         break;
                     }
                 case WatchMode.AdjustHand_Execute_Hand2_3_4_7:
                     {
                         AdjustHandAnglesWorldTime(lHandMap, ltmpWTAngles);
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_FUNC_HAND, FuncHandAngles.SUN_ANGLE);
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_DATE_LINE, GetDateWheelAngle(5));
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_WORLD_SUBDIAL, GetFuncDiskAngle(CityId.c_UTC));
+                        ChangeImageAngle(lHandMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                        ChangeImageAngle(lHandMap, HandType.Datewheel, GetDateWheelAngle(5));
+                        ChangeImageAngle(lHandMap, HandType.FunctionDisc1, GetFuncDiskAngle(CityId.c_UTC));
 
                         break;
                     }
@@ -1348,24 +1348,24 @@ namespace EvtaBex
                     {
                         AdjustHandAnglesHomeTime(lHandMap, ltmpHomeAngles);
                         AdjustHandAnglesWorldTime(lHandMap, ltmpWTAngles);
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_FUNC_HAND, FuncHandAngles.SUN_ANGLE);
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_WORLD_SUBDIAL, GetFuncDiskAngle(CityId.c_UTC));
+                        ChangeImageAngle(lHandMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                        ChangeImageAngle(lHandMap, HandType.FunctionDisc1, GetFuncDiskAngle(CityId.c_UTC));
                         break;
                     }
                 case WatchMode.AdjustHand_Execute_Hand6_8_9:
                     {
                         AdjustHandAnglesHomeTime(lHandMap, ltmpHomeAngles);
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_FUNC_HAND, FuncHandAngles.SUN_ANGLE);
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_DATE_LINE, GetDateWheelAngle(5));
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_WORLD_SUBDIAL, GetFuncDiskAngle(CityId.c_UTC));
+                        ChangeImageAngle(lHandMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                        ChangeImageAngle(lHandMap, HandType.Datewheel, GetDateWheelAngle(5));
+                        ChangeImageAngle(lHandMap, HandType.FunctionDisc1, GetFuncDiskAngle(CityId.c_UTC));
                         break;
                     }
                 case WatchMode.AdjustHand_Execute_Hand10:
                     {
                         AdjustHandAnglesHomeTime(lHandMap, ltmpHomeAngles);
                         AdjustHandAnglesWorldTime(lHandMap, ltmpWTAngles);
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_FUNC_HAND, FuncHandAngles.SUN_ANGLE);
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_DATE_LINE, GetDateWheelAngle(5));
+                        ChangeImageAngle(lHandMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                        ChangeImageAngle(lHandMap, HandType.Datewheel, GetDateWheelAngle(5));
                         break;
                     }
                 // Any display mode not listed above, AdjustHand_Select included, gets the full
@@ -1374,9 +1374,9 @@ namespace EvtaBex
                     {
                         AdjustHandAnglesHomeTime(lHandMap, ltmpHomeAngles);
                         AdjustHandAnglesWorldTime(lHandMap, ltmpWTAngles);
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_FUNC_HAND, FuncHandAngles.SUN_ANGLE);
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_DATE_LINE, GetDateWheelAngle(5));
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_WORLD_SUBDIAL, GetFuncDiskAngle(CityId.c_UTC));
+                        ChangeImageAngle(lHandMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                        ChangeImageAngle(lHandMap, HandType.Datewheel, GetDateWheelAngle(5));
+                        ChangeImageAngle(lHandMap, HandType.FunctionDisc1, GetFuncDiskAngle(CityId.c_UTC));
                         break;
                     }
             }
@@ -1396,8 +1396,8 @@ namespace EvtaBex
             var lHandMap = GetHandMap(mCurrentWatchDisplayMode);
             AdjustHandAnglesHomeTime(lHandMap, new HandAngles(HandAngles.HWType.HomeTime));
 
-            ChangeImageAngle(lHandMap, HandType.c_TYPE_FUNC_HAND, FuncHandAngles.SUN_ANGLE);
-            ChangeImageAngle(lHandMap, HandType.c_TYPE_DATE_LINE, GetDateWheelAngle(5));
+            ChangeImageAngle(lHandMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+            ChangeImageAngle(lHandMap, HandType.Datewheel, GetDateWheelAngle(5));
 
             // The world disc and the date wheel are single images shared by both guide sub-modes.
             // The stopwatch angle therefore stays until GuideCate_WorldTime sets the UTC angle
@@ -1407,7 +1407,7 @@ namespace EvtaBex
                 case WatchMode.GuideCate_WorldTime:
                     {
                         AdjustHandAnglesWorldTime(lHandMap, new HandAngles(HandAngles.HWType.WorldTime));
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_WORLD_SUBDIAL, GetFuncDiskAngle(CityId.c_UTC));
+                        ChangeImageAngle(lHandMap, HandType.FunctionDisc1, GetFuncDiskAngle(CityId.c_UTC));
                         break;
                     }
                 case WatchMode.GuideCate_StopWatch:
@@ -1415,8 +1415,8 @@ namespace EvtaBex
                         AdjustHandAnglesWorldTime(lHandMap, new HandAngles(HandAngles.HWType.StopWatch));
                         // Under this map, c_TYPE_DATE_SUBDIAL holds the per-mode home second-hand
                         // image, so that hand is set to 0.
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_DATE_SUBDIAL, 0);
-                        ChangeImageAngle(lHandMap, HandType.c_TYPE_WORLD_SUBDIAL, FuncDiscAngles.STW_ANGLE);
+                        ChangeImageAngle(lHandMap, HandType.HomeTimeSecond, 0);
+                        ChangeImageAngle(lHandMap, HandType.FunctionDisc1, FuncDiscAngles.STW_ANGLE);
                         break;
                     }
             }
@@ -1478,16 +1478,16 @@ namespace EvtaBex
             // second hand. Any ChangeImageAngle by HandType rotates the image listed here, so all
             // Init* methods must keep the same pairing.
             var handSetMap = new Dictionary<HandType, DordarioImage> {
-                {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk },
-                {HandType.c_TYPE_DATE_LINE , lDateSubdial },
-                {HandType.c_TYPE_WORLD_MIN, lWorldTime24HourHand },
-                {HandType.c_TYPE_WORLD_ALPHA, lWorldTimeHourHand },
-                {HandType.c_TYPE_HOME_HOUR, lWorldTimeMinuteHand },
-                {HandType.c_TYPE_HOME_MIN, lHomeTime24HourHand },
-                {HandType.c_TYPE_FUNC_HAND, lFuncHand },
-                {HandType.c_TYPE_HOME_SEC, lHomeTimeHourHand },
-                {HandType.c_TYPE_FUNC_SUB_DIAL, lHomeTimeMinuteHand },
-                {HandType.c_TYPE_DATE_SUBDIAL, lHomeTimeSecondHand }
+                {HandType.FunctionDisc1, lFuncDisk },
+                {HandType.Datewheel , lDateSubdial },
+                {HandType.WorldTimeHour24, lWorldTime24HourHand },
+                {HandType.WorldTimeHour12, lWorldTimeHourHand },
+                {HandType.WorldTimeMinute, lWorldTimeMinuteHand },
+                {HandType.HomeTimeHour24, lHomeTime24HourHand },
+                {HandType.Function1, lFuncHand },
+                {HandType.HomeTimeHour12, lHomeTimeHourHand },
+                {HandType.HomeTimeMinute, lHomeTimeMinuteHand },
+                {HandType.HomeTimeSecond, lHomeTimeSecondHand }
             }; 
             // The map is registered before the angles are set. This path registers only the one
             // mode it was built for.
@@ -1503,12 +1503,12 @@ namespace EvtaBex
 
                     // 初期都市ここのみ
                     AdjustHandAnglesWorldTime(handSetMap, new HandAngles(HandAngles.HWType.WorldTime));
-                    ChangeImageAngle(handSetMap, HandType.c_TYPE_FUNC_HAND, FuncHandAngles.SUN_ANGLE);
-                    ChangeImageAngle(handSetMap, HandType.c_TYPE_DATE_LINE, GetDateWheelAngle(5));
-                    ChangeImageAngle(handSetMap, HandType.c_TYPE_WORLD_SUBDIAL, GetFuncDiskAngle(CityId.c_UTC));
+                    ChangeImageAngle(handSetMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                    ChangeImageAngle(handSetMap, HandType.Datewheel, GetDateWheelAngle(5));
+                    ChangeImageAngle(handSetMap, HandType.FunctionDisc1, GetFuncDiskAngle(CityId.c_UTC));
                     // Under this pairing, c_TYPE_DATE_SUBDIAL is the home second hand, placed at
                     // 78 degrees, which is 13 of 60 ticks.
-                    ChangeImageAngle(handSetMap, HandType.c_TYPE_DATE_SUBDIAL, 78.0);
+                    ChangeImageAngle(handSetMap, HandType.HomeTimeSecond, 78.0);
                     break;
 
                 case WatchMode.GuideDetail_Connect: // GUIDE詳細・接続画面
@@ -1517,11 +1517,11 @@ namespace EvtaBex
 
                     // 初期都市ここのみ
                     AdjustHandAnglesWorldTime(handSetMap, new HandAngles(HandAngles.HWType.WorldTime));
-                    ChangeImageAngle(handSetMap, HandType.c_TYPE_FUNC_HAND, FuncHandAngles.SUN_ANGLE);
-                    ChangeImageAngle(handSetMap, HandType.c_TYPE_DATE_LINE, GetDateWheelAngle(5));
-                    ChangeImageAngle(handSetMap, HandType.c_TYPE_WORLD_SUBDIAL, GetFuncDiskAngle(CityId.c_UTC));
+                    ChangeImageAngle(handSetMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                    ChangeImageAngle(handSetMap, HandType.Datewheel, GetDateWheelAngle(5));
+                    ChangeImageAngle(handSetMap, HandType.FunctionDisc1, GetFuncDiskAngle(CityId.c_UTC));
                     // Same 78-degree second-hand position as the time-receive screen.
-                    ChangeImageAngle(handSetMap, HandType.c_TYPE_DATE_SUBDIAL, 78.0);
+                    ChangeImageAngle(handSetMap, HandType.HomeTimeSecond, 78.0);
                     break;
             }
         }
@@ -1622,58 +1622,58 @@ namespace EvtaBex
             // 針制御用マップの追加
 
             var mapping = new Dictionary<HandType, DordarioImage>{
-                                    {HandType.c_TYPE_WORLD_SUBDIAL, lConnect_FuncDisk},
-                                    {HandType.c_TYPE_DATE_LINE, lDateSubdial},
-                                    {HandType.c_TYPE_WORLD_MIN, lConnect_WT24hHand},
-                                    {HandType.c_TYPE_WORLD_ALPHA, lConnect_WTHHand},
-                                    {HandType.c_TYPE_HOME_HOUR, lConnect_WTMHand},
-                                    {HandType.c_TYPE_HOME_MIN, lHT24hHand},
-                                    {HandType.c_TYPE_FUNC_HAND, lFuncHand},
-                                    {HandType.c_TYPE_HOME_SEC, lHTHHand},
-                                    {HandType.c_TYPE_FUNC_SUB_DIAL, lHTMHand},
-                                    {HandType.c_TYPE_DATE_SUBDIAL, lHTSHand}
+                                    {HandType.FunctionDisc1, lConnect_FuncDisk},
+                                    {HandType.Datewheel, lDateSubdial},
+                                    {HandType.WorldTimeHour24, lConnect_WT24hHand},
+                                    {HandType.WorldTimeHour12, lConnect_WTHHand},
+                                    {HandType.WorldTimeMinute, lConnect_WTMHand},
+                                    {HandType.HomeTimeHour24, lHT24hHand},
+                                    {HandType.Function1, lFuncHand},
+                                    {HandType.HomeTimeHour12, lHTHHand},
+                                    {HandType.HomeTimeMinute, lHTMHand},
+                                    {HandType.HomeTimeSecond, lHTSHand}
             };
             mModeChangeHandSetMap.Add(WatchMode.CasioMenu_GuideTop_Preconnect, mapping);
 
             mapping =new Dictionary<HandType, DordarioImage> {
-                                    {HandType.c_TYPE_WORLD_SUBDIAL, lGuideHmc_FuncDisk},
-                                    {HandType.c_TYPE_DATE_LINE, lDateSubdial},
-                                    {HandType.c_TYPE_WORLD_MIN, lGuideHmc_WT24hHand},
-                                    {HandType.c_TYPE_WORLD_ALPHA, lGuideHmc_WTHHand},
-                                    {HandType.c_TYPE_HOME_HOUR, lGuideHmc_WTMHand},
-                                    {HandType.c_TYPE_HOME_MIN, lHT24hHand},
-                                    {HandType.c_TYPE_FUNC_HAND, lFuncHand},
-                                    {HandType.c_TYPE_HOME_SEC, lHTHHand},
-                                    {HandType.c_TYPE_FUNC_SUB_DIAL, lHTMHand},
-                                    {HandType.c_TYPE_DATE_SUBDIAL, lHTSHand}
+                                    {HandType.FunctionDisc1, lGuideHmc_FuncDisk},
+                                    {HandType.Datewheel, lDateSubdial},
+                                    {HandType.WorldTimeHour24, lGuideHmc_WT24hHand},
+                                    {HandType.WorldTimeHour12, lGuideHmc_WTHHand},
+                                    {HandType.WorldTimeMinute, lGuideHmc_WTMHand},
+                                    {HandType.HomeTimeHour24, lHT24hHand},
+                                    {HandType.Function1, lFuncHand},
+                                    {HandType.HomeTimeHour12, lHTHHand},
+                                    {HandType.HomeTimeMinute, lHTMHand},
+                                    {HandType.HomeTimeSecond, lHTSHand}
             };
             mModeChangeHandSetMap.Add(WatchMode.CasioMenu_GuideTop_Postconnect, mapping);
 
             mapping =new Dictionary<HandType, DordarioImage> {
-                                    {HandType.c_TYPE_WORLD_SUBDIAL, lSettingItem_FuncDisk},
-                                    {HandType.c_TYPE_DATE_LINE, lDateSubdial},
-                                    {HandType.c_TYPE_WORLD_MIN, lSettingItem_WT24hHand},
-                                    {HandType.c_TYPE_WORLD_ALPHA, lSettingItem_WTHHand},
-                                    {HandType.c_TYPE_HOME_HOUR, lSettingItem_WTMHand},
-                                    {HandType.c_TYPE_HOME_MIN, lHT24hHand},
-                                    {HandType.c_TYPE_FUNC_HAND, lFuncHand},
-                                    {HandType.c_TYPE_HOME_SEC, lHTHHand},
-                                    {HandType.c_TYPE_FUNC_SUB_DIAL, lHTMHand},
-                                    {HandType.c_TYPE_DATE_SUBDIAL, lHTSHand}
+                                    {HandType.FunctionDisc1, lSettingItem_FuncDisk},
+                                    {HandType.Datewheel, lDateSubdial},
+                                    {HandType.WorldTimeHour24, lSettingItem_WT24hHand},
+                                    {HandType.WorldTimeHour12, lSettingItem_WTHHand},
+                                    {HandType.WorldTimeMinute, lSettingItem_WTMHand},
+                                    {HandType.HomeTimeHour24, lHT24hHand},
+                                    {HandType.Function1, lFuncHand},
+                                    {HandType.HomeTimeHour12, lHTHHand},
+                                    {HandType.HomeTimeMinute, lHTMHand},
+                                    {HandType.HomeTimeSecond, lHTSHand}
             };
             mModeChangeHandSetMap.Add(WatchMode.CasioMenu_StatusTop, mapping);
 
             mapping =new Dictionary<HandType, DordarioImage> {
-                                    {HandType.c_TYPE_WORLD_SUBDIAL, lTimeAdjust_FuncDisk},
-                                    {HandType.c_TYPE_DATE_LINE, lDateSubdial},
-                                    {HandType.c_TYPE_WORLD_MIN, lTimeAdjust_WT24hHand},
-                                    {HandType.c_TYPE_WORLD_ALPHA, lTimeAdjust_WTHHand},
-                                    {HandType.c_TYPE_HOME_HOUR, lTimeAdjust_WTMHand},
-                                    {HandType.c_TYPE_HOME_MIN, lHT24hHand},
-                                    {HandType.c_TYPE_FUNC_HAND, lFuncHand},
-                                    {HandType.c_TYPE_HOME_SEC, lHTHHand},
-                                    {HandType.c_TYPE_FUNC_SUB_DIAL, lHTMHand},
-                                    {HandType.c_TYPE_DATE_SUBDIAL, lHTSHand}
+                                    {HandType.FunctionDisc1, lTimeAdjust_FuncDisk},
+                                    {HandType.Datewheel, lDateSubdial},
+                                    {HandType.WorldTimeHour24, lTimeAdjust_WT24hHand},
+                                    {HandType.WorldTimeHour12, lTimeAdjust_WTHHand},
+                                    {HandType.WorldTimeMinute, lTimeAdjust_WTMHand},
+                                    {HandType.HomeTimeHour24, lHT24hHand},
+                                    {HandType.Function1, lFuncHand},
+                                    {HandType.HomeTimeHour12, lHTHHand},
+                                    {HandType.HomeTimeMinute, lHTMHand},
+                                    {HandType.HomeTimeSecond, lHTSHand}
             };
             mModeChangeHandSetMap.Add(WatchMode.CasioMenu_WorldTimeTop, mapping);
         }
@@ -1795,86 +1795,86 @@ namespace EvtaBex
             // 針制御用マップの追加
 
             var map = new Dictionary<HandType, DordarioImage>{
-                                {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_Select},
-                                {HandType.c_TYPE_DATE_LINE, lDate_Select},
-                                {HandType.c_TYPE_WORLD_MIN, lWT24hHand_Select},
-                                {HandType.c_TYPE_WORLD_ALPHA, lWTHHand_Select},
-                                {HandType.c_TYPE_HOME_HOUR, lWTMHand_Select},
-                                {HandType.c_TYPE_HOME_MIN, lHT24hHand_Select},
-                                {HandType.c_TYPE_FUNC_HAND, lFuncHand_Select},
-                                {HandType.c_TYPE_HOME_SEC, lHTHHand_Select},
-                                {HandType.c_TYPE_FUNC_SUB_DIAL, lHTMHand_Select},
-                                {HandType.c_TYPE_DATE_SUBDIAL, lHTSHand_Select}
+                                {HandType.FunctionDisc1, lFuncDisk_Select},
+                                {HandType.Datewheel, lDate_Select},
+                                {HandType.WorldTimeHour24, lWT24hHand_Select},
+                                {HandType.WorldTimeHour12, lWTHHand_Select},
+                                {HandType.WorldTimeMinute, lWTMHand_Select},
+                                {HandType.HomeTimeHour24, lHT24hHand_Select},
+                                {HandType.Function1, lFuncHand_Select},
+                                {HandType.HomeTimeHour12, lHTHHand_Select},
+                                {HandType.HomeTimeMinute, lHTMHand_Select},
+                                {HandType.HomeTimeSecond, lHTSHand_Select}
             }; 
             mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Select, map);
 
             map = new Dictionary<HandType, DordarioImage>{
-                                {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_TokijiMody},
-                                {HandType.c_TYPE_DATE_LINE, lDate_TokijiMody},
-                                {HandType.c_TYPE_WORLD_MIN, lWT24hHand_TokijiMody},
-                                {HandType.c_TYPE_WORLD_ALPHA, lWTHHand_TokijiMody},
-                                {HandType.c_TYPE_HOME_HOUR, lWTMHand_TokijiMody},
-                                {HandType.c_TYPE_HOME_MIN, lHT24hHand_TokijiMody},
-                                {HandType.c_TYPE_FUNC_HAND, lFuncHand_TokijiMody},
-                                {HandType.c_TYPE_HOME_SEC, lHTHHand_TokijiMody},
-                                {HandType.c_TYPE_FUNC_SUB_DIAL, lHTMHand_TokijiMody},
-                                {HandType.c_TYPE_DATE_SUBDIAL, lHTSHand_TokijiMody}
+                                {HandType.FunctionDisc1, lFuncDisk_TokijiMody},
+                                {HandType.Datewheel, lDate_TokijiMody},
+                                {HandType.WorldTimeHour24, lWT24hHand_TokijiMody},
+                                {HandType.WorldTimeHour12, lWTHHand_TokijiMody},
+                                {HandType.WorldTimeMinute, lWTMHand_TokijiMody},
+                                {HandType.HomeTimeHour24, lHT24hHand_TokijiMody},
+                                {HandType.Function1, lFuncHand_TokijiMody},
+                                {HandType.HomeTimeHour12, lHTHHand_TokijiMody},
+                                {HandType.HomeTimeMinute, lHTMHand_TokijiMody},
+                                {HandType.HomeTimeSecond, lHTSHand_TokijiMody}
             };
             mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Execute_Hand1, map);
 
             map = new Dictionary<HandType, DordarioImage>{
-                                {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_houtatusikanmeimodorito},
-                                {HandType.c_TYPE_DATE_LINE, lDate_houtatusikanmeimodorito},
-                                {HandType.c_TYPE_WORLD_MIN, lWT24hHand_houtatusikanmeimodorito},
-                                {HandType.c_TYPE_WORLD_ALPHA, lWTHHand_houtatusikanmeimodorito},
-                                {HandType.c_TYPE_HOME_HOUR, lWTMHand_houtatusikanmeimodorito},
-                                {HandType.c_TYPE_HOME_MIN, lHT24hHand_houtatusikanmeimodorito},
-                                {HandType.c_TYPE_FUNC_HAND, lFuncHand_houtatusikanmeimodorito},
-                                {HandType.c_TYPE_HOME_SEC, lHTHHand_houtatusikanmeimodorito},
-                                {HandType.c_TYPE_FUNC_SUB_DIAL, lHTMHand_houtatusikanmeimodorito},
-                                {HandType.c_TYPE_DATE_SUBDIAL, lHTSHand_houtatusikanmeimodorito}
+                                {HandType.FunctionDisc1, lFuncDisk_houtatusikanmeimodorito},
+                                {HandType.Datewheel, lDate_houtatusikanmeimodorito},
+                                {HandType.WorldTimeHour24, lWT24hHand_houtatusikanmeimodorito},
+                                {HandType.WorldTimeHour12, lWTHHand_houtatusikanmeimodorito},
+                                {HandType.WorldTimeMinute, lWTMHand_houtatusikanmeimodorito},
+                                {HandType.HomeTimeHour24, lHT24hHand_houtatusikanmeimodorito},
+                                {HandType.Function1, lFuncHand_houtatusikanmeimodorito},
+                                {HandType.HomeTimeHour12, lHTHHand_houtatusikanmeimodorito},
+                                {HandType.HomeTimeMinute, lHTMHand_houtatusikanmeimodorito},
+                                {HandType.HomeTimeSecond, lHTSHand_houtatusikanmeimodorito}
             };
             mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Execute_Hand2_3_4_7, map);
 
             map = new Dictionary<HandType, DordarioImage>{
-                                {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_NattCity_LN},
-                                {HandType.c_TYPE_DATE_LINE, lDate_NattCity_LN},
-                                {HandType.c_TYPE_WORLD_MIN, lWT24hHand_NattCity_LN},
-                                {HandType.c_TYPE_WORLD_ALPHA, lWTHHand_NattCity_LN},
-                                {HandType.c_TYPE_HOME_HOUR, lWTMHand_NattCity_LN},
-                                {HandType.c_TYPE_HOME_MIN, lHT24hHand_NattCity_LN},
-                                {HandType.c_TYPE_FUNC_HAND, lFuncHand_NattCity_LN},
-                                {HandType.c_TYPE_HOME_SEC, lHTHHand_NattCity_LN},
-                                {HandType.c_TYPE_FUNC_SUB_DIAL, lHTMHand_NattCity_LN},
-                                {HandType.c_TYPE_DATE_SUBDIAL, lHTSHand_NattCity_LN}
+                                {HandType.FunctionDisc1, lFuncDisk_NattCity_LN},
+                                {HandType.Datewheel, lDate_NattCity_LN},
+                                {HandType.WorldTimeHour24, lWT24hHand_NattCity_LN},
+                                {HandType.WorldTimeHour12, lWTHHand_NattCity_LN},
+                                {HandType.WorldTimeMinute, lWTMHand_NattCity_LN},
+                                {HandType.HomeTimeHour24, lHT24hHand_NattCity_LN},
+                                {HandType.Function1, lFuncHand_NattCity_LN},
+                                {HandType.HomeTimeHour12, lHTHHand_NattCity_LN},
+                                {HandType.HomeTimeMinute, lHTMHand_NattCity_LN},
+                                {HandType.HomeTimeSecond, lHTSHand_NattCity_LN}
             };
             mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Execute_Hand5, map);
 
             map = new Dictionary<HandType, DordarioImage>{
-                                {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_NattCity_OV},
-                                {HandType.c_TYPE_DATE_LINE, lDate_NattCity_OV},
-                                {HandType.c_TYPE_WORLD_MIN, lWT24hHand_NattCity_OV},
-                                {HandType.c_TYPE_WORLD_ALPHA, lWTHHand_NattCity_OV},
-                                {HandType.c_TYPE_HOME_HOUR, lWTMHand_NattCity_OV},
-                                {HandType.c_TYPE_HOME_MIN, lHT24hHand_NattCity_OV},
-                                {HandType.c_TYPE_FUNC_HAND, lFuncHand_NattCity_OV},
-                                {HandType.c_TYPE_HOME_SEC, lHTHHand_NattCity_OV},
-                                {HandType.c_TYPE_FUNC_SUB_DIAL, lHTMHand_NattCity_OV},
-                                {HandType.c_TYPE_DATE_SUBDIAL, lHTSHand_NattCity_OV}
+                                {HandType.FunctionDisc1, lFuncDisk_NattCity_OV},
+                                {HandType.Datewheel, lDate_NattCity_OV},
+                                {HandType.WorldTimeHour24, lWT24hHand_NattCity_OV},
+                                {HandType.WorldTimeHour12, lWTHHand_NattCity_OV},
+                                {HandType.WorldTimeMinute, lWTMHand_NattCity_OV},
+                                {HandType.HomeTimeHour24, lHT24hHand_NattCity_OV},
+                                {HandType.Function1, lFuncHand_NattCity_OV},
+                                {HandType.HomeTimeHour12, lHTHHand_NattCity_OV},
+                                {HandType.HomeTimeMinute, lHTMHand_NattCity_OV},
+                                {HandType.HomeTimeSecond, lHTSHand_NattCity_OV}
             };
             mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Execute_Hand6_8_9, map);
 
             map = new Dictionary<HandType, DordarioImage>{
-                                {HandType.c_TYPE_WORLD_SUBDIAL, lFuncDisk_Kakunin},
-                                {HandType.c_TYPE_DATE_LINE, lDate_Kakunin},
-                                {HandType.c_TYPE_WORLD_MIN, lWT24hHand_Kakunin},
-                                {HandType.c_TYPE_WORLD_ALPHA, lWTHHand_Kakunin},
-                                {HandType.c_TYPE_HOME_HOUR, lWTMHand_Kakunin},
-                                {HandType.c_TYPE_HOME_MIN, lHT24hHand_Kakunin},
-                                {HandType.c_TYPE_FUNC_HAND, lFuncHand_Kakunin},
-                                {HandType.c_TYPE_HOME_SEC, lHTHHand_Kakunin},
-                                {HandType.c_TYPE_FUNC_SUB_DIAL, lHTMHand_Kakunin},
-                                {HandType.c_TYPE_DATE_SUBDIAL, lHTSHand_Kakunin}
+                                {HandType.FunctionDisc1, lFuncDisk_Kakunin},
+                                {HandType.Datewheel, lDate_Kakunin},
+                                {HandType.WorldTimeHour24, lWT24hHand_Kakunin},
+                                {HandType.WorldTimeHour12, lWTHHand_Kakunin},
+                                {HandType.WorldTimeMinute, lWTMHand_Kakunin},
+                                {HandType.HomeTimeHour24, lHT24hHand_Kakunin},
+                                {HandType.Function1, lFuncHand_Kakunin},
+                                {HandType.HomeTimeHour12, lHTHHand_Kakunin},
+                                {HandType.HomeTimeMinute, lHTMHand_Kakunin},
+                                {HandType.HomeTimeSecond, lHTSHand_Kakunin}
             };
             mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Execute_Hand10, map);
         }
@@ -1925,31 +1925,31 @@ namespace EvtaBex
             //針制御用マップ(Connect)の追加
 
             var mapping = new Dictionary<HandType, DordarioImage>{
-                                {HandType.c_TYPE_WORLD_SUBDIAL, lConnect_FuncDisk},
-                                {HandType.c_TYPE_DATE_LINE , lConnect_Date},
-                                {HandType.c_TYPE_WORLD_MIN, lConnect_WT24hHand},
-                                {HandType.c_TYPE_WORLD_ALPHA, lConnect_WTHHand},
-                                {HandType.c_TYPE_HOME_HOUR, lConnect_WTMHand},
-                                {HandType.c_TYPE_HOME_MIN, lConnect_HT24hHand},
-                                {HandType.c_TYPE_FUNC_HAND, lConnect_FuncHand},
-                                {HandType.c_TYPE_HOME_SEC, lConnect_HTHHand},
-                                {HandType.c_TYPE_FUNC_SUB_DIAL, lConnect_HTMHand},
-                                {HandType.c_TYPE_DATE_SUBDIAL, lConnect_HTSHand}
+                                {HandType.FunctionDisc1, lConnect_FuncDisk},
+                                {HandType.Datewheel , lConnect_Date},
+                                {HandType.WorldTimeHour24, lConnect_WT24hHand},
+                                {HandType.WorldTimeHour12, lConnect_WTHHand},
+                                {HandType.WorldTimeMinute, lConnect_WTMHand},
+                                {HandType.HomeTimeHour24, lConnect_HT24hHand},
+                                {HandType.Function1, lConnect_FuncHand},
+                                {HandType.HomeTimeHour12, lConnect_HTHHand},
+                                {HandType.HomeTimeMinute, lConnect_HTMHand},
+                                {HandType.HomeTimeSecond, lConnect_HTSHand}
             };
             mModeChangeHandSetMap.Add(WatchMode.GuideCate_WorldTime, mapping);
 
             //針制御用マップ(Connect)の追加
             mapping =new Dictionary<HandType, DordarioImage> {
-                                {HandType.c_TYPE_WORLD_SUBDIAL, lConnect_FuncDisk},
-                                {HandType.c_TYPE_DATE_LINE, lConnect_Date},
-                                {HandType.c_TYPE_WORLD_MIN, lConnect_NorMal_WT24hHand},
-                                {HandType.c_TYPE_WORLD_ALPHA, lConnect_NorMal_WTHand},
-                                {HandType.c_TYPE_HOME_HOUR, lConnect_NorMal_WTMHand},
-                                {HandType.c_TYPE_HOME_MIN, lConnect_NorMal_HT24hHand},
-                                {HandType.c_TYPE_FUNC_HAND, lConnect_NorMal_FuncHand},
-                                {HandType.c_TYPE_HOME_SEC, lConnect_HTHHand},
-                                {HandType.c_TYPE_FUNC_SUB_DIAL, lConnect_HTMHand},
-                                {HandType.c_TYPE_DATE_SUBDIAL, lConnect_NorMal_HTSHand}
+                                {HandType.FunctionDisc1, lConnect_FuncDisk},
+                                {HandType.Datewheel, lConnect_Date},
+                                {HandType.WorldTimeHour24, lConnect_NorMal_WT24hHand},
+                                {HandType.WorldTimeHour12, lConnect_NorMal_WTHand},
+                                {HandType.WorldTimeMinute, lConnect_NorMal_WTMHand},
+                                {HandType.HomeTimeHour24, lConnect_NorMal_HT24hHand},
+                                {HandType.Function1, lConnect_NorMal_FuncHand},
+                                {HandType.HomeTimeHour12, lConnect_HTHHand},
+                                {HandType.HomeTimeMinute, lConnect_HTMHand},
+                                {HandType.HomeTimeSecond, lConnect_NorMal_HTSHand}
             };
             mModeChangeHandSetMap.Add(WatchMode.GuideCate_StopWatch, mapping);
         }

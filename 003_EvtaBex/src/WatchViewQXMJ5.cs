@@ -125,35 +125,35 @@ namespace EvtaBex
                     AdjustHandAnglesWorldTime(watch, angleAdjust);
                     // The date wheel is parked at day 5, about 46.45 degrees, on every adjustment
                     // screen that moves it.
-                    ChangeImageAngle(watch, HandType.Day, GetDateWheelAngle(5));
+                    ChangeImageAngle(watch, HandType.Datewheel, GetDateWheelAngle(5));
                     break;
                 // Hands 2, 3, 4 and 6 screen: home-time hands are left where they are. World time,
                 // the function hand at the Sunday position and the date wheel at day 5 are set.
                 case WatchMode.AdjustHand_Execute_Hand2_3_4_6:
                     AdjustHandAnglesWorldTime(watch, angleAdjust);
-                    ChangeImageAngle(watch, HandType.Function, FuncHandAngles.SUN_ANGLE);
-                    ChangeImageAngle(watch, HandType.Day, GetDateWheelAngle(5));
+                    ChangeImageAngle(watch, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                    ChangeImageAngle(watch, HandType.Datewheel, GetDateWheelAngle(5));
                     break;
                 // Hand 5 screen: the date wheel is left as it is. Every other group is placed.
                 case WatchMode.AdjustHand_Execute_Hand5:
                     AdjustHandAnglesHomeTime(watch, angleBase);
                     AdjustHandAnglesWorldTime(watch, angleAdjust);
-                    ChangeImageAngle(watch, HandType.Function, FuncHandAngles.SUN_ANGLE);
+                    ChangeImageAngle(watch, HandType.Function1, FuncHandAngles.SUN_ANGLE);
                     break;
                 // Hands 7, 8 and 9 screen: world-time hands are left as they are, while home time,
                 // the function hand and the date wheel are placed.
                 case WatchMode.AdjustHand_Execute_Hand7_8_9:
                     AdjustHandAnglesHomeTime(watch, angleBase);
-                    ChangeImageAngle(watch, HandType.Function, FuncHandAngles.SUN_ANGLE);
-                    ChangeImageAngle(watch, HandType.Day, GetDateWheelAngle(5));
+                    ChangeImageAngle(watch, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                    ChangeImageAngle(watch, HandType.Datewheel, GetDateWheelAngle(5));
                     break;
                 // Any other sub-screen, for example Select, places every hand group at its rest
                 // position.
                 default:
                     AdjustHandAnglesHomeTime(watch, angleBase);
                     AdjustHandAnglesWorldTime(watch, angleAdjust);
-                    ChangeImageAngle(watch, HandType.Function, FuncHandAngles.SUN_ANGLE);
-                    ChangeImageAngle(watch, HandType.Day, GetDateWheelAngle(5));
+                    ChangeImageAngle(watch, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                    ChangeImageAngle(watch, HandType.Datewheel, GetDateWheelAngle(5));
                     break;
             }
 
@@ -179,20 +179,20 @@ namespace EvtaBex
             AdjustHandAnglesHomeTime(watch, new HandAngles(HandAngles.HWType.HomeTime));
             // Home time and the date wheel share one layout across all guide categories, so they
             // are set before the per-category switch.
-            ChangeImageAngle(watch, HandType.Day, GetDateWheelAngle(5));
+            ChangeImageAngle(watch, HandType.Datewheel, GetDateWheelAngle(5));
 
             // Display modes other than the two listed keep whatever function and world-time angles
             // they already had.
             switch (mCurrentWatchDisplayMode)
             {
                 case WatchMode.GuideCate_WorldTime:
-                    ChangeImageAngle(watch, HandType.Function, FuncHandAngles.SUN_ANGLE);
+                    ChangeImageAngle(watch, HandType.Function1, FuncHandAngles.SUN_ANGLE);
                     AdjustHandAnglesWorldTime(watch, new HandAngles(HandAngles.HWType.WorldTime));
                     break;
                 case WatchMode.GuideCate_StopWatch:
                     // The stopwatch guide points the function hand at 144 degrees and drives the
                     // world-time hands with the StopWatch angle set.
-                    ChangeImageAngle(watch, HandType.Function, FuncHandAngles.STW_ANGLE);
+                    ChangeImageAngle(watch, HandType.Function1, FuncHandAngles.STW_ANGLE);
                     AdjustHandAnglesWorldTime(watch, new HandAngles(HandAngles.HWType.StopWatch));
                     // The home-time second hand is reset to 0 degrees for the stopwatch guide.
                     ChangeImageAngle(watch, HandType.HomeTimeSecond, 0);
@@ -646,13 +646,13 @@ namespace EvtaBex
             // 連携登録
             var HandSet = new Dictionary<HandType, DordarioImage>
             {
-                { HandType.Day, imgFace_DateWheel },
+                { HandType.Datewheel, imgFace_DateWheel },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24 },
                 { HandType.WorldTimeHour12, imgHand_WorldTimeHour12 },
                 { HandType.WorldTimeMinute, imgHand_WorldTimeMinute },
-                { HandType.Hour24, imgHand_HomeTimeHour24 },
-                { HandType.Function, imgHand_Function },
-                { HandType.HomeTimeHour, imgHand_HomeTimeHour12 },
+                { HandType.HomeTimeHour24, imgHand_HomeTimeHour24 },
+                { HandType.Function1, imgHand_Function },
+                { HandType.HomeTimeHour12, imgHand_HomeTimeHour12 },
                 { HandType.HomeTimeMinute, imgHand_HomeTimeMinute },
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond },
             };
@@ -670,8 +670,8 @@ namespace EvtaBex
                 case WatchMode.GuideDetail_TimeRecept:
                     AdjustHandAnglesHomeTime(HandSet, new HandAngles(HandAngles.HWType.HomeTime));
                     AdjustHandAnglesWorldTime(HandSet, new HandAngles(HandAngles.HWType.WorldTime));
-                    ChangeImageAngle(HandSet, HandType.Function, FuncHandAngles.SUN_ANGLE);
-                    ChangeImageAngle(HandSet, HandType.Day, GetDateWheelAngle(5));
+                    ChangeImageAngle(HandSet, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                    ChangeImageAngle(HandSet, HandType.Datewheel, GetDateWheelAngle(5));
                     ChangeImageAngle(HandSet, HandType.HomeTimeSecond, HomeTimeSecondAngles.CONNECT_ANGLE);
                     break;
                 // Kept as a separate case with the same steps as time reception. The connection
@@ -679,8 +679,8 @@ namespace EvtaBex
                 case WatchMode.GuideDetail_Connect:
                     AdjustHandAnglesHomeTime(HandSet, new HandAngles(HandAngles.HWType.HomeTime));
                     AdjustHandAnglesWorldTime(HandSet, new HandAngles(HandAngles.HWType.WorldTime));
-                    ChangeImageAngle(HandSet, HandType.Function, FuncHandAngles.SUN_ANGLE);
-                    ChangeImageAngle(HandSet, HandType.Day, GetDateWheelAngle(5));
+                    ChangeImageAngle(HandSet, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+                    ChangeImageAngle(HandSet, HandType.Datewheel, GetDateWheelAngle(5));
                     ChangeImageAngle(HandSet, HandType.HomeTimeSecond, HomeTimeSecondAngles.CONNECT_ANGLE);
                     break;
             }
@@ -751,13 +751,13 @@ namespace EvtaBex
 
             var HandSet = new Dictionary<HandType, DordarioImage>
             {
-                { HandType.Day, imgFace_DateWheel },
+                { HandType.Datewheel, imgFace_DateWheel },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24 },
                 { HandType.WorldTimeHour12, imgHand_WorldTimeHour12 },
                 { HandType.WorldTimeMinute, imgHand_WorldTimeMinute },
-                { HandType.Function, imgHand_Function },
-                { HandType.Hour24, imgHand_HomeTimeHour24 },
-                { HandType.HomeTimeHour, imgHand_HomeTimeHour12 },
+                { HandType.Function1, imgHand_Function },
+                { HandType.HomeTimeHour24, imgHand_HomeTimeHour24 },
+                { HandType.HomeTimeHour12, imgHand_HomeTimeHour12 },
                 { HandType.HomeTimeMinute, imgHand_HomeTimeMinute },
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond },
             };
@@ -893,13 +893,13 @@ namespace EvtaBex
             // 連携登録
             var HandSet_Select = new Dictionary<HandType, DordarioImage>
             {
-                { HandType.Day, imgFace_DateWheel_Select },
+                { HandType.Datewheel, imgFace_DateWheel_Select },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24_Select },
                 { HandType.WorldTimeHour12, imgHand_WorldTimeHour12_Select },
                 { HandType.WorldTimeMinute, imgHand_WorldTimeMinute_Select },
-                { HandType.Hour24, imgHand_HomeTimeHour24_Select },
-                { HandType.Function, imgHand_Function_Select },
-                { HandType.HomeTimeHour, imgHand_HomeTimeHour12_Select },
+                { HandType.HomeTimeHour24, imgHand_HomeTimeHour24_Select },
+                { HandType.Function1, imgHand_Function_Select },
+                { HandType.HomeTimeHour12, imgHand_HomeTimeHour12_Select },
                 { HandType.HomeTimeMinute, imgHand_HomeTimeMinute_Select },
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond_Select },
             };
@@ -908,52 +908,52 @@ namespace EvtaBex
             // would rotate images that are hidden on that screen.
             var HandSet_1 = new Dictionary<HandType, DordarioImage>
             {
-                { HandType.Day, imgFace_DateWheel_1 },
+                { HandType.Datewheel, imgFace_DateWheel_1 },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24_1 },
                 { HandType.WorldTimeHour12, imgHand_WorldTimeHour12_1 },
                 { HandType.WorldTimeMinute, imgHand_WorldTimeMinute_1 },
-                { HandType.Hour24, imgHand_HomeTimeHour24_1 },
-                { HandType.Function, imgHand_Function_1 },
-                { HandType.HomeTimeHour, imgHand_HomeTimeHour12_1 },
+                { HandType.HomeTimeHour24, imgHand_HomeTimeHour24_1 },
+                { HandType.Function1, imgHand_Function_1 },
+                { HandType.HomeTimeHour12, imgHand_HomeTimeHour12_1 },
                 { HandType.HomeTimeMinute, imgHand_HomeTimeMinute_1 },
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond_1 },
             };
 
             var HandSet_2t4t6 = new Dictionary<HandType, DordarioImage>
             {
-                { HandType.Day, imgFace_DateWheel_2t4 },
+                { HandType.Datewheel, imgFace_DateWheel_2t4 },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24_2t4t6 },
                 { HandType.WorldTimeHour12, imgHand_WorldTimeHour12_2t4t6 },
                 { HandType.WorldTimeMinute, imgHand_WorldTimeMinute_2t4t6 },
-                { HandType.Hour24, imgHand_HomeTimeHour24_2t4t6 },
-                { HandType.Function, imgHand_Function_2t4t6 },
-                { HandType.HomeTimeHour, imgHand_HomeTimeHour12_2t4t6 },
+                { HandType.HomeTimeHour24, imgHand_HomeTimeHour24_2t4t6 },
+                { HandType.Function1, imgHand_Function_2t4t6 },
+                { HandType.HomeTimeHour12, imgHand_HomeTimeHour12_2t4t6 },
                 { HandType.HomeTimeMinute, imgHand_HomeTimeMinute_2t4t6 },
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond_2t4t6 },
             };
 
             var HandSet_5 = new Dictionary<HandType, DordarioImage>
             {
-                { HandType.Day, imgFace_DateWheel_5 },
+                { HandType.Datewheel, imgFace_DateWheel_5 },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24_5 },
                 { HandType.WorldTimeHour12, imgHand_WorldTimeHour12_5 },
                 { HandType.WorldTimeMinute, imgHand_WorldTimeMinute_5 },
-                { HandType.Hour24, imgHand_HomeTimeHour24_5 },
-                { HandType.Function, imgHand_Function_5 },
-                { HandType.HomeTimeHour, imgHand_HomeTimeHour12_5 },
+                { HandType.HomeTimeHour24, imgHand_HomeTimeHour24_5 },
+                { HandType.Function1, imgHand_Function_5 },
+                { HandType.HomeTimeHour12, imgHand_HomeTimeHour12_5 },
                 { HandType.HomeTimeMinute, imgHand_HomeTimeMinute_5 },
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond_5 },
             };
 
             var HandSet_7t9 = new Dictionary<HandType, DordarioImage>
             {
-                { HandType.Day, imgFace_DateWheel_7t9 },
+                { HandType.Datewheel, imgFace_DateWheel_7t9 },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24_7t9 },
                 { HandType.WorldTimeHour12, imgHand_WorldTimeHour12_7t9 },
                 { HandType.WorldTimeMinute, imgHand_WorldTimeMinute_7t9 },
-                { HandType.Hour24, imgHand_HomeTimeHour24_7t9 },
-                { HandType.Function, imgHand_Function_7t9 },
-                { HandType.HomeTimeHour, imgHand_HomeTimeHour12_7t9 },
+                { HandType.HomeTimeHour24, imgHand_HomeTimeHour24_7t9 },
+                { HandType.Function1, imgHand_Function_7t9 },
+                { HandType.HomeTimeHour12, imgHand_HomeTimeHour12_7t9 },
                 { HandType.HomeTimeMinute, imgHand_HomeTimeMinute_7t9 },
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond_7t9 },
             };
@@ -1038,13 +1038,13 @@ namespace EvtaBex
             // 連携登録(各モードで必要なパーツ(##_WTは各画像と針のgetter))
             var HandSet_WT = new Dictionary<HandType, DordarioImage>
             {
-                { HandType.Day, imgFace_DateWheel },
+                { HandType.Datewheel, imgFace_DateWheel },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24 },
                 { HandType.WorldTimeHour12, imgHand_WorldTimeHour12 },
                 { HandType.WorldTimeMinute, imgHand_WorldTimeMinute },
-                { HandType.Hour24, imgHand_HomeTimeHour24_WT },
-                { HandType.Function, imgHand_Function },
-                { HandType.HomeTimeHour, imgHand_HomeTimeHour12 },
+                { HandType.HomeTimeHour24, imgHand_HomeTimeHour24_WT },
+                { HandType.Function1, imgHand_Function },
+                { HandType.HomeTimeHour12, imgHand_HomeTimeHour12 },
                 { HandType.HomeTimeMinute, imgHand_HomeTimeMinute },
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond_WT },
             };
@@ -1053,13 +1053,13 @@ namespace EvtaBex
             // either set move the same image.
             var HandSet_RT = new Dictionary<HandType, DordarioImage>
             {
-                { HandType.Day, imgFace_DateWheel },
+                { HandType.Datewheel, imgFace_DateWheel },
                 { HandType.WorldTimeHour24, imgHand_WorldTimeHour24 },
                 { HandType.WorldTimeHour12, imgHand_WorldTimeHour12 },
                 { HandType.WorldTimeMinute, imgHand_WorldTimeMinute },
-                { HandType.Hour24, imgHand_HomeTimeHour24_RT },
-                { HandType.Function, imgHand_Function },
-                { HandType.HomeTimeHour, imgHand_HomeTimeHour12 },
+                { HandType.HomeTimeHour24, imgHand_HomeTimeHour24_RT },
+                { HandType.Function1, imgHand_Function },
+                { HandType.HomeTimeHour12, imgHand_HomeTimeHour12 },
                 { HandType.HomeTimeMinute, imgHand_HomeTimeMinute },
                 { HandType.HomeTimeSecond, imgHand_HomeTimeSecond_RT },
             };
@@ -1606,13 +1606,13 @@ namespace EvtaBex
         {
             HandType.HomeTimeSecond,
             HandType.HomeTimeMinute,
-            HandType.HomeTimeHour,
-            HandType.Hour24,
+            HandType.HomeTimeHour12,
+            HandType.HomeTimeHour24,
             HandType.WorldTimeMinute,
             HandType.WorldTimeHour12,
             HandType.WorldTimeHour24,
-            HandType.Day,
-            HandType.Function,
+            HandType.Datewheel,
+            HandType.Function1,
         };
 
         // フラッシュで使われる針
@@ -1620,8 +1620,8 @@ namespace EvtaBex
         {
             HandType.HomeTimeSecond,
             HandType.HomeTimeMinute,
-            HandType.HomeTimeHour,
-            HandType.Hour24,
+            HandType.HomeTimeHour12,
+            HandType.HomeTimeHour24,
             HandType.WorldTimeMinute,
             HandType.WorldTimeHour12,
             HandType.WorldTimeHour24,

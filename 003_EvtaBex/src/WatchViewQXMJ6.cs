@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using SyraZo;
-using SyraZo.DataAccess.Models;
 using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
@@ -460,15 +459,15 @@ namespace EvtaBex
 
 		private static readonly List<HandType> mHandTypes = new List<HandType>()
 		{
-			HandType.HomeTimeSecondHand,
-			HandType.HomeTimeMinuteHand,
-			HandType.HomeTimeHour12Hand,
-			HandType.HomeTime24HourHand,
-			HandType.WorldTimeMinuteHand,
-			HandType.WorldTimeHour12Hand,
-			HandType.WorldTime24HourHand,
-			HandType.DateWheel,
-			HandType.FuncHand
+			HandType.HomeTimeSecond,
+			HandType.HomeTimeMinute,
+			HandType.HomeTimeHour12,
+			HandType.HomeTimeHour24,
+			HandType.WorldTimeMinute,
+			HandType.WorldTimeHour12,
+			HandType.WorldTimeHour24,
+			HandType.Datewheel,
+			HandType.Function1
 		};
 
 		/// <summary>
@@ -477,13 +476,13 @@ namespace EvtaBex
 		/// </summary>
 		private static readonly List<HandType> mFlashHandTypes = new List<HandType>()
 		{
-			HandType.HomeTimeSecondHand,
-			HandType.HomeTimeMinuteHand,
-			HandType.HomeTimeHour12Hand,
-			HandType.HomeTime24HourHand,
-			HandType.WorldTimeMinuteHand,
-			HandType.WorldTimeHour12Hand,
-			HandType.WorldTime24HourHand
+			HandType.HomeTimeSecond,
+			HandType.HomeTimeMinute,
+			HandType.HomeTimeHour12,
+			HandType.HomeTimeHour24,
+			HandType.WorldTimeMinute,
+			HandType.WorldTimeHour12,
+			HandType.WorldTimeHour24
 		};
 
 		// コンストラクタ //
@@ -615,32 +614,32 @@ namespace EvtaBex
 					AdjustHandAnglesWorldTime(handMap, adjustHandAngles);
 					// Day 5 is the fixed reference position of the date wheel while hands are
 					// adjusted.
-					ChangeImageAngle(handMap, HandType.DateWheel, GetDateWheelAngle(5));
+					ChangeImageAngle(handMap, HandType.Datewheel, GetDateWheelAngle(5));
 					break;
 
 				case WatchMode.AdjustHand_Execute_Hand2_3_4_6 :
 					AdjustHandAnglesWorldTime(handMap, adjustHandAngles);
-					ChangeImageAngle(handMap, HandType.FuncHand, FuncHandAngles.SUN_ANGLE);
-					ChangeImageAngle(handMap, HandType.DateWheel, GetDateWheelAngle(5));
+					ChangeImageAngle(handMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+					ChangeImageAngle(handMap, HandType.Datewheel, GetDateWheelAngle(5));
 					break;
 
 				case WatchMode.AdjustHand_Execute_Hand5 :
 					AdjustHandAnglesHomeTime(handMap, homeTimeAngles);
 					AdjustHandAnglesWorldTime(handMap, adjustHandAngles);
-					ChangeImageAngle(handMap, HandType.FuncHand, FuncHandAngles.SUN_ANGLE);
+					ChangeImageAngle(handMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
 					break;
 
 				case WatchMode.AdjustHand_Execute_Hand7_8_9 :
 					AdjustHandAnglesHomeTime(handMap, homeTimeAngles);
-					ChangeImageAngle(handMap, HandType.FuncHand, FuncHandAngles.SUN_ANGLE);
-					ChangeImageAngle(handMap, HandType.DateWheel, GetDateWheelAngle(5));
+					ChangeImageAngle(handMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+					ChangeImageAngle(handMap, HandType.Datewheel, GetDateWheelAngle(5));
 					break;
 
 				default :
 					AdjustHandAnglesHomeTime(handMap, homeTimeAngles);
 					AdjustHandAnglesWorldTime(handMap, adjustHandAngles);
-					ChangeImageAngle(handMap, HandType.FuncHand, FuncHandAngles.SUN_ANGLE);
-					ChangeImageAngle(handMap, HandType.DateWheel, GetDateWheelAngle(5));
+					ChangeImageAngle(handMap, HandType.Function1, FuncHandAngles.SUN_ANGLE);
+					ChangeImageAngle(handMap, HandType.Datewheel, GetDateWheelAngle(5));
 					break;
 			}
 
@@ -708,15 +707,15 @@ namespace EvtaBex
 			// screen also turns it on the others.
 			Dictionary<HandType, DordarioImage> handSet = new Dictionary<HandType, DordarioImage>
 			{
-				{ HandType.DateWheel,           dateWheel },
-				{ HandType.WorldTime24HourHand, worldTimeHour24 },
-				{ HandType.WorldTimeHour12Hand, worldTimeHour12 },
-				{ HandType.WorldTimeMinuteHand, worldTimeMinute },
-				{ HandType.FuncHand,            funcHand },
-				{ HandType.HomeTime24HourHand,  homeTimeHour24 },
-				{ HandType.HomeTimeHour12Hand,  homeTimeHour12 },
-				{ HandType.HomeTimeMinuteHand,  homeTimeMinute },
-				{ HandType.HomeTimeSecondHand,  homeTimeSecond }
+				{ HandType.Datewheel,           dateWheel },
+				{ HandType.WorldTimeHour24, worldTimeHour24 },
+				{ HandType.WorldTimeHour12, worldTimeHour12 },
+				{ HandType.WorldTimeMinute, worldTimeMinute },
+				{ HandType.Function1,            funcHand },
+				{ HandType.HomeTimeHour24,  homeTimeHour24 },
+				{ HandType.HomeTimeHour12,  homeTimeHour12 },
+				{ HandType.HomeTimeMinute,  homeTimeMinute },
+				{ HandType.HomeTimeSecond,  homeTimeSecond }
 			};
 			mModeChangeHandSetMap.Add(WatchMode.CasioMenu_GuideTop_Preconnect, handSet);
 			mModeChangeHandSetMap.Add(WatchMode.CasioMenu_GuideTop_Postconnect, handSet);
@@ -751,7 +750,7 @@ namespace EvtaBex
 			// order matches the menu view.
 			foreach (WatchMode mode in adjustModes)
 			{
-				handSets[mode][HandType.DateWheel] = CreatePartsAndSetModChgLst(mode, mFace_DateWheel);
+				handSets[mode][HandType.Datewheel] = CreatePartsAndSetModChgLst(mode, mFace_DateWheel);
 			}
 			// The dial is shared by all adjust sub-modes, so it is created once for AdjustHand and
 			// not per sub-mode.
@@ -770,23 +769,23 @@ namespace EvtaBex
 			}
 			foreach (WatchMode mode in adjustModes)
 			{
-				handSets[mode][HandType.WorldTime24HourHand] = CreatePartsAndSetModChgLst(mode, mHand_WorldTimeHour24);
+				handSets[mode][HandType.WorldTimeHour24] = CreatePartsAndSetModChgLst(mode, mHand_WorldTimeHour24);
 			}
 			foreach (WatchMode mode in adjustModes)
 			{
-				handSets[mode][HandType.WorldTimeHour12Hand] = CreatePartsAndSetModChgLst(mode, mHand_WorldTimeHour12);
+				handSets[mode][HandType.WorldTimeHour12] = CreatePartsAndSetModChgLst(mode, mHand_WorldTimeHour12);
 			}
 			foreach (WatchMode mode in adjustModes)
 			{
-				handSets[mode][HandType.WorldTimeMinuteHand] = CreatePartsAndSetModChgLst(mode, mHand_WorldTimeMinute);
+				handSets[mode][HandType.WorldTimeMinute] = CreatePartsAndSetModChgLst(mode, mHand_WorldTimeMinute);
 			}
 			foreach (WatchMode mode in adjustModes)
 			{
-				handSets[mode][HandType.HomeTime24HourHand] = CreatePartsAndSetModChgLst(mode, mHand_HomeTimeHour24);
+				handSets[mode][HandType.HomeTimeHour24] = CreatePartsAndSetModChgLst(mode, mHand_HomeTimeHour24);
 			}
 			foreach (WatchMode mode in adjustModes)
 			{
-				handSets[mode][HandType.FuncHand] = CreatePartsAndSetModChgLst(mode, mHand_Function);
+				handSets[mode][HandType.Function1] = CreatePartsAndSetModChgLst(mode, mHand_Function);
 			}
 			foreach (WatchMode mode in adjustModes)
 			{
@@ -798,15 +797,15 @@ namespace EvtaBex
 			}
 			foreach (WatchMode mode in adjustModes)
 			{
-				handSets[mode][HandType.HomeTimeHour12Hand] = CreatePartsAndSetModChgLst(mode, mHand_HomeTimeHour12);
+				handSets[mode][HandType.HomeTimeHour12] = CreatePartsAndSetModChgLst(mode, mHand_HomeTimeHour12);
 			}
 			foreach (WatchMode mode in adjustModes)
 			{
-				handSets[mode][HandType.HomeTimeMinuteHand] = CreatePartsAndSetModChgLst(mode, mHand_HomeTimeMinute);
+				handSets[mode][HandType.HomeTimeMinute] = CreatePartsAndSetModChgLst(mode, mHand_HomeTimeMinute);
 			}
 			foreach (WatchMode mode in adjustModes)
 			{
-				handSets[mode][HandType.HomeTimeSecondHand] = CreatePartsAndSetModChgLst(mode, mHand_HomeTimeSecond);
+				handSets[mode][HandType.HomeTimeSecond] = CreatePartsAndSetModChgLst(mode, mHand_HomeTimeSecond);
 			}
 
 			// Registered only after every handset is complete, so no sub-mode maps to a partial
@@ -849,15 +848,15 @@ namespace EvtaBex
 
 			Dictionary<HandType, DordarioImage> handSet = new Dictionary<HandType, DordarioImage>
 			{
-				{ HandType.DateWheel,           dateWheel },
-				{ HandType.WorldTime24HourHand, worldTimeHour24 },
-				{ HandType.WorldTimeHour12Hand, worldTimeHour12 },
-				{ HandType.WorldTimeMinuteHand, worldTimeMinute },
-				{ HandType.HomeTime24HourHand,  homeTimeHour24 },
-				{ HandType.FuncHand,            funcHand },
-				{ HandType.HomeTimeHour12Hand,  homeTimeHour12 },
-				{ HandType.HomeTimeMinuteHand,  homeTimeMinute },
-				{ HandType.HomeTimeSecondHand,  homeTimeSecond }
+				{ HandType.Datewheel,           dateWheel },
+				{ HandType.WorldTimeHour24, worldTimeHour24 },
+				{ HandType.WorldTimeHour12, worldTimeHour12 },
+				{ HandType.WorldTimeMinute, worldTimeMinute },
+				{ HandType.HomeTimeHour24,  homeTimeHour24 },
+				{ HandType.Function1,            funcHand },
+				{ HandType.HomeTimeHour12,  homeTimeHour12 },
+				{ HandType.HomeTimeMinute,  homeTimeMinute },
+				{ HandType.HomeTimeSecond,  homeTimeSecond }
 			};
 			mModeChangeHandSetMap.Add(mCurrentWatchDisplayMode, handSet);
 		}

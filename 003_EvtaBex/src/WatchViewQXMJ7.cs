@@ -233,10 +233,10 @@ namespace EvtaBex
                     AdjustHandAnglesHomeTime(handMap, hmHandAngles);
                     // Day 5 is used as the fixed date-wheel position while hands are being
                     // adjusted.
-                    ChangeImageAngle(handMap, HandType.Date3Digits, GetDateWheelAngle(5));
+                    ChangeImageAngle(handMap, HandType.Datewheel, GetDateWheelAngle(5));
                     break;
                 case WatchMode.AdjustHand_Execute_Hand1_2_3:
-                    ChangeImageAngle(handMap, HandType.Date3Digits, GetDateWheelAngle(5));
+                    ChangeImageAngle(handMap, HandType.Datewheel, GetDateWheelAngle(5));
                     break;
                 case WatchMode.AdjustHand_Execute_Hand4:
                     AdjustHandAnglesHomeTime(handMap, hmHandAngles);
@@ -288,10 +288,10 @@ namespace EvtaBex
             CreatePartsFromListAndSetModChgLst(WatchMode.CasioMenu_GuideTop_Postconnect, mBody_Buttons);
             Dictionary<HandType, DordarioImage> mapForCasioMenu = new Dictionary<HandType, DordarioImage>
             {
-                {HandType.Date3Digits, day},
-                {HandType.PHHour2Digits, phH},
-                {HandType.PHMinute2Digits, phM},
-                {HandType.PHSecond2Digits, phS},
+                {HandType.Datewheel, day},
+                {HandType.HomeTimeHour12, phH},
+                {HandType.HomeTimeMinute, phM},
+                {HandType.HomeTimeSecond, phS},
             };
 
             // All three menu modes share one hand map, so setting the angles for one of them moves
@@ -338,10 +338,10 @@ namespace EvtaBex
                     // them up would rotate hands that are hidden.
                     Dictionary<HandType, DordarioImage> mapFor0 = new Dictionary<HandType, DordarioImage>
                     {
-                        {HandType.Date3Digits, dayPh0},
-                        {HandType.PHHour2Digits, phH0},
-                        {HandType.PHMinute2Digits, phM0},
-                        {HandType.PHSecond2Digits, phS0},
+                        {HandType.Datewheel, dayPh0},
+                        {HandType.HomeTimeHour12, phH0},
+                        {HandType.HomeTimeMinute, phM0},
+                        {HandType.HomeTimeSecond, phS0},
                     };
                     mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Select, mapFor0);
                 }
@@ -349,10 +349,10 @@ namespace EvtaBex
                 {
                     Dictionary<HandType, DordarioImage> mapFor1_2_3 = new Dictionary<HandType, DordarioImage>
                     {
-                        {HandType.Date3Digits, dayPh1To3},
-                        {HandType.PHHour2Digits, phH1To3},
-                        {HandType.PHMinute2Digits, phM1To3},
-                        {HandType.PHSecond2Digits, phS1To3},
+                        {HandType.Datewheel, dayPh1To3},
+                        {HandType.HomeTimeHour12, phH1To3},
+                        {HandType.HomeTimeMinute, phM1To3},
+                        {HandType.HomeTimeSecond, phS1To3},
                     };
                     mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Execute_Hand1_2_3, mapFor1_2_3);
                 }
@@ -361,10 +361,10 @@ namespace EvtaBex
                 {
                     Dictionary<HandType, DordarioImage> mapFor4 = new Dictionary<HandType, DordarioImage>
                     {
-                        {HandType.Date3Digits, dayPh4},
-                        {HandType.PHHour2Digits, phH4},
-                        {HandType.PHMinute2Digits, phM4},
-                        {HandType.PHSecond2Digits, phS4},
+                        {HandType.Datewheel, dayPh4},
+                        {HandType.HomeTimeHour12, phH4},
+                        {HandType.HomeTimeMinute, phM4},
+                        {HandType.HomeTimeSecond, phS4},
                     };
                     mModeChangeHandSetMap.Add(WatchMode.AdjustHand_Execute_Hand4, mapFor4);
                 }
@@ -392,10 +392,10 @@ namespace EvtaBex
             CreatePartsFromList(mCurrentWatchDisplayMode, mBody_Buttons);
             Dictionary<HandType, DordarioImage> mapForBluetoothGuide = new Dictionary<HandType, DordarioImage>
             {
-                {HandType.Date3Digits, day},
-                {HandType.PHHour2Digits, phH},
-                {HandType.PHMinute2Digits, phM},
-                {HandType.PHSecond2Digits, phS},
+                {HandType.Datewheel, day},
+                {HandType.HomeTimeHour12, phH},
+                {HandType.HomeTimeMinute, phM},
+                {HandType.HomeTimeSecond, phS},
             };
 
             // Adding this key a second time to the same map would throw. Each view instance
@@ -540,19 +540,19 @@ namespace EvtaBex
         /* 各時計で共通だが、個別に扱えるよう独自に定義しておく */
         // テーブル ---------------------------
         private static readonly List<HandType> mHandTypes = new List<HandType>{
-            HandType.PHSecond2Digits,
-            HandType.PHMinute2Digits,
-            HandType.PHHour2Digits,
-            HandType.Date3Digits,
+            HandType.HomeTimeSecond,
+            HandType.HomeTimeMinute,
+            HandType.HomeTimeHour12,
+            HandType.Datewheel,
         };
         /// <summary>
         /// This list is the same as mHandTypes but without the date wheel, so the date wheel takes
         /// no part in the flash layer.
         /// </summary>
         private static readonly List<HandType> mFlashHandTypes = new List<HandType>{
-            HandType.PHSecond2Digits,
-            HandType.PHMinute2Digits,
-            HandType.PHHour2Digits,
+            HandType.HomeTimeSecond,
+            HandType.HomeTimeMinute,
+            HandType.HomeTimeHour12,
         };
 
         /// <summary>

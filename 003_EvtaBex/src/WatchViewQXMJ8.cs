@@ -251,14 +251,14 @@ namespace EvtaBex
         private static readonly Dictionary<WatchConstants.BatteryLevel, double> mBatteryAngles
             = new Dictionary<WatchConstants.BatteryLevel, double>()
         {
-            {WatchConstants.BatteryLevel.Full, FuncHandAngles.BATT_FULL_ANGLE},
-            {WatchConstants.BatteryLevel.InCharge_Full, FuncHandAngles.BATT_FULL_ANGLE},
-            {WatchConstants.BatteryLevel.Level_3, FuncHandAngles.BATT_HIGH_ANGLE},
-            {WatchConstants.BatteryLevel.Level_2, FuncHandAngles.BATT_MID_ANGLE},
-            {WatchConstants.BatteryLevel.Level_1, FuncHandAngles.BATT_LOW_ANGLE},
-            {WatchConstants.BatteryLevel.Empty, FuncHandAngles.BATT_EMPTY_ANGLE},
-            {WatchConstants.BatteryLevel.InCharge_Empty, FuncHandAngles.BATT_EMPTY_ANGLE},
-            {WatchConstants.BatteryLevel.InCharge_3, FuncHandAngles.BATT_EMPTY_ANGLE},
+            {WatchConstants.BatteryLevel.Level1, FuncHandAngles.BATT_FULL_ANGLE},
+            {WatchConstants.BatteryLevel.Unknown, FuncHandAngles.BATT_FULL_ANGLE},
+            {WatchConstants.BatteryLevel.Level2, FuncHandAngles.BATT_HIGH_ANGLE},
+            {WatchConstants.BatteryLevel.Level3, FuncHandAngles.BATT_MID_ANGLE},
+            {WatchConstants.BatteryLevel.Level4, FuncHandAngles.BATT_LOW_ANGLE},
+            {WatchConstants.BatteryLevel.Level5, FuncHandAngles.BATT_EMPTY_ANGLE},
+            {WatchConstants.BatteryLevel.Level5ChargeNow, FuncHandAngles.BATT_EMPTY_ANGLE},
+            {WatchConstants.BatteryLevel.Level5ChargeTry, FuncHandAngles.BATT_EMPTY_ANGLE},
         };
 
         //
@@ -530,28 +530,28 @@ namespace EvtaBex
         private static readonly List<HandType> mHandTypes =
             new List<HandType>
             {
-                    HandType.Second,
-                    HandType.Minute,
-                    HandType.Hour12,
-                    HandType.Hour24,
-                    HandType.Minute_2,
-                    HandType.Hour12_2,
-                    HandType.Hour24_2,
-                    HandType.DateWheel,
-                    HandType.WeekDayHat
+                    HandType.HomeTimeSecond,
+                    HandType.HomeTimeMinute,
+                    HandType.HomeTimeHour12,
+                    HandType.HomeTimeHour24,
+                    HandType.WorldTimeMinute,
+                    HandType.WorldTimeHour12,
+                    HandType.WorldTimeHour24,
+                    HandType.Datewheel,
+                    HandType.Function1
             };
 
 
         private static readonly List<HandType> mFlashHandTypes =
             new List<HandType>
             {
-                HandType.Second,
-                HandType.Minute,
-                HandType.Hour12,
-                HandType.Hour24,
-                HandType.Minute_2,
-                HandType.Hour12_2,
-                HandType.Hour24_2,
+                HandType.HomeTimeSecond,
+                HandType.HomeTimeMinute,
+                HandType.HomeTimeHour12,
+                HandType.HomeTimeHour24,
+                HandType.WorldTimeMinute,
+                HandType.WorldTimeHour12,
+                HandType.WorldTimeHour24,
             };
 
         #endregion probate
@@ -972,15 +972,15 @@ namespace EvtaBex
                     // The WeekDayHat hand goes back to Sunday (162 degrees) and the date wheel to
                     // day 5 (about -46.45 degrees).
                     AdjustHandAnglesHomeTime(myHandSet, angHomeTime);
-                    ChangeImageAngle(myHandSet, HandType.WeekDayHat, GetCalendarAngle(DayOfWeek.Sunday));
-                    ChangeImageAngle(myHandSet, HandType.DateWheel, GetDateWheelAngle(5));
+                    ChangeImageAngle(myHandSet, HandType.Function1, GetCalendarAngle(DayOfWeek.Sunday));
+                    ChangeImageAngle(myHandSet, HandType.Datewheel, GetDateWheelAngle(5));
                     break;
 
                 // 2,3,4,7->3,4,5,7->2
                 case WatchMode.AdjustHand_Execute_Hand3_4_5_7:
                     AdjustHandAnglesWorldTime(myHandSet, angWorldTime);
-                    ChangeImageAngle(myHandSet, HandType.WeekDayHat, GetCalendarAngle(DayOfWeek.Sunday));
-                    ChangeImageAngle(myHandSet, HandType.DateWheel, GetDateWheelAngle(5));
+                    ChangeImageAngle(myHandSet, HandType.Function1, GetCalendarAngle(DayOfWeek.Sunday));
+                    ChangeImageAngle(myHandSet, HandType.Datewheel, GetDateWheelAngle(5));
                     break;
 
                 // 2,3,4,7->1,2,3,6->8
@@ -988,7 +988,7 @@ namespace EvtaBex
                     // Hand8 leaves WeekDayHat where it is. Every other branch resets it.
                     AdjustHandAnglesHomeTime(myHandSet, angHomeTime);
                     AdjustHandAnglesWorldTime(myHandSet, angWorldTime);
-                    ChangeImageAngle(myHandSet, HandType.DateWheel, GetDateWheelAngle(5));
+                    ChangeImageAngle(myHandSet, HandType.Datewheel, GetDateWheelAngle(5));
                     break;
 
                 // 8,9->1,2,3,6->9
@@ -996,15 +996,15 @@ namespace EvtaBex
                     // Hand9 leaves the date wheel where it is. Every other branch resets it.
                     AdjustHandAnglesHomeTime(myHandSet, angHomeTime);
                     AdjustHandAnglesWorldTime(myHandSet, angWorldTime);
-                    ChangeImageAngle(myHandSet, HandType.WeekDayHat, GetCalendarAngle(DayOfWeek.Sunday));
+                    ChangeImageAngle(myHandSet, HandType.Function1, GetCalendarAngle(DayOfWeek.Sunday));
                     break;
 
                 //その他(9->10も含む)
                 default:
                     AdjustHandAnglesHomeTime(myHandSet, angHomeTime);
                     AdjustHandAnglesWorldTime(myHandSet, angWorldTime);
-                    ChangeImageAngle(myHandSet, HandType.WeekDayHat, GetCalendarAngle(DayOfWeek.Sunday));
-                    ChangeImageAngle(myHandSet, HandType.DateWheel, GetDateWheelAngle(5));
+                    ChangeImageAngle(myHandSet, HandType.Function1, GetCalendarAngle(DayOfWeek.Sunday));
+                    ChangeImageAngle(myHandSet, HandType.Datewheel, GetDateWheelAngle(5));
                     break;
             }
 
@@ -1089,15 +1089,15 @@ namespace EvtaBex
             // one mode's map is seen by the others.
             var handSetPreconnect = new Dictionary<HandType, DordarioImage>()
             {
-                {HandType.DateWheel, funcTopHand},
-                {HandType.Hour24_2, funcTopHand24},
-                {HandType.Hour12_2, funcTopHandWh},
-                {HandType.Minute_2, funcTopHandSl},
-                {HandType.WeekDayHat, funcTopHandW},
-                {HandType.Hour24, funcTopHand24L},
-                {HandType.Hour12, funcTopHandH1},
-                {HandType.Minute, funcTopHandM},
-                {HandType.Second, funcTopHandS}
+                {HandType.Datewheel, funcTopHand},
+                {HandType.WorldTimeHour24, funcTopHand24},
+                {HandType.WorldTimeHour12, funcTopHandWh},
+                {HandType.WorldTimeMinute, funcTopHandSl},
+                {HandType.Function1, funcTopHandW},
+                {HandType.HomeTimeHour24, funcTopHand24L},
+                {HandType.HomeTimeHour12, funcTopHandH1},
+                {HandType.HomeTimeMinute, funcTopHandM},
+                {HandType.HomeTimeSecond, funcTopHandS}
             };
 
             mModeChangeHandSetMap.Add(WatchMode.CasioMenu_GuideTop_Preconnect, handSetPreconnect);
@@ -1229,71 +1229,71 @@ namespace EvtaBex
             //"0. 1,2,3,6,7のモード00（NL）"
             var handSetMode0 = new Dictionary<HandType, DordarioImage>()
             {
-                {HandType.DateWheel, f6FuncTopHand1},
-                {HandType.Hour24_2, f6FuncTopHand240},
-                {HandType.Hour12_2, f6FuncTopHandWh0},
-                {HandType.Minute_2, f6FuncTopHandSl0},
-                {HandType.Hour24, f6FuncTopHand2400},
-                {HandType.WeekDayHat, f6FuncTopHandW0},
-                {HandType.Hour12, f6FuncTopHandH10},
-                {HandType.Minute, f6FuncTopHandM0},
-                {HandType.Second, f6FuncTopHandS0}
+                {HandType.Datewheel, f6FuncTopHand1},
+                {HandType.WorldTimeHour24, f6FuncTopHand240},
+                {HandType.WorldTimeHour12, f6FuncTopHandWh0},
+                {HandType.WorldTimeMinute, f6FuncTopHandSl0},
+                {HandType.HomeTimeHour24, f6FuncTopHand2400},
+                {HandType.Function1, f6FuncTopHandW0},
+                {HandType.HomeTimeHour12, f6FuncTopHandH10},
+                {HandType.HomeTimeMinute, f6FuncTopHandM0},
+                {HandType.HomeTimeSecond, f6FuncTopHandS0}
             };
 
             //"1. 1,2,3,6,7のモード01"
             var handSetMode1 = new Dictionary<HandType, DordarioImage>()
             {
-                {HandType.DateWheel, f6FuncTopHand2},
-                {HandType.Hour24_2, f6FuncTopHand241},
-                {HandType.Hour12_2, f6FuncTopHandWh1},
-                {HandType.Minute_2, f6FuncTopHandSl1},
-                {HandType.Hour24, f6FuncTopHand2410},
-                {HandType.WeekDayHat, f6FuncTopHandW1},
-                {HandType.Hour12, f6FuncTopHandH11},
-                {HandType.Minute, f6FuncTopHandM1},
-                {HandType.Second, f6FuncTopHandS1}
+                {HandType.Datewheel, f6FuncTopHand2},
+                {HandType.WorldTimeHour24, f6FuncTopHand241},
+                {HandType.WorldTimeHour12, f6FuncTopHandWh1},
+                {HandType.WorldTimeMinute, f6FuncTopHandSl1},
+                {HandType.HomeTimeHour24, f6FuncTopHand2410},
+                {HandType.Function1, f6FuncTopHandW1},
+                {HandType.HomeTimeHour12, f6FuncTopHandH11},
+                {HandType.HomeTimeMinute, f6FuncTopHandM1},
+                {HandType.HomeTimeSecond, f6FuncTopHandS1}
             };
 
             //"2. 1,2,3,6,7のモード2"
             var handSetMode2 = new Dictionary<HandType, DordarioImage>()
             {
-                {HandType.DateWheel, f6FuncTopHand3},
-                {HandType.Hour24_2, f6FuncTopHand242},
-                {HandType.Hour12_2, f6FuncTopHandWh2},
-                {HandType.Minute_2, f6FuncTopHandSl2},
-                {HandType.Hour24, f6FuncTopHand2420},
-                {HandType.WeekDayHat, f6FuncTopHandW2},
-                {HandType.Hour12, f6FuncTopHandH12},
-                {HandType.Minute, f6FuncTopHandM2},
-                {HandType.Second, f6FuncTopHandS2}
+                {HandType.Datewheel, f6FuncTopHand3},
+                {HandType.WorldTimeHour24, f6FuncTopHand242},
+                {HandType.WorldTimeHour12, f6FuncTopHandWh2},
+                {HandType.WorldTimeMinute, f6FuncTopHandSl2},
+                {HandType.HomeTimeHour24, f6FuncTopHand2420},
+                {HandType.Function1, f6FuncTopHandW2},
+                {HandType.HomeTimeHour12, f6FuncTopHandH12},
+                {HandType.HomeTimeMinute, f6FuncTopHandM2},
+                {HandType.HomeTimeSecond, f6FuncTopHandS2}
             };
 
             //"3. 1,2,3,6,7のモード3"
             var handSetMode3 = new Dictionary<HandType, DordarioImage>()
             {
-                {HandType.DateWheel, f6FuncTopHand4},
-                {HandType.Hour24_2, f6FuncTopHand243},
-                {HandType.Hour12_2, f6FuncTopHandWh3},
-                {HandType.Minute_2, f6FuncTopHandSl3},
-                {HandType.Hour24, f6FuncTopHand2430},
-                {HandType.WeekDayHat, f6FuncTopHandW3},
-                {HandType.Hour12, f6FuncTopHandH13},
-                {HandType.Minute, f6FuncTopHandM3},
-                {HandType.Second, f6FuncTopHandS3}
+                {HandType.Datewheel, f6FuncTopHand4},
+                {HandType.WorldTimeHour24, f6FuncTopHand243},
+                {HandType.WorldTimeHour12, f6FuncTopHandWh3},
+                {HandType.WorldTimeMinute, f6FuncTopHandSl3},
+                {HandType.HomeTimeHour24, f6FuncTopHand2430},
+                {HandType.Function1, f6FuncTopHandW3},
+                {HandType.HomeTimeHour12, f6FuncTopHandH13},
+                {HandType.HomeTimeMinute, f6FuncTopHandM3},
+                {HandType.HomeTimeSecond, f6FuncTopHandS3}
             };
 
             //"4. 1,2,3,6,7のモード4"
             var handSetMode4 = new Dictionary<HandType, DordarioImage>()
             {
-                {HandType.DateWheel, f6FuncTopHand5},
-                {HandType.Hour24_2, f6FuncTopHand244},
-                {HandType.Hour12_2, f6FuncTopHandWh4},
-                {HandType.Minute_2, f6FuncTopHandSl4},
-                {HandType.Hour24, f6FuncTopHand2440},
-                {HandType.WeekDayHat, f6FuncTopHandW4},
-                {HandType.Hour12, f6FuncTopHandH14},
-                {HandType.Minute, f6FuncTopHandM4},
-                {HandType.Second, f6FuncTopHandS4}
+                {HandType.Datewheel, f6FuncTopHand5},
+                {HandType.WorldTimeHour24, f6FuncTopHand244},
+                {HandType.WorldTimeHour12, f6FuncTopHandWh4},
+                {HandType.WorldTimeMinute, f6FuncTopHandSl4},
+                {HandType.HomeTimeHour24, f6FuncTopHand2440},
+                {HandType.Function1, f6FuncTopHandW4},
+                {HandType.HomeTimeHour12, f6FuncTopHandH14},
+                {HandType.HomeTimeMinute, f6FuncTopHandM4},
+                {HandType.HomeTimeSecond, f6FuncTopHandS4}
             };
 
             // Each sub-mode key must match a case in ChangeAdjustHandMode and an entry in the
@@ -1350,15 +1350,15 @@ namespace EvtaBex
 
             var handSet = new Dictionary<HandType, DordarioImage>()
             {
-                {HandType.DateWheel, funcTopHand},
-                {HandType.Hour24_2, funcTopHand24},
-                {HandType.Hour12_2, funcTopHandWh},
-                {HandType.Minute_2, funcTopHandSl},
-                {HandType.Hour24, funcTopHand24L},
-                {HandType.WeekDayHat, funcTopHandW},
-                {HandType.Hour12, funcTopHandH1},
-                {HandType.Minute, funcTopHandM},
-                {HandType.Second, funcTopHandS}
+                {HandType.Datewheel, funcTopHand},
+                {HandType.WorldTimeHour24, funcTopHand24},
+                {HandType.WorldTimeHour12, funcTopHandWh},
+                {HandType.WorldTimeMinute, funcTopHandSl},
+                {HandType.HomeTimeHour24, funcTopHand24L},
+                {HandType.Function1, funcTopHandW},
+                {HandType.HomeTimeHour12, funcTopHandH1},
+                {HandType.HomeTimeMinute, funcTopHandM},
+                {HandType.HomeTimeSecond, funcTopHandS}
             };
 
             // This hand set is the only one registered for BtOnGuidance.

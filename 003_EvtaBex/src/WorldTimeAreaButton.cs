@@ -102,7 +102,7 @@ namespace EvtaBex
 
             // The row height has to be set before the row is laid out, because the vertical
             // offsets above are computed from it.
-            if (App.ScreenType == ScreenTypes._44mm)
+            if (App.ScreenType == App.AppScreenType.ScreenType16_9)
                 this.HeightRequest = 60;
             else
                 this.HeightRequest = 50;

@@ -18,7 +18,7 @@ namespace EvtaBex
         public WorldTimeCityListPageModel()
         {
             mCities = SyraZo.CityData.Instance.WTAppCityList
-                .Where(city => (CityUtils.GetCityType(city.CityNo) == CityConstants.CityType.Shared))
+                .Where(city => (CityUtils.GetCityType(city.CityNo) == CityConstants.CityType.WTApp))
                 .OrderBy(city => city.CityName)
                 .ToList()
                 ;

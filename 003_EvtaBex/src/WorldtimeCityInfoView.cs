@@ -169,14 +169,14 @@ namespace EvtaBex
             {
                 var dstPeriod = City.DstPeriod;
 
-                if (dstPeriod.Type == CityConstants.DstPeriodType.NO_DST)
+                if (dstPeriod.Type == CityConstants.DstPeriodType.NoDst)
                 {
                     mSummertimeRange.Text = Resx.AppResources.no_dst;
                     // Half opacity marks the range as not in effect: no DST, no rule, or DST
                     // forced on or off.
                     mSummertimeRange.Opacity = 0.5f;
                 }
-                else if (dstPeriod.Type == CityConstants.DstPeriodType.NON_RULE)
+                else if (dstPeriod.Type == CityConstants.DstPeriodType.FixedDst)
                 {
                     mSummertimeRange.Text = Resx.AppResources.dst;
                     mSummertimeRange.Opacity = 0.5f;
@@ -192,7 +192,7 @@ namespace EvtaBex
                     mSummertimeRange.Text = string.Format("{0} {2} {1}", dateBegin, dateEnd, rangeseparator);
                     // The dates are shown at full opacity only when the setting is automatic,
                     // since only then does the period apply.
-                    if (City.DstSetting == CityConstants.DstSetting.AUTO)
+                    if (City.DstSetting == CityConstants.DstSetting.Auto)
                     {
                         mSummertimeRange.Opacity = 1;
                     }
@@ -204,13 +204,13 @@ namespace EvtaBex
 
                 switch (City.DstSetting)
                 {
-                    case CityConstants.DstSetting.AUTO:
+                    case CityConstants.DstSetting.Auto:
                         mSummertimeButton.Text = Resx.AppResources.auto;
                         break;
-                    case CityConstants.DstSetting.ON:
+                    case CityConstants.DstSetting.On:
                         mSummertimeButton.Text = Resx.AppResources.on_a;
                         break;
-                    case CityConstants.DstSetting.OFF:
+                    case CityConstants.DstSetting.Off:
                         mSummertimeButton.Text = Resx.AppResources.off_a;
                         break;
                 }

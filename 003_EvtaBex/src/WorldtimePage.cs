@@ -314,7 +314,7 @@ namespace EvtaBex
 					BackgroundColor = Color.Black
 				};
 
-				mLoadingForSendingInDefaultState.Show(Navigation, mRootLayout);
+				((IDordarioOverlay)mLoadingForSendingInDefaultState).Show(Navigation, mRootLayout);
 			}
 		}
 
@@ -322,7 +322,7 @@ namespace EvtaBex
 		{
 			if (mLoadingForSendingInDefaultState != null)
 			{
-				mLoadingForSendingInDefaultState.OnCancel();
+				((IDordarioOverlay)mLoadingForSendingInDefaultState).OnCancel();
 
 				mRootLayout.Children.Remove(mLoadingForSendingInDefaultState);
 				mLoadingForSendingInDefaultState = null;
@@ -539,7 +539,7 @@ namespace EvtaBex
 				// failing that through a virtual city.
 				var cityType = CityUtils.GetCityType(city.CityNo);
 
-				if (cityType == CityConstants.CityType.Regular)
+				if (cityType == CityConstants.CityType.WTApp)
 				{
 					mMapView.SetVerticalCenterOffset((float)offset, false);
 					mMapView.IsTimezoneHighlight = true;
@@ -553,7 +553,7 @@ namespace EvtaBex
 					}
 					mMapView.SelectedCityNo = (int)city.CityNo;
 				}
-				else if (cityType == CityConstants.CityType.T_Point)
+				else if (cityType == CityConstants.CityType.Unknown)
 				{
 					mMapView.CancelSelection();
 					mMapView.OtherCitiesVisible = false;
@@ -1005,7 +1005,7 @@ namespace EvtaBex
 				this.VerifyOldState(oldState, new List<WorldtimePageState> { WorldtimePageState.Sending });
 
 				// Waiting Animation finished and Worldtime write finished
-				mSendingView.FinishView(finished:() =>
+				mSendingView.FinishView(finish:() =>
 				{
 					if (this.State == PageState.Foreground)
 					{
@@ -1363,11 +1363,11 @@ namespace EvtaBex
 								{
 									var cityType = CityUtils.GetCityType(mModel.OriginalWTCity.CityNo);
 
-									if (cityType == CityConstants.CityType.T_Point)
+									if (cityType == CityConstants.CityType.Unknown)
 									{
 										isOriginalWTCityMappable = false;
 									}
-									else if (cityType != CityConstants.CityType.Regular &&
+									else if (cityType != CityConstants.CityType.WTApp &&
 											 CityUtils.GetWTAppCityOnSameCity(mModel.OriginalWTCity.CityNo) == null)
 									{
 										isOriginalWTCityMappable = false;
@@ -1689,11 +1689,11 @@ namespace EvtaBex
 						{
 							if (mLoadingForSendingInDefaultState != null)
 							{
-								mLoadingForSendingInDefaultState.OnCancel();
+								((IDordarioOverlay)mLoadingForSendingInDefaultState).OnCancel();
 
 								this.AbortAllAnimations();
 
-								if (mModel.LastResult != WatchConstants.GattResult.SUCCESS)
+								if (mModel.LastResult != WatchConstants.GattResult.Success)
 								{
 									await DisplayWriteResponseAlert(mModel.LastResult);
 								}
@@ -1726,7 +1726,7 @@ namespace EvtaBex
 			// page pops without ever reaching Sent.
 			if (State == PageState.Foreground && isFinishedSendAnimation && isFinishedWTCityWrite)
 			{
-				if (mModel.LastResult == WatchConstants.GattResult.SUCCESS)
+				if (mModel.LastResult == WatchConstants.GattResult.Success)
 				{
 					this.CurrentPageState = WorldtimePageState.Sent;
 
@@ -1779,15 +1779,15 @@ namespace EvtaBex
 			// Cancel leaves the setting unchanged, but the state is still re-evaluated below.
 			if (action == actions[0])
 			{
-				mModel.WTCity.DstSetting = CityConstants.DstSetting.CITY_AUTO;
+				mModel.WTCity.DstSetting = CityConstants.DstSetting.Auto;
 			}
 			else if (action == actions[1])
 			{
-				mModel.WTCity.DstSetting = CityConstants.DstSetting.CITY_ON;
+				mModel.WTCity.DstSetting = CityConstants.DstSetting.On;
 			}
 			else if (action == actions[2])
 			{
-				mModel.WTCity.DstSetting = CityConstants.DstSetting.CITY_OFF;
+				mModel.WTCity.DstSetting = CityConstants.DstSetting.Off;
 			}
 
 			// A different DST setting alone makes the city differ from the original, which shows

@@ -210,7 +210,7 @@ namespace EvtaBex
                     var city = mToCity.Clone;
                     // A clone is used so that forcing the DST setting to AUTO does not change
                     // mToCity itself.
-                    city.DstSetting = CityConstants.DstSetting.AUTO;
+                    city.DstSetting = CityConstants.DstSetting.Auto;
 
                     double latitude;
                     double longitude;

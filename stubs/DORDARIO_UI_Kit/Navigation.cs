@@ -238,20 +238,14 @@ namespace DORDARIO_UI_Kit
             mHistory.Add(DateTime.Now.ToString("HH:mm:ss.fff ") + aEntry);
         }
 
-        public void DumpPageStack()
+        public string DumpPageStack()
         {
-            for (int i = 0; i < mPages.Count; i++)
-            {
-                Debug.WriteLine("DordarioNavigationPage[{0}] {1} {2}", i, mPages[i].GetType().Name, mPages[i].State);
-            }
+            return string.Join(", ", mPages.Select((page, i) => $"[{i}] {page.GetType().Name} {page.State}"));
         }
 
-        public void DumpPageStackHistory()
+        public string DumpPageStackHistory()
         {
-            foreach (var entry in mHistory)
-            {
-                Debug.WriteLine("DordarioNavigationPage " + entry);
-            }
+            return string.Join(", ", mHistory);
         }
         #endregion
 

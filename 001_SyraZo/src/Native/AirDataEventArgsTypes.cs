@@ -14,7 +14,13 @@ namespace SyraZo.Native
         Map,
         SonyFirm,
         DordarioFirm,
-        BLEFirm
+        BLEFirm,
+        BatteryAlarm,
+        SolarStateAlarm,
+        FloatingCoinAlarm,
+        MountingMarginAlarm,
+        AlarmExtend,
+        None
     }
 
     /// <summary>
@@ -26,7 +32,11 @@ namespace SyraZo.Native
         UpdateAskTimeout,
         LowBattery,
         LowTemperature,
-        CancelRequest
+        CancelRequest,
+        AirDataInvalid,
+        IllegalState,
+        AirDataAlreadyLatest,
+        AirDataLargerThanWatchCanReceive
     }
 
 

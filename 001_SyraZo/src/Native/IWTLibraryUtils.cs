@@ -10,7 +10,10 @@ namespace SyraZo.Native
         Other,
         BatteryCharge,
         Application,
-        ApplicationWithRingtone
+        ApplicationWithRingtone,
+        TIME_ADJUSTMENT_SUCCESS,
+        TIME_ADJUSTMENT_ERROR,
+        TIME_ADJUSTMENT_INFO
     }
 
     public interface ILibraryUtils

@@ -24,6 +24,8 @@ namespace SyraZo.Native
         //現在地ポイント登録（位置情報）
         LocationIndicator,
         // MissionLog
-        MissionLog
+        MissionLog,
+        // Firmware update
+        FirmwareUpdate
     }
 }

@@ -17,7 +17,11 @@ namespace SyraZo.Native
         Unknown,
         LowBattery,
         LowTemperature,
-        CancelRequest
+        CancelRequest,
+        NoTransmittableWatchData,
+        IllegalState,
+        NoTransmittableLogData,
+        NoTransmitterLogData
     }
 
     /// <summary>
