@@ -25,6 +25,7 @@ using SyraZo;
 using DORDARIO_UI_Kit;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(EvtaBex.Droid.DependencyUtilsImpl))]
 namespace EvtaBex.Droid
 {
     /// <summary>

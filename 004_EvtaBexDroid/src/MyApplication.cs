@@ -147,11 +147,11 @@ namespace EvtaBex.Droid
         {
             switch (cmd)
             {
-                case NativeAppCommand.StartEscapeFromDemoModeButton:
+                case NativeAppCommand.StartDemoEscapeButton:
                     StartDemoEscapeButton();
                     break;
 
-                case NativeAppCommand.StopEscapeFromDemoModeButton:
+                case NativeAppCommand.StopDemoEscapeButton:
                     StopDemoEscapeButton();
                     break;
 
@@ -340,7 +340,7 @@ namespace EvtaBex.Droid
         {
             if (AppEventHandler != null)
             {
-                AppEventHandler(NativeAppEvent.DidLaunchEscapeFromDemoModeButton, null);
+                AppEventHandler(NativeAppEvent.DemoEscapeButtonClick, null);
             }
         }
 
