@@ -64,6 +64,8 @@ namespace AndroidHost
                 Dialogs.Answer(target);
                 return;
             }
+            if (dialog != null)
+                throw new InvalidOperationException("an alert is on top");
             var item = int.TryParse(target, out var number) ? mItems[number - 1]
                 : mItems.FirstOrDefault(i => i.Text.Contains('"' + target + '"')) ?? throw new ArgumentException("nothing shows " + target);
             if (item.Press == null || item.Text.EndsWith("(disabled)"))
