@@ -70,7 +70,7 @@ namespace SyraZo.Droid
             if (deviceType == SyraZoUtil.DeviceType.GprB1000)
                 return WatchModel.GPR_B1000;
             if (deviceType == SyraZoUtil.DeviceType.GmwB5000)
-                return WatchModel.GMW_B5000;
+                return WatchModel.QXMJ3;
             if (deviceType == SyraZoUtil.DeviceType.GwB5600)
                 return WatchModel.GW_B5600;
             if (deviceType == SyraZoUtil.DeviceType.GrB100)
@@ -80,7 +80,7 @@ namespace SyraZo.Droid
             if (deviceType == SyraZoUtil.DeviceType.Ecb900)
                 return WatchModel.ECB_900;
             if (deviceType == SyraZoUtil.DeviceType.GstB200)
-                return WatchModel.GST_B200;
+                return WatchModel.QXMJ8;
             if (deviceType == SyraZoUtil.DeviceType.GmcB100)
                 return WatchModel.GMC_B100;
             if (deviceType == SyraZoUtil.DeviceType.GgB100)
@@ -153,7 +153,7 @@ namespace SyraZo.Droid
                     return SyraZoUtil.DeviceType.LiwB1000;
                 case WatchModel.GPR_B1000:
                     return SyraZoUtil.DeviceType.GprB1000;
-                case WatchModel.GMW_B5000:
+                case WatchModel.QXMJ3:
                     return SyraZoUtil.DeviceType.GmwB5000;
                 case WatchModel.GW_B5600:
                     return SyraZoUtil.DeviceType.GwB5600;
@@ -163,7 +163,7 @@ namespace SyraZo.Droid
                     return SyraZoUtil.DeviceType.Ecb800;
                 case WatchModel.ECB_900:
                     return SyraZoUtil.DeviceType.Ecb900;
-                case WatchModel.GST_B200:
+                case WatchModel.QXMJ8:
                     return SyraZoUtil.DeviceType.GstB200;
                 case WatchModel.GMC_B100:
                     return SyraZoUtil.DeviceType.GmcB100;
