@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 namespace EvtaBex.Tests
 {
@@ -8,7 +9,20 @@ namespace EvtaBex.Tests
     // and returns what the host printed.
     public sealed class Host : IDisposable
     {
+        private static readonly string[] UnlockByFiveTaps = Enumerable.Repeat("tap Please check the full text", 5).Append("tap Ok").ToArray();
+
+        // First run: past the splash, the terms of use and the privacy notice (mandatory consent only).
+        public static readonly string[] Consent = new[] { "wait 3" }
+            .Concat(UnlockByFiveTaps).Append("tap Agree to all and continue").Append("wait 1")
+            .Concat(UnlockByFiveTaps).Append("tap I agree that dordario may provide functions for information collection")
+            .Append("tap Ok").Append("wait 1").ToArray();
+
+        // From the model select page: the first model, register the watch found, accept its certificate.
+        public static readonly string[] Register = { "tap 10", "wait 1", "tap Register the watch to the app", "wait 8", "tap Ok", "wait 2" };
+
         public string Data { get; } = Path.Combine(Path.GetTempPath(), "evtabex-" + Guid.NewGuid().ToString("N"));
+
+        public string Run(params string[][] commands) => Run(commands.SelectMany(c => c).ToArray());
 
         public string Run(params string[] commands)
         {
