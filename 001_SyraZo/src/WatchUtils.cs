@@ -95,7 +95,7 @@ namespace SyraZo
                     }
                 // The default label is stacked with ECB_10 and GMD_B800, so they share one body.
                 // Every model not listed above returns Unknown here, including models that
-                // GetModelName does name, such as GBD_800, GMA_B800, GMW_B5000 and GW_B5600.
+                // GetModelName does name, such as GBD_800, GMA_B800, QXMJ3 and GW_B5600.
                 default:
                 case WatchModel.ECB_10:
                 case WatchModel.GMD_B800:
@@ -182,7 +182,7 @@ namespace SyraZo
                     {
                         return "DORDARIO GPR-B1000";
                     }
-                case WatchModel.GMW_B5000:
+                case WatchModel.QXMJ3:
                     {
                         return "DORDARIO GMW-B5000";
                     }
@@ -214,7 +214,7 @@ namespace SyraZo
                     {
                         return "DORDARIO ECB-900";
                     }
-                case WatchModel.GST_B200:
+                case WatchModel.QXMJ8:
                     {
                         return "DORDARIO GST-B200";
                     }
