@@ -109,6 +109,16 @@ namespace Com.Dordario.Syrazo.Application
             foreach (var c in new[] { Ble.Common.BleConstants.GattUuid.DordarioVersionInformation, Ble.Common.BleConstants.GattUuid.DordarioModuleId })
                 RemoteValueCacheForDisplay.Put(Ble.Common.BleConstants.GattUuid.DordarioWatchFeaturesService, c, watch.Read(c.ToString()));
             CopyCities(watch);
+            ReadSerial();
+        }
+
+        // The serial the watch reports (its address digits), with the model and the day the warranty started (the first reading).
+        internal void ReadSerial()
+        {
+            Serial = Address.Replace(":", "");
+            ModelNameGlobal = DeviceName;
+            WarrantyStartDate ??= DateTimeOffset.FromUnixTimeMilliseconds(TimeCorrectInfo.Instance.CurrentTimeMillis()).UtcDateTime.ToString("yyyyMMdd");
+            WarrantyPeriod ??= "1";
         }
 
         internal void CopyCities(SimulatedWatch watch)
@@ -343,8 +353,7 @@ namespace Com.Dordario.Syrazo.Application
         void OnResult(bool success);
     }
 
-    // Reads the serial of the connected watch (its address digits) and records it with the model
-    // and the day the warranty started (the first reading).
+    // Reads the serial of the connected watch again (the connection already read it) and answers with what is recorded.
     public class WatchSerialGetter
     {
         readonly GattClientService service;
@@ -366,10 +375,7 @@ namespace Com.Dordario.Syrazo.Application
             var response = new GetSerialResponse { MGetSerial = "NG", MSavedSerial = info?.Serial };
             if (info != null && service.IsConnectedTo(device))
             {
-                info.Serial = device.Address.Replace(":", "");
-                info.ModelNameGlobal = info.DeviceName;
-                info.WarrantyStartDate ??= DateTimeOffset.FromUnixTimeMilliseconds(TimeCorrectInfo.Instance.CurrentTimeMillis()).UtcDateTime.ToString("yyyyMMdd");
-                info.WarrantyPeriod ??= "1";
+                info.ReadSerial();
                 service.SaveWatchInfo(info);
                 response = new GetSerialResponse
                 {
