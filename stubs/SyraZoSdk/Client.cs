@@ -176,10 +176,12 @@ namespace Com.Dordario.Syrazo.Ble.Client
             autoConnect = SyraZoPrefs.IsUseAutoConnect(this);
         }
 
+        // The user holds the watch's connect button as the app's guidance says: a watch paired with
+        // this phone reconnects, a new one advertises for the scan.
         public void StartScan()
         {
             scanning = true;
-            Later(200, Advertise);
+            Later(200, () => { if (scanning) WatchConnects(0); });
         }
 
         public void StopScan()
