@@ -112,7 +112,8 @@ namespace Com.Dordario.Syrazo.Application
             ReadSerial();
         }
 
-        // The serial the watch reports (its address digits), with the model and the day the warranty started (the first reading).
+        // The serial the watch reports (its address digits), with the model and the day the warranty
+        // started (the first reading).
         internal void ReadSerial()
         {
             Serial = Address.Replace(":", "");
@@ -353,7 +354,8 @@ namespace Com.Dordario.Syrazo.Application
         void OnResult(bool success);
     }
 
-    // Reads the serial of the connected watch again (the connection already read it) and answers with what is recorded.
+    // Reads the serial of the connected watch again (each connection reads it too) and answers with
+    // what is recorded.
     public class WatchSerialGetter
     {
         readonly GattClientService service;
