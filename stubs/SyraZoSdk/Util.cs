@@ -518,8 +518,9 @@ namespace Com.Dordario.Syrazo.Phonefinder
 
         public static IEnumerable<string> GetSoundList() => Presets;
 
+        // Only music (a URI) can go missing; a preset's file name stays valid.
         public static bool IsValidMusicUri(Context context, string uri) =>
-            Util.SyraZoUtil.IsUri(uri) && (!uri.StartsWith("file://") || File.Exists(uri.Substring(7)));
+            !Util.SyraZoUtil.IsUri(uri) || !uri.StartsWith("file://") || File.Exists(uri.Substring(7));
 
         // A preset's name is "Sound n"; music is named after its file. With check set, music that is
         // no longer valid has no name.
