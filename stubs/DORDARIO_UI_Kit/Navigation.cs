@@ -297,7 +297,6 @@ namespace DORDARIO_UI_Kit
             {
                 AddToLayer(mBackgroundLayer, bgTo, pop);
             }
-            AddToLayer(mPageLayer, to.PageView, pop);
             if (from != null)
             {
                 from.State = DordarioContentPage.PageState.Disappearing;
@@ -305,6 +304,8 @@ namespace DORDARIO_UI_Kit
             }
             to.State = DordarioContentPage.PageState.Appearing;
             to.OnAppearingStarted();
+            // As on the device, the page is laid out after it has started appearing.
+            AddToLayer(mPageLayer, to.PageView, pop);
             UpdateStatusBar();
 
             int ticks = 0;
@@ -421,7 +422,7 @@ namespace DORDARIO_UI_Kit
             {
                 return true;
             }
-            return CurrentPage != null && CurrentPage.SendBackButtonPressed();
+            return CurrentPage != null && CurrentPage.Back();
         }
         #endregion
     }
