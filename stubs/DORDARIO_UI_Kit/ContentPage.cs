@@ -156,9 +156,19 @@ namespace DORDARIO_UI_Kit
             return layout == null || layout.Children.Where(c => c.IsVisible).All(c => c.Width >= 0 && c.Height >= 0);
         }
 
-        // Back button of the device or of the navigation bar: pops this page when it is on top of another.
+        // As in Forms: a page returns true when it handled Back itself; false lets the navigation pop it.
         protected override bool OnBackButtonPressed()
         {
+            return false;
+        }
+
+        // Back button of the device or of the navigation bar: pops this page when it is on top of another.
+        internal bool Back()
+        {
+            if (SendBackButtonPressed())
+            {
+                return true;
+            }
             var navigation = mNavigation;
             if (navigation != null && navigation.CurrentPage == this && navigation.CountPages > 1)
             {
