@@ -94,8 +94,9 @@ namespace DORDARIO_UI_Kit
         {
             if (IsEnabled && mGate.TryPass())
             {
+                // A finger's tap: pressed now, released 100 ms later.
                 Down?.Invoke(this, EventArgs.Empty);
-                Clicked?.Invoke(this, EventArgs.Empty);
+                Device.StartTimer(TimeSpan.FromMilliseconds(100), () => { Clicked?.Invoke(this, EventArgs.Empty); return false; });
             }
         }
     }
