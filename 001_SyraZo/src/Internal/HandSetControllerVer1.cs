@@ -79,6 +79,9 @@ namespace SyraZo.Internal
             switch (watch.WatchModel)
             {
                 case WatchConstants.WatchModel.EQB_501:
+                case WatchConstants.WatchModel.QXMJ5:
+                case WatchConstants.WatchModel.QXMJ6:
+                case WatchConstants.WatchModel.QXMJ8:
                     mWatchface = new WatchfaceEQB501();
                     break;
 
@@ -87,6 +90,7 @@ namespace SyraZo.Internal
                     break;
 
                 case WatchConstants.WatchModel.GPW_2000:
+                case WatchConstants.WatchModel.QXMJ3:
                     mWatchface = new WatchfaceGPW2000();
                     break;
 
