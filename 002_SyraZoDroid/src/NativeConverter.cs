@@ -269,12 +269,22 @@ namespace SyraZo.Droid
                 return AirData.DordarioFirm;
             if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.BleFirm)
                 return AirData.BLEFirm;
+            if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.BatteryAlarm)
+                return AirData.BatteryAlarm;
+            if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.SolarStateAlarm)
+                return AirData.SolarStateAlarm;
+            if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.FloatingCoinAlarm)
+                return AirData.FloatingCoinAlarm;
+            if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.MountingMarginAlarm)
+                return AirData.MountingMarginAlarm;
+            if (nativeAirDataType == Com.Dordario.Syrazo.Airdata.AirData.Type.AlarmExtend)
+                return AirData.AlarmExtend;
 
             throw new NotImplementedException("unknown AirData type: " + nativeAirDataType);
         }
 
         /// <summary>
-        /// The reverse of GetAirData, with the same seven pairs. An unmapped value throws.
+        /// The reverse of GetAirData, with the same pairs. An unmapped value throws.
         /// </summary>
         public static Com.Dordario.Syrazo.Airdata.AirData.Type GetNativeAirData(AirData airData)
         {
@@ -292,6 +302,16 @@ namespace SyraZo.Droid
                 return Com.Dordario.Syrazo.Airdata.AirData.Type.DordarioFirm;
             if (airData == AirData.BLEFirm)
                 return Com.Dordario.Syrazo.Airdata.AirData.Type.BleFirm;
+            if (airData == AirData.BatteryAlarm)
+                return Com.Dordario.Syrazo.Airdata.AirData.Type.BatteryAlarm;
+            if (airData == AirData.SolarStateAlarm)
+                return Com.Dordario.Syrazo.Airdata.AirData.Type.SolarStateAlarm;
+            if (airData == AirData.FloatingCoinAlarm)
+                return Com.Dordario.Syrazo.Airdata.AirData.Type.FloatingCoinAlarm;
+            if (airData == AirData.MountingMarginAlarm)
+                return Com.Dordario.Syrazo.Airdata.AirData.Type.MountingMarginAlarm;
+            if (airData == AirData.AlarmExtend)
+                return Com.Dordario.Syrazo.Airdata.AirData.Type.AlarmExtend;
 
             throw new NotImplementedException("unknown AirData type: " + airData);
         }

@@ -15,7 +15,7 @@ namespace Com.Dordario.Syrazo.Airdata
 {
     public class AirData
     {
-        public enum Type { DstInfo, LeapSecond, WatchSoft, Map, SonyFirm, DordarioFirm, BleFirm }
+        public enum Type { DstInfo, LeapSecond, WatchSoft, Map, SonyFirm, DordarioFirm, BleFirm, BatteryAlarm, SolarStateAlarm, FloatingCoinAlarm, MountingMarginAlarm, AlarmExtend }
 
         public DstInfo DstInfo { get; } = new DstInfo();
 
@@ -103,7 +103,7 @@ namespace Com.Dordario.Syrazo.Airdata.Dstinfo
     // The city and DST table. Offsets are minutes from UTC; DST rules: 1 EU, 2 US, 3 AU (one hour each).
     public class DstInfo
     {
-        internal static readonly AirDataVersion Version = new AirDataVersion { FileName = "dst_city_table", DisplayVersion = "2026.1", IsUsePreset = true };
+        internal static readonly AirDataVersion Version = new AirDataVersion { FileName = "dst_version.txt", DisplayVersion = "2026.1", IsUsePreset = true };
 
         static readonly CityInfo[] WorldCities =
         {
