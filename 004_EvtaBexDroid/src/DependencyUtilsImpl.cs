@@ -402,7 +402,7 @@ namespace EvtaBex.Droid
         /// </summary>
         public int GetOSSLicenseCount()
         {
-            return 14;
+            return 2;
         }
 
         public string GetOSSLicenseTitle(int index)
