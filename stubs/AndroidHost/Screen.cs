@@ -67,7 +67,7 @@ namespace AndroidHost
             if (dialog != null)
                 throw new InvalidOperationException("an alert is on top");
             var item = int.TryParse(target, out var number) ? mItems[number - 1]
-                : mItems.FirstOrDefault(i => i.Text.Contains('"' + target + '"')) ?? throw new ArgumentException("nothing shows " + target);
+                : mItems.FirstOrDefault(i => i.Text.Contains('"' + target + '"') || i.Text == "window " + target) ?? throw new ArgumentException("nothing shows " + target);
             if (item.Press == null || item.Text.EndsWith("(disabled)"))
                 throw new InvalidOperationException("nothing to press at " + target);
             item.Press();
@@ -95,6 +95,7 @@ namespace AndroidHost
                 case Entry entry: text = "entry " + Quote(entry.Text ?? entry.Placeholder); break;
                 case Slider slider: text = "slider " + slider.Value; break;
                 case WebView web: text = "web"; break;
+                case Picker picker: text = "picker " + Quote(picker.SelectedItem?.ToString()); break;
             }
             if (text != null)
             {
@@ -167,7 +168,7 @@ namespace AndroidHost
                     return hit;
             }
             var takesInput = element is IDordarioTappable || element is Button || element is BoxView || element is InputView
-                || element is Switch || element is Slider || element is WebView
+                || element is Switch || element is Slider || element is WebView || element is Picker
                 || (element as View)?.GestureRecognizers.Count > 0;
             return takesInput ? element : null;
         }
@@ -183,12 +184,23 @@ namespace AndroidHost
                     return tappable.SendTap;
                 if (e is Button button)
                     return ((IButtonController)button).SendClicked;
+                if (e is Picker picker)
+                    return () => Choose(picker);
                 var gesture = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                 if (gesture != null)
                     return () => gesture.SendTapped((View)e);
             }
             enabled = true;
             return null;
+        }
+
+        // A picker opens its list as a sheet; the item chosen becomes its selection.
+        private static void Choose(Picker picker)
+        {
+            var items = picker.Items.ToList();
+            var sheet = new ActionSheetArguments(picker.Title, "Cancel", null, items);
+            sheet.Result.Task.ContinueWith(t => { if (items.Contains(t.Result)) picker.SelectedIndex = items.IndexOf(t.Result); }, System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
+            Dialogs.Open.Add(sheet);
         }
 
         private static Point Position(Element element)
