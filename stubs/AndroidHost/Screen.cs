@@ -36,7 +36,7 @@ namespace AndroidHost
             foreach (var window in Android.Views.WindowManagerImpl.Views.ToList())
             {
                 var text = (window as Android.Widget.TextView)?.Text ?? window.ContentDescription ?? window.GetType().Name;
-                mItems.Add(new Item { Text = "window " + text, Press = () => window.PerformClick() });
+                mItems.Add(new Item { Text = "window " + Quote(text), Press = () => window.PerformClick() });
             }
             for (int i = 0; i < mItems.Count; i++)
             {
@@ -67,7 +67,7 @@ namespace AndroidHost
             if (dialog != null)
                 throw new InvalidOperationException("an alert is on top");
             var item = int.TryParse(target, out var number) ? mItems[number - 1]
-                : mItems.FirstOrDefault(i => i.Text.Contains('"' + target + '"') || i.Text == "window " + target) ?? throw new ArgumentException("nothing shows " + target);
+                : mItems.FirstOrDefault(i => i.Text.Contains('"' + target + '"')) ?? throw new ArgumentException("nothing shows " + target);
             if (item.Press == null || item.Text.EndsWith("(disabled)"))
                 throw new InvalidOperationException("nothing to press at " + target);
             item.Press();
@@ -199,7 +199,7 @@ namespace AndroidHost
         {
             var items = picker.Items.ToList();
             var sheet = new ActionSheetArguments(picker.Title, "Cancel", null, items);
-            sheet.Result.Task.ContinueWith(t => { if (items.Contains(t.Result)) picker.SelectedIndex = items.IndexOf(t.Result); }, System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
+            sheet.Result.Task.ContinueWith(t => { var index = items.IndexOf(t.Result); if (index >= 0) picker.SelectedIndex = index; }, System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
             Dialogs.Open.Add(sheet);
         }
 

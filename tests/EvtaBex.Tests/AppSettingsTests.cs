@@ -55,10 +55,10 @@ namespace EvtaBex.Tests
                 "tap 7", "wait 2", "tap Unset", "wait 1", "tap 7", "wait 2", "back", "wait 1" });
             Assert.Contains("start activity for result: Intent { act=android.settings.action.MANAGE_OVERLAY_PERMISSION", output);
             Assert.Contains("page: HomePageQXMJ3", After(output, "tap 7"));
-            Assert.Contains("window Unset", After(output, "tap 7"));
+            Assert.Contains("window \"Unset\"", After(output, "tap 7"));
             Assert.Contains("page: SettingsDemoModePage", After(output, "tap Unset"));
             Assert.DoesNotContain("window", After(output, "tap Unset"));
-            Assert.Contains("window Unset", After(output, "tap 7", 2));
+            Assert.Contains("window \"Unset\"", After(output, "tap 7", 2));
             Assert.Contains("page: SettingsDemoModePage", Host.Last(output));
             Assert.DoesNotContain("window", Host.Last(output));
         }
