@@ -478,7 +478,7 @@ namespace SyraZo
 
                 case WatchModel.MRG_B1000:
                 case WatchModel.LIW_B1000:
-                case WatchModel.GMW_B5000:
+                case WatchModel.QXMJ3:
                 case WatchModel.GW_B5600:
                 case WatchModel.OCW_S4000:
                 case WatchModel.MTG_B1000:
@@ -486,7 +486,7 @@ namespace SyraZo
                 case WatchModel.GR_B100:
                 case WatchModel.ECB_800:
                 case WatchModel.ECB_900:
-                case WatchModel.GST_B200:
+                case WatchModel.QXMJ8:
                 case WatchModel.GWR_B1000:
                 case WatchModel.OCW_T200:
                 case WatchModel.LIW_B1100:

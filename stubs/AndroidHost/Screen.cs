@@ -100,7 +100,8 @@ namespace AndroidHost
             {
                 var at = Position(element);
                 var size = ((VisualElement)element).Bounds.Size;
-                var press = FindPress(HitTest(Application.Current.MainPage, new Point(at.X + size.Width / 2, at.Y + size.Height / 2)) ?? element, out var enabled);
+                var centre = new Point(at.X + size.Width / 2, at.Y + size.Height / 2);
+                var press = FindPress(HitTest(Application.Current.MainPage, centre) ?? element, centre, out var enabled);
                 found.Add((at, new Item { Element = element, Press = press, Text = text + (press != null && !enabled ? " (disabled)" : "") }));
                 if (element is DordarioCheckbox)
                     return;
@@ -167,13 +168,14 @@ namespace AndroidHost
                     return hit;
             }
             var takesInput = element is IDordarioTappable || element is Button || element is BoxView || element is InputView
-                || element is Switch || element is Slider || element is WebView
+                || element is Switch || element is Slider || element is WebView || element is EvtaBex.CardNavigationControl
                 || (element as View)?.GestureRecognizers.Count > 0;
             return takesInput ? element : null;
         }
 
-        // The nearest control that takes the tap: a kit control, a Forms button or a tap gesture.
-        private static Action FindPress(Element element, out bool enabled)
+        // The nearest control that takes the tap: a kit control, a Forms button, a tap gesture, or the
+        // home cards, which take the touch at that point in their own coordinates.
+        private static Action FindPress(Element element, Point point, out bool enabled)
         {
             for (var e = element; e != null && !(e is Page); e = e.Parent)
             {
@@ -186,6 +188,11 @@ namespace AndroidHost
                 var gesture = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                 if (gesture != null)
                     return () => gesture.SendTapped((View)e);
+                if (e is EvtaBex.CardNavigationControl cards)
+                {
+                    var p = point.Offset(-Position(cards).X, -Position(cards).Y);
+                    return () => { cards.OnDown(p); cards.OnClick(p, p); };
+                }
             }
             enabled = true;
             return null;
