@@ -173,8 +173,9 @@ namespace AndroidHost
             return takesInput ? element : null;
         }
 
-        // The nearest control that takes the tap: a kit control, a Forms button, a tap gesture, or the
-        // home cards, which take the touch at that point in their own coordinates.
+        // The nearest control that takes the tap: a kit control, a Forms button, a tap gesture, an entry
+        // (focused, as its renderer does), or the home cards, which take the touch at that point in
+        // their own coordinates.
         private static Action FindPress(Element element, Point point, out bool enabled)
         {
             for (var e = element; e != null && !(e is Page); e = e.Parent)
@@ -188,6 +189,8 @@ namespace AndroidHost
                 var gesture = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                 if (gesture != null)
                     return () => gesture.SendTapped((View)e);
+                if (e is Entry entry)
+                    return () => ((IElementController)entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                 if (e is EvtaBex.CardNavigationControl cards)
                 {
                     var p = point.Offset(-Position(cards).X, -Position(cards).Y);
