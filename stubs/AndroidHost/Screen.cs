@@ -144,7 +144,7 @@ namespace AndroidHost
             else
             {
                 for (int i = 0; i < templated.Count; i++)
-                    Add(templated[i], -1, i);
+                    Add(templated[i], 0, i);
             }
         }
 
