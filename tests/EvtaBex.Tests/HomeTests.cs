@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Text.Json;
+using Xunit;
+
+namespace EvtaBex.Tests
+{
+    public class HomeTests
+    {
+        private static readonly string[] WorldTimeCard = { "tap World time big", "wait 2" };
+
+        // A city slot of the simulated watch ("HT", "WT1"): its city number and DST setting (0 off, 1 on, 2 auto).
+        private static (int CityNo, int Dst) WatchCity(Host host, string slot)
+        {
+            using var json = JsonDocument.Parse(File.ReadAllText(Path.Combine(host.Data, "simulated_watch.json")));
+            var value = json.RootElement.GetProperty("Values").GetProperty(slot).GetBytesFromBase64();
+            return (BitConverter.ToInt32(value, 0), value[4]);
+        }
+
+        [Fact]
+        public void HomeOfTheConnectedWatchShowsItsBatteryAndItsWorldTimeCard()
+        {
+            using var host = new Host();
+            var last = Host.Last(host.Run(Host.Consent, Host.Register, WorldTimeCard));
+            Assert.Contains("page: HomePageQXMJ8", last);
+            Assert.Contains("image cmn_icon_battery_6", last);
+            Assert.Contains("\"UTC\"", last);
+            Assert.Contains("image cmn_button_exchange_time", last);
+        }
+
+        [Fact]
+        public void DemoStatusShowsTheLastCorrectionThenTheLastCharge()
+        {
+            using var host = new Host();
+            var output = host.Run(Host.Consent, new[] { "tap 4", "wait 1", "tap Demo mode", "wait 1", "tap Ok", "wait 1", "tap 7", "wait 4",
+                "tap Self adjust", "wait 1", "tap Self charge", "wait 1" });
+            Assert.Contains("page: HomeSatusPageQXMJ3", output);
+            Assert.Contains("\"Latest correction date\"", output);
+            Assert.Contains("\"Latest update / ", Host.Last(output));
+        }
+
+        [Fact]
+        public void WorldTimeCityFromTheListWithSummerTimeOnIsSetOnTheWatch()
+        {
+            using var host = new Host();
+            var last = Host.Last(host.Run(Host.Consent, Host.Register, WorldTimeCard, new[] { "tap UTC", "wait 2", "tap 6", "wait 1",
+                "tap Paris", "wait 1", "tap Auto", "tap On a", "wait 1", "tap Set this city to the watch", "wait 12" }));
+            Assert.Contains("page: HomePageQXMJ8", last);
+            Assert.Contains("\"Paris\"", last);
+            Assert.Equal((160, 1), WatchCity(host, "WT1"));
+        }
+
+        [Fact]
+        public void SwapSendsTheHomeAndWorldCitiesToTheWatchExchanged()
+        {
+            using var host = new Host();
+            host.Run(Host.Consent, Host.Register, WorldTimeCard, new[] { "tap 40", "wait 3", "tap Send setting to watch", "wait 4" });
+            Assert.Equal(0, WatchCity(host, "HT").CityNo);
+            Assert.NotEqual(0, WatchCity(host, "WT1").CityNo);
+        }
+    }
+}
