@@ -44,7 +44,7 @@ namespace EvtaBex.Tests
         {
             using var host = new Host();
             var last = Host.Last(host.Run(Host.Consent, Host.Register, WorldTimeCard, new[] { "tap UTC", "wait 2", "tap 6", "wait 1",
-                "tap Paris", "wait 1", "tap Auto", "tap On a", "wait 1", "tap Set this city to the watch", "wait 12" }));
+                "tap Paris", "wait 1", "tap Auto", "tap On a", "wait 1", "tap Set this city to the watch", "wait 14" }));
             Assert.Contains("page: HomePageQXMJ8", last);
             Assert.Contains("\"Paris\"", last);
             Assert.Equal((160, 1), WatchCity(host, "WT1"));

@@ -40,6 +40,7 @@ namespace EvtaBex.Tests
             foreach (var command in commands)
                 process.StandardInput.WriteLine(command);
             process.StandardInput.WriteLine("quit");
+            process.StandardInput.Close();
             var output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
             return output + error.Result;
