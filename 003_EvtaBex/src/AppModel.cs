@@ -653,8 +653,7 @@ namespace EvtaBex
 			case KindOfConnection.NewConnect:
 				// Set only by DisconnectWatch, so the user chose to switch watches. Pops to the
 				// last ModelSelectPage in the stack. If there is none, a ModelSelectPage and then
-				// a HomePage are both inserted at index 0, which leaves the HomePage underneath,
-				// and the pop targets that HomePage.
+				// a HomePage are both inserted at index 0, which leaves the HomePage underneath.
 				if(mIsDisconnectedForAnotherWatch)
 				{
 					mIsDisconnectedForAnotherWatch = false;
@@ -670,11 +669,11 @@ namespace EvtaBex
 					}
 					if(modelSelectPage == null)
 					{
-						Navigation.InsertPage(new ModelSelectPage(), 0, CreateBackgroundView(true));
+						modelSelectPage = new ModelSelectPage();
+						Navigation.InsertPage(modelSelectPage, 0, CreateBackgroundView(true));
 
 						HomePage homePage = NewHomePage(false);
-						modelSelectPage = homePage;
-						Navigation.InsertPage(modelSelectPage, 0, CreateHomeBackgroundView(homePage.Watch));
+						Navigation.InsertPage(homePage, 0, CreateHomeBackgroundView(homePage.Watch));
 					}
 
 					Navigation.PopTo(modelSelectPage, false, null, () => ShowBtDisconnectOverlayIfNeed(), true);
