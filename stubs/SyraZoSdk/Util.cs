@@ -251,8 +251,9 @@ namespace Com.Dordario.Syrazo.Util
             File.WriteAllText(path, JsonSerializer.Serialize(this));
         }
 
+        // Newest day first, as the digital attention checks and the status graphs read it.
         public IEnumerable<WatchInfo.StatusInfo> GetWatchStatusList(BluetoothDevice device, int fromDate, int toDate) =>
-            Status.Where(s => s.Address == device.Address && s.Date >= fromDate && s.Date <= toDate).OrderBy(s => s.Date).ToList();
+            Status.Where(s => s.Address == device.Address && s.Date >= fromDate && s.Date <= toDate).OrderByDescending(s => s.Date).ToList();
 
         // One more time setting by this app today, and a connection log.
         internal void CountSetTime(BluetoothDevice device, long now)
