@@ -12,6 +12,11 @@ namespace EvtaBex.Tests
             var output = host.Run(Host.Consent, Host.Register, new[] { "tap 7", "tap Connect to a different watch", "tap Disconnect", "tap Ok" });
             Assert.Contains("overlay: BtDisconnectOverlay", Host.Last(output));
             Assert.Contains("page: ModelSelectPage", Host.Last(output));
+
+            // Not connected, the home page's exchange button lists the registered watches.
+            var home = host.Run("wait 3", "tap 5");
+            Assert.Contains("overlay: BtOnOverlay", Host.Last(home));
+            Assert.Contains("\"Connect to new watch\"", Host.Last(home));
         }
 
         [Fact]
