@@ -84,14 +84,15 @@ namespace AndroidHost
             return 0;
         }
 
-        // Calls the activity's [Export] method of that name, as a UI-test driver does.
+        // Calls the activity's [Export] method of that name with the arguments given (one word each, the
+        // last one takes the rest), as a UI-test driver does.
         private static void Invoke(MainActivity activity, string argument)
         {
             var parts = argument.Split(' ', 2);
             var method = typeof(MainActivity).GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 .First(m => m.GetCustomAttribute<ExportAttribute>()?.Name == parts[0]);
             var parameters = method.GetParameters();
-            var values = parameters.Length == 0 ? null : new object[] { Convert.ChangeType(parts[1], parameters[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) };
+            var values = parameters.Length == 0 ? null : parts[1].Split(' ', parameters.Length).Select((value, i) => Convert.ChangeType(value, parameters[i].ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             var result = method.Invoke(activity, values);
             if (result != null)
                 Console.WriteLine("= " + result);
