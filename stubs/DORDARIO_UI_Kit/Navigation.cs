@@ -410,7 +410,8 @@ namespace DORDARIO_UI_Kit
             }
         }
 
-        // The device back button: the top overlay first, then the current page. Ignored while input is off or a page is changing.
+        // The device back button: the top overlay first, then the current page; a page that leaves it to the
+        // default goes back one page. Ignored while input is off or a page is changing.
         protected override bool OnBackButtonPressed()
         {
             if (!mUserInteraction || mBusy)
@@ -421,7 +422,17 @@ namespace DORDARIO_UI_Kit
             {
                 return true;
             }
-            return CurrentPage != null && CurrentPage.SendBackButtonPressed();
+            var page = CurrentPage;
+            if (page == null || page.SendBackButtonPressed())
+            {
+                return page != null;
+            }
+            if (page == CurrentPage && CountPages > 1)
+            {
+                Pop();
+                return true;
+            }
+            return false;
         }
         #endregion
     }
