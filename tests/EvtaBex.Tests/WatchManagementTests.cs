@@ -54,13 +54,34 @@ namespace EvtaBex.Tests
             Assert.Contains("page: GuideTimeReceptionPageQXMJ8", Host.Last(output));
         }
 
+        // The simulated watch gives no warnings on a new connection (no 30 days of data), and the host cannot
+        // make a registered watch reconnect, so the test hooks connect a virtual watch with a set result.
+        private static readonly string[] ConnectWithWarnings = { "invoke AutoTest_SetRunningMode OCW_S5000",
+            "invoke AutoTest_ConnectingWatch OCW_S5000 AA:BB:CC:00:00:02", "invoke AutoTest_ConnectedWatch OCW_S5000 AA:BB:CC:00:00:02",
+            "wait 5", "tap Ok", "wait 2" };
+
         [Fact]
-        public void PastNotificationListOpensForTheWatch()
+        public void LowChargeWarningAfterConnectingLeadsToTheRepairSupport()
         {
             using var host = new Host();
-            var output = host.Run(Host.Consent, Host.Register, new[] { "tap 7", "tap GST-B200", "tap Past notification list" });
+            var output = host.Run(Host.Consent, new[] { "invoke AutoTest_SetCheckBatteryResultChargeWarningAndSupport x" }, ConnectWithWarnings,
+                new[] { "tap Tap here if your watch does not", "tap Postal bringin repair", "tap Ok" });
+            Assert.Contains("overlay: DAChargingOverlay", output);
+            Assert.Contains("\"Possibility of battery deterioration\"", output);
+            Assert.Contains("> open uri: ", output);
+            Assert.DoesNotContain("overlay: DA", Host.Last(output));
+        }
+
+        [Fact]
+        public void PastNotificationListShowsTheWarningAndItsGuidance()
+        {
+            using var host = new Host();
+            var output = host.Run(Host.Consent, new[] { "invoke AutoTest_SetCheckMagneticFieldResult x" }, ConnectWithWarnings,
+                new[] { "tap Ok", "tap 7", "tap DORDARIO OCW-S5000", "tap Past notification list", "tap Possibility of magnetic influence", "back" });
+            Assert.Contains("overlay: DAMagneticEnvironmentOverlay", output);
+            Assert.Contains("page: DAMagneticEnvironmentPage", output);
             Assert.Contains("page: SettingsGuidanceListPage", Host.Last(output));
-            Assert.Contains("\"There is no notice\"", Host.Last(output));
+            Assert.Contains("\"Possibility of magnetic influence\"", Host.Last(output));
         }
     }
 }
