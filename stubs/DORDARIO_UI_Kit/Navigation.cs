@@ -410,8 +410,7 @@ namespace DORDARIO_UI_Kit
             }
         }
 
-        // The device back button: the top overlay first, then the current page; a page that leaves it to the
-        // default goes back one page. Ignored while input is off or a page is changing.
+        // The device back button: the top overlay first, then the current page. Ignored while input is off or a page is changing.
         protected override bool OnBackButtonPressed()
         {
             if (!mUserInteraction || mBusy)
@@ -422,17 +421,7 @@ namespace DORDARIO_UI_Kit
             {
                 return true;
             }
-            var page = CurrentPage;
-            if (page == null || page.SendBackButtonPressed())
-            {
-                return page != null;
-            }
-            if (page == CurrentPage && CountPages > 1)
-            {
-                Pop();
-                return true;
-            }
-            return false;
+            return CurrentPage != null && CurrentPage.SendBackButtonPressed();
         }
         #endregion
     }

@@ -63,7 +63,7 @@ namespace DORDARIO_UI_Kit
                 }
                 else
                 {
-                    mPage.Navigation?.SendBackButtonPressed();
+                    mPage.SendBackButtonPressed();
                 }
             };
             RightButton.Tapped += (s, e) => RightButtonTapped?.Invoke(this, EventArgs.Empty);
