@@ -84,15 +84,16 @@ namespace AndroidHost
             return 0;
         }
 
-        // Calls the activity's [Export] method of that name with the arguments given (one word each, the
-        // last one takes the rest), as a UI-test driver does.
+        // Calls the activity's [Export] method of that name, as a UI-test driver does; a method taking several
+        // arguments gets ARG split at its spaces.
         private static void Invoke(MainActivity activity, string argument)
         {
             var parts = argument.Split(' ', 2);
             var method = typeof(MainActivity).GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 .First(m => m.GetCustomAttribute<ExportAttribute>()?.Name == parts[0]);
             var parameters = method.GetParameters();
-            var values = parameters.Length == 0 ? null : parts[1].Split(' ', parameters.Length).Select((value, i) => Convert.ChangeType(value, parameters[i].ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            var args = parameters.Length == 0 ? null : (parts.Length > 1 ? parts[1] : "").Split(' ', parameters.Length);
+            var values = args?.Select((arg, i) => Convert.ChangeType(arg, parameters[i].ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             var result = method.Invoke(activity, values);
             if (result != null)
                 Console.WriteLine("= " + result);

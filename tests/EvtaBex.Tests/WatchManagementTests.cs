@@ -77,11 +77,11 @@ namespace EvtaBex.Tests
         {
             using var host = new Host();
             var output = host.Run(Host.Consent, new[] { "invoke AutoTest_SetCheckMagneticFieldResult x" }, ConnectWithWarnings,
-                new[] { "tap Ok", "tap 7", "tap DORDARIO OCW-S5000", "tap Past notification list", "tap Possibility of magnetic influence", "back" });
+                new[] { "tap Ok", "tap 7", "tap DORDARIO OCW-S5000", "tap Past notification list", "tap Possibility of magnetic influence" });
             Assert.Contains("overlay: DAMagneticEnvironmentOverlay", output);
-            Assert.Contains("page: DAMagneticEnvironmentPage", output);
-            Assert.Contains("page: SettingsGuidanceListPage", Host.Last(output));
-            Assert.Contains("\"Possibility of magnetic influence\"", Host.Last(output));
+            Assert.Contains("page: SettingsGuidanceListPage", output);
+            Assert.Contains("page: DAMagneticEnvironmentPage", Host.Last(output));
+            Assert.Contains("\"Adjusting the home positions\"", Host.Last(output));
         }
     }
 }
