@@ -364,7 +364,8 @@ namespace EvtaBex
 
         private void DAChargingOverlay_HideEvent(object sender, EventArgs e)
         {
-            if (mDAChargingOverlay != null)
+            // The next check may already show a new charging overlay when this one reports it is hidden.
+            if (mDAChargingOverlay != null && mDAChargingOverlay == sender)
             {
                 mDAChargingOverlay.ShowEvent = null;
                 mDAChargingOverlay.HideEvent = null;

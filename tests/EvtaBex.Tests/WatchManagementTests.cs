@@ -61,15 +61,16 @@ namespace EvtaBex.Tests
             "wait 5", "tap Ok", "wait 2" };
 
         [Fact]
-        public void LowChargeWarningAfterConnectingLeadsToTheRepairSupport()
+        public void WarningsAfterConnectingFollowOneAnotherAndLeadToTheRepairSupport()
         {
             using var host = new Host();
-            var output = host.Run(Host.Consent, new[] { "invoke AutoTest_SetCheckBatteryResultChargeWarningAndSupport x" }, ConnectWithWarnings,
-                new[] { "tap Tap here if your watch does not", "tap Postal bringin repair", "tap Ok" });
+            var output = host.Run(Host.Consent, new[] { "invoke AutoTest_SetCheckBatteryResultChargeWarning x",
+                "invoke AutoTest_SetCheckSolarCellResultChargeWarningAndSupport x", "invoke AutoTest_SetCheckMagneticFieldResult x" }, ConnectWithWarnings,
+                new[] { "tap Ok", "tap Tap here if your watch does not", "tap Postal bringin repair", "tap Ok" });
             Assert.Contains("overlay: DAChargingOverlay", output);
-            Assert.Contains("\"Possibility of battery deterioration\"", output);
+            Assert.Contains("\"Possibility of solar cell deterioration\"", output);
             Assert.Contains("> open uri: ", output);
-            Assert.DoesNotContain("overlay: DA", Host.Last(output));
+            Assert.Contains("overlay: DAMagneticEnvironmentOverlay", Host.Last(output));
         }
 
         [Fact]
