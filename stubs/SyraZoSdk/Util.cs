@@ -558,8 +558,9 @@ namespace Com.Dordario.Syrazo.Analytics
 
     public static class DigitalAttentionTestDataLoader
     {
+        // Days that meet each warning's rule: low charge peaks, little charging, the hour hand reset daily.
         public static bool Load(Context context, BluetoothDevice device) =>
-            TestData.Load(device, (s, i) => { s.AutoHandSetHands = i % 8; s.BatteryPeak = 20 - i % 6; s.ChargePowerDa = i * 5 % 13; s.SleepTime = i % 5 * 60; s.GpsTimePlaceGetCount = i % 3; });
+            TestData.Load(device, (s, i) => { s.AutoHandSetHands = i % 8 | 1; s.BatteryPeak = i % 5; s.ChargePowerDa = i % 3; s.SleepTime = i % 5 * 60; s.GpsTimePlaceGetCount = i % 3; });
     }
 
     static class TestData
