@@ -251,8 +251,9 @@ namespace Com.Dordario.Syrazo.Util
             File.WriteAllText(path, JsonSerializer.Serialize(this));
         }
 
+        // Newest day first, as the digital attention checks and the status graphs read it.
         public IEnumerable<WatchInfo.StatusInfo> GetWatchStatusList(BluetoothDevice device, int fromDate, int toDate) =>
-            Status.Where(s => s.Address == device.Address && s.Date >= fromDate && s.Date <= toDate).OrderBy(s => s.Date).ToList();
+            Status.Where(s => s.Address == device.Address && s.Date >= fromDate && s.Date <= toDate).OrderByDescending(s => s.Date).ToList();
 
         // One more time setting by this app today, and a connection log.
         internal void CountSetTime(BluetoothDevice device, long now)
@@ -558,8 +559,9 @@ namespace Com.Dordario.Syrazo.Analytics
 
     public static class DigitalAttentionTestDataLoader
     {
+        // Days that meet each warning's rule: low charge peaks, little charging, the hour hand reset daily.
         public static bool Load(Context context, BluetoothDevice device) =>
-            TestData.Load(device, (s, i) => { s.AutoHandSetHands = i % 8; s.BatteryPeak = 20 - i % 6; s.ChargePowerDa = i * 5 % 13; s.SleepTime = i % 5 * 60; s.GpsTimePlaceGetCount = i % 3; });
+            TestData.Load(device, (s, i) => { s.AutoHandSetHands = i % 8 | 1; s.BatteryPeak = i % 5; s.ChargePowerDa = i % 3; s.SleepTime = i % 5 * 60; s.GpsTimePlaceGetCount = i % 3; });
     }
 
     static class TestData
