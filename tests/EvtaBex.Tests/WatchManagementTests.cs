@@ -54,8 +54,8 @@ namespace EvtaBex.Tests
             Assert.Contains("page: GuideTimeReceptionPageQXMJ8", Host.Last(output));
         }
 
-        // The simulated watch gives no warnings on a new connection (no 30 days of data), and the host cannot
-        // make a registered watch reconnect, so the test hooks connect a virtual watch with a set result.
+        // The simulated watch gives no warnings on a new connection (no 30 days of data), so the test hooks
+        // connect a virtual watch with a set result.
         private static readonly string[] ConnectWithWarnings = { "invoke AutoTest_SetRunningMode OCW_S5000",
             "invoke AutoTest_ConnectingWatch OCW_S5000 AA:BB:CC:00:00:02", "invoke AutoTest_ConnectedWatch OCW_S5000 AA:BB:CC:00:00:02",
             "wait 5", "tap Ok", "wait 2" };
