@@ -218,6 +218,18 @@ namespace SyraZo
                     {
                         return "DORDARIO GST-B200";
                     }
+                case WatchModel.QXMJ5:
+                    {
+                        return "DORDARIO GA-1100";
+                    }
+                case WatchModel.QXMJ6:
+                    {
+                        return "DORDARIO GBD-100";
+                    }
+                case WatchModel.QXMJ7:
+                    {
+                        return "DORDARIO GBD-200";
+                    }
                 case WatchModel.GWR_B1000:
                     {
                         return "DORDARIO GWR-B1000";
@@ -487,6 +499,9 @@ namespace SyraZo
                 case WatchModel.ECB_800:
                 case WatchModel.ECB_900:
                 case WatchModel.QXMJ8:
+                case WatchModel.QXMJ5:
+                case WatchModel.QXMJ6:
+                case WatchModel.QXMJ7:
                 case WatchModel.GWR_B1000:
                 case WatchModel.OCW_T200:
                 case WatchModel.LIW_B1100:

@@ -81,6 +81,12 @@ namespace SyraZo.Droid
                 return WatchModel.ECB_900;
             if (deviceType == SyraZoUtil.DeviceType.GstB200)
                 return WatchModel.QXMJ8;
+            if (deviceType == SyraZoUtil.DeviceType.Ga1100)
+                return WatchModel.QXMJ5;
+            if (deviceType == SyraZoUtil.DeviceType.Gbd100)
+                return WatchModel.QXMJ6;
+            if (deviceType == SyraZoUtil.DeviceType.Gbd200)
+                return WatchModel.QXMJ7;
             if (deviceType == SyraZoUtil.DeviceType.GmcB100)
                 return WatchModel.GMC_B100;
             if (deviceType == SyraZoUtil.DeviceType.GgB100)
@@ -165,6 +171,12 @@ namespace SyraZo.Droid
                     return SyraZoUtil.DeviceType.Ecb900;
                 case WatchModel.QXMJ8:
                     return SyraZoUtil.DeviceType.GstB200;
+                case WatchModel.QXMJ5:
+                    return SyraZoUtil.DeviceType.Ga1100;
+                case WatchModel.QXMJ6:
+                    return SyraZoUtil.DeviceType.Gbd100;
+                case WatchModel.QXMJ7:
+                    return SyraZoUtil.DeviceType.Gbd200;
                 case WatchModel.GMC_B100:
                     return SyraZoUtil.DeviceType.GmcB100;
                 case WatchModel.GG_B100:

@@ -147,7 +147,8 @@ namespace Com.Dordario.Syrazo.Util
                 GmcB100 = new DeviceType("GMC-B100"), GgB100 = new DeviceType("GG-B100"), PrtB50 = new DeviceType("PRT-B50"),
                 GwrB1000 = new DeviceType("GWR-B1000"), OcwT200 = new DeviceType("OCW-T200"), OcwS5000 = new DeviceType("OCW-S5000"),
                 OcwB1200 = new DeviceType("OCW-B1200"), Eqb1000 = new DeviceType("EQB-1000"), OcwB1300 = new DeviceType("OCW-B1300"),
-                OcwB1400 = new DeviceType("OCW-B1400");
+                OcwB1400 = new DeviceType("OCW-B1400"), Ga1100 = new DeviceType("GA-1100"), Gbd100 = new DeviceType("GBD-100"),
+                Gbd200 = new DeviceType("GBD-200");
 
             static DeviceType[] All => typeof(DeviceType).GetFields().Where(f => f.IsStatic && f.FieldType == typeof(DeviceType)).Select(f => (DeviceType)f.GetValue(null)).ToArray();
         }

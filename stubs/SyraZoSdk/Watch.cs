@@ -16,9 +16,10 @@ namespace Com.Dordario.Syrazo.Ble.Client
     public class SimulatedWatch
     {
         // Set by the host before the app starts: the advertised model name (parsed into the device
-        // type) and the watch's own name.
+        // type) and the watch's own name (the model's unless set).
         public static string Model { get; set; } = "GST-B200";
-        public static string Name { get; set; } = "GST-B200";
+        static string name;
+        public static string Name { get => name ?? Model; set => name = value; }
 
         // The watch's connect button (the SDK's kind of connection: 0 normal, 2 find the phone, 3 time adjustment ...).
         public static void PressConnectButton(int kindOfConnection = 0) =>

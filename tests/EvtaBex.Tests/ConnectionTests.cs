@@ -29,6 +29,17 @@ namespace EvtaBex.Tests
         }
 
         [Fact]
+        public void AWatchOfAnotherFamilyIsRegisteredAndOpensItsFamilysWatchSettings()
+        {
+            using var host = new Host { WatchModel = "GA-1100" };
+            var output = host.Run(Host.Consent, Host.Register, new[] { "tap 7", "tap GA-1100" });
+            Assert.Contains("overlay: DetectWatchPopupQXMJ5", After(output, "tap 10"));
+            Assert.Contains("page: HomePageQXMJ5", After(output, "wait 2"));
+            Assert.Contains("page: SettingsConnectedWatchPageQXMJ5", Host.Last(output));
+            Assert.Contains("entry \"GA-1100\"", Host.Last(output));
+        }
+
+        [Fact]
         public void ARegisteredWatchReconnectsOnASecondStartAndItsDisconnectIsShown()
         {
             using var host = new Host();

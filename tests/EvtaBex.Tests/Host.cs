@@ -22,6 +22,9 @@ namespace EvtaBex.Tests
 
         public string Data { get; } = Path.Combine(Path.GetTempPath(), "evtabex-" + Guid.NewGuid().ToString("N"));
 
+        // The simulated watch's model (--watch-model); the host's default when null.
+        public string WatchModel { get; init; }
+
         public string Run(params string[][] commands) => Run(commands.SelectMany(c => c).ToArray());
 
         public string Run(params string[] commands)
@@ -33,7 +36,8 @@ namespace EvtaBex.Tests
                 RedirectStandardError = true,
                 WorkingDirectory = AppContext.BaseDirectory,
             };
-            foreach (var argument in new[] { Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"), "--data", Data })
+            foreach (var argument in new[] { Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"), "--data", Data }
+                .Concat(WatchModel == null ? new string[0] : new[] { "--watch-model", WatchModel }))
                 start.ArgumentList.Add(argument);
             using var process = Process.Start(start);
             var error = process.StandardError.ReadToEndAsync();

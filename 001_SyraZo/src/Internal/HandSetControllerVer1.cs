@@ -106,6 +106,7 @@ namespace SyraZo.Internal
                 case WatchConstants.WatchModel.OCW_S4000:
                 case WatchConstants.WatchModel.MTG_B1000:
                 case WatchConstants.WatchModel.OCW_T3000:
+                case WatchConstants.WatchModel.QXMJ7:
                     mWatchface = new WatchfaceQW5526(watch.WatchModel);
                     break;
 

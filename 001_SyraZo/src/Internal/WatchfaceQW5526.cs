@@ -2,7 +2,7 @@ using System;
 
 namespace SyraZo.Internal
 {
-	/// <summary>Hand and motor layout for MRG-B1000, OCW-S4000, MTG-B1000 and OCW-T3000.</summary>
+	/// <summary>Hand and motor layout for MRG-B1000, OCW-S4000, MTG-B1000, OCW-T3000 and GBD-200.</summary>
 	internal class WatchfaceQW5526 : Watchface
 	{
 		private static readonly Hand HomeTimeSecondHand = new Hand(HandType.HomeTimeSecond, 60);
