@@ -1,6 +1,6 @@
 // Stand-in for Android's part in starting the app: creates MyApplication and MainActivity as Android
 // does, pumps the main loop, reads one command a line and prints the screen after each.
-// Usage: AndroidHost [--data FOLDER] [--watch-model MODEL] [--watch-name NAME]
+// Usage: AndroidHost [--data FOLDER] [--watch-model MODEL] [--watch-name NAME] [--airdata-server FOLDER]
 using System;
 using System.IO;
 using System.Linq;
@@ -27,6 +27,7 @@ namespace AndroidHost
                     case "--data": data = args[i + 1]; break;
                     case "--watch-model": Com.Dordario.Syrazo.Ble.Client.SimulatedWatch.Model = args[i + 1]; break;
                     case "--watch-name": Com.Dordario.Syrazo.Ble.Client.SimulatedWatch.Name = args[i + 1]; break;
+                    case "--airdata-server": Com.Dordario.Syrazo.Airdata.FileUploader.ServerFolder = Path.GetFullPath(args[i + 1]); break;
                 }
             }
             Context.DataFolder = Path.GetFullPath(data);

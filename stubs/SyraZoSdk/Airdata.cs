@@ -21,6 +21,9 @@ namespace Com.Dordario.Syrazo.Airdata
 
         internal static string VersionOf(Type type) =>
             type == Type.DstInfo ? DstInfo.Version.DisplayVersion : type == Type.LeapSecond ? Dstinfo.LeapSecondVersion.Preset.DisplayVersion : null;
+
+        // Versions read as numbers, part by part (2026.10 is newer than 2026.9).
+        internal static bool IsNewer(string version, string than) => System.Version.Parse(version) > System.Version.Parse(than);
     }
 
     public interface IAirDataVersion
@@ -74,10 +77,14 @@ namespace Com.Dordario.Syrazo.Airdata
         }
     }
 
-    // Downloads air data from the air-data server. There is no network here, so every download fails.
+    // Downloads air data from the air-data server: a folder on this machine that the host names
+    // (--airdata-server). Without one, or without the server's dst_version.txt, every download fails as
+    // without network. A DST table version there newer than the phone's is downloaded.
     public static class FileUploader
     {
         public enum Result { SuccessUpdate, SuccessNoUpdate, ErrorNetwork }
+
+        public static string ServerFolder { get; set; }
 
         public interface IOnFileUploadedListener
         {
@@ -87,7 +94,18 @@ namespace Com.Dordario.Syrazo.Airdata
         public static void UploadForceAsync(Context context, ICollection<AirData.Type> types, IOnFileUploadedListener listener)
         {
             SyraZoPrefs.SetAirDataServerNextAccessTime(context, Gts.TimeCorrectInfo.Instance.CurrentTimeMillis() + 24 * 3600 * 1000L);
-            GattClientService.Later(100, () => listener.OnFileUploaded(Result.ErrorNetwork, false));
+            GattClientService.Later(100, () =>
+            {
+                var file = ServerFolder == null ? null : Path.Combine(ServerFolder, DstInfo.Preset.FileName);
+                if (file == null || !File.Exists(file)) { listener.OnFileUploaded(Result.ErrorNetwork, false); return; }
+                var update = types.Contains(AirData.Type.DstInfo) && AirData.IsNewer(File.ReadAllText(file).Trim(), DstInfo.Version.DisplayVersion);
+                if (update)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(DstInfo.DownloadedFile));
+                    File.Copy(file, DstInfo.DownloadedFile, true);
+                }
+                listener.OnFileUploaded(update ? Result.SuccessUpdate : Result.SuccessNoUpdate, update);
+            });
         }
 
         public static void DeleteDownloadData(Context context, AirData.Type type, SyraZoUtil.DeviceType deviceType)
@@ -101,9 +119,14 @@ namespace Com.Dordario.Syrazo.Airdata
 namespace Com.Dordario.Syrazo.Airdata.Dstinfo
 {
     // The city and DST table. Offsets are minutes from UTC; DST rules: 1 EU, 2 US, 3 AU (one hour each).
+    // Its version is the preset's until one is downloaded into files/airdata/DstInfo/.
     public class DstInfo
     {
-        internal static readonly AirDataVersion Version = new AirDataVersion { FileName = "dst_version.txt", DisplayVersion = "2026.1", IsUsePreset = true };
+        internal static readonly AirDataVersion Preset = new AirDataVersion { FileName = "dst_version.txt", DisplayVersion = "2026.1", IsUsePreset = true };
+        internal static string DownloadedFile => Path.Combine(Android.Content.Context.DataFolder, "files", "airdata", "DstInfo", Preset.FileName);
+
+        internal static AirDataVersion Version => File.Exists(DownloadedFile)
+            ? new AirDataVersion { FileName = Preset.FileName, DisplayVersion = File.ReadAllText(DownloadedFile).Trim() } : Preset;
 
         static readonly CityInfo[] WorldCities =
         {
@@ -269,7 +292,7 @@ namespace Com.Dordario.Syrazo.Airdata.Dstinfo
     public class DstIdVersion : AirDataVersion
     {
         public static DstIdVersion Load(Context context, SyraZoUtil.DeviceType deviceType) =>
-            AirDataFiles.Version<DstIdVersion>(context, "DstInfo", deviceType) ?? new DstIdVersion { FileName = DstInfo.Version.FileName, DisplayVersion = DstInfo.Version.DisplayVersion, IsUsePreset = true };
+            AirDataFiles.Version<DstIdVersion>(context, "DstInfo", deviceType) ?? new DstIdVersion { FileName = DstInfo.Preset.FileName, DisplayVersion = DstInfo.Preset.DisplayVersion, IsUsePreset = true };
     }
 
     public class DstIdSetting : AirDataSetting

@@ -81,7 +81,7 @@ namespace Com.Dordario.Syrazo.Application
         [JsonInclude] public bool EnableUpdateDigitalAttentionData { get; set; } = true;
         [JsonInclude] public int BatteryLogLatest { get; internal set; }
         [JsonInclude] internal byte[] BatteryLogHistory { get; set; } = new byte[0];
-        [JsonInclude] internal List<long> AutoConnectTimes { get; set; } = new List<long>();
+        [JsonInclude] internal List<long> AutoConnectTimes { get; set; } = new List<long>(); // newest first
         [JsonInclude] internal List<string> ConnectionHistory { get; set; } = new List<string>();
         [JsonInclude] public int AutoConnectTime { get; internal set; }
         [JsonInclude] public int ConnectedOrder { get; internal set; }
@@ -100,7 +100,7 @@ namespace Com.Dordario.Syrazo.Application
         internal void Connected(SimulatedWatch watch, long now, int order, int kind)
         {
             Times[TimeDataType.SetTimeLatest.ToString()] = now;
-            AutoConnectTimes.Add(now);
+            AutoConnectTimes.Insert(0, now);
             AutoConnectTime = (int)(DateTimeOffset.FromUnixTimeMilliseconds(now).UtcDateTime.TimeOfDay.TotalMinutes);
             ConnectedOrder = order;
             ConnectionHistory.Add($"{DateTimeOffset.FromUnixTimeMilliseconds(now).UtcDateTime:yyyy/MM/dd HH:mm:ss} kind={kind}");

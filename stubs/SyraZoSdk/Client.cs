@@ -70,7 +70,7 @@ namespace Com.Dordario.Syrazo.Ble.Client
         ConnectionState state = ConnectionState.Disconnected;
         BluetoothDevice device;
         int kindOfConnection;
-        bool scanning, forceStopped, autoConnect;
+        bool scanning, forceStopped, autoConnect, airDataAsked;
 
         public static void BindService(Context context, IServiceConnection connection)
         {
@@ -108,9 +108,9 @@ namespace Com.Dordario.Syrazo.Ble.Client
 
         void OnAdapterStateChanged(bool enabled)
         {
-            // Android's BluetoothAdapter.STATE_ON / STATE_OFF.
-            foreach (var l in connectionListeners.ToArray()) l.OnBluetoothStateChange(enabled ? 12 : 10);
+            // The links drop as Bluetooth turns off, then Android's BluetoothAdapter.STATE_ON / STATE_OFF.
             if (!enabled) SetDisconnected();
+            foreach (var l in connectionListeners.ToArray()) l.OnBluetoothStateChange(enabled ? 12 : 10);
         }
 
         // Sub-services.
@@ -164,6 +164,7 @@ namespace Com.Dordario.Syrazo.Ble.Client
         }
 
         internal bool IsConnectedTo(BluetoothDevice d) => state == ConnectionState.Connected && d != null && d.Address == device.Address;
+        bool IsLinkedTo(BluetoothDevice d) => state != ConnectionState.Disconnected && d != null && d.Address == device.Address;
         internal bool IsConnected => state == ConnectionState.Connected;
 
         // Scanning and connecting.
@@ -228,6 +229,7 @@ namespace Com.Dordario.Syrazo.Ble.Client
             device = target;
             kindOfConnection = kind;
             state = ConnectionState.Connecting;
+            airDataAsked = false;
             WatchInfoOf(target).IsAdvertising = false;
             RaiseConnectionState(waitForAnswer, false);
             if (!waitForAnswer) Later(300, CompleteConnection);
@@ -246,6 +248,16 @@ namespace Com.Dordario.Syrazo.Ble.Client
         {
             if (state != ConnectionState.Connecting) return;
             var watch = SimulatedWatch.Instance;
+            // A watch holding older DST data than the phone's (a new one holds the preset's) is asked
+            // once while it connects; the connection goes on after the answer and the transfer.
+            var held = watch.Values.TryGetValue("AirData/" + AirData.Type.DstInfo, out var v)
+                ? System.Text.Encoding.UTF8.GetString(v) : Airdata.Dstinfo.DstInfo.Preset.DisplayVersion;
+            if (!airDataAsked && AirData.IsNewer(AirData.VersionOf(AirData.Type.DstInfo), held))
+            {
+                airDataAsked = true;
+                foreach (var ui in airDataUis.ToArray()) ui.OnAirDataUpdateAsked(device, AirData.Type.DstInfo);
+                return;
+            }
             var info = WatchInfoOf(device);
             var isNew = !info.IsPaired || !watch.Paired;
             info.IsPaired = true;
@@ -302,11 +314,12 @@ namespace Com.Dordario.Syrazo.Ble.Client
             });
         }
 
-        // Air data: the watch is offered the app's data kind and takes it when the user agrees.
+        // Air data: the watch is offered the app's data kind and takes it when the user agrees; then its
+        // connection goes on.
         public void NotifyAirDataUpdateAskResult(BluetoothDevice target, AirData.Type type, bool update)
         {
-            if (!update) return;
-            if (!IsConnectedTo(target))
+            if (!update) { Later(300, CompleteConnection); return; }
+            if (!IsLinkedTo(target))
             {
                 foreach (var ui in airDataUis.ToArray()) ui.OnAirDataCannotUpdated(target, type, -2);
                 return;
@@ -318,9 +331,10 @@ namespace Com.Dordario.Syrazo.Ble.Client
             }
             Later(600, () =>
             {
-                var ok = IsConnectedTo(target);
+                var ok = IsLinkedTo(target);
                 if (ok) SimulatedWatch.Instance.Write("AirData/" + type, System.Text.Encoding.UTF8.GetBytes(AirData.VersionOf(type) ?? ""));
                 foreach (var ui in airDataUis.ToArray()) ui.OnAirDataUpdateCompleted(target, type, ok);
+                Later(300, CompleteConnection);
             });
         }
 

@@ -142,8 +142,8 @@ namespace Com.Dordario.Syrazo.Ble.Client
         RemoteValueCache Cache => service.RemoteValueCache;
         static string Key(BleConstants.GattUuid characteristic) => BleConstants.GattUuid.DordarioWatchFeaturesService + "/" + characteristic;
 
-        void Answer(Action<RemoteWatchFeatureServiceListenerBase> call) =>
-            GattClientService.Later(50, () => { foreach (var l in listeners.ToArray()) call(l); });
+        void Answer(Action<RemoteWatchFeatureServiceListenerBase> call, int ms = 50) =>
+            GattClientService.Later(ms, () => { foreach (var l in listeners.ToArray()) call(l); });
 
         void Read(string key, string cacheKey, sbyte unit, Action<RemoteWatchFeatureServiceListenerBase, int, byte[]> answer)
         {
@@ -207,13 +207,14 @@ namespace Com.Dordario.Syrazo.Ble.Client
         public void ReadDordarioSettingForCountDownAlarm(sbyte unit) => ReadUnit("SettingForCountDownAlarm", unit, (l, s, v) => l.OnReadSettingForCountDownAlarm(s, v));
         public void WriteDordarioSettingForCountDownAlarm(byte[] v) => WriteUnit("SettingForCountDownAlarm", v, (l, s) => l.OnWriteSettingForCountDownAlarm(s));
 
-        // Hand setting: the watch moves its hands and indicates positions while indications are on.
+        // Hand setting: the watch moves its hands and indicates positions while indications are on, once
+        // the hand has moved (a while after the write's answer, as a watch over Bluetooth does).
         public void WriteDordarioSettingForHandSet(byte[] v)
         {
             if (!service.IsConnected) { Answer(l => l.OnWriteSettingForHandSet(GattError)); return; }
             var indication = SimulatedWatch.Instance.HandSet(v);
             Answer(l => l.OnWriteSettingForHandSet(0));
-            if (indication != null && handSetIndication) Answer(l => l.OnChangedWfsSettingForHandSet(indication));
+            if (indication != null && handSetIndication) Answer(l => l.OnChangedWfsSettingForHandSet(indication), 150);
         }
 
         public void WriteEnabledDordarioSettingForHandSetIndication(bool enabled)

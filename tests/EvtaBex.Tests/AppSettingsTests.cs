@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -71,6 +72,23 @@ namespace EvtaBex.Tests
             Assert.Contains("\"1.0.0\"", output);
             Assert.Contains("\"2026.1\"", output);
             Assert.Contains("alert:  | Cannot connect to the server | [Ok]", output);
+        }
+
+        [Fact]
+        public void ANewerTimeZoneTableFromTheServerIsShownAndTheRegisteredWatchTakesItAtItsNextConnection()
+        {
+            using var host = Start();
+            host.AirDataServer = Directory.CreateDirectory(Path.Combine(host.Data, "server")).FullName;
+            File.WriteAllText(Path.Combine(host.AirDataServer, "dst_version.txt"), "2026.2\n");
+            var about = Host.Last(host.Run(Splash, Host.Register, new[] { "tap 7", "tap About renlelor", "wait 1", "tap 9", "wait 1" }));
+            Assert.Contains("\"2026.2\"", about);
+            Assert.Contains("alert:  | The data was updated | [Ok]", about);
+
+            var output = host.Run(Splash, new[] { "tap 5", "tap Connect to new watch", "tap GST-B200", "wait 1", "tap Yes", "wait 1" });
+            Assert.Contains("alert: Do you want to update", After(output, "tap GST-B200"));
+            Assert.Contains("alert:  | The time zone data was updated | [Yes]", Host.Last(output));
+            Assert.Contains("\"AirData/DstInfo\":\"" + Convert.ToBase64String(Encoding.UTF8.GetBytes("2026.2")) + "\"",
+                File.ReadAllText(Path.Combine(host.Data, "simulated_watch.json")));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace EvtaBex.Tests
@@ -29,13 +30,15 @@ namespace EvtaBex.Tests
         }
 
         [Fact]
-        public void ARegisteredWatchReconnectsOnASecondStartAndItsDisconnectIsShown()
+        public void ARegisteredWatchReconnectsOnASecondStartListsItsNewestTimeAdjustmentFirstAndItsDisconnectIsShown()
         {
             using var host = new Host();
             host.Run(Host.Consent, Host.Register);
             var output = host.Run("wait 3", "tap 5", "tap Connect to new watch", "tap GST-B200", "wait 2",
-                "tap 8", "tap GST-B200", "tap Disconnect", "tap Ok");
+                "tap 8", "tap GST-B200", "tap Time adjustment", "back", "tap Disconnect", "tap Ok");
             Assert.Contains("page: ConnectingPageQXMJ3", After(output, "tap GST-B200"));
+            var history = Regex.Match(After(output, "tap Time adjustment"), "\"Time adjustment history\"\n11\\. \"(.+)\"\n12\\. \"(.+)\"");
+            Assert.True(string.CompareOrdinal(history.Groups[1].Value, history.Groups[2].Value) > 0, "the newest first");
             Assert.DoesNotContain("PPLCertificatePage", output);
             Assert.Contains("page: HomePageQXMJ8", After(output, "wait 2"));
             Assert.Contains("\"Communications with the watch terminated\"", Host.Last(output));
@@ -53,13 +56,17 @@ namespace EvtaBex.Tests
         }
 
         [Fact]
-        public void BluetoothOffShowsItsPopupUntilBluetoothIsBackOn()
+        public void BluetoothOffShowsItsPopupUntilBluetoothIsBackOnAndDropsTheWatch()
         {
             using var host = new Host();
-            var output = host.Run(Host.Consent, new[] { "bluetooth off", "bluetooth on" });
+            var output = host.Run(Host.Consent, new[] { "bluetooth off", "bluetooth on" }, Host.Register, new[] { "bluetooth off", "bluetooth on" });
             Assert.Contains("overlay: BtOffPopup", After(output, "bluetooth off"));
-            Assert.Contains("page: ModelSelectPage", Host.Last(output));
-            Assert.DoesNotContain("BtOffPopup", Host.Last(output));
+            Assert.Contains("page: ModelSelectPage", After(output, "bluetooth on"));
+            Assert.DoesNotContain("BtOffPopup", After(output, "bluetooth on"));
+            // The watch's home shows it disconnected: no battery, the button to the registered watches.
+            Assert.Contains("page: HomePageQXMJ8", Host.Last(output));
+            Assert.DoesNotContain("cmn_icon_battery", Host.Last(output));
+            Assert.Contains("image cmn_barbutton_exchange", Host.Last(output));
         }
     }
 }

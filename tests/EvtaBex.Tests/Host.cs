@@ -22,6 +22,9 @@ namespace EvtaBex.Tests
 
         public string Data { get; } = Path.Combine(Path.GetTempPath(), "evtabex-" + Guid.NewGuid().ToString("N"));
 
+        // The folder that stands in for the air-data server (--airdata-server), if any.
+        public string AirDataServer { get; set; }
+
         public string Run(params string[][] commands) => Run(commands.SelectMany(c => c).ToArray());
 
         public string Run(params string[] commands)
@@ -35,6 +38,9 @@ namespace EvtaBex.Tests
             };
             foreach (var argument in new[] { Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"), "--data", Data })
                 start.ArgumentList.Add(argument);
+            if (AirDataServer != null)
+                foreach (var argument in new[] { "--airdata-server", AirDataServer })
+                    start.ArgumentList.Add(argument);
             using var process = Process.Start(start);
             var error = process.StandardError.ReadToEndAsync();
             foreach (var command in commands)
