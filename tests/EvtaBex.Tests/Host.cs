@@ -25,6 +25,9 @@ namespace EvtaBex.Tests
         // The simulated watch's model (--watch-model); the host's default when null.
         public string WatchModel { get; init; }
 
+        // The folder that stands in for the air-data server (--airdata-server), if any.
+        public string AirDataServer { get; set; }
+
         public string Run(params string[][] commands) => Run(commands.SelectMany(c => c).ToArray());
 
         public string Run(params string[] commands)
@@ -37,7 +40,8 @@ namespace EvtaBex.Tests
                 WorkingDirectory = AppContext.BaseDirectory,
             };
             foreach (var argument in new[] { Path.Combine(AppContext.BaseDirectory, "AndroidHost.dll"), "--data", Data }
-                .Concat(WatchModel == null ? new string[0] : new[] { "--watch-model", WatchModel }))
+                .Concat(WatchModel == null ? new string[0] : new[] { "--watch-model", WatchModel })
+                .Concat(AirDataServer == null ? new string[0] : new[] { "--airdata-server", AirDataServer }))
                 start.ArgumentList.Add(argument);
             using var process = Process.Start(start);
             var error = process.StandardError.ReadToEndAsync();
