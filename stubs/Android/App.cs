@@ -114,18 +114,36 @@ namespace Android.App
 
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
 
-        // The overlay-permission screen grants the permission; any other screen started for a result
-        // (e.g. a picker) comes back cancelled, since nothing here can pick.
+        // The overlay-permission screen grants the permission and comes back at once; any other screen
+        // started for a result (the music picker) stays open, with this activity paused, until AnswerPicker.
+        int? pickerRequest;
+
         public void StartActivityForResult(Intent intent, int requestCode)
         {
             HostLog.Add("start activity for result: " + intent);
-            var result = Result.Canceled;
             if (intent.Action == Android.Provider.Settings.ActionManageOverlayPermission)
             {
                 Grant(new[] { Android.Provider.Settings.SystemAlertWindow });
-                result = Result.Ok;
+                MainLoop.Post(() => OnActivityResult(requestCode, Result.Ok, null));
+                return;
             }
-            MainLoop.Post(() => OnActivityResult(requestCode, result, null));
+            pickerRequest = requestCode;
+            PerformPause();
+        }
+
+        // The open picker comes back with these URIs (one in Data, several in ClipData; none: cancelled),
+        // then this activity resumes.
+        public void AnswerPicker(string[] uris)
+        {
+            var requestCode = pickerRequest ?? throw new InvalidOperationException("no picker is open");
+            pickerRequest = null;
+            var data = uris.Length == 0 ? null : new Intent((string)null);
+            if (uris.Length == 1)
+                data.SetData(Android.Net.Uri.Parse(uris[0]));
+            else if (uris.Length > 1)
+                data.ClipData = new ClipData(uris.Select(u => new ClipData.Item(Android.Net.Uri.Parse(u))).ToArray());
+            OnActivityResult(requestCode, data == null ? Result.Canceled : Result.Ok, data);
+            PerformResume();
         }
 
         protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }

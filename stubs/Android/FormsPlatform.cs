@@ -15,6 +15,7 @@ using Android.Content.Res;
 using Android.OS;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
+using AppCompatSpecific = Xamarin.Forms.PlatformConfiguration.AndroidSpecific.AppCompat.Application;
 
 namespace Xamarin.Forms
 {
@@ -135,7 +136,7 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    // Alerts and action sheets the app shows and nobody has answered yet; the last one is on top.
+    // Alerts and action sheets the app shows and nobody has answered (nor the app dismissed) yet; the last one is on top.
     public static class Dialogs
     {
         public static readonly List<object> Open = new List<object>();
@@ -143,8 +144,14 @@ namespace Xamarin.Forms.Platform.Android
 
         internal static void Subscribe()
         {
-            MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) => Open.Add(args));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, args) => Open.Add(args));
+            MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) => Add(args, args.Result.Task));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, args) => Add(args, args.Result.Task));
+        }
+
+        static void Add(object dialog, Task answered)
+        {
+            Open.Add(dialog);
+            answered.ContinueWith(t => Open.Remove(dialog), TaskContinuationOptions.ExecuteSynchronously);
         }
 
         public static object Top => Open.LastOrDefault();
@@ -216,19 +223,31 @@ namespace Xamarin.Forms.Platform.Android
             started = true;
         }
 
+        // After a pause the application resumes and, unless the app turned it off (AppCompat's
+        // SendAppearingEventOnResume, on by default), the current page appears again.
         protected override void OnResume()
         {
             base.OnResume();
-            if (paused) application?.SendResume();
+            if (paused)
+            {
+                application?.SendResume();
+                if (application != null && AppCompatSpecific.GetSendAppearingEventOnResume(application))
+                    CurrentPage?.SendAppearing();
+            }
             paused = false;
         }
 
+        // The current page disappears (SendDisappearingEventOnPause, on by default) and the application sleeps.
         protected override void OnPause()
         {
             base.OnPause();
             paused = true;
+            if (application != null && AppCompatSpecific.GetSendDisappearingEventOnPause(application))
+                CurrentPage?.SendDisappearing();
             application?.SendSleep();
         }
+
+        Page CurrentPage => (application?.MainPage as IPageContainer<Page>)?.CurrentPage;
 
         // The top page (modal first) handles Back; if it does not, the activity finishes.
         public override void OnBackPressed()

@@ -52,6 +52,17 @@ namespace Java.Util
         TimeZone(TimeZoneInfo info, string id) { Info = info; ID = id; }
         public string ID { get; }
         public static TimeZone Default => new TimeZone(TimeZoneInfo.Local, TimeZoneInfo.Local.Id);
+
+        // The phone's zone, changed as its settings do (an IANA id; an unknown one throws): the process's
+        // local zone follows, and DefaultChanged is the system's time-zone-changed broadcast.
+        public static event Action DefaultChanged;
+        public static void SetDefault(string id)
+        {
+            TimeZoneInfo.FindSystemTimeZoneById(id);
+            Environment.SetEnvironmentVariable("TZ", id);
+            TimeZoneInfo.ClearCachedData();
+            DefaultChanged?.Invoke();
+        }
         public int RawOffset => (int)Info.BaseUtcOffset.TotalMilliseconds;
         public int GetOffset(long millis) => (int)Info.GetUtcOffset(DateTimeOffset.FromUnixTimeMilliseconds(millis)).TotalMilliseconds;
 

@@ -88,9 +88,18 @@ namespace Android.Locations
         public double Longitude { get; set; }
     }
 
+    // The phone's location switch; the host sets Enabled, and StateChanged tells listeners (the broadcast).
     public class LocationManager : Java.Lang.Object
     {
         internal static readonly LocationManager Instance = new LocationManager();
+        static bool enabled = true;
+        public static event Action<bool> StateChanged;
+
+        public static bool Enabled
+        {
+            get => enabled;
+            set { if (enabled == value) return; enabled = value; StateChanged?.Invoke(value); }
+        }
     }
 }
 

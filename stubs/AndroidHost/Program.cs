@@ -65,6 +65,11 @@ namespace AndroidHost
                         case "wait": MainLoop.RunFor(TimeSpan.FromSeconds(double.Parse(argument, System.Globalization.CultureInfo.InvariantCulture))); break;
                         case "invoke": Invoke(activity, argument); break;
                         case "bluetooth": BluetoothAdapter.Enabled = argument == "on"; break;
+                        case "location": Android.Locations.LocationManager.Enabled = argument == "on"; break;
+                        case "timezone": Java.Util.TimeZone.SetDefault(argument); break;
+                        case "watch": Com.Dordario.Syrazo.Ble.Client.SimulatedWatch.PressConnectButton(argument == "findphone" ? 2 : argument == "connect" ? 0 : throw new ArgumentException("watch connect|findphone")); break;
+                        case "slide": screen.Slide(argument); break;
+                        case "pick": activity.AnswerPicker(argument.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(f => "file://" + Path.GetFullPath(f)).ToArray()); break;
                         case "quit":
                             activity.PerformPause();
                             activity.PerformStop();

@@ -73,6 +73,18 @@ namespace AndroidHost
             item.Press();
         }
 
+        // "N VALUE": a finger drags slider N to VALUE, so its drag and value events run as on the phone.
+        public void Slide(string argument)
+        {
+            if (Dialogs.Top != null)
+                throw new InvalidOperationException("an alert is on top");
+            var parts = argument.Split(' ');
+            var slider = mItems[int.Parse(parts[0]) - 1].Element as Slider ?? throw new ArgumentException("no slider at " + parts[0]);
+            ((ISliderController)slider).SendDragStarted();
+            ((IElementController)slider).SetValueFromRenderer(Slider.ValueProperty, double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
+            ((ISliderController)slider).SendDragCompleted();
+        }
+
         public void Type(string text)
         {
             var entry = mItems.Select(i => i.Element).OfType<Entry>().OrderByDescending(e => e.IsFocused).First();

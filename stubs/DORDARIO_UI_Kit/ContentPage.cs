@@ -130,6 +130,28 @@ namespace DORDARIO_UI_Kit
         {
         }
 
+        // Forms' page events for the top page (the activity paused or resumed; a navigation sends them before
+        // the page changes state): it disappears and appears again.
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (State == PageState.Appearing)
+            {
+                OnAppearingStarted();
+                OnAppearingFinished();
+            }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            if (State == PageState.Appearing)
+            {
+                OnDisappearingStarted();
+                OnDisappearingFinished();
+            }
+        }
+
         public virtual void OnSizeChanged()
         {
         }

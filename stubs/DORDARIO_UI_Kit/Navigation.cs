@@ -17,7 +17,7 @@ namespace DORDARIO_UI_Kit
         public string ClassName { get; set; }
     }
 
-    public class DordarioNavigationPage : ContentPage
+    public class DordarioNavigationPage : ContentPage, IPageContainer<DordarioContentPage>
     {
         const uint TRANSITION_LENGTH = 300;
         const int LAYOUT_WAIT_TICKS = 30;
@@ -300,8 +300,10 @@ namespace DORDARIO_UI_Kit
             if (from != null)
             {
                 from.State = DordarioContentPage.PageState.Disappearing;
+                from.SendDisappearing();
                 from.OnDisappearingStarted();
             }
+            to.SendAppearing();
             to.State = DordarioContentPage.PageState.Appearing;
             to.OnAppearingStarted();
             // As on the device, the page is laid out after it has started appearing.

@@ -46,10 +46,34 @@ namespace Com.Dordario.Syrazo.Application
         public abstract Android.Locations.Location ConvertGPSLatLngToChinaLatLng(Android.Locations.Location location);
     }
 
-    // The preset sound the phone plays when the watch looks for it.
-    public class FindMeHandler
+    // The phone rings while the watch is connected to find it (kind 2): the sound and volume the app stored
+    // (a missing or invalid sound: the first preset), until that connection ends.
+    public class FindMeHandler : IOnConnectionStateChangeListener
     {
+        Phonefinder.PhoneFinderSoundPlayer ringing;
+
         public string DefaultSoundFileName => Phonefinder.PhoneFinderSoundPlayer.GetSoundList().First();
+
+        public void OnConnectionStateChange(OnConnectionStateChangeListenerConnectionStateChangeArgs args)
+        {
+            var context = SyraZo.Instance.Context;
+            if (args.MConnectionState == GattClientService.ConnectionState.Connected && args.MWfsBlefKindsOfConnection == 2 && ringing == null)
+            {
+                var sound = SyraZoPrefs.GetPhoneFinderSoundName(context);
+                if (!Phonefinder.PhoneFinderSoundPlayer.IsValidMusicUri(context, sound) || Phonefinder.PhoneFinderSoundPlayer.GetSoundName(context, sound, true) == null)
+                    sound = DefaultSoundFileName;
+                ringing = new Phonefinder.PhoneFinderSoundPlayer(context, context.Assets);
+                ringing.PlaySound(context, sound, -1L);
+            }
+            else if (args.MConnectionState == GattClientService.ConnectionState.Disconnected && ringing != null)
+            {
+                ringing.Reset(context);
+                ringing = null;
+            }
+        }
+
+        public void OnBluetoothStateChange(int state) { }
+        public void OnChangedAdvertiseState(WatchInfo watchInfo) { }
     }
 
     // Keeps what was tracked; sends nothing.

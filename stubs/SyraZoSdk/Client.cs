@@ -87,6 +87,8 @@ namespace Com.Dordario.Syrazo.Ble.Client
 
         public override void OnCreate()
         {
+            AddOnConnectionStateChangeListener(SyraZo.Instance.FindMeHandler);
+            Java.Util.TimeZone.DefaultChanged += OnTimeZoneChanged;
             DordarioWatchFeaturesService = new RemoteDordarioWatchFeaturesService(this);
             ImmediateAlertService = new RemoteImmediateAlertService(this);
             ExtendConnectingServer = new ExtendConnectingServer();
@@ -194,10 +196,12 @@ namespace Com.Dordario.Syrazo.Ble.Client
         public void ForceStopScanAndReconnect() { forceStopped = true; StopScan(); }
         public void CancelForceStopScanAndReconnect() => forceStopped = false;
 
-        // The watch is in range and advertises while it is not connected; a scan hears it.
+        // The watch is in range and advertises while it is not connected; a scan hears it (from Android 6
+        // only while location is on).
         void Advertise()
         {
             if (!scanning || state != ConnectionState.Disconnected || !BluetoothAdapter.DefaultAdapter.IsEnabled) return;
+            if (SyraZoUtil.IsNeedLocationSettingsForScan && !LocationSettings.IsEnabled) return;
             var info = WatchInfoOf(SimulatedWatch.Device);
             info.IsAdvertising = true;
             foreach (var l in connectionListeners.ToArray()) l.OnChangedAdvertiseState(info);
@@ -360,6 +364,15 @@ namespace Com.Dordario.Syrazo.Ble.Client
                 SyraZo.Instance.DBHelper.AddAccurateTimeLog(Gts.TimeCorrectInfo.Instance.CurrentTimeMillis());
                 ForExtraListeners(l => l.OnGtsUpdated(updated));
             });
+        }
+
+        // The phone's time zone changed: a change of city when a home city of the table has that zone,
+        // else an unknown change (with the home city found by offset).
+        void OnTimeZoneChanged()
+        {
+            var city = DstWatchStateValuesCreator.GetHTCityInfo(this);
+            var type = city.TimeZoneId == TimeZoneInfo.Local.Id ? OnExtraBleEventListenerChangeTimeZoneType.ChangeCity : OnExtraBleEventListenerChangeTimeZoneType.ChangeUnknown;
+            ForExtraListeners(l => l.OnAppTimeZoneChanged(type, city));
         }
 
         public abstract class AirDataUserInterfaceBase : Java.Lang.Object

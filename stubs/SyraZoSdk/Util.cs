@@ -392,7 +392,7 @@ namespace Com.Dordario.Syrazo.Location
         }
     }
 
-    // The phone's location switch; this machine's location is always on.
+    // The phone's location switch (Android's, which the host sets); listeners hear each change.
     public class LocationSettings
     {
         public interface IOnStateChangeListener
@@ -401,7 +401,8 @@ namespace Com.Dordario.Syrazo.Location
         }
 
         readonly List<IOnStateChangeListener> listeners = new List<IOnStateChangeListener>();
-        public bool IsEnabled => true;
+        public LocationSettings() { Android.Locations.LocationManager.StateChanged += e => { foreach (var l in listeners.ToArray()) l.OnSettingsStateChange(e); }; }
+        public bool IsEnabled => Android.Locations.LocationManager.Enabled;
         public void AddListener(IOnStateChangeListener l) => listeners.Add(l);
         public void RemoveListener(IOnStateChangeListener l) => listeners.Remove(l);
     }

@@ -58,5 +58,15 @@ namespace EvtaBex.Tests
             Assert.Equal(0, WatchCity(host, "HT").CityNo);
             Assert.NotEqual(0, WatchCity(host, "WT1").CityNo);
         }
+
+        [Fact]
+        public void TimeZoneChangeIsAnAlertInTheForegroundAndANotificationWhileThePickerIsOpen()
+        {
+            using var host = new Host();
+            var output = host.Run(Host.Consent, Host.Register, new[] { "timezone Asia/Tokyo", "tap Ok", "tap 7", "wait 1", "tap GST-B200", "wait 1",
+                "tap Phone finder settings", "wait 1", "tap Sound list", "wait 1", "tap Music", "timezone America/Denver" });
+            Assert.Contains("alert:  | The time zone was changed | [Ok]", output);
+            Assert.Contains("> notification (998): The time zone unknown", Host.Last(output));
+        }
     }
 }

@@ -75,5 +75,18 @@ namespace EvtaBex.Tests
             Assert.Contains("> play sound: phone_finder_2.ogg", output);
             Assert.Contains("7. \"Sound list\"\n8. \"Sound 2\"", Host.Last(output));
         }
+
+        [Fact]
+        public void PhoneRingsWithThePickedMusicAtTheChosenVolumeWhenTheWatchLooksForIt()
+        {
+            using var host = new Host();
+            var music = Path.Combine(host.Data, "Morning.mp3");
+            Directory.CreateDirectory(host.Data);
+            File.WriteAllText(music, "");
+            var output = Run(host, "tap Phone finder settings", "wait 1", "slide 12 0.9", "tap Sound list", "wait 1", "tap Music", "pick " + music,
+                "tap Morning", "back", "wait 1", "bluetooth off", "bluetooth on", "wait 1", "watch findphone");
+            Assert.Contains($"> play sound: file://{music} (volume 800)", Host.Last(output));
+            Assert.Contains("alert:  | Find Me | [Ok]", Host.Last(output));
+        }
     }
 }
