@@ -264,12 +264,12 @@ namespace EvtaBex
                         aRegisteredTime = mModel.LastAdjustDate(mWatchIdentifier);
                         if (mWatch is ConnectingWatch)
                         {
-                            aConnectedTime = aRegisteredTime.AddMinutes(((ConnectingWatch)mWatch).HTCity
+                            aConnectedTime = aRegisteredTime == DateTime.MinValue ? aRegisteredTime : aRegisteredTime.AddMinutes(((ConnectingWatch)mWatch).HTCity
                                 .CityTimeInfo.TimeZone);
                         }
                         else
                         {
-                            aConnectedTime = aRegisteredTime.AddMinutes(((RegisteredWatch)mWatch).HTCity
+                            aConnectedTime = aRegisteredTime == DateTime.MinValue ? aRegisteredTime : aRegisteredTime.AddMinutes(((RegisteredWatch)mWatch).HTCity
                                 .CityTimeInfo.TimeZone);
                         }
 
@@ -309,7 +309,7 @@ namespace EvtaBex
                         {
                             var aConnectedWatch = (ConnectingWatch)mWatch;
                             aConnectedTime =
-                                aRegisteredTime.AddMinutes(aConnectedWatch.HTCity.CityTimeInfo.TimeZone);
+                                aRegisteredTime == DateTime.MinValue ? aRegisteredTime : aRegisteredTime.AddMinutes(aConnectedWatch.HTCity.CityTimeInfo.TimeZone);
 
                             mChargeLayout.Update(aConnectedTime,
                                 HomeStatusUtils.CreateBatteryLevel(aConnectedWatch.BatteryLevel));
@@ -324,7 +324,7 @@ namespace EvtaBex
 
                             var aUnconnectedWatch = (RegisteredWatch)mWatch;
                             aConnectedTime =
-                                aRegisteredTime.AddMinutes(aUnconnectedWatch.HTCity.CityTimeInfo.TimeZone);
+                                aRegisteredTime == DateTime.MinValue ? aRegisteredTime : aRegisteredTime.AddMinutes(aUnconnectedWatch.HTCity.CityTimeInfo.TimeZone);
 
                             mChargeLayout.Update(aConnectedTime, -1);
                         }

@@ -231,11 +231,11 @@ namespace EvtaBex
                         {
                             // The stored date has the home city time zone offset, in minutes,
                             // added before display.
-                            Date = Date.AddMinutes(((ConnectingWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
+                            if (Date != DateTime.MinValue) Date = Date.AddMinutes(((ConnectingWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
                         }
                         else
                         {
-                            Date = Date.AddMinutes(((RegisteredWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
+                            if (Date != DateTime.MinValue) Date = Date.AddMinutes(((RegisteredWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
                         }
 
                         mAdjustLayout.Update(Date);
@@ -262,7 +262,7 @@ namespace EvtaBex
                         if (mWatch is ConnectingWatch)
                         {
                             var watch = (ConnectingWatch)mWatch;
-                            Date = Date.AddMinutes(watch.HTCity.CityTimeInfo.TimeZone);
+                            if (Date != DateTime.MinValue) Date = Date.AddMinutes(watch.HTCity.CityTimeInfo.TimeZone);
                             // Only a connected watch reports a battery level; registered watches
                             // hide the meter and pass -1.
                             mChargeLayout.Update(Date, HomeStatusUtils.CreateBatteryLevel(watch.BatteryLevel));
@@ -272,7 +272,7 @@ namespace EvtaBex
                         {
                             mChargeLayout.IsBatteryMeterVisible = false;
                             var watch = (RegisteredWatch)mWatch;
-                            Date = Date.AddMinutes(watch.HTCity.CityTimeInfo.TimeZone);
+                            if (Date != DateTime.MinValue) Date = Date.AddMinutes(watch.HTCity.CityTimeInfo.TimeZone);
                             mChargeLayout.Update(Date, -1);
                         }
 

@@ -184,9 +184,9 @@ namespace EvtaBex {
 					var lastAdjustDate = mModel.LastAdjustDate(mWatchIdentifier);
 					if (mWatch is ConnectingWatch) {
 						// The stored date is shifted by the home city time zone, added in minutes.
-						lastAdjustDate = lastAdjustDate.AddMinutes(((ConnectingWatch) mWatch).HTCity.CityTimeInfo.TimeZone);
+						if (lastAdjustDate != DateTime.MinValue) lastAdjustDate = lastAdjustDate.AddMinutes(((ConnectingWatch) mWatch).HTCity.CityTimeInfo.TimeZone);
 					} else {
-                        lastAdjustDate = lastAdjustDate.AddMinutes(((RegisteredWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
+                        if (lastAdjustDate != DateTime.MinValue) lastAdjustDate = lastAdjustDate.AddMinutes(((RegisteredWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
                     }
 					mAdjustLayout.Update(lastAdjustDate);
 					mAdjustLayout.IsVisible = true;
@@ -209,13 +209,13 @@ namespace EvtaBex {
 					var lastChargedDate = mModel.LastChargeDate(mWatchIdentifier);
 					if (mWatch is ConnectingWatch) {
                         var connectingWatch = (ConnectingWatch)mWatch;
-						lastChargedDate = lastChargedDate.AddMinutes(connectingWatch.HTCity.CityTimeInfo.TimeZone);
+						if (lastChargedDate != DateTime.MinValue) lastChargedDate = lastChargedDate.AddMinutes(connectingWatch.HTCity.CityTimeInfo.TimeZone);
                         mChargeLayout.Update(lastChargedDate, HomeStatusUtils.CreateBatteryLevel(connectingWatch.BatteryLevel));
 						mChargeLayout.IsBatteryMeterVisible = true;
 					} else {
 						mChargeLayout.IsBatteryMeterVisible = false;
                         var registeredWatch = (RegisteredWatch)mWatch;
-                        lastChargedDate = lastChargedDate.AddMinutes(registeredWatch.HTCity.CityTimeInfo.TimeZone);
+                        if (lastChargedDate != DateTime.MinValue) lastChargedDate = lastChargedDate.AddMinutes(registeredWatch.HTCity.CityTimeInfo.TimeZone);
                         // A registered watch has no live battery level, so the meter is hidden and
                         // -1 is passed.
                         mChargeLayout.Update(lastChargedDate, -1);

@@ -225,11 +225,11 @@ namespace EvtaBex
                         {
                             // The stored date is shifted by the city's TimeZone, read as minutes;
                             // for example, a value of 540 adds nine hours.
-                            lLocalTime = lLocalTime.AddMinutes(((ConnectingWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
+                            if (lLocalTime != DateTime.MinValue) lLocalTime = lLocalTime.AddMinutes(((ConnectingWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
                         }
                         else
                         {
-                            lLocalTime = lLocalTime.AddMinutes(((RegisteredWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
+                            if (lLocalTime != DateTime.MinValue) lLocalTime = lLocalTime.AddMinutes(((RegisteredWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
                         }
 
                         mAdjustLayout.Update(lLocalTime);
@@ -264,7 +264,7 @@ namespace EvtaBex
                         if (mWatch is ConnectingWatch)
                         {
                             ConnectingWatch lWatch = (ConnectingWatch)mWatch;
-                            lLocalTime = lLocalTime.AddMinutes(lWatch.HTCity.CityTimeInfo.TimeZone);
+                            if (lLocalTime != DateTime.MinValue) lLocalTime = lLocalTime.AddMinutes(lWatch.HTCity.CityTimeInfo.TimeZone);
 							// Only a connected watch supplies a live battery level; a registered
 							// watch hides the meter and passes -1 instead.
 							mChargeLayout.Update(lLocalTime, HomeStatusUtils.CreateBatteryLevel(lWatch.BatteryLevel));
@@ -275,7 +275,7 @@ namespace EvtaBex
 							mChargeLayout.IsBatteryMeterVisible = false;
 
 							RegisteredWatch lWatch = (RegisteredWatch)mWatch;
-							lLocalTime = lLocalTime.AddMinutes(lWatch.HTCity.CityTimeInfo.TimeZone);
+							if (lLocalTime != DateTime.MinValue) lLocalTime = lLocalTime.AddMinutes(lWatch.HTCity.CityTimeInfo.TimeZone);
 							mChargeLayout.Update(lLocalTime, -1);
                         }
 

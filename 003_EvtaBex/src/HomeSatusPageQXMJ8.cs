@@ -240,11 +240,11 @@ namespace EvtaBex
 						{
 							// The stored date is shifted by the home city's time zone offset,
 							// counted in minutes, before display.
-							lLastAdjust = lLastAdjust.AddMinutes(((ConnectingWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
+							if (lLastAdjust != DateTime.MinValue) lLastAdjust = lLastAdjust.AddMinutes(((ConnectingWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
 						}
 						else
 						{
-							lLastAdjust = lLastAdjust.AddMinutes(((RegisteredWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
+							if (lLastAdjust != DateTime.MinValue) lLastAdjust = lLastAdjust.AddMinutes(((RegisteredWatch)mWatch).HTCity.CityTimeInfo.TimeZone);
 						}
 
 						mAdjustLayout.Update(lLastAdjust);
@@ -279,7 +279,7 @@ namespace EvtaBex
 						if (mWatch as ConnectingWatch != null)
 						{
 							var watch = (ConnectingWatch)mWatch;
-							lLastCharge = lLastCharge.AddMinutes(watch.HTCity.CityTimeInfo.TimeZone);
+							if (lLastCharge != DateTime.MinValue) lLastCharge = lLastCharge.AddMinutes(watch.HTCity.CityTimeInfo.TimeZone);
 							// A battery level is shown only for a connected watch; a registered
 							// watch gets -1 and the meter is hidden.
 							mChargeLayout.Update(lLastCharge, HomeStatusUtils.CreateBatteryLevel(watch.BatteryLevel));
@@ -289,7 +289,7 @@ namespace EvtaBex
 						{
 							mChargeLayout.IsBatteryMeterVisible = false;
 							var watch = (RegisteredWatch)mWatch;
-							lLastCharge = lLastCharge.AddMinutes(watch.HTCity.CityTimeInfo.TimeZone);
+							if (lLastCharge != DateTime.MinValue) lLastCharge = lLastCharge.AddMinutes(watch.HTCity.CityTimeInfo.TimeZone);
 							mChargeLayout.Update(lLastCharge, -1);
 						}
 						// [v1.5.3 Issues-1618対応]↑

@@ -51,6 +51,18 @@ namespace EvtaBex.Tests
         }
 
         [Fact]
+        public void StatusOfAWatchWithNoChargeAndAHomeCityWestOfUtcShowsNoChargeDate()
+        {
+            using var host = new Host();
+            host.Run(Host.Consent, Host.Register, WorldTimeCard, new[] { "tap UTC", "wait 2", "tap 6", "wait 1", "tap New York", "wait 1",
+                "tap Set this city to the watch", "wait 14", "tap 40", "wait 3", "tap Send setting to watch", "wait 4" });
+            // A second start: New York (UTC-5), swapped to home, now comes from the watch.
+            var last = Host.Last(host.Run("wait 4", "tap Self charge", "wait 1"));
+            Assert.Contains("page: HomeSatusPageQXMJ8", last);
+            Assert.DoesNotContain("Latest update", last);
+        }
+
+        [Fact]
         public void SwapSendsTheHomeAndWorldCitiesToTheWatchExchanged()
         {
             using var host = new Host();
