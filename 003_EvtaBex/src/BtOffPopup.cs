@@ -361,7 +361,7 @@ namespace EvtaBex
             HideLayoutAnimation(mPopupLayout);
             ExecCancel();
             ExecHideOverlay();
-            // Returning false leaves the back press unconsumed here.
+            // The navigation stops the back press at the popup, whatever is returned.
             return false;
         }
 

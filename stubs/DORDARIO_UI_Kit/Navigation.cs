@@ -207,6 +207,11 @@ namespace DORDARIO_UI_Kit
             {
                 mPages[(int)index].NavBackground = page.NavBackground;
             }
+            // A page that has become the root has no back arrow.
+            if (index == 0 && mPages.Count > 0)
+            {
+                mPages[0].NavigationBar.SetDefaultBackImage(false);
+            }
             Log("Remove " + page.GetType().Name);
             Terminate(page);
         }
@@ -411,15 +416,16 @@ namespace DORDARIO_UI_Kit
             }
         }
 
-        // The device back button: the top overlay first, then the current page. Ignored while input is off or a page is changing.
+        // The device back button: the top overlay if there is one, else the current page. Ignored while input is off or a page is changing.
         protected override bool OnBackButtonPressed()
         {
             if (!mUserInteraction || mBusy)
             {
                 return true;
             }
-            if (mOverlays.Count > 0 && mOverlays[mOverlays.Count - 1].SendBackButtonPressed())
+            if (mOverlays.Count > 0)
             {
+                mOverlays[mOverlays.Count - 1].SendBackButtonPressed();
                 return true;
             }
             return CurrentPage != null && CurrentPage.Back();

@@ -192,12 +192,12 @@ namespace DORDARIO_UI_Kit
             }
         }
 
-        // A page pushed above another gets the theme's back image unless it chose its own left button.
-        internal void SetDefaultBackImage()
+        // A page pushed above another gets the theme's back image, and the root page none, unless it chose its own left button.
+        internal void SetDefaultBackImage(bool aBack = true)
         {
             if (!mLeftSet)
             {
-                LeftButton.Image.Source = FromFile((Application.Current as IDordarioUIKit)?.GetTheme()?.GetImageString(ThemeLeftImageKey));
+                LeftButton.Image.Source = aBack ? FromFile((Application.Current as IDordarioUIKit)?.GetTheme()?.GetImageString(ThemeLeftImageKey)) : null;
             }
         }
     }

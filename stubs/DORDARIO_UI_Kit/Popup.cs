@@ -10,7 +10,7 @@ namespace DORDARIO_UI_Kit
         void Show(DordarioNavigationPage aNavigation, AbsoluteLayout aParent);
         // The navigation hides the overlay (HideOverlay, or a pop when IsCancelAtPop).
         void OnCancel();
-        // True when the overlay consumed the back button.
+        // The back button reached the overlay; the navigation goes no further, whatever it returns.
         bool SendBackButtonPressed();
         bool IsCancelAtPop();
     }
@@ -40,13 +40,11 @@ namespace DORDARIO_UI_Kit
             ShowAnimation();
         }
 
+        // The navigation removed the popup: it is told so even when OK or Cancel already closes it.
         void IDordarioOverlay.OnCancel()
         {
-            if (!mClosing)
-            {
-                mClosing = true;
-                ExecErased();
-            }
+            mClosing = true;
+            ExecErased();
             HideAnimation();
             mNavigation = null;
         }

@@ -138,5 +138,16 @@ namespace EvtaBex.Tests
             Assert.Contains("page: ConnectingPageQXMJ3", output);
             Assert.Contains("page: PPLCertificatePage", Host.Last(output));
         }
+
+        [Fact]
+        public void AutoTestWatchFoundIsRegisteredAndConnects()
+        {
+            using var host = Start();
+            var output = host.Run(Splash, new[] { "invoke AutoTest_SetRunningMode OCW_S5000", "tap 10", "wait 1",
+                "invoke AutoTest_OnNewWatchFound OCW_S5000 AA:BB:CC:00:00:02", "tap Register the watch to the app", "wait 1",
+                "invoke AutoTest_ConnectedWatch OCW_S5000 AA:BB:CC:00:00:02", "wait 5" });
+            Assert.Contains("overlay: DetectWatchPopupQXMJ3", output);
+            Assert.Contains("page: PPLCertificatePage", Host.Last(output));
+        }
     }
 }
