@@ -65,6 +65,8 @@ namespace EvtaBex
             if (city != null)
             {
                 WTCity = city.Clone;
+                // A newly chosen city is sent with the automatic summer time, so it shows it.
+                WTCity.DstSetting = CityConstants.DstSetting.Auto;
             }
         }
 

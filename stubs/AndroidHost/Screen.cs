@@ -70,6 +70,9 @@ namespace AndroidHost
                 : mItems.FirstOrDefault(i => i.Text.Contains('"' + target + '"')) ?? throw new ArgumentException("nothing shows " + target);
             if (item.Press == null || item.Text.EndsWith("(disabled)"))
                 throw new InvalidOperationException("nothing to press at " + target);
+            // While the app has switched input off (during its animations) a touch on its pages reaches nothing.
+            if (item.Element != null && (Application.Current.MainPage as DordarioNavigationPage)?.IsUserInteractionEnable == false)
+                throw new InvalidOperationException("the app takes no input now");
             item.Press();
         }
 

@@ -33,11 +33,11 @@ namespace EvtaBex.Tests
         {
             using var host = new Host();
             host.Run(Host.Consent, Host.Register);
-            var output = host.Run("wait 3", "tap 5", "tap Connect to new watch", "tap GST-B200", "wait 2",
+            var output = host.Run("wait 3", "tap 5", "tap Connect to new watch", "tap GST-B200", "wait 5",
                 "tap 8", "tap GST-B200", "tap Disconnect", "tap Ok");
             Assert.Contains("page: ConnectingPageQXMJ3", After(output, "tap GST-B200"));
             Assert.DoesNotContain("PPLCertificatePage", output);
-            Assert.Contains("page: HomePageQXMJ8", After(output, "wait 2"));
+            Assert.Contains("page: HomePageQXMJ8", After(output, "wait 5"));
             Assert.Contains("\"Communications with the watch terminated\"", Host.Last(output));
             Assert.Contains("page: HomePageQXMJ8", Host.Last(output));
         }

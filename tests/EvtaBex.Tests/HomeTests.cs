@@ -54,9 +54,27 @@ namespace EvtaBex.Tests
         public void SwapSendsTheHomeAndWorldCitiesToTheWatchExchanged()
         {
             using var host = new Host();
-            host.Run(Host.Consent, Host.Register, WorldTimeCard, new[] { "tap 40", "wait 3", "tap Send setting to watch", "wait 4" });
+            // Send is pressed during the preview too, which takes no input; the press after it sends.
+            var output = host.Run(Host.Consent, Host.Register, WorldTimeCard, new[] { "tap 40", "wait 3", "tap Send setting to watch", "wait 4",
+                "tap Send setting to watch", "wait 4", "tap Status", "wait 1" });
             Assert.Equal(0, WatchCity(host, "HT").CityNo);
             Assert.NotEqual(0, WatchCity(host, "WT1").CityNo);
+            var swapped = output.Substring(output.LastIndexOf("$ wait 4"));
+            Assert.Matches("\"[^\"]+\"\n\\d+\\. image cmn_button_worldtime_arrow\n\\d+\\. \"UTC\"", swapped);
+            Assert.Contains("page: HomePageQXMJ8", Host.Last(output));
+            Assert.Contains("\"Self adjust\"", Host.Last(output));
+        }
+
+        [Fact]
+        public void ANewlyChosenWorldCityShowsTheAutomaticSummerTimeItIsSentWith()
+        {
+            using var host = new Host();
+            var output = host.Run(Host.Consent, Host.Register, WorldTimeCard, new[] { "tap UTC", "wait 2", "tap 6", "wait 1",
+                "tap Paris", "wait 1", "tap Auto", "tap Off a", "wait 1", "tap Set this city to the watch", "wait 14",
+                "tap Paris", "wait 2", "tap 6", "wait 1", "tap Los Angeles", "wait 1", "tap Set this city to the watch", "wait 8" });
+            var chosen = output.Substring(output.LastIndexOf("$ tap Los Angeles"));
+            Assert.Contains("\"Auto\"", chosen.Substring(0, chosen.IndexOf("\n$ ", 1)));
+            Assert.Equal((190, 2), WatchCity(host, "WT1"));
         }
     }
 }
