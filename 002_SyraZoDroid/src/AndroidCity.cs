@@ -208,9 +208,9 @@ namespace SyraZo.Droid
             var commonTimeMillis = TimeCorrectInfo.Instance.CurrentTimeMillis();
 
             bool dst = false;
-            // With Hide, DST comes from the library rule when one exists; otherwise it falls back
-            // to the Android time-zone database; with neither, DST is off.
-            if (dstSetting == CityConstants.DstSetting.Hide)
+            // With Hide or Auto, DST comes from the library rule when one exists; otherwise it falls
+            // back to the Android time-zone database; with neither, DST is off.
+            if (dstSetting == CityConstants.DstSetting.Hide || dstSetting == CityConstants.DstSetting.Auto)
             {
                 if (DstWatchStateValuesCreator.IsEnableDstRule(cityInfo.CityNo))
                 {
@@ -234,7 +234,7 @@ namespace SyraZo.Droid
             }
             else
             {
-                // Any explicit setting other than On, including Off, forces DST off.
+                // On forces DST on; Off forces it off.
                 dst = dstSetting == CityConstants.DstSetting.On;
             }
 

@@ -90,6 +90,22 @@ namespace EvtaBex.Tests
         }
 
         [Fact]
+        public void AWorldCityWithAutomaticSummerTimeShowsItsSummerOffsetDuringItsSummerAndOffForcesTheStandardOne()
+        {
+            // Sydney's or London's summer: one of them is in it on any day.
+            var (city, summer, standard) = TimeZoneInfo.FindSystemTimeZoneById("Australia/Sydney").IsDaylightSavingTime(DateTime.UtcNow)
+                ? ("Sydney", "\"UTC+11\"\n", "\"UTC+10\"\n") : ("London", "\"UTC+1\"\n", "\"UTC+0\"\n");
+            using var host = new Host();
+            var output = host.Run(Host.Consent, Host.Register, WorldTimeCard, new[] { "tap UTC", "wait 2", "tap 6", "wait 1",
+                "tap " + city, "wait 1", "tap Auto", "tap Off a", "wait 1" });
+            var auto = output.Substring(output.LastIndexOf("$ tap " + city), output.LastIndexOf("$ tap Auto") - output.LastIndexOf("$ tap " + city));
+            Assert.Contains(summer, auto);
+            Assert.Contains("image cmn_icon_dst", auto);
+            Assert.Contains(standard, Host.Last(output));
+            Assert.DoesNotContain("image cmn_icon_dst", Host.Last(output));
+        }
+
+        [Fact]
         public void TimeZoneChangeIsAnAlertInTheForegroundAndANotificationWhileThePickerIsOpen()
         {
             using var host = new Host();
