@@ -157,7 +157,7 @@ namespace Xamarin.Forms.Platform.Android
         public static object Top => Open.LastOrDefault();
 
         // Presses a button of the top dialog: an alert answers true for its accept button, false otherwise;
-        // an action sheet answers the button's text.
+        // an action sheet answers the button's text (null when Back cancels it).
         public static void Answer(string button)
         {
             var top = Open[Open.Count - 1];
@@ -249,9 +249,11 @@ namespace Xamarin.Forms.Platform.Android
 
         Page CurrentPage => (application?.MainPage as IPageContainer<Page>)?.CurrentPage;
 
-        // The top page (modal first) handles Back; if it does not, the activity finishes.
+        // An open alert or action sheet takes Back first and is cancelled (an alert answers false, a sheet null,
+        // as the Android dialog's cancel does); else the top page (modal first) handles it; if it does not, the activity finishes.
         public override void OnBackPressed()
         {
+            if (Dialogs.Top != null) { Dialogs.Answer(null); return; }
             var top = application?.NavigationProxy.ModalStack.LastOrDefault() ?? application?.MainPage;
             if (top != null && top.SendBackButtonPressed()) return;
             base.OnBackPressed();

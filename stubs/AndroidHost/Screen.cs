@@ -95,7 +95,8 @@ namespace AndroidHost
             ((IEntryController)entry).SendCompleted();
         }
 
-        private static void Collect(Element element, List<(Point, Item)> found)
+        // Inside a list row (inRow) nothing is laid out, so a press is looked for from the element up to its row.
+        private static void Collect(Element element, List<(Point, Item)> found, bool inRow = false)
         {
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0))
                 return;
@@ -117,7 +118,7 @@ namespace AndroidHost
                 var at = Position(element);
                 var size = ((VisualElement)element).Bounds.Size;
                 var centre = new Point(at.X + size.Width / 2, at.Y + size.Height / 2);
-                var press = FindPress(HitTest(Application.Current.MainPage, centre) ?? element, centre, out var enabled);
+                var press = FindPress(inRow ? element : HitTest(Application.Current.MainPage, centre) ?? element, centre, out var enabled);
                 found.Add((at, new Item { Element = element, Press = press, Text = text + (press != null && !enabled ? " (disabled)" : "") }));
                 if (element is DordarioCheckbox)
                     return;
@@ -129,7 +130,7 @@ namespace AndroidHost
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
             {
-                Collect(child, found);
+                Collect(child, found, inRow);
             }
         }
 
@@ -141,11 +142,14 @@ namespace AndroidHost
             {
                 var texts = new List<(Point, Item)>();
                 if (cell is ViewCell viewCell && viewCell.View != null)
-                    Collect(viewCell.View, texts);
+                    Collect(viewCell.View, texts, true);
                 else if (cell is TextCell textCell)
                     texts.Add((Point.Zero, new Item { Text = Quote(textCell.Text) }));
-                var label = string.Join(" ", texts.Select(t => t.Item2.Text));
-                found.Add((new Point(origin.X, origin.Y + row++), new Item { Element = cell, Text = "cell " + label, Press = () => list.NotifyRowTapped(group, index, cell) }));
+                var label = string.Join(" ", texts.Where(t => t.Item2.Press == null).Select(t => t.Item2.Text));
+                var at = new Point(origin.X, origin.Y + row++);
+                found.Add((at, new Item { Element = cell, Text = "cell " + label, Press = () => list.NotifyRowTapped(group, index, cell) }));
+                // A control inside the row takes its own tap and gets its own number, listed after the row.
+                found.AddRange(texts.Where(t => t.Item2.Press != null).Select(t => (at, t.Item2)));
             }
             var templated = list.TemplatedItems;
             if (list.IsGroupingEnabled)
@@ -194,7 +198,7 @@ namespace AndroidHost
         // their own coordinates.
         private static Action FindPress(Element element, Point point, out bool enabled)
         {
-            for (var e = element; e != null && !(e is Page); e = e.Parent)
+            for (var e = element; e != null && !(e is Page) && !(e is Cell); e = e.Parent)
             {
                 var visual = e as VisualElement;
                 enabled = visual == null || visual.IsEnabled;

@@ -13,9 +13,12 @@ namespace EvtaBex.Tests
             Assert.Contains("page: PrivacyNoticeAgreementPage", first);
             Assert.Contains("page: ModelSelectPage", Host.Last(first));
 
-            var second = host.Run("wait 3");
+            // Back with the location alert open closes only the alert.
+            var second = host.Run("wait 3", "location off", "wait 1", "back");
             Assert.DoesNotContain("PrivacyPolicyPage", second);
             Assert.Contains("page: ModelSelectPage", Host.Last(second));
+            Assert.DoesNotContain("alert:", Host.Last(second));
+            Assert.DoesNotContain("finish:", second);
         }
     }
 }

@@ -88,5 +88,21 @@ namespace EvtaBex.Tests
             Assert.Contains($"> play sound: file://{music} (volume 800)", Host.Last(output));
             Assert.Contains("alert:  | Find Me | [Ok]", Host.Last(output));
         }
+
+        [Fact]
+        public void CurrentMusicIsDeletedInEditModeAndTheFirstPresetBecomesTheSound()
+        {
+            using var host = new Host();
+            Directory.CreateDirectory(host.Data);
+            File.WriteAllText(Path.Combine(host.Data, "Morning.mp3"), "");
+            File.WriteAllText(Path.Combine(host.Data, "Evening.mp3"), "");
+            string[] toSoundList = { "tap Phone finder settings", "wait 1", "tap Sound list", "wait 1" };
+            // 16 is Morning's delete button, listed after its row.
+            var output = Run(host, toSoundList.Concat(new[] { "tap Music", $"pick {host.Data}/Morning.mp3 {host.Data}/Evening.mp3", "tap Morning", "tap Edit", "tap 16", "tap Done" }).ToArray());
+            Assert.Contains("15. cell \"Morning\"\n16. image cmn_sound_delete_btn", output);
+            var later = host.Run(new[] { "wait 3" }, ToWatchSettings, toSoundList);
+            Assert.Contains("7. image cmn_cell_check\n8. \"Sound 1\"", Host.Last(later));
+            Assert.EndsWith("15. cell \"Evening\"", Host.Last(later));
+        }
     }
 }
