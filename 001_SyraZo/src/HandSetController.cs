@@ -47,6 +47,7 @@ namespace SyraZo {
 		/// </summary>
 		private readonly Stopwatch mMoveHandStopwatch = new Stopwatch();
 		private readonly object mMoveHandStopwatchLock = new object();
+		private object mMoveHandToken;
 		/// <summary>
 		/// The last known standard-position state, reported again by InvokeOnHandAngleUpdated and
 		/// StopMoveHand.
@@ -257,11 +258,13 @@ namespace SyraZo {
 				}
 
 				mMoveHandStopwatch.Start();
+				var token = new object();
+				mMoveHandToken = token;
 				var first = true;
 				StartMainThreadTimer(() => {
 					long ms;
 					lock (mMoveHandStopwatchLock) {
-						if (!mMoveHandStopwatch.IsRunning) {
+						if (!mMoveHandStopwatch.IsRunning || mMoveHandToken != token) {
 							return;
 						}
 						ms = mMoveHandStopwatch.ElapsedMilliseconds;
@@ -306,7 +309,7 @@ namespace SyraZo {
 					first = false;
 				}, () => {
 					lock (mMoveHandStopwatchLock) {
-						return mMoveHandStopwatch.IsRunning;
+						return mMoveHandStopwatch.IsRunning && mMoveHandToken == token;
 					}
 				});
 			}
