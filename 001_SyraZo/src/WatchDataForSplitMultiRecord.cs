@@ -250,9 +250,10 @@ namespace SyraZo
                     continue;
                 }
 
+                var splitList = internalRecord.AllSplitList;
                 internalRecord.StartIndex -= count;
                 internalRecord.LastIndex -= count;
-                foreach (var internalSplit in internalRecord.AllSplitList)
+                foreach (var internalSplit in splitList)
                 {
                     (internalSplit as InternalRecord.InternalSplit).StartIndex -= count;
                 }
