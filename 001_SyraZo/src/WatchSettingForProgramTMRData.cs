@@ -52,7 +52,7 @@ namespace SyraZo
             var timerInfo = new ProgramTimerInfo();
 
             // Bounds check against the full 3-byte record.
-            if (valueOffset + OneTimerByteSize <= bytes.Length)
+            if (TimerFirstOffset <= valueOffset && valueOffset + OneTimerByteSize <= bytes.Length)
             {
                 timerInfo.Beep = (ProgramTimerBeep)bytes[valueOffset + TimerBeepOffset];
                 timerInfo.Minute = (uint)LibraryUtils.ToIntFromBCD(bytes[valueOffset + TimerMinuteOffset]);
@@ -68,7 +68,7 @@ namespace SyraZo
             var valueOffset = GetValueOffset(timerNum);
 
             // Out-of-range timer numbers are ignored silently.
-            if (valueOffset + OneTimerByteSize <= bytes.Length)
+            if (TimerFirstOffset <= valueOffset && valueOffset + OneTimerByteSize <= bytes.Length)
             {
                 bytes[valueOffset + TimerBeepOffset] = (byte)timerInfo.Beep;
                 bytes[valueOffset + TimerMinuteOffset] = LibraryUtils.ToBCDFromInt((int)timerInfo.Minute);
@@ -81,8 +81,7 @@ namespace SyraZo
         private int GetValueOffset(uint timerNum)
         {
             // For example, timer 2 starts at 1 + 1*3 = 4. Timer 0 gives -2, which the callers'
-            // check rejects only because they test the end, not the start; -2 + 3 is 1, which
-            // passes.
+            // check rejects because they test the start as well as the end.
             return TimerFirstOffset + ((int)timerNum - 1) * OneTimerByteSize;
         }
         private const int TimerFirstOffset = 1;
