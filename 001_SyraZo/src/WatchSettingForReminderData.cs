@@ -123,9 +123,9 @@ namespace SyraZo
                     int year = LibraryUtils.ToIntFromBCD(mValue[StartYearOffset]);
                     int month = LibraryUtils.ToIntFromBCD(mValue[StartMonthOffset]);
                     int day = LibraryUtils.ToIntFromBCD(mValue[StartDayOffset]);
-                    // Day is only checked against 31, so 31 February gets past this check and the
-                    // DateTime constructor throws.
-                    if (1 <= month && month <= 12 && 1 <= day && day <= 31)
+                    // Day is checked against the length of that month, so 31 February falls back
+                    // to today below.
+                    if (1 <= month && month <= 12 && 1 <= day && day <= DateTime.DaysInMonth(2000 + year, month))
                     {
                         return new DateTime(2000 + year, month, day);
                     }
@@ -163,7 +163,7 @@ namespace SyraZo
                     int year = LibraryUtils.ToIntFromBCD(mValue[EndYearOffset]);
                     int month = LibraryUtils.ToIntFromBCD(mValue[EndMonthOffset]);
                     int day = LibraryUtils.ToIntFromBCD(mValue[EndDayOffset]);
-                    if (1 <= month && month <= 12 && 1 <= day && day <= 31)
+                    if (1 <= month && month <= 12 && 1 <= day && day <= DateTime.DaysInMonth(2000 + year, month))
                     {
                         return new DateTime(2000 + year, month, day);
                     }
