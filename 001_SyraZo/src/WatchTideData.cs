@@ -169,7 +169,7 @@ namespace SyraZo
                 {
                     // The zone is stored in units of 15 minutes, so a stored 36 reads as 540, nine
                     // hours.
-                    return Value[TimeZoneOffset] * 15;
+                    return (sbyte)Value[TimeZoneOffset] * 15;
                 }
                 else return 0;
             }
@@ -179,7 +179,7 @@ namespace SyraZo
                 {
                     // Dividing truncates to a whole 15-minute step; negative offsets are cast to
                     // byte with their two's-complement bits, and the getter reads them back as
-                    // large positives.
+                    // signed values.
                     Value[TimeZoneOffset] = (byte)(value / 15);
                 }
             }
@@ -283,7 +283,7 @@ namespace SyraZo
             {
                 if (DayOnCalcTideTimeOffset < mValue.Length)
                 {
-                    // The year is little-endian and counts from 2000, so 24 stored means 2024.
+                    // The year is little-endian and stored in full, so 2024 is 0xE8 0x07.
                     var tmpYear = ((mValue[YearOnCalcTideTimeOffset + 1] & 0xFF) << 8) | (mValue[YearOnCalcTideTimeOffset] & 0xFF);
                     var tmpMonth = mValue[MonthOnCalcTideTimeOffset] & 0xFF;
                     var tmpDay = mValue[DayOnCalcTideTimeOffset] & 0xFF;
@@ -291,7 +291,7 @@ namespace SyraZo
                     // in April, still reaches DateTime and throws.
                     if (1 <= tmpYear && 1 <= tmpMonth && tmpMonth <= 12 && 1 <= tmpDay && tmpDay <= 31)
                     {
-                        return new DateTime(2000 + tmpYear, tmpMonth, tmpDay);
+                        return new DateTime(tmpYear, tmpMonth, tmpDay);
                     }
                 }
 
@@ -305,8 +305,7 @@ namespace SyraZo
             {
                 if (DayOnCalcTideTimeOffset < mValue.Length)
                 {
-                    // The full year is written, not the offset from 2000, so the getter would read
-                    // 2024 back as 4024.
+                    // The full year is written, matching what the getter reads.
                     mValue[YearOnCalcTideTimeOffset] = (byte) (value.Year & 0xFF);
                     mValue[YearOnCalcTideTimeOffset + 1] = (byte) ((value.Year >> 8) & 0xFF);
                     mValue[MonthOnCalcTideTimeOffset] = (byte) value.Month;
