@@ -314,10 +314,14 @@ namespace SyraZo.Droid
                     }
                 }
             }
-            // Runs after the identity check, so a Disconnected from any device clears the tracked
-            // watch, and a live state creates one when none is tracked.
+            // Runs after the identity check, so a Disconnected from the tracked device clears the
+            // tracked watch, and a live state creates one when none is tracked.
             if (state == NativeConnectionState.Disconnected)
-                this.mConnectingWatch = null;
+            {
+                if (mConnectingWatch != null &&
+                    mConnectingWatch.Identifier.Equals(ServiceWrapper.GetIdentifier(nativeArgs.MDevice)))
+                    this.mConnectingWatch = null;
+            }
             else if (mConnectingWatch == null)
             {
                 mConnectingWatch = new AndroidConnectingWatch(nativeArgs.MDevice);
