@@ -43,8 +43,8 @@ namespace SyraZo.Droid
             {
                 var watchInfo = WatchInfo;
                 watchInfo.Name = value;
-                // Saves a freshly fetched WatchInfo, not the instance whose Name was just changed.
-                mServiceWrapper.Service.SaveWatchInfo(WatchInfo);
+                // Saves the instance whose Name was just changed.
+                mServiceWrapper.Service.SaveWatchInfo(watchInfo);
             }
         }
 
