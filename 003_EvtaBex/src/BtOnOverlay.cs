@@ -133,9 +133,9 @@ namespace EvtaBex
             // taken off.
             double maxHeight = HeightRequest - (TopMargin() + DordarioViewConstants.NAVIGATION_BAR_HEIGHT) - 38;
 
-            // The rows are built off the calling thread, while the sizing and animation below
+            // The rows are built on the main thread, while the sizing and animation below
             // continue after the await.
-            await Task.Run(() =>
+            await Device.InvokeOnMainThreadAsync(() =>
             {
                 mConnectWatchList.Children.Clear();
                 mConnectWatchList.Children.Add(new DordarioSeparator());
@@ -249,7 +249,7 @@ namespace EvtaBex
 
         private async Task ShowLayoutAnimation(AbsoluteLayout aLayout)
         {
-            await Task.Run(() =>
+            await Device.InvokeOnMainThreadAsync(() =>
             {
                 if (aLayout != null)
                 {
@@ -279,7 +279,7 @@ namespace EvtaBex
 
         private async Task HideLayoutAnimation(AbsoluteLayout aLayout)
         {
-            await Task.Run(() =>
+            await Device.InvokeOnMainThreadAsync(() =>
             {
                 if (aLayout != null)
                 {
