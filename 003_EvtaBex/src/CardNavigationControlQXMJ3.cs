@@ -321,11 +321,11 @@ namespace EvtaBex {
         }
 
         /// <summary>
-        /// The watch view is offset from the default card's bounds. This assumes its layout bounds
-        /// equal CardItems[DefaultCardIndex].WatchBounds, while InitializeLayout uses CardItems[1].
+        /// The watch view is offset from card 1's bounds, matching the layout bounds
+        /// InitializeLayout sets from CardItems[1].
         /// </summary>
         public override void UpdateWatchPosition() {
-            Rectangle watchRect = CardItems[(int)DefaultCardIndex].WatchBounds;
+            Rectangle watchRect = CardItems[1].WatchBounds;
             Rectangle rect2 = CardItems[(int)CardIndex].WatchBounds;
             WatchView.TranslationX = rect2.X - watchRect.X;
             WatchView.TranslationY = rect2.Y - watchRect.Y;
@@ -700,7 +700,7 @@ namespace EvtaBex {
             }
 
             public bool IsBackgroundView(Guid aId) {
-                return (aId == mBgTopView.Id || aId == mBgEnvViewContainer.Id || aId == mBgWaveView.Id);
+                return (aId == Id || aId == mBgTopView.Id || aId == mBgEnvViewContainer.Id || aId == mBgWaveView.Id);
             }
 
             internal void AddEnvironmentalBackgroundSwitchAnimation(GarrezoAppPage aOwner, IWatchProvider aWatchProvider, Animation anim, uint duration) {
@@ -719,14 +719,15 @@ namespace EvtaBex {
                 if (bgEnvViewIndex == -1) {
                     return;
                 }
-                mBgEnvFilenameForSwitching = CardNavigationControl.GetEnvironmentalBackgroundFilename(aWatchProvider.GetWatch());
-                if (mBgEnvFilenameForSwitching == mBgEnvFilename) {
+                string bgEnvFilename = CardNavigationControl.GetEnvironmentalBackgroundFilename(aWatchProvider.GetWatch());
+                if (bgEnvFilename == mBgEnvFilename) {
                     return;
                 }
 
                 // Completes any switch still in progress first, so that at most one incoming image
                 // exists at a time.
                 ReplaceBgEnvView();
+                mBgEnvFilenameForSwitching = bgEnvFilename;
 
                 mBgEnvViewForSwitching = new DordarioImage {
                     Aspect = Aspect.AspectFill,
