@@ -281,8 +281,9 @@ namespace EvtaBex
 					{
 						DordarioLabel label = Tabs[i];
 						// CardIndex is read on each frame, so whichever card is current at that
-						// moment gets the colour moving toward focus.
-						label.TextColor = (i == CardIndex) ? colorB : colorA;
+						// moment gets the colour moving toward focus; only the previous tab fades
+						// out, and the others stay unfocused.
+						label.TextColor = (i == CardIndex) ? colorB : ((i == aPrevCardIndex) ? colorA : UNFOCUS_COLOR);
 					}
 				},
 				0.0, 1.0, Easing.Linear);
@@ -346,8 +347,9 @@ namespace EvtaBex
 
 		public override void UpdateWatchPosition()
 		{
-			// The translation is measured from the default card's watch bounds.
-			Rectangle defaultWatchRect = CardItems[(int)DefaultCardIndex].WatchBounds;
+			// The translation is measured from card 1's watch bounds, where InitializeLayout lays
+			// the watch out.
+			Rectangle defaultWatchRect = CardItems[1].WatchBounds;
 			Rectangle currentWatchRect = CardItems[(int)CardIndex].WatchBounds;
 			this.WatchView.TranslationX = currentWatchRect.X - defaultWatchRect.X;
 			this.WatchView.TranslationY = currentWatchRect.Y - defaultWatchRect.Y;
@@ -380,7 +382,7 @@ namespace EvtaBex
 			// Clamps the index to the valid card range.
 			uint tempIndex = Math.Max(0, Math.Min(index, (uint)(CardItems.Count - 1)));
 			uint prev = CardIndex;
-			CardIndex = index;
+			CardIndex = tempIndex;
 			if (force)
 			{
 				CardItem nextCard = CardItems[(int)CardIndex];
@@ -745,7 +747,7 @@ namespace EvtaBex
 			}
 			public bool IsBackgroundView(Guid aId)
 			{
-				return aId == mBgTopView.Id || aId == mBgEnvViewContainer.Id || aId == mBgWaveView.Id;
+				return aId == Id || aId == mBgTopView.Id || aId == mBgEnvViewContainer.Id || aId == mBgWaveView.Id;
 			}
 			internal void AddEnvironmentalBackgroundSwitchAnimation(GarrezoAppPage aOwner, IWatchProvider aWatchProvider, Animation anim, uint duration)
 			{
@@ -756,14 +758,15 @@ namespace EvtaBex
 					int i = mBgEnvViewContainer.Children.IndexOf(mBgEnvView);
 					if (i != -1)
 					{
-						mBgEnvFilenameForSwitching = CardNavigationControl.GetEnvironmentalBackgroundFilename(aWatchProvider.GetWatch());
+						string filename = CardNavigationControl.GetEnvironmentalBackgroundFilename(aWatchProvider.GetWatch());
 						// No cross-fade is made if the watch still maps to the same background
 						// file.
-						if (mBgEnvFilenameForSwitching != mBgEnvFilename)
+						if (filename != mBgEnvFilename)
 						{
 							// Finishes any earlier switch first, so only one incoming image exists
 							// at a time.
 							ReplaceBgEnvView();
+							mBgEnvFilenameForSwitching = filename;
 							mBgEnvViewForSwitching = new DordarioImage { Aspect = Aspect.AspectFill, Opacity = 0, Source = mBgEnvFilenameForSwitching };
 							AbsoluteLayout.SetLayoutBounds(mBgEnvViewForSwitching, mBgEnvView.Bounds);
 							// The new image goes at index 0, under the current one, and fades in
