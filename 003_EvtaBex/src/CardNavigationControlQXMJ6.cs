@@ -277,8 +277,8 @@ namespace EvtaBex
 				{
 					DordarioLabel label = Tabs[i];
 					// CardIndex is already the new index at this point. Only that tab fades in,
-					// and every other tab fades toward unfocused.
-					label.TextColor = (i == CardIndex) ? aFocusColorTabTextAppliedColor : aUnfocusColorTabTextAppliedColor;
+					// the previous tab fades toward unfocused, and the others stay unfocused.
+					label.TextColor = (i == CardIndex) ? aFocusColorTabTextAppliedColor : ((i == aPrevCardIndex) ? aUnfocusColorTabTextAppliedColor : UNFOCUS_COLOR);
 				}
 
 			}, 0, 1, Easing.Linear, null, null);
@@ -336,10 +336,9 @@ namespace EvtaBex
 
 		public override void UpdateWatchPosition()
 		{
-			// Watch translation is measured from the default card's bounds. This matches the
-			// layout base only while DefaultCardIndex is 1, because InitializeLayout lays the
-			// watch out at card 1.
-			Rectangle currentWatchRect = CardItems[(int)DefaultCardIndex].WatchBounds;
+			// Watch translation is measured from card 1's bounds, because InitializeLayout lays
+			// the watch out at card 1.
+			Rectangle currentWatchRect = CardItems[1].WatchBounds;
 			Rectangle nextWatchRect = CardItems[(int)CardIndex].WatchBounds;
 			WatchView.TranslationX = nextWatchRect.X - currentWatchRect.X;
 			WatchView.TranslationY = nextWatchRect.Y - currentWatchRect.Y;
@@ -764,7 +763,7 @@ namespace EvtaBex
 			public bool IsBackgroundView(Guid aId)
 			{
 				// 面倒だけど、例えば上二つのビューの親に一つ挟むなりして、ここが増殖しないようにしておく
-				return (aId == mBgTopView.Id || aId == mBgEnvViewContainer.Id || aId == mBgWaveView.Id);
+				return (aId == Id || aId == mBgTopView.Id || aId == mBgEnvViewContainer.Id || aId == mBgWaveView.Id);
 			}
 
 			internal void AddEnvironmentalBackgroundSwitchAnimation(GarrezoAppPage aOwner, IWatchProvider aWatchProvider, Animation anim, uint duration)
@@ -779,14 +778,15 @@ namespace EvtaBex
 					// from, so no switch is made.
 					if (index != -1)
 					{
-						mBgEnvFilenameForSwitching = CardNavigationControl.GetEnvironmentalBackgroundFilename(aWatchProvider.GetWatch());
+						string nextFilename = CardNavigationControl.GetEnvironmentalBackgroundFilename(aWatchProvider.GetWatch());
 						// An unchanged filename adds no animation, so repeated state updates do
 						// not flicker.
-						if (mBgEnvFilenameForSwitching != mBgEnvFilename)
+						if (nextFilename != mBgEnvFilename)
 						{
 							// Any earlier switch that is still pending is finished first, so at
 							// most one incoming image exists at a time.
 							ReplaceBgEnvView();
+							mBgEnvFilenameForSwitching = nextFilename;
 
 							mBgEnvViewForSwitching = new DordarioImage()
 							{
