@@ -76,7 +76,7 @@ namespace EvtaBex
             {
                 // The env container is checked instead of the image inside it because the env
                 // image view is replaced on each fade.
-                return (aId == mBgTopView.Id) || (aId == mBgEnvViewContainer.Id) || (aId == mBgWaveView.Id);
+                return (aId == Id) || (aId == mBgTopView.Id) || (aId == mBgEnvViewContainer.Id) || (aId == mBgWaveView.Id);
             }
 
             /// <summary>
@@ -94,14 +94,15 @@ namespace EvtaBex
                         int index = mBgEnvViewContainer.Children.IndexOf(mBgEnvView);
                         if (-1 != index)
                         {
-                            mBgEnvFilenameForSwitching = GetEnvironmentalBackgroundFilename(aWatchProvider.GetWatch());
+                            var filename = GetEnvironmentalBackgroundFilename(aWatchProvider.GetWatch());
 
                             // No fade when the picture is unchanged, so an ordinary switch does
                             // not add or remove views.
-                            if (mBgEnvFilenameForSwitching != mBgEnvFilename)
+                            if (filename != mBgEnvFilename)
                             {
                                 // 余計な残骸があれば消す
                                 ReplaceBgEnvView();
+                                mBgEnvFilenameForSwitching = filename;
 
                                 // ビューを作る
                                 mBgEnvViewForSwitching = new DordarioImage() { Aspect = Aspect.AspectFill };
@@ -765,7 +766,7 @@ namespace EvtaBex
 
         public override void UpdateWatchPosition()
         {
-            var dwatchRect = CardItems[(int)DefaultCardIndex].WatchBounds;
+            var dwatchRect = CardItems[1].WatchBounds;
             var nwatchRect = CardItems[(int)CardIndex].WatchBounds;
             WatchView.TranslationX = nwatchRect.X - dwatchRect.X;
             WatchView.TranslationY = nwatchRect.Y - dwatchRect.Y;
