@@ -307,7 +307,8 @@ namespace EvtaBex
                 for(int i = 0; i < Tabs.Count; i++)
                 {
                     var tab = Tabs[i];
-                    tab.TextColor = (i == CardIndex ? color1 : color0);
+                    // Only the previous tab fades out; the others stay unfocused.
+                    tab.TextColor = (i == CardIndex ? color1 : (i == aPrevCardIndex ? color0 : UNFOCUS_COLOR));
                 }
                 
             }, 0, 1, Easing.Linear);
@@ -383,10 +384,9 @@ namespace EvtaBex
         //--------------------------------------
         public override void UpdateWatchPosition()
         {
-            // Card 1's bounds are where the watch view is laid out, not the default card's. The
-            // translation here is measured from the default card, so a default index other than 1
-            // places the watch differently.
-            var prevWatchBounds = CardItems[(int)DefaultCardIndex].WatchBounds;
+            // Card 1's bounds are where the watch view is laid out, not the default card's, so the
+            // translation here is measured from that same rect.
+            var prevWatchBounds = CardItems[1].WatchBounds;
             var nextWatchBounds = CardItems[(int)CardIndex].WatchBounds;
 
             WatchView.TranslationX = nextWatchBounds.X - prevWatchBounds.X;
@@ -921,7 +921,8 @@ namespace EvtaBex
             //--------------------------------------
             public bool IsBackgroundView(Guid aId)
             {
-                return aId == mBgTopView.Id ||
+                return aId == Id ||
+                    aId == mBgTopView.Id ||
                     aId == mBgEnvViewContainer.Id ||
                     aId == mBgWaveView.Id;
             }
@@ -940,13 +941,14 @@ namespace EvtaBex
                     var idx = mBgEnvViewContainer.Children.IndexOf(mBgEnvView);
                     if (idx != -1)
                     {
-                        mBgEnvFilenameForSwitching = CardNavigationControl.GetEnvironmentalBackgroundFilename(aWatchProvider.GetWatch());
+                        var filename = CardNavigationControl.GetEnvironmentalBackgroundFilename(aWatchProvider.GetWatch());
                         // Nothing is added when the watch's environment file has not changed.
-                        if (mBgEnvFilenameForSwitching != mBgEnvFilename)
+                        if (filename != mBgEnvFilename)
                         {
                             // Any switch still in progress is completed first, so at most one
                             // incoming image exists at a time.
                             ReplaceBgEnvView();
+                            mBgEnvFilenameForSwitching = filename;
 
                             mBgEnvViewForSwitching = new DordarioImage()
                             {
