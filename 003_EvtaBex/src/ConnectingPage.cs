@@ -229,11 +229,6 @@ namespace EvtaBex
                 mAirDataCancelButton.IsEnabled = false;
             };
 
-            // This is the second time updatingLabel is added to mLayoutAirData.
-            AbsoluteLayout.SetLayoutFlags( updatingLabel, AbsoluteLayoutFlags.XProportional );
-            AbsoluteLayout.SetLayoutBounds( updatingLabel, new Rectangle( 0.5, 63, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize ) );
-            mLayoutAirData.Children.Add( updatingLabel );
-
             return new AbsoluteLayout
             {
                 BackgroundColor = theme.GetBackgroundColor(AppTheme.COLOR_BACKGROUND_OVERLAY),
