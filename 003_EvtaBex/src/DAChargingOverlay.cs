@@ -35,9 +35,9 @@ namespace EvtaBex
 
         #region [ val ]
         /// <summary>
-        /// Shared by the close icon and the hardware back button, so only the first of them starts
-        /// the hide animation. It is never reset, so every later tap or back press on this instance
-        /// does nothing.
+        /// Shared by the close icon, the OK, Next and Close buttons and the hardware back button, so
+        /// only the first of them starts the hide animation. It is never reset, so every later tap or
+        /// back press on this instance does nothing.
         /// </summary>
         private int tapCount = 0;
         private ScrollView mScrollView = null;
@@ -374,7 +374,7 @@ namespace EvtaBex
                 FontSize = 14,
                 Spacing = 0
             };
-            mBtnOK.Clicked += (sender, e) => BackButtonPressed(this, new EventArgs());
+            mBtnOK.Clicked += (sender, e) => { if (++tapCount == 1) BackButtonPressed(this, new EventArgs()); };
             var mBtnOK_baseLine = new BoxView();
             var scrollLayout = new RelativeLayout();
             scrollLayout.Children.Add(label,
@@ -533,11 +533,14 @@ namespace EvtaBex
             mBtnNext.Children.Add(nextLabel);
             mBtnNext.Clicked += (sender, e) =>
             {
+                if (++tapCount != 1) {
+                    return;
+                }
                 // Records the path before the animation. Hide subscribers read ClickedNext only
                 // after the animation finishes.
                 mClickedNext = mFlag2 ? 2 : 1;
-                // State 0 runs ExecOk before the hide event. It does not go through tapCount, so
-                // it can still fire after a back press has started closing.
+                // State 0 runs ExecOk before the hide event. It shares tapCount with the close
+                // paths, so only the first of them closes the popup.
                 HideLayoutAnimation(mLayout, 0);
             };
 
@@ -552,7 +555,7 @@ namespace EvtaBex
                 FontSize = 14,
                 Spacing = 0
             };
-            mBtnClose.Clicked += (sender, e) => BackButtonPressed(this, new EventArgs());
+            mBtnClose.Clicked += (sender, e) => { if (++tapCount == 1) BackButtonPressed(this, new EventArgs()); };
             var mBtnClose_baseLine = new BoxView();
 
             var scrollLayout = new RelativeLayout();

@@ -213,6 +213,10 @@ namespace EvtaBex
 
 			mLine.Clicked += (sender, e) =>
 			{
+				if (++tapCount != 1)
+				{
+					return;
+				}
 				// Set this before the hide starts so ClickedNext already reads 1 when the OK path
 				// raises the hide event.
 				mClickedNext = 1;
@@ -238,7 +242,11 @@ namespace EvtaBex
 
 			mBtnOK.Clicked += (sender, e) =>
 			{
-				BackButtonPressed(this, new EventArgs());
+				tapCount++;
+				if (tapCount == 1)
+				{
+					BackButtonPressed(this, new EventArgs());
+				}
 			};
 
 			BoxView blackView = new BoxView();
@@ -372,8 +380,8 @@ namespace EvtaBex
 			TapGestureRecognizer overlayRecognizer = new TapGestureRecognizer { AutomationId = "ATRecognizer_Close" };
 			overlayRecognizer.Tapped += (sender, e) =>
 			{
-				// tapCount is shared with SendBackButtonPressed, so only the first of a close tap
-				// or a hardware back starts the hide. Later taps do nothing.
+				// tapCount is shared with SendBackButtonPressed and the OK and adjust buttons, so only
+				// the first of them starts the hide. Later taps do nothing.
 				tapCount++;
 				if (tapCount == 1)
 				{
