@@ -358,7 +358,9 @@ namespace EvtaBex
             };
             mBtnOK.Clicked += (sender, e) =>
             {
-                BackButtonPressed(this, new EventArgs());
+                tapCount++;
+                if (tapCount == 1)
+                    BackButtonPressed(this, new EventArgs());
             };
 
             BoxView tBlackLine = new BoxView();
