@@ -335,6 +335,7 @@ namespace EvtaBex {
         protected override void OnDisappearingStarted() {
             if (mAirDataManager != null) {
                 mAirDataManager.OnDataUpdated -= OnCityDataUpdated;
+                mAirDataManager.OnDataUpdated -= Data_OnSoftwareUpdatedResponse;
             }
             // Remove overlay
             if (mLoadingOverlay != null) {
