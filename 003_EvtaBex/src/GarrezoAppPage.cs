@@ -121,12 +121,15 @@ namespace EvtaBex
         {
             // This runs when the popup's hide completes, and it detaches every handler so the
             // popup instance no longer points back at this page.
-            mBtOffPopup.ShowEvent = null;
-            mBtOffPopup.HideEvent = null;
-            mBtOffPopup.OnOK -= BtOffPopup_OnOK;
-            mBtOffPopup.OnCancel -= BtOffPopup_OnCancel;
-            mBtOffPopup.OnErased -= BtOffPopup_OnErased;
-            mBtOffPopup = null;
+            if (mBtOffPopup != null)
+            {
+                mBtOffPopup.ShowEvent = null;
+                mBtOffPopup.HideEvent = null;
+                mBtOffPopup.OnOK -= BtOffPopup_OnOK;
+                mBtOffPopup.OnCancel -= BtOffPopup_OnCancel;
+                mBtOffPopup.OnErased -= BtOffPopup_OnErased;
+                mBtOffPopup = null;
+            }
         }
         private void BtOffPopup_OnOK(object sender, EventArgs e)
         {
@@ -146,9 +149,14 @@ namespace EvtaBex
         {
             if (mBtOffPopup != null)
             {
+                mBtOffPopup.ShowEvent = null;
+                mBtOffPopup.HideEvent = null;
+                mBtOffPopup.OnOK -= BtOffPopup_OnOK;
+                mBtOffPopup.OnCancel -= BtOffPopup_OnCancel;
+                mBtOffPopup.OnErased -= BtOffPopup_OnErased;
                 Navigation.HideOverlay(mBtOffPopup);
-                // The field is cleared right away, before the popup's HideEvent runs. When
-                // BtOffPopupHideEvent later reads the field, it finds it null.
+                // The handlers are detached before hiding, so the field is cleared right away and
+                // BtOffPopupHideEvent does not run for this popup.
                 mBtOffPopup = null;
             }
         }
