@@ -865,7 +865,10 @@ namespace EvtaBex
 					break;
                 case WinType.NoTitleAndLinkNextPadding:
                     // Detailが吹き出しより大きい場合は、Detailの幅を減らす。
-                    detail_width = GetWidth();
+                    detail_width = GetLabelWidth(this.mDetail)
+                        + GetMarginWidth(mDetail)
+                        + ARROW_WIDTH				// 遷移リンクの矢印幅と、描画調整用付加
+                        + this.mImage.Margin.Right;
                     if (detail_width > balloon_width)
                     {
                         // この場合、Detail領域は、指定した吹き出し幅-2マージンn-リンク矢印幅
