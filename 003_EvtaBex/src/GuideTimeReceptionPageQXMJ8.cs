@@ -253,9 +253,9 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutBounds( lblDisconnect, new Rectangle( screenPosMaru4.X, screenPosMaru4.Y, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize ) );
 
 			double bottomMargin = 30;
-			// The content height runs to the top of the last balloon plus 30. height3 is never
-			// added, so the phone-finder balloon's own height is not counted here.
-			double allDetailViewHeight = y + bottomMargin;
+			// The content height runs to the bottom of the last balloon plus 30, so the
+			// phone-finder balloon's own height is counted here.
+			double allDetailViewHeight = y + height3 + bottomMargin;
 			mGuideContentLayout.HeightRequest = allDetailViewHeight;
 
 			// The dictionary is cleared after a single layout pass, so calling LayoutLabels a
