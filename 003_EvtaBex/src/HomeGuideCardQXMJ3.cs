@@ -129,9 +129,9 @@ namespace EvtaBex
 
 			var analytics = AdobeAnalytics.AdobeMobileAnalytics.Instance;
 			var contextData = new Dictionary<string, string>();
-			// Watch is read here without the null check used above, so a null watch throws at this
-			// line.
-			contextData.Add("app_watch_model", Watch.ModelName);
+			// Watch is read here with a null check as above, so a null watch reports an empty
+			// model.
+			contextData.Add("app_watch_model", Watch?.ModelName ?? "");
 			analytics.TrackState(AdobeAnalytics.AdobeTrackState.HomeGuide, contextData);
 		}
 
