@@ -163,8 +163,8 @@ namespace EvtaBex
             // AnalyticsData
             var analytics = AdobeMobileAnalytics.Instance;
             Dictionary<string, string> optionData = new Dictionary<string, string>();
-            // Watch is dereferenced without a null check here, unlike the name lookup above.
-            optionData.Add("app_watch_model", Watch.ModelName);
+            // As in the name lookup above, an empty value is used when there is no watch.
+            optionData.Add("app_watch_model", Watch?.ModelName ?? "");
             analytics.TrackState(AdobeTrackState.HomeGuide, optionData);
         }
 
