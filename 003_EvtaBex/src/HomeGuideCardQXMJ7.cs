@@ -213,8 +213,8 @@ namespace EvtaBex
             AdobeAnalytics.AdobeMobileAnalytics adbMobile
                 = AdobeAnalytics.AdobeMobileAnalytics.Instance;
             Dictionary<string, string> contextData = new Dictionary<string, string>();
-            // Watch is dereferenced here with no null check, unlike the watch-name block above.
-            contextData.Add("app_watch_model", Watch.ModelName);
+            // With no watch an empty model is sent, as the watch-name block above allows for.
+            contextData.Add("app_watch_model", Watch?.ModelName ?? "");
             adbMobile.TrackState(AdobeAnalytics.AdobeTrackState.GuideTop, contextData);
             #endregion
         }
