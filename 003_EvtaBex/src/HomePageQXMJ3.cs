@@ -78,7 +78,7 @@ namespace EvtaBex
 
 			if (Device.RuntimePlatform == Device.Android)
 			{
-				var envFilename =  CardNavigationControl.GetEnvironmentalBackgroundFilename(Watch);
+				var envFilename =  CardNavigationControl.GetEnvironmentalBackgroundFilename(GetWatch());
 				Navigation.StatusBarBackgroundColor = CardNavigationControl.GetEnvironmentalBackgroundStatusBarColor(envFilename);
                 StatusBarBackgroundVisible = true;
             }
@@ -168,7 +168,12 @@ namespace EvtaBex
 
 		protected override void OnAppearingAnimationAborted()
 		{
-			if (mAppearingAnimation != null)
+			if (mAppearingAnimation != null && !(CardNavigation.CurrentCard is HomeStatusCardQXMJ3))
+			{
+				OnConnectedAnimationAborted();
+				CardNavigation.StartClockUpdater();
+			}
+			else if (mAppearingAnimation != null)
 			{
 				mAppearingAnimation = null;
 				mHomeStatusCard.OnAppearingAnimationAborted();
