@@ -81,7 +81,7 @@ namespace EvtaBex
 
             if (Device.RuntimePlatform == Device.Android)
             {
-                string background = CardNavigationControl.GetEnvironmentalBackgroundFilename(Watch);
+                string background = CardNavigationControl.GetEnvironmentalBackgroundFilename(GetWatch());
                 Navigation.StatusBarBackgroundColor = CardNavigationControl.GetEnvironmentalBackgroundStatusBarColor(background);
                 StatusBarBackgroundVisible = true;
             }
@@ -187,6 +187,13 @@ namespace EvtaBex
         {
             if (mAppearingAnimation != null)
             {
+                if (!(CardNavigation.CurrentCard is HomeStatusCardQXMJ5))
+                {
+                    OnConnectedAnimationAborted();
+                    CardNavigation.StartClockUpdater();
+                    return;
+                }
+
                 mAppearingAnimation = null;
 
                 mHomeStatusCard.OnAppearingAnimationAborted();
