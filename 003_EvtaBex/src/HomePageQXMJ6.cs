@@ -115,7 +115,7 @@ namespace EvtaBex {
 			{
 				// Android only: the status bar is tinted to match the environmental background and
 				// restored in OnDisappearingStarted.
-				var envBgFilename = CardNavigationControl.GetEnvironmentalBackgroundFilename(Watch);
+				var envBgFilename = CardNavigationControl.GetEnvironmentalBackgroundFilename(GetWatch());
 				this.Navigation.StatusBarBackgroundColor = CardNavigationControl.GetEnvironmentalBackgroundStatusBarColor(envBgFilename);
 				this.StatusBarBackgroundVisible = true;
 			}
@@ -201,6 +201,11 @@ namespace EvtaBex {
 			// Acts only if an animation is pending, so a second abort cannot re-enable input
 			// twice.
 			if (mAppearingAnimation != null) {
+				if (!(CardNavigation.CurrentCard is HomeStatusCardQXMJ6)) {
+					OnConnectedAnimationAborted();
+					CardNavigation.StartClockUpdater();
+					return;
+				}
 				mAppearingAnimation = null;
 				mHomeStatusCard.OnAppearingAnimationAborted();
 				Navigation.IsUserInteractionEnable = true;
