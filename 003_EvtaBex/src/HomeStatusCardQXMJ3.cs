@@ -375,6 +375,9 @@ namespace EvtaBex
             // disposed card.
             mOwner.OnBatteryAnimation -= HomePage_OnBatteryAnimation;
 
+            // OnConnectionStateUpdatedイベント登録解除
+            mBLEManager.OnConnectionStateUpdated -= OnConnectionStateUpdated;
+
             base.DisposeItem();
         }
 
