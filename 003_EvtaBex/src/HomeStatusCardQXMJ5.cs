@@ -476,6 +476,7 @@ namespace EvtaBex
             // The owner's battery fade stops targeting the meter before the base class tears the
             // item down.
             mOwner.OnBatteryAnimation -= HomePage_OnBatteryAnimation;
+            mBLEManager.OnConnectionStateUpdated -= new EventHandler<SyraZo.Native.ConnectionStateUpdateEventArgs>(OnConnectionStateUpdated);
 
             base.DisposeItem();
         }
