@@ -464,6 +464,7 @@ namespace EvtaBex
 
             // Detaches from the owner page, which outlives this card.
             mOwner.OnBatteryAnimation -= HomePage_OnBatteryAnimation;
+            mBLEManager.OnConnectionStateUpdated -= OnConnectionStateUpdated;
 
             base.DisposeItem();
         }
