@@ -354,6 +354,7 @@ namespace EvtaBex
             // The owner's battery event is detached here so that the handler does not touch the
             // meter after it is set to null.
             mOwner.OnBatteryAnimation -= HomePage_OnBatteryAnimation;
+            mBLEManager.OnConnectionStateUpdated -= OnConnectionStateUpdated;
 
             base.DisposeItem();
         }
