@@ -129,8 +129,8 @@ namespace EvtaBex
             PageShowAnimDuration = PAGE_SHOW_ANIM_DURATION;
             PageHideAnimDuration = PAGE_HIDE_ANIM_DURATION;
 
-            // This subscription to the singleton is removed only in the finalizer, and only after
-            // the card becomes unreachable.
+            // This subscription to the singleton is removed in DisposeItem, and again in the
+            // finalizer.
             mBLEManager.OnConnectionStateUpdated += OnConnectionStateUpdated;
 
             // aOwner must be a HomePageQXMJ8; any other HomePage leaves mOwner null, and the next
@@ -429,6 +429,7 @@ namespace EvtaBex
             mUpdateVersionLabel = null;
 
             mOwner.OnBatteryAnimation -= HomePage_OnBatteryAnimation;
+            mBLEManager.OnConnectionStateUpdated -= OnConnectionStateUpdated;
 
             base.DisposeItem();
         }
