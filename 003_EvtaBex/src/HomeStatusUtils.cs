@@ -358,7 +358,7 @@ namespace EvtaBex
                             // The last entry is never plotted here; each plotted point is followed
                             // by subtracting that day's adjustment, so the line descends from the
                             // total as it walks older.
-                            for (int i = 0; i < statusList.Count - 1; i++)
+                            for (int i = 0; i < useCount - 1; i++)
                             {
                                 if (0 == (i % skip_num))
                                 { // 描画を間引く条件
