@@ -574,10 +574,11 @@ namespace EvtaBex
             }
             AdobeAnalytics.AdobeMobileAnalytics analytics = 
                 AdobeAnalytics.AdobeMobileAnalytics.Instance;
-            analytics.ActionStartWorldTimeSetting(htCity.CityName, wtCity.CityName);
+            if (htCity != null && wtCity != null)
+                analytics.ActionStartWorldTimeSetting(htCity.CityName, wtCity.CityName);
                        
             // Settings open only outside swap mode and with a connected watch. The analytics call
-            // above runs first in every case.
+            // above runs first whenever the watch supplies both cities.
             if (IsInSwapCity == false && this.Watch is SyraZo.ConnectingWatch)
                 CardNavigation.Owner.Navigation.Push(new WorldtimePage(), 
                                                       AppModel.CreatePlainBackgroundView());
@@ -603,7 +604,8 @@ namespace EvtaBex
             }
             AdobeAnalytics.AdobeMobileAnalytics analytics = 
                 AdobeAnalytics.AdobeMobileAnalytics.Instance;
-            analytics.ActionStartWorldTimeSwitching(htCity.CityName, wtCity.CityName);
+            if (htCity != null && wtCity != null)
+                analytics.ActionStartWorldTimeSwitching(htCity.CityName, wtCity.CityName);
             ConnectingWatch watch2 = mWatchProvider.GetWatch() as ConnectingWatch;
             if (watch2 != null)
             {
@@ -656,6 +658,14 @@ namespace EvtaBex
                     {
                         CardNavigation.Owner.Navigation.HideOverlay(mOverlay);
                         mOverlay = null;
+                        // A failed write swaps the pair back, so the finish shows the cities
+                        // unchanged.
+                        if (!success)
+                        {
+                            City city = mWtCityForSwap;
+                            mWtCityForSwap = mHtCityForSwap;
+                            mHtCityForSwap = city;
+                        }
 
                         ExecuteSwapHtWtFinishAnimation();
                     }, success);
@@ -666,8 +676,11 @@ namespace EvtaBex
                 if (e.Result == SyraZo.WatchConstants.GattResult.Success)
                 {
                     System.Collections.Generic.Dictionary<string, string> dic = new System.Collections.Generic.Dictionary<string, string>();
-                    dic.Add("after_ht_city", watch.HTCity.CityName);
-                    dic.Add("after_wt_city", watch.WTCity.CityName);
+                    if (watch != null)
+                    {
+                        dic.Add("after_ht_city", watch.HTCity.CityName);
+                        dic.Add("after_wt_city", watch.WTCity.CityName);
+                    }
                     analytics.ActionSuccessBLECommunication(null);
                     analytics.TrackState(AdobeAnalytics.AdobeTrackState.WorldTimeSwitching, dic);
                 }
@@ -719,7 +732,8 @@ namespace EvtaBex
             mWtInfoView.CityNameLabel.TranslationX = 0;
             mWtInfoView.DateView.TranslationX = 0;
             mWtInfoView.ClockView.TranslationX = 0;
-            // Each info view now shows the other city, matching what was written to the watch.
+            // Each info view now shows the other city, matching what was written to the watch. A
+            // failed write has swapped the pair back, so each view keeps its city.
             mWtInfoView.SetCity(mHtCityForSwap);
             mHtInfoView.CityNameLabel.TranslationX = 0;
             mHtInfoView.DateView.TranslationX = 0;
@@ -825,15 +839,28 @@ namespace EvtaBex
             {
                 Stopwatch sw = new Stopwatch();
                 sw.Start();
-                string filepath = await captureTask;
+                string filepath = null;
+                try
+                {
+                    filepath = await captureTask;
+                }
+                catch (Exception)
+                {
+                    filepath = null;
+                }
                 // A short extra wait after the capture, before the UI work is posted back to the
                 // main thread.
                 await Task.Delay(100);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    // If the capture yields no file, nothing is animated. User interaction then
-                    // stays disabled from the start of this method.
+                    // If the capture yields no file, nothing is animated. The views are restored
+                    // at once and user interaction is enabled again.
+                    if (filepath == null)
+                    {
+                        RevertViewsAfterSwapAnimation();
+                        CardNavigation.Owner.IsUserInteractionEnable = true;
+                    }
                     if (filepath != null)
                     {
                         sw.Stop();
