@@ -581,9 +581,11 @@ namespace EvtaBex
                 }
             }
             AdobeMobileAnalytics analytics = AdobeMobileAnalytics.Instance;
-            // htCity and wtCity are used without a null check here, so the watch is expected to
-            // have both cities.
-            analytics.ActionStartWorldTimeSetting(htCity.CityName, wtCity.CityName);
+            // The action is recorded only when the watch supplies both cities.
+            if ((htCity != null) && (wtCity != null))
+            {
+                analytics.ActionStartWorldTimeSetting(htCity.CityName, wtCity.CityName);
+            }
 
             // Settings open only for a connected watch and not during a swap.
             if ((!IsInSwapCity) && (Watch is ConnectingWatch))
@@ -612,7 +614,10 @@ namespace EvtaBex
                 }
             }
             AdobeMobileAnalytics analytics = AdobeMobileAnalytics.Instance;
-            analytics.ActionStartWorldTimeSwitching(htCity.CityName, wtCity.CityName);
+            if ((htCity != null) && (wtCity != null))
+            {
+                analytics.ActionStartWorldTimeSwitching(htCity.CityName, wtCity.CityName);
+            }
 
             ConnectingWatch connectingWatch = mWatchProvider.GetWatch() as ConnectingWatch;
             if (connectingWatch != null)
@@ -663,10 +668,17 @@ namespace EvtaBex
                 {
                     bool result = (e.Result == WatchConstants.GattResult.Success);
                     // The finish animation runs after the overlay has hidden, whether the write
-                    // succeeded or failed.
+                    // succeeded or failed; a failed write swaps the pair back first, so the finish
+                    // shows the cities unchanged.
                     mOverlay.RequestHide(() => {
                         CardNavigation.Owner.Navigation.HideOverlay(mOverlay);
                         mOverlay = null;
+                        if (!result)
+                        {
+                            City city = mWtCityForSwap;
+                            mWtCityForSwap = mHtCityForSwap;
+                            mHtCityForSwap = city;
+                        }
 
                         ExecuteSwapHtWtFinishAnimation();
 
@@ -679,8 +691,11 @@ namespace EvtaBex
                     Dictionary<string, string> parameters = new Dictionary<string, string>();
                     // The cities read here are the ones after the write, so the event records the
                     // swapped result.
-                    parameters.Add("after_ht_city", connectingWatch.HTCity.CityName);
-                    parameters.Add("after_wt_city", connectingWatch.WTCity.CityName);
+                    if (connectingWatch != null)
+                    {
+                        parameters.Add("after_ht_city", connectingWatch.HTCity.CityName);
+                        parameters.Add("after_wt_city", connectingWatch.WTCity.CityName);
+                    }
                     analytics.ActionSuccessBLECommunication();
                     analytics.TrackState(AdobeTrackState.SwitchHtWtCity, parameters);
                 }
@@ -723,9 +738,9 @@ namespace EvtaBex
         }
 
         /// <summary>
-        /// Plays after the watch confirms the write: the info views show the swapped cities, the
-        /// hidden views come back, the watch returns to its card position and the live clocks
-        /// restart.
+        /// Plays after the watch answers the write: the info views show the swapped cities (the
+        /// same ones after a failed write), the hidden views come back, the watch returns to its
+        /// card position and the live clocks restart.
         /// </summary>
         private void ExecuteSwapHtWtFinishAnimation()
         {
@@ -857,7 +872,7 @@ namespace EvtaBex
             CardNavigation.Owner.IsUserInteractionEnable = false;
 
             // The capture is awaited off the UI thread; the animation only starts when a file path
-            // comes back, otherwise nothing is shown.
+            // comes back, otherwise the views are reset at once and input is enabled again.
             Task<string> captureScreenTask = DependencyService.Get<IDependencyUtils>().CaptureScreen("worldtime_cencel.png", 0.5);
             Task.Run(async () =>
             {
@@ -865,7 +880,15 @@ namespace EvtaBex
                 Stopwatch sw = new Stopwatch();
                 sw.Start();
 
-                string filepath = await captureScreenTask;
+                string filepath = null;
+                try
+                {
+                    filepath = await captureScreenTask;
+                }
+                catch (Exception ex)
+                {
+                    Log.Debug("", $"{nameof(HomeWorldtimeCardQXMJ5)}.{nameof(ExecuteSwapHtWtCancelAnimation)}() {ex}");
+                }
                 await Task.Delay(100);
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -970,6 +993,11 @@ namespace EvtaBex
                             CardNavigation.IsFlickEnable = true;
 
                         }, via: 20);
+                    }
+                    else
+                    {
+                        RevertViewsAfterSwapAnimation();
+                        CardNavigation.Owner.IsUserInteractionEnable = true;
                     }
                 });
             });
