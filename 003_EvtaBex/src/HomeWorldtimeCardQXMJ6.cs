@@ -604,7 +604,10 @@ namespace EvtaBex
             }
 
             AdobeMobileAnalytics analytics = AdobeMobileAnalytics.Instance;
-            analytics.ActionStartWorldTimeSetting(htCity.CityName, wtCity.CityName);
+            if (htCity != null && wtCity != null)
+            {
+                analytics.ActionStartWorldTimeSetting(htCity.CityName, wtCity.CityName);
+            }
 
             if (!IsInSwapCity && Watch is ConnectingWatch connecting)
             {
@@ -639,7 +642,10 @@ namespace EvtaBex
             }
 
             AdobeMobileAnalytics analytics = AdobeMobileAnalytics.Instance;
-            analytics.ActionStartWorldTimeSwitching(htCity.CityName, wtCity.CityName);
+            if (htCity != null && wtCity != null)
+            {
+                analytics.ActionStartWorldTimeSwitching(htCity.CityName, wtCity.CityName);
+            }
 
             if (mWatchProvider.GetWatch() is ConnectingWatch watch)
             {
@@ -684,6 +690,12 @@ namespace EvtaBex
                     {
                         CardNavigation.Owner.Navigation.HideOverlay(mOverlay);
                         mOverlay = null;
+                        if (!isSuccess)
+                        {
+                            var city = mWtCityForSwap;
+                            mWtCityForSwap = mHtCityForSwap;
+                            mHtCityForSwap = city;
+                        }
                         ExecuteSwapHtWtFinishAnimation();
                     },
                     isSuccess);
@@ -693,8 +705,11 @@ namespace EvtaBex
                 if (e.Result == WatchConstants.GattResult.Success)
                 {
                     Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                    dictionary.Add("after_ht_city", (Watch as ConnectingWatch).HTCity.CityName);
-                    dictionary.Add("after_wt_city", (Watch as ConnectingWatch).WTCity.CityName);
+                    if (Watch is ConnectingWatch connectedWatch)
+                    {
+                        dictionary.Add("after_ht_city", connectedWatch.HTCity.CityName);
+                        dictionary.Add("after_wt_city", connectedWatch.WTCity.CityName);
+                    }
                     analytics.ActionSuccessBLECommunication();
                     analytics.TrackState(AdobeTrackState.WorldTimeSwapCitySuccess, dictionary);
                 }
@@ -890,12 +905,18 @@ namespace EvtaBex
                 var sw = new System.Diagnostics.Stopwatch();
                 sw.Start();
 
-                await task;
+                try
+                {
+                    await task;
+                }
+                catch (Exception)
+                {
+                }
                 await Task.Delay(100);
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (task.Result != null)
+                    if (task.Status == TaskStatus.RanToCompletion && task.Result != null)
                     {
                         sw.Stop();
                         var diff = (uint)Math.Min(sw.ElapsedMilliseconds, 700);
@@ -989,6 +1010,13 @@ namespace EvtaBex
                             CardNavigation.IsFlickEnable = true;
 
                         }, 20);
+                    }
+                    else
+                    {
+                        RevertViewsAfterSwapAnimation();
+
+                        // enable user interaction
+                        CardNavigation.Owner.IsUserInteractionEnable = true;
                     }
                 });
             });
