@@ -639,9 +639,9 @@ namespace EvtaBex
 
             // Recording core data
             var aaManager = AdobeMobileAnalytics.Instance;
-            // This line reads CityName from both cities without a null check, so it expects a
-            // watch that has both cities set.
-            aaManager.ActionStartWorldTimeSetting(ht.CityName, wt.CityName);
+            // The action is recorded only when the watch has both cities set.
+            if (ht != null && wt != null)
+                aaManager.ActionStartWorldTimeSetting(ht.CityName, wt.CityName);
 
             // If this page doesn`t transition for the card action of the function pole, and because it is`/worldtime button/` of the connection:
             if (!IsInSwapCity && Watch is ConnectingWatch)
@@ -674,7 +674,8 @@ namespace EvtaBex
 
             // Recording core data
             var aaManager = AdobeMobileAnalytics.Instance;
-            aaManager.ActionStartWorldTimeSwitching(ht.CityName, wt.CityName);
+            if (ht != null && wt != null)
+                aaManager.ActionStartWorldTimeSwitching(ht.CityName, wt.CityName);
 
             var watch = mWatchProvider.GetWatch() as ConnectingWatch;
             if (watch != null)
@@ -726,11 +727,18 @@ namespace EvtaBex
                 {
                     var succeeded = e.Result == WatchConstants.GattResult.Success;
                     // The overlay is hidden and then the finish animation runs whether the write
-                    // succeeded or failed. The result is only passed to RequestHide.
+                    // succeeded or failed. A failed write swaps the pair back first, so the finish
+                    // shows the cities unchanged.
                     mOverlay.RequestHide(() => 
                         {
                             CardNavigation.Owner.Navigation.HideOverlay(mOverlay);
                             mOverlay = null;
+                            if (!succeeded)
+                            {
+                                var city = mWtCityForSwap;
+                                mWtCityForSwap = mHtCityForSwap;
+                                mHtCityForSwap = city;
+                            }
                             ExecuteSwapHtWtFinishAnimation();
                         }, 
                         succeeded);
@@ -741,9 +749,12 @@ namespace EvtaBex
                 if (e.Result == WatchConstants.GattResult.Success)
                 {
                     var dict = new System.Collections.Generic.Dictionary<string, string>();
-                    // These lines assume cw is still a ConnectingWatch when the write succeeds.
-                    dict.Add("after_ht_city", cw.HTCity.CityName);
-                    dict.Add("after_wt_city", cw.WTCity.CityName);
+                    // The cities are added only while cw is still a ConnectingWatch.
+                    if (cw != null)
+                    {
+                        dict.Add("after_ht_city", cw.HTCity.CityName);
+                        dict.Add("after_wt_city", cw.WTCity.CityName);
+                    }
                     aaManager.ActionSuccessBLECommunication();
                     aaManager.TrackState(AdobeTrackState.SetCityComplete, dict);
                 }
@@ -806,7 +817,8 @@ namespace EvtaBex
             mWtInfoView.ClockView.TranslationX = 0;
             // The two info views are given the swapped cities, because the write has now been sent
             // to the watch. The horizontal slide offsets are cleared at the same moment, so the
-            // labels appear to stay where they slid to.
+            // labels appear to stay where they slid to. After a failed write the pair was swapped
+            // back, so each view keeps its city.
             mWtInfoView.SetCity(mHtCityForSwap);
 
             // Initialize the transition of the home worldtime info view
@@ -954,15 +966,22 @@ namespace EvtaBex
             // Get a capture image from the node based on the stop time of the watch animation.
             var task = DependencyService.Get<IDependencyUtils>().CaptureScreen("worldtime_cencel.png", 0.5);
             // The screen capture is awaited off the UI thread, and then the fade-out is built back
-            // on the main thread. If there is no file path, nothing runs after this. That leaves
-            // user interaction disabled and the swap state uncleared.
+            // on the main thread. If there is no file path, the views are reset without animation
+            // and user interaction is enabled again.
             Task.Run(async () =>
                 {
                     var sw = new System.Diagnostics.Stopwatch();
                     sw.Start();
 
-                    await task;
-                    string filepath = task.Result;
+                    string filepath = null;
+                    try
+                    {
+                        filepath = await task;
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Debug("", "HomeWorldtimeCardQXMJ8.CaptureScreen failed: {0}", ex.Message);
+                    }
                     await Task.Delay(100);
 
                     Device.BeginInvokeOnMainThread(() =>
@@ -1069,6 +1088,11 @@ namespace EvtaBex
                                         CardNavigation.Owner.IsUserInteractionEnable = true;
                                         CardNavigation.IsFlickEnable = true;
                                     }, 20);
+                            }
+                            else
+                            {
+                                RevertViewsAfterSwapAnimation();
+                                CardNavigation.Owner.IsUserInteractionEnable = true;
                             }
                         });
                 });
