@@ -54,6 +54,7 @@ namespace EvtaBex
         public HomeWorldtimeCityInfoViewQXMJ3(CardNavigationControl cardNavigation, bool isHometime)
         {
             mIsHometime = isHometime;
+            CardNavigation = cardNavigation;
 
             // キャプション
             var caption = (isHometime) ? "cmn_label_hometime" : "cmn_label_worldtime";

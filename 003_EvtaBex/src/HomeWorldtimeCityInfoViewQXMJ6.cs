@@ -29,6 +29,7 @@ namespace EvtaBex
         public HomeWorldtimeCityInfoViewQXMJ6(CardNavigationControl cardNavigation, bool isHometime)
         {
             mIsHometime = isHometime;
+            CardNavigation = cardNavigation;
             string iconKey = isHometime ? "cmn_label_hometime" : "cmn_label_worldtime";
             Caption = new DordarioImage { Source = iconKey };
             Caption.AutomationId = (isHometime ? "ATImage_HT" : "ATImage_WT");

@@ -29,12 +29,13 @@ namespace EvtaBex
         private double mLayoutWidth;
 
         /// <summary>
-        /// cardNavigation is not stored here, so CardNavigation has to be set separately before
-        /// LayoutContents runs, because LayoutContents calls it.
+        /// cardNavigation is stored as CardNavigation, which LayoutContents calls, so it must be
+        /// set (here or later) before LayoutContents runs.
         /// </summary>
         public HomeWorldtimeCityInfoViewQXMJ8(CardNavigationControl cardNavigation, bool isHometime)
         {
             mIsHometime = isHometime;
+            CardNavigation = cardNavigation;
 
             var captionImageKey = isHometime ? "cmn_label_hometime" : "cmn_label_worldtime";
             Caption = new DordarioImage
