@@ -24,6 +24,7 @@ namespace EvtaBex
         public HomeWorldtimeCityInfoViewQXMJ5(CardNavigationControl cardNavigation, bool isHometime)
         {
             mIsHometime = isHometime;
+            CardNavigation = cardNavigation;
 
             string strImage = isHometime ? "cmn_label_hometime" : "cmn_label_worldtime";
             Caption = new DordarioImage { Source = (string)strImage };
