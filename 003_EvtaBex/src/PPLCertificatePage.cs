@@ -65,7 +65,7 @@ namespace EvtaBex
 
         protected override void OnAppearingStarted()
         {
-            base.OnAppearingFinished();
+            base.OnAppearingStarted();
             Navigation.StatusBarBackgroundColor = Color.FromHex("000000");
             // The left navigation button is hidden, so the OK button is the only visible way off
             // this page.
