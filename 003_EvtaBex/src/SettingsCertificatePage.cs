@@ -71,6 +71,7 @@ namespace EvtaBex
             // Layout is built for every outcome, including a network error, so an error notice
             // always appears over a filled page.
             InitLayout(e.Serial, e.ResultStatus);
+            tapCount++;
 
             // hide Overlay
             if (mLoadingOverlay != null)
@@ -450,8 +451,8 @@ namespace EvtaBex
 
             NavigationBar.BackgroundColor = Color.Transparent;
 
-            // tapCount stops the loading overlay from being shown again when the page reappears,
-            // for example after returning from another page.
+            // tapCount stops the loading overlay from being shown once the result has come, or
+            // again when the page reappears, for example after returning from another page.
             if (tapCount == 0)
             {
                 mLoadingOverlay = new LoadingOverlay();
