@@ -165,7 +165,7 @@ namespace EvtaBex
             {
                 Content = stackLayout
             };
-            AbsoluteLayout.SetLayoutFlags(scrollView, AbsoluteLayoutFlags.All);
+            AbsoluteLayout.SetLayoutFlags(scrollView, AbsoluteLayoutFlags.PositionProportional | AbsoluteLayoutFlags.WidthProportional);
             // The scroll area height leaves room for the bottom send button: 44 units, plus 20
             // more on iOS only. For example a 600-unit content area gives 536 on iOS and 556
             // elsewhere.
