@@ -173,8 +173,8 @@ namespace EvtaBex
                     switch (aWatchMode)
                     {
                         // The three named modes first create the base face layer, then their own
-                        // layer stack. Every other mode goes through InitWatch, which adds only
-                        // the body buttons and no base face.
+                        // layer stack. Every other mode creates the base face layer, then goes
+                        // through InitWatch, which adds only the body buttons.
                         case WatchMode.CasioMenu:
                             CreateParts_simple(mParts_Face_BaseLayer);
                             InitWatch_forCasioMenu();
@@ -188,6 +188,7 @@ namespace EvtaBex
                             InitWatch_forBlutoothOn();
                             break;
                         default:
+                            CreateParts_simple(mParts_Face_BaseLayer);
                             InitWatch(aWatchMode);
                             break;
                     }
