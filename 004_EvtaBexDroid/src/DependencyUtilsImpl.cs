@@ -249,7 +249,7 @@ namespace EvtaBex.Droid
                     var includepad = aTextView.IncludeFontPadding;
                     var align = (aTextView.Layout != null) ? aTextView.Layout.GetAlignment() : Android.Text.Layout.Alignment.AlignNormal;
 
-                    StaticLayout layout = new StaticLayout(((Label)aLabel).Text, t, (int)aWidth, align, spacingMulti, spacingAdd, includepad);
+                    StaticLayout layout = new StaticLayout(((Label)aLabel).Text, t, Math.Max(0, (int)aWidth - aTextView.PaddingLeft - aTextView.PaddingRight), align, spacingMulti, spacingAdd, includepad);
                     if (layout.LineCount <= maxLine)
                     {
                         break;
@@ -293,7 +293,7 @@ namespace EvtaBex.Droid
                 var includepad = aTextView.IncludeFontPadding;
                 var align = (aTextView.Layout != null) ? aTextView.Layout.GetAlignment() : Android.Text.Layout.Alignment.AlignNormal;
 
-                var layout = new StaticLayout(((Label)aLabel).Text, t, (int)aWidth, align, spacingMulti, spacingAdd, includepad);
+                var layout = new StaticLayout(((Label)aLabel).Text, t, Math.Max(0, (int)aWidth - aTextView.PaddingLeft - aTextView.PaddingRight), align, spacingMulti, spacingAdd, includepad);
                 if (layout.LineCount <= maxLine)
                 {
                     return;
