@@ -187,11 +187,11 @@ namespace EvtaBex.Droid
 		}
 
         /// <summary>
-        /// Below API 23 nothing is requested and the callback is not stored or called. Location is
+        /// Below API 23 nothing is requested and the callback is called at once. Location is
         /// asked for only while IsShowAccessFineLocationPermission is false. The flag is set to
         /// true on every call, so later calls ask for storage only. One request covers the whole
-        /// list as soon as any entry is missing. If all are granted, the callback stays stored
-        /// until some later permission result arrives.
+        /// list as soon as any entry is missing. If all are granted, the callback is called at
+        /// once.
         /// </summary>
         public void RequestPermissions(Action resultCallback)
         {
@@ -213,6 +213,7 @@ namespace EvtaBex.Droid
                     };
                 }
                 AppSettings.Instance.IsShowAccessFineLocationPermission = true;
+                bool requested = false;
                 foreach (string permissionType in permissionTypes)
                 {
                     if (CheckSelfPermission(permissionType) != Android.Content.PM.Permission.Granted)
@@ -220,9 +221,22 @@ namespace EvtaBex.Droid
 						// Request code 0 is not checked on return; any permission result runs the
 						// stored callback.
 						RequestPermissions(permissionTypes, 0);
+                        requested = true;
                         break;
                     }
                 }
+                if (!requested)
+                {
+                    mRequestPermissionsResultCallback = null;
+                    if (resultCallback != null)
+                    {
+                        resultCallback();
+                    }
+                }
+            }
+            else if (resultCallback != null)
+            {
+                resultCallback();
             }
         }
 
