@@ -89,7 +89,7 @@ namespace EvtaBex
 
 			if (Device.RuntimePlatform == Device.Android)
 			{
-				string bgFileName = CardNavigationControl.GetEnvironmentalBackgroundFilename( Watch );
+				string bgFileName = CardNavigationControl.GetEnvironmentalBackgroundFilename( GetWatch() );
 				Navigation.StatusBarBackgroundColor = CardNavigationControl.GetEnvironmentalBackgroundStatusBarColor( bgFileName );
 				StatusBarBackgroundVisible = true;
 			}
@@ -196,6 +196,12 @@ namespace EvtaBex
 		{
 			if (mAppearingAnimation != null)
 			{
+				if (!(CardNavigation.CurrentCard is HomeStatusCardQXMJ7))
+				{
+					OnConnectedAnimationAborted();
+					CardNavigation.StartClockUpdater();
+					return;
+				}
 				mAppearingAnimation = null;
 				mHomeStatusCard.OnAppearingAnimationAborted();
 				Navigation.IsUserInteractionEnable = true;
