@@ -82,7 +82,7 @@ namespace EvtaBex
 
 			if (Device.RuntimePlatform == Device.Android)
 			{
-				string filename = CardNavigationControl.GetEnvironmentalBackgroundFilename(Watch);
+				string filename = CardNavigationControl.GetEnvironmentalBackgroundFilename(GetWatch());
 				Navigation.StatusBarBackgroundColor = CardNavigationControl.GetEnvironmentalBackgroundStatusBarColor(filename);
 				StatusBarBackgroundVisible = true;
 			}
@@ -197,6 +197,12 @@ namespace EvtaBex
 			// input twice or touches the status card.
 			if (mAppearingAnimation != null)
 			{
+				if (!(CardNavigation.CurrentCard is HomeStatusCardQXMJ8))
+				{
+					OnConnectedAnimationAborted();
+					CardNavigation.StartClockUpdater();
+					return;
+				}
 				mAppearingAnimation = null;
 				mHomeStatusCard.OnAppearingAnimationAborted();
 
