@@ -84,5 +84,16 @@ namespace EvtaBex.Tests
             Assert.Contains("page: DAMagneticEnvironmentPage", Host.Last(output));
             Assert.Contains("\"Adjusting the home positions\"", Host.Last(output));
         }
+
+        // The watch SDK does not know the virtual watch, so the certificate request fails before the page appears.
+        [Fact]
+        public void ACertificateRequestFailingAtOnceLeavesNoLoadingOverlay()
+        {
+            using var host = new Host();
+            var output = host.Run(Host.Consent, ConnectWithWarnings,
+                new[] { "tap 7", "tap DORDARIO OCW-S5000", "tap Premium production line certificate", "tap Ok" });
+            Assert.Contains("overlay: NetworkErrorOverlay", output);
+            Assert.Contains("page: SettingsConnectedWatchPageQXMJ3", Host.Last(output));
+        }
     }
 }
