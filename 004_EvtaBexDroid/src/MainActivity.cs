@@ -213,7 +213,6 @@ namespace EvtaBex.Droid
                     };
                 }
                 AppSettings.Instance.IsShowAccessFineLocationPermission = true;
-                bool requested = false;
                 foreach (string permissionType in permissionTypes)
                 {
                     if (CheckSelfPermission(permissionType) != Android.Content.PM.Permission.Granted)
@@ -221,20 +220,12 @@ namespace EvtaBex.Droid
 						// Request code 0 is not checked on return; any permission result runs the
 						// stored callback.
 						RequestPermissions(permissionTypes, 0);
-                        requested = true;
-                        break;
+                        return;
                     }
                 }
-                if (!requested)
-                {
-                    mRequestPermissionsResultCallback = null;
-                    if (resultCallback != null)
-                    {
-                        resultCallback();
-                    }
-                }
+                mRequestPermissionsResultCallback = null;
             }
-            else if (resultCallback != null)
+            if (resultCallback != null)
             {
                 resultCallback();
             }
