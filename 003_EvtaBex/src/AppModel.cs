@@ -1454,8 +1454,8 @@ namespace EvtaBex
 		}
 
 		/// <summary>
-		/// Searches from the top and matches only strict subclasses of typeOfPage, never the exact
-		/// type. Compare FindPageRev, which also accepts the exact type.
+		/// Searches from the top and matches typeOfPage or a subclass of it. FindPageRev searches
+		/// from the bottom.
 		/// </summary>
 		public GarrezoAppPage FindPage(Type typeOfPage)
 		{
@@ -1463,7 +1463,7 @@ namespace EvtaBex
 			{
 				DordarioContentPage page = Navigation.PageAt(i);
 
-				if(page.GetType().GetTypeInfo().IsSubclassOf(typeOfPage))
+				if(page.GetType().Equals(typeOfPage) || page.GetType().GetTypeInfo().IsSubclassOf(typeOfPage))
 				{
 					return page as GarrezoAppPage;
 				}
