@@ -496,12 +496,9 @@ namespace EvtaBex
 
             if (e.Result == WatchConstants.GattResult.Success)
             {
-                // The first successful read builds mBasicData. Later reads reuse it and ignore the
-                // new e.Value, so MainMode keeps whatever was last written into it.
-                if (mBasicData == null)
-                {
-                    mBasicData = new WatchSettingForBasicData(e.Value);
-                }
+                // Each successful read rebuilds mBasicData from e.Value, so the page shows and
+                // sends back what the watch holds now.
+                mBasicData = new WatchSettingForBasicData(e.Value);
                 mSelectWatchMode = mBasicData.MainMode;
                 mChangeWatchMode = mSelectWatchMode;
                 // Setting the radio group here fires CategoryGroup_OnSelected. mAnimFlag is still
