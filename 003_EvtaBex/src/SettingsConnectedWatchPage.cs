@@ -88,8 +88,7 @@ namespace EvtaBex
 		{
 			var theme = App.Model.AppTheme();
 
-			// mWatchModel is never assigned here, so the image comes from the enum's default value
-			// rather than from the watch.
+			mWatchModel = watch.WatchModel;
 			var image = new DordarioImage
 			{
 				Source = ImageOfWatchModel(mWatchModel),
@@ -167,7 +166,7 @@ namespace EvtaBex
 					// twice. It is not re-enabled here.
 					button.IsEnabled = false;
 
-					OnClickedButton(App.Model.IsConnected);
+					OnClickedButton(mConnectingWatch != null);
 				}
 			};
 
@@ -198,9 +197,9 @@ namespace EvtaBex
 			AbsoluteLayout.SetLayoutFlags(subTextLabel, AbsoluteLayoutFlags.All);
 			AbsoluteLayout.SetLayoutBounds(subTextLabel, new Rectangle(0, 0, 1, 1));
 
-			// ChangeView reads the watch field that matches the connection flag. A registered
-			// watch shown while connected, or the reverse, dereferences a null field.
-			ChangeView(App.Model.IsConnected);
+			// ChangeView follows the watch this page holds, not the app's connection, so a
+			// registered watch opened while a watch is connected keeps its own view.
+			ChangeView(mConnectingWatch != null);
 			ChangeButtonState(App.Model.IsConnected, watch);
 
 			var model = new StackLayout
