@@ -86,7 +86,7 @@ namespace EvtaBex
             mBLEManager.OnBLEManagerStateUpdated += OnBLEManagerStateUpdated;
             mBLEManager.OnWatchDiscovered += OnWatchDiscovered;
 
-            // An initial show does not request reconnect and scan here.
+            // A modal show does not request reconnect and scan here; its presenter controls scanning.
             if (mShowType != ShowType.ModalSlideUp)
             {
                 mBLEManager.RequestReconnectRegisteredWatchesAndScanWatches();

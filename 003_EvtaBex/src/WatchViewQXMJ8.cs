@@ -245,8 +245,8 @@ namespace EvtaBex
         #region probate
 
         /// <summary>
-        /// This maps each battery level to a function hand angle in degrees. InCharge_3 uses the
-        /// empty angle, not the high one. A level that is not listed here has no entry.
+        /// This maps each battery level to a function hand angle in degrees. Both charge warnings
+        /// are level 5, so they use the empty angle. A level that is not listed here has no entry.
         /// </summary>
         private static readonly Dictionary<WatchConstants.BatteryLevel, double> mBatteryAngles
             = new Dictionary<WatchConstants.BatteryLevel, double>()
